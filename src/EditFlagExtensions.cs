@@ -1,0 +1,73 @@
+/// <summary>
+/// Flag tests on BorderState. The "Only" methods are true for a corner flag whose two adjacent edge
+/// flags are both clear. The "Or" methods are true when either of two corner flags is set.
+/// </summary>
+internal static class EditFlagExtensions
+{
+    public static bool HasFirstFlag(this BorderState state)
+    {
+        return state.HasFlag(BorderState.Left);
+    }
+
+    public static bool HasSecondFlag(this BorderState state)
+    {
+        return state.HasFlag(BorderState.Top);
+    }
+
+    public static bool HasThirdFlag(this BorderState state)
+    {
+        return state.HasFlag(BorderState.Right);
+    }
+
+    public static bool HasFourthFlag(this BorderState state)
+    {
+        return state.HasFlag(BorderState.Bottom);
+    }
+
+    public static bool IsFifthOnly(this BorderState state)
+    {
+        // Example: TopLeft alone gives true. TopLeft together with Top gives false.
+        return state.HasFlag(BorderState.TopLeft) && !state.HasFlag(BorderState.Top) && !state.HasFlag(BorderState.Left);
+    }
+
+    public static bool IsSixthOnly(this BorderState state)
+    {
+        return state.HasFlag(BorderState.TopRight) && !state.HasFlag(BorderState.Top) && !state.HasFlag(BorderState.Right);
+    }
+
+    public static bool IsSeventhOnly(this BorderState state)
+    {
+        return state.HasFlag(BorderState.BottomLeft) && !state.HasFlag(BorderState.Bottom) && !state.HasFlag(BorderState.Left);
+    }
+
+    public static bool IsEighthOnly(this BorderState state)
+    {
+        return state.HasFlag(BorderState.BottomRight) && !state.HasFlag(BorderState.Bottom) && !state.HasFlag(BorderState.Right);
+    }
+
+    /// <summary>
+    /// True when either left-side corner is set.
+    /// </summary>
+    public static bool HasSeventhOrNinth(this BorderState state)
+    {
+        return state.HasFlag(BorderState.TopLeft) || state.HasFlag(BorderState.BottomLeft);
+    }
+
+    public static bool HasSeventhOrThird(this BorderState state)
+    {
+        // True when either top corner is set.
+        return state.HasFlag(BorderState.TopLeft) || state.HasFlag(BorderState.TopRight);
+    }
+
+    public static bool HasThirdOrFifth(this BorderState state)
+    {
+        // True when either right-side corner is set.
+        return state.HasFlag(BorderState.TopRight) || state.HasFlag(BorderState.BottomRight);
+    }
+
+    public static bool HasNinthOrFifth(this BorderState state)
+    {
+        // True when either bottom corner is set.
+        return state.HasFlag(BorderState.BottomLeft) || state.HasFlag(BorderState.BottomRight);
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+/// <summary>
+/// Combo box whose editable text is managed by a <see cref="ComboTextState"/>.
+/// </summary>
+[EditorBrowsable(EditorBrowsableState.Never)]
+internal abstract class EditableComboBox : ComboBox
+{
+	private ComboTextState _textState;
+
+	/// <summary>
+	/// Initializes a new instance of the <see cref="EditableComboBox"/> class.
+	/// </summary>
+	public EditableComboBox()
+	{
+		_textState = new ComboTextState(this);
+	}
+
+	/// <summary>
+	/// Gets or sets the text being edited.
+	/// </summary>
+	public string EditableText
+	{
+		get { return _textState.x; }
+		set
+		{
+			if (_textState.x != value)
+			{
+				_textState.x = value;
+				// Passes null event args; overrides of OnTextChanged and handlers of TextChanged
+				// must accept a null argument.
+				OnTextChanged(null);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Gets the text as it is displayed.
+	/// </summary>
+	public string DisplayText
+	{
+		get { return _textState.d(); }
+	}
+
+	/// <summary>
+	/// Returns the committed text, or the control's text if there is none.
+	/// </summary>
+	public string GetCommittedText()
+	{
+		string committed = _textState.e();
+		if (committed != null)
+		{
+			return committed;
+		}
+		// Falls back to Text when e() returns null.
+		return this.Text;
+	}
+
+	/// <summary>
+	/// Returns true if there is committed text.
+	/// </summary>
+	public bool HasCommittedText()
+	{
+		return _textState.e() != null;
+	}
+
+	/// <summary>
+	/// Gets or sets the placeholder character.
+	/// </summary>
+	public char MaskChar
+	{
+		get { return _textState.w; }
+		set
+		{
+			_textState.w = value;
+			OnTextChanged(null);
+		}
+	}
+
+	/// <summary>
+	/// Maps a position in the text to an offset.
+	/// </summary>
+	public int ResolveOffset(int position)
+	{
+		return _textState.a(position);
+	}
+
+	/// <summary>
+	/// Gets whether the text portion of the combo can be edited.
+	/// </summary>
+	protected bool IsEditable
+	{
+		get { return base.DropDownStyle != ComboBoxStyle.DropDownList; }
+	}
+
+	protected override void OnKeyPress(KeyPressEventArgs e)
+	{
+		// In a DropDownList style every key press passes through; otherwise _textState.g decides
+		// whether the key reaches the base handler and KeyPress subscribers.
+		if (!IsEditable || _textState.g(e))
+		{
+			base.OnKeyPress(e);
+		}
+	}
+
+	protected override void OnKeyDown(KeyEventArgs e)
+	{
+		base.OnKeyDown(e);
+	}
+
+	protected override void OnTextChanged(EventArgs e)
+	{
+		// When editable, TextChanged is raised only if _textState.h allows it.
+		if (!IsEditable || _textState.h(e))
+		{
+			base.OnTextChanged(e);
+		}
+	}
+
+	/// <summary>
+	/// Returns true if the current text can be committed.
+	/// </summary>
+	protected bool CanCommit()
+	{
+		return _textState.c();
+	}
+
+	/// <summary>
+	/// Sends a window message directly to this control's window procedure.
+	/// </summary>
+	internal int SendWindowMessage(int msg, int wParam)
+	{
+		// base.Handle creates the window handle if it does not exist yet, so calling this before
+		// the control is shown forces handle creation.
+		Message m = Message.Create(base.Handle, msg, (IntPtr)wParam, IntPtr.Zero);
+		// The message goes straight to WndProc rather than through the message queue, so it is
+		// handled synchronously and m.Result is read back on return.
+		WndProc(ref m);
+		return (int)m.Result;
+	}
+}
