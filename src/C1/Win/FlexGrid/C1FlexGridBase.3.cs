@@ -9,7 +9,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using C1.Framework;
+using C1.Framework; using Style = C1.Win.FlexGrid.Util.Styles.Style;
 using C1.Win.FlexGrid.MultiRow;
 using C1.Win.FlexGrid.Util;
 using C1.Win.FlexGrid.Util.Styles;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using C1.Framework;
+using C1.Framework; using Style = C1.Win.FlexGrid.Util.Styles.Style;
 using C1.Util.Win;
 using C1.Win.FlexGrid.ColumnPicker;
 using C1.Win.FlexGrid.Util.Styles;

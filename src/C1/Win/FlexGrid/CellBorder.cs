@@ -1,4 +1,4 @@
-using C1.Framework;
+using C1.Framework; using Style = C1.Win.FlexGrid.Util.Styles.Style;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
