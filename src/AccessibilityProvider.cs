@@ -89,7 +89,7 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
         // reports it has created one.
         if (_owner.FilterPanel != null)
         {
-            SearchTextBox searchTextBox = _owner.FilterPanel.SearchTextBox;
+            SearchTextBox searchTextBox = _owner.FilterPanel.SearchBox;
             _scopeFix = searchTextBox.provider;
             if (_scopeFix != null)
             {
@@ -227,8 +227,8 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
             _owner.ScrollValueChanged -= Columns_ScrollValueChanged;
             if (_owner.FilterPanel != null)
             {
-                _owner.FilterPanel.SearchTextBox.provider?.Detach();
-                _owner.FilterPanel.SearchTextBox.provider = null;
+                _owner.FilterPanel.SearchBox.provider?.Detach();
+                _owner.FilterPanel.SearchBox.provider = null;
             }
 
         }

@@ -122,8 +122,8 @@ internal class AutoSearchController : IDisposable
                         return false;
                     // leave the grid when tabbing out of the first or last cell
                     if (shift
-                        ? grid.Row == grid.Rows.b() && grid.Col == grid.Cols.b()
-                        : grid.Row == grid.Rows.c() && grid.Col == grid.Cols.c())
+                        ? grid.Row == grid.Rows.GetFirstVisibleIndex() && grid.Col == grid.Cols.GetFirstVisibleIndex()
+                        : grid.Row == grid.Rows.GetLastVisibleIndex() && grid.Col == grid.Cols.GetLastVisibleIndex())
                         return false;
                 }
                 return navigationAction != KeyActionEnum.None;
@@ -147,7 +147,7 @@ internal class AutoSearchController : IDisposable
     internal bool HandleKeyDown(KeyEventArgs e)
     {
         // The engine gets the first chance at the key; if it takes it, nothing below runs.
-        if (gridHost.vj.d(grid, e)) return true;
+        if (gridHost.CellFocus.HandleKeyDown(grid, e)) return true;
 
         // check important flag
         if (!grid.ax())
@@ -256,7 +256,7 @@ internal class AutoSearchController : IDisposable
 
         // Space with no search text in progress is left for editing the cell, for example toggling
         // a check box.
-        if (c == ' ' && !HasSearchText() && grid.AllowEditing && grid.Cursor.e(pos.Y, pos.X) == CellEditState.h)
+        if (c == ' ' && !HasSearchText() && grid.AllowEditing && grid.Cursor.e(pos.Y, pos.X) == CellEditState.Checkbox)
         {
             return false;
         }
@@ -424,7 +424,7 @@ internal class AutoSearchController : IDisposable
             {
                 var rg2 = grid.Selection;
                 if (grid.AllowEditing && rg2.IsValid && grid.GetCellCheck(rg2.TopRow, rg2.LeftCol) == CheckEnum.None)
-                    grid.Selection.b();
+                    grid.Selection.ClearAll();
                 return true;
             }
         }
@@ -446,7 +446,7 @@ internal class AutoSearchController : IDisposable
             var row = grid.Row;
             var col = grid.Col;
             var state = grid.cellEditor.e(row, col);
-            if (state == CellEditState.e || state == CellEditState.i || state == CellEditState.j)
+            if (state == CellEditState.DropDown || state == CellEditState.DateTime || state == CellEditState.DateTimeEdit)
             {
                 handled = TypeIntoEditor('\n');
                 return true;
@@ -546,8 +546,8 @@ internal class AutoSearchController : IDisposable
                 break;
             case KeyActionEnum.MoveAcrossOut:
                 var atEdge = shift
-                    ? grid.Row == grid.Rows.b() && grid.Col == grid.Cols.b()
-                    : grid.Row == grid.Rows.c() && grid.Col == grid.Cols.c();
+                    ? grid.Row == grid.Rows.GetFirstVisibleIndex() && grid.Col == grid.Cols.GetFirstVisibleIndex()
+                    : grid.Row == grid.Rows.GetLastVisibleIndex() && grid.Col == grid.Cols.GetLastVisibleIndex();
                 if (!atEdge)
                     act = shift ? MoveCursorEnum.CellPrev : MoveCursorEnum.CellNext;
                 else

@@ -388,11 +388,11 @@ internal class CellEditor : IDisposable
 
         switch (grid.ViewPort)
         {
-            case VisibilityMode.Idle:
-            case VisibilityMode.Selecting:
-            case VisibilityMode.Resizing:
-            case VisibilityMode.MovingRow:
-            case VisibilityMode.MovingColumn:
+            case GridActivity.Idle:
+            case GridActivity.Selecting:
+            case GridActivity.Resizing:
+            case GridActivity.MovingRow:
+            case GridActivity.MovingColumn:
                 return false;
         }
 

@@ -89,15 +89,15 @@ internal class AutoScrollDropHandler
 		CellRange rg = _owner.GetCellRange(ht.Row, ht.Column);
 
 		// ok?
-		if (rg.r1 < _owner.Rows.Fixed || rg.c1 < _owner.Cols.Fixed)
+		if (rg.StartRow < _owner.Rows.Fixed || rg.StartCol < _owner.Cols.Fixed)
 		{
 			return;
 		}
 
 		// Open the range to the last row and column so PasteText is limited by the grid's size,
 		// not by the hit cell.
-		rg.r2 = _owner.Rows.Count - 1;
-		rg.c2 = _owner.Cols.Count - 1;
+		rg.EndRow = _owner.Rows.Count - 1;
+		rg.EndCol = _owner.Cols.Count - 1;
 
 		// same grid listbox
 		if (
@@ -105,7 +105,7 @@ internal class AutoScrollDropHandler
 			_owner.SelectionMode == SelectionModeEnum.ListBox)
 		{
 			// insert instead of paste
-			rg.c1 = _owner.Cols.Fixed;
+			rg.StartCol = _owner.Cols.Fixed;
 		}
 
 		string szText = HasData(e.Data);
@@ -121,8 +121,8 @@ internal class AutoScrollDropHandler
 		System.Drawing.Size sz = _owner.PasteText(rg, szText, true , false, true, true);
 		// Example: dropping at cell (5, 3) with a size of 2 wide and 4 high selects rows 5..8 and
 		// columns 3..4.
-		rg.c2 = rg.c1 + sz.Width - 1;
-		rg.r2 = rg.r1 + sz.Height - 1;
+		rg.EndCol = rg.StartCol + sz.Width - 1;
+		rg.EndRow = rg.StartRow + sz.Height - 1;
 
 		// select the result
 		_owner.Select(rg, false);
@@ -398,8 +398,8 @@ internal class DragStarter
 			// the origin of the drag can be in any cell in the selection
 			CellRange rgSlct = _owner.Selection;
 
-			System.Drawing.Rectangle rcTopLeft = _owner.GetCellRect(rgSlct.r1, rgSlct.c1, false);
-			System.Drawing.Rectangle rcBottomRight = _owner.GetCellRect(rgSlct.r2, rgSlct.c2, false);
+			System.Drawing.Rectangle rcTopLeft = _owner.GetCellRect(rgSlct.StartRow, rgSlct.StartCol, false);
+			System.Drawing.Rectangle rcBottomRight = _owner.GetCellRect(rgSlct.EndRow, rgSlct.EndCol, false);
 
 			rgSel = System.Drawing.Rectangle.Union(rcTopLeft, rcBottomRight);
 		}
@@ -454,8 +454,8 @@ internal class DragStarter
 			// In listbox, we'll copy the whole rows, no selection
 
 			  _owner.SelectionMode == SelectionModeEnum.ListBox
-			? _owner.Engine.GetWholeRows(C1.Win.FlexGrid.ClipboardCopyModeEnum.DataOnly, true)
-			: _owner.Engine.GetSelection(rgSelectSave, C1.Win.FlexGrid.ClipboardCopyModeEnum.DataOnly, true, true));
+			? _owner.Engine.BuildListBoxClipString(C1.Win.FlexGrid.ClipboardCopyModeEnum.DataOnly, true)
+			: _owner.Engine.BuildClipString(rgSelectSave, C1.Win.FlexGrid.ClipboardCopyModeEnum.DataOnly, true, true));
 
 		// add us per FG to create the data object and to provide another point for oohms
 		_owner.HandleStartDragData(iDataObject, ref allowed);
@@ -485,7 +485,7 @@ internal class DragStarter
 			}
 
 			// union the return with prior selection
-			rgSelectSave.UnionRange(rgSelectOut);
+			rgSelectSave = rgSelectSave.Union(rgSelectOut);
 		}
 	}
 }

@@ -31,7 +31,7 @@ internal class ColumnPickerController
     {
         // Picker items are only ever ColumnPickerItem here, so the cast holds; the query runs
         // again on each read.
-        get { return PickerItems.Where(x => !x.Visible).Select(x => ((ColumnPickerItem)x).Column); }
+        get { return PickerItems.Where(x => !x.Visible).Select(x => ((C1.Win.FlexGrid.ColumnPicker.ColumnPickerItem)x).Column); }
     }
 
     internal ColumnPickerController(ColumnPickerHost host, C1FlexGridBase grid)
@@ -42,15 +42,15 @@ internal class ColumnPickerController
 
     internal void Refresh()
     {
-        // An active search is stopped because the list it filtered is rebuilt below.
+        // With a search mode set, the search panel is added above the list built below.
         if (_grid.ColumnPickerInfo.SearchMode != ColumnPickerSearchMode.None)
-            _host.StopSearch();
+            _host.AddFilterPanel();
 
         Columns = new List<Column>();
         PickerItems = new List<ColumnPickerItemBase>();
 
         // Column 0 is skipped, so the count is one less than the grid's columns.
-        _host.SetItemsCount(_grid.Cols.Count - 1);
+        _host.BuildItemGrid(_grid.Cols.Count - 1);
 
         foreach (Column col in _grid.Cols)
         {
@@ -58,8 +58,8 @@ internal class ColumnPickerController
                 continue;
 
             Columns.Add(col);
-            PickerItems.Add(new ColumnPickerItem(col));
-            _host.AppendCaption(col);
+            PickerItems.Add(new C1.Win.FlexGrid.ColumnPicker.ColumnPickerItem(col));
+            _host.AddColumnItem(col);
         }
     }
 
@@ -80,25 +80,25 @@ internal class ColumnPickerController
                 // Blank or whitespace search clears highlight from every visible column.
                 if (text.Trim().Length == 0)
                 {
-                    _host.ApplyBackColor(col, false);
+                    _host.SetItemSelected(col, false);
                     continue;
                 }
 
                 if (col.Caption.IndexOf(text.Trim(), StringComparison.InvariantCultureIgnoreCase) >= 0)
                 {
-                    _host.ApplyBackColor(col, true);
+                    _host.SetItemSelected(col, true);
 
                     // Only the first match is made the highlighted item; later matches just get
                     // the back colour.
                     if (!found)
                     {
-                        _host.HighlightItem(col);
+                        _host.ScrollItemIntoView(col);
                         found = true;
                     }
                     continue;
                 }
 
-                _host.ApplyBackColor(col, false);
+                _host.SetItemSelected(col, false);
             }
         }
     }

@@ -86,7 +86,7 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
 
     internal void UpdateOffscreenState()
     {
-        bool isOffscreen = !_colListProvider.VerifyColumnInView(_customCb);
+        bool isOffscreen = !_colListProvider.TryEnsureVisible(_customCb);
         // Only an actual change is reported, so calling this after every scroll does not flood
         // clients.
         if (isOffscreen != _currentIsOffscreen)
@@ -143,9 +143,9 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
                 return FragmentRoot;
             case NavigateDirection.NextSibling:
                 // Sibling order comes from the list provider; null there means no siblings.
-                return _colListProvider?.GetNextProvider(this);
+                return _colListProvider?.GetNextSibling(this);
             case NavigateDirection.PreviousSibling:
-                return _colListProvider?.GetPreProvider(this);
+                return _colListProvider?.GetPreviousSibling(this);
             default:
                 return null;
         }
@@ -170,6 +170,6 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
 
     public void ScrollIntoView()
     {
-        _colListProvider.ScrollIntoColumnInView(_customCb);
+        _colListProvider.ToggleColumn(_customCb);
     }
 }

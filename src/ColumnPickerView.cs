@@ -184,7 +184,7 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
     // initialization finished.
     if (Accessibility != null)
     {
-      Accessibility.Initialize();
+      Accessibility.Connect();
     }
 
     // EnsureAccessibility checks this flag, so a provider created after this point is initialized
@@ -305,7 +305,7 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
   {
     // Only the root UIA request is answered here. Every other object id falls through to the
     // default handling.
-    if (m.Msg == WM_GETOBJECT && m.LParam == UiaRootObjectId && !DesignMode)
+    if (m.Msg == WM_GETOBJECT && m.LParam == (IntPtr)UiaRootObjectId && !DesignMode)
     {
       // The provider is created lazily on the first request, which can come before Initialize
       // completes.
@@ -452,7 +452,7 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
 
     if (IsInitialized)
     {
-      Accessibility.Initialize();
+      Accessibility.Connect();
     }
   }
 
@@ -696,7 +696,7 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
       item.Style?.Dispose();
     }
     ScrollPanel.ScrollBarVertical.Children.Cast<Element>().ToList().ForEach(x => x.Style?.Dispose());
-    this.Accessibility?.Dispose();
+    this.Accessibility?.Disconnect();
     this.Accessibility = null;
 
     // Clearing both flags means a later Initialize restores focus and accessibility setup.

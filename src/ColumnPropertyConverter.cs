@@ -57,7 +57,7 @@ internal class ColumnPropertyConverter : TypeConverter
 				// Both indexes are looked up on every read, so the value follows column and row
 				// moves.
 				int colIndex = _gridBase.Cols.IndexOf(Name);
-				int rowIndex = _gridBase.Rows.InternalList.IndexOf(row);
+				int rowIndex = _gridBase.Rows._list.IndexOf(row);
 				return _gridBase.GetData(rowIndex, colIndex);
 			}
 			else

@@ -110,7 +110,7 @@ internal class ControlLocalizer
     /// Lookup order: full culture (e.g. "pt-BR"), then its first two letters ("pt"), then "no" for
     /// Norwegian "nb" or "nn". Returns false when none exists.
     /// </summary>
-    private static bool LocalizeForCulture(IGridHost loc, Control c, string culture)
+    internal static bool LocalizeForCulture(IGridHost loc, Control c, string culture)
     {
         XmlNode xmlNode = FindGroup(c, culture);
         if (xmlNode == null)
@@ -180,7 +180,7 @@ internal class ControlLocalizer
     /// Hides whether the target is a Control or a ToolStripItem; exactly one of the two fields is
     /// set.
     /// </summary>
-    class LocalizedTarget
+    internal class LocalizedTarget
     {
         Control _ctrl;
         ToolStripItem _item;
@@ -250,7 +250,7 @@ internal class ControlLocalizer
     /// Controls are searched at any depth; menu items only on ToolStrips that are direct children,
     /// down to one dropdown level.
     /// </summary>
-    static LocalizedTarget FindItem(Control parent, string name)
+    internal static LocalizedTarget FindItem(Control parent, string name)
     {
         // Search within this control's Controls, recursively.
 

@@ -117,7 +117,7 @@ internal static class ImagePainter
     {
         // Tiling, nine-slice, actual-size and None2 modes fill the whole display rectangle, so no
         // placement is worked out for them.
-        if (imageAlign == ImageAlignment.None2 || imageAlign == ImageAlignment.Actual ||
+        if (imageAlign == ImageAlignment.None || imageAlign == ImageAlignment.Actual ||
             imageAlign == ImageAlignment.Tile || imageAlign == ImageAlignment.NineSlice)
             return displayRectangle;
 
@@ -147,7 +147,7 @@ internal static class ImagePainter
             // alignments stay as they are.
             switch (imageAlign)
             {
-                case ImageAlignment.TopLeft2:
+                case ImageAlignment.TopLeft:
                     imageAlign = ImageAlignment.TopRight;
                     break;
                 case ImageAlignment.MiddleLeft:
@@ -157,7 +157,7 @@ internal static class ImagePainter
                     imageAlign = ImageAlignment.BottomRight;
                     break;
                 case ImageAlignment.TopRight:
-                    imageAlign = ImageAlignment.TopLeft2;
+                    imageAlign = ImageAlignment.TopLeft;
                     break;
                 case ImageAlignment.MiddleRight:
                     imageAlign = ImageAlignment.MiddleLeft;
@@ -194,7 +194,7 @@ internal static class ImagePainter
 
                 rect.Offset(dx / 2, dy / 2);
                 break;
-            case ImageAlignment.TopLeft2: break;
+            case ImageAlignment.TopLeft: break;
         }
 
         // Keeps the result inside the area even after padding has shifted it or the area has gone
@@ -269,7 +269,7 @@ internal static class ImagePainter
     {
         switch (imageAlign)
         {
-            case ImageAlignment.TopLeft2:
+            case ImageAlignment.TopLeft:
             case ImageAlignment.MiddleLeft:
             case ImageAlignment.BottomLeft:
                 return !rtl;
@@ -286,7 +286,7 @@ internal static class ImagePainter
     {
         switch (imageAlign)
         {
-            case ImageAlignment.TopLeft2:
+            case ImageAlignment.TopLeft:
             case ImageAlignment.MiddleLeft:
             case ImageAlignment.BottomLeft:
                 return rtl;
@@ -344,7 +344,7 @@ internal static class ImagePainter
             switch ((CellHorzAlignment)style.GetAttribute("AlignHorz"))
             {
                 case CellHorzAlignment.Near:
-                case CellHorzAlignment.Start2:
+                case CellHorzAlignment.Start:
                     tff |= rtl ? System.Windows.Forms.TextFormatFlags.Right : System.Windows.Forms.TextFormatFlags.Default;
                     break;
 
@@ -352,13 +352,13 @@ internal static class ImagePainter
                     tff |= rtl ? System.Windows.Forms.TextFormatFlags.Default : System.Windows.Forms.TextFormatFlags.Right;
                     break;
 
-                case CellHorzAlignment.Center2:
+                case CellHorzAlignment.Center:
                     tff |= System.Windows.Forms.TextFormatFlags.HorizontalCenter;
                     break;
 
                 // Auto places numbers at the right even in RTL. Other text goes to the
                 // reading-order start.
-                case CellHorzAlignment.Auto2:
+                case CellHorzAlignment.Auto:
                     tff |= C1.Win.FlexGrid.Util.Types.IsNumeric(text)
                     ? System.Windows.Forms.TextFormatFlags.Right
                     : rtl
@@ -368,7 +368,7 @@ internal static class ImagePainter
             }
             switch ((CellVertAlignment)style.GetAttribute("AlignVert"))
             {
-                case CellVertAlignment.Top2:
+                case CellVertAlignment.Top:
                     tff |= System.Windows.Forms.TextFormatFlags.Default;
                     break;
                 case CellVertAlignment.Middle:
@@ -429,11 +429,11 @@ internal static class ImagePainter
     {
         // Returns true when value is set in mode a, or when the text contains any listed
         // character. Otherwise it returns false.
-        if (value && mode == LineBreakMode.a)
+        if (value && mode == LineBreakMode.Default)
             return true;
         if (text != null && text.IndexOfAny(ImagePainter.zeroWidthChars) > -1)
             return true;
-        if (mode != LineBreakMode.a)
+        if (mode != LineBreakMode.Default)
             return false;
 
         return value;
@@ -476,7 +476,7 @@ internal static class ImagePainter
                 ImagePainter.DrawNineSlice(graphics, image, displayRect);
                 return;
 
-            case ImageAlignment.None2:
+            case ImageAlignment.None:
                 break;
             default:
                 // remove paddings

@@ -172,10 +172,10 @@ internal class FlexGridXmlSerializer {
                 writer.WriteStartElement("MergedRanges");
                 foreach (C1.Win.FlexGrid.CellRange range in grid.oc) {
                     writer.WriteStartElement("Range");
-                    writer.WriteAttributeString("r1", range.r1.ToString());
-                    writer.WriteAttributeString("c1", range.c1.ToString());
-                    writer.WriteAttributeString("r2", range.r2.ToString());
-                    writer.WriteAttributeString("c2", range.c2.ToString());
+                    writer.WriteAttributeString("r1", range.StartRow.ToString());
+                    writer.WriteAttributeString("c1", range.StartCol.ToString());
+                    writer.WriteAttributeString("r2", range.EndRow.ToString());
+                    writer.WriteAttributeString("c2", range.EndCol.ToString());
                     writer.WriteEndElement();
                 }
                 writer.WriteEndElement();
@@ -394,7 +394,7 @@ internal class FlexGridXmlSerializer {
                 }
             }
         }
-        this._flex.Select(C1.Win.FlexGrid.CellRange.xd);
+        this._flex.Select(C1.Win.FlexGrid.CellRange.Empty);
     }
     private FlexGridXmlSerializer.UniqueList CollectGlyphs() {
         FlexGridXmlSerializer.UniqueList glyphs = new FlexGridXmlSerializer.UniqueList();
@@ -638,7 +638,7 @@ internal class FlexGridXmlSerializer {
                         } else if (target is C1.Win.FlexGrid.CellRange && property.Name == "Data") {
                             if (loadData) {
                                 C1.Win.FlexGrid.CellRange range = (C1.Win.FlexGrid.CellRange)target;
-                                System.Type dataType = range.xc.q(range.r1, range.c1);
+                                System.Type dataType = range.Grid.GetCellType(range.StartRow, range.StartCol);
                                 object data = this.ReadValue(child);
                                 if (dataType != null && dataType != typeof(object) && child.Attributes["type"] == null) {
                                     try {

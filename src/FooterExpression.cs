@@ -48,7 +48,7 @@ internal class FooterExpression : DataSourceBinding
     {
         // The footer name is prefixed with the grid name, so a grid named "fg" gives "fgFooter";
         // without a grid it stays "Footer".
-        Name = _accessor?.FlexGrid == null ? FOOTER_NAME : _accessor.FlexGrid.Name + FOOTER_NAME;
+        Name = _accessor?.Grid == null ? FOOTER_NAME : _accessor.Grid.Name + FOOTER_NAME;
         base.SetTarget(target);
     }
 
@@ -61,7 +61,7 @@ internal class FooterExpression : DataSourceBinding
         {
             // Fixed rows, node rows and internal rows are skipped so totals cover only the
             // scrollable data rows.
-            if (rowIndex >= _accessor.FlexGrid.Rows.Fixed && !row.IsNode && !row.IsInternal)
+            if (rowIndex >= _accessor.Grid.Rows.Fixed && !row.IsNode && !row.IsInternal)
             {
                 yield return row;
             }

@@ -63,8 +63,8 @@ internal class GlyphResolver
 			{
                 var mr = (Grid as C1FlexGrid).GetMergedRange(row, col);
                 // In a merged header, the icon shows only while the mouse is over the merged range
-                // and that range also covers row Grid.Rows.GetLastIndex() of this column.
-                if (mr.Contains(Grid.HoverCell.Y, Grid.HoverCell.X) && mr.Contains(Grid.Rows.GetLastIndex(), col) &&
+                // and that range also covers row Grid.Rows.GetGlyphRowIndex() of this column.
+                if (mr.Contains(Grid.HoverCell.Y, Grid.HoverCell.X) && mr.Contains(Grid.Rows.GetGlyphRowIndex(), col) &&
                     Grid.Rows.GlyphVisible)
                     return GlyphEnum.FilterEditor;
 			}

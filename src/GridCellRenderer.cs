@@ -51,9 +51,9 @@ internal class GridCellRenderer
 		int col = _context.Cols.IndexOf(name);
 		if (col < 0)
 			return null;
-		if (_context.IsCellUnavailable(row, col))
+		if (_context.IsInvalidCell(row, col))
 			return null;
-		return _context.GetCellValue(row, col);
+		return _context.GetData(row, col);
 	}
 
 	public bool IsCellEditable(int row, int col)
@@ -63,7 +63,7 @@ internal class GridCellRenderer
 		// Indexing the row has no effect on the result; a bad index throws here rather than
 		// reaching the availability check.
 		_ = _context.Rows[row];
-		return !_context.IsCellUnavailable(row, col);
+		return !_context.IsInvalidCell(row, col);
 	}
 
 	internal int GetIconWidth(ItemFormattingEventArgs e, Style style, Rectangle rect)
@@ -393,23 +393,23 @@ internal class GridCellRenderer
 			switch ((CellHorzAlignment)style.GetAttribute("AlignHorz"))
 			{
 				case CellHorzAlignment.Near:
-				case CellHorzAlignment.Start2:
+				case CellHorzAlignment.Start:
 					format.Alignment = StringAlignment.Near;
 					break;
 				case CellHorzAlignment.Far:
 					format.Alignment = StringAlignment.Far;
 					break;
-				case CellHorzAlignment.Auto2:
+				case CellHorzAlignment.Auto:
 					// Auto aligns numbers far and other text near, except in RTL where it is
 					// always near before the flip further down.
 					format.Alignment = useCompatibleTextRendering ? StringAlignment.Near : (Types.IsNumeric(text) ? StringAlignment.Far : StringAlignment.Near);
 					break;
-				case CellHorzAlignment.Center2:
+				case CellHorzAlignment.Center:
 					format.Alignment = StringAlignment.Center;
 					break;
 			}
 			switch ((CellVertAlignment)style.GetAttribute("AlignVert")) {
-				case CellVertAlignment.Top2:
+				case CellVertAlignment.Top:
 					format.LineAlignment = StringAlignment.Near;
 					break;
 				case CellVertAlignment.Middle:

@@ -219,7 +219,7 @@ internal class GridControlState : IDisposable
 				// look for filter icon and editor button
 				cellRect = _g.GetCellRectDisplay(r, c);
 				var flt = _g.columnHeaderInfo.GetFilter(c);
-				bool hasEditor = _g.Engine.Expression.HasEditor(c);
+				bool hasEditor = _g.Engine.Expression.IsExpressionEditable(c);
 				bool hasPinning = _g.AllowPinning != AllowPinning.None;
 				if (flt != null || hasEditor || hasPinning)
 				{
@@ -910,7 +910,7 @@ internal class GridControlState : IDisposable
 			RowWithDetails rd = row as RowWithDetails;
 			if (rd != null)
 			{
-				GlyphEnum glyph = rd.Collapsed ? GlyphEnum.RowCollapsed : GlyphEnum.RowExpanded;
+				GlyphEnum glyph = rd.Collapsed ? GlyphEnum.DetailCollapsed : GlyphEnum.DetailExpanded;
 				CellStyle cs = _g.GetCellStyleDisplay(r, c);
 				Size size = _g.Glyphs.GetSize(glyph, cs, _g.IconsStyle);
 
@@ -1644,10 +1644,10 @@ internal class GridControlState : IDisposable
 			CellRange merged = gg.GetMergedRange(r, c);
 			r = merged.StartRow;
 			// A merged range anchored Far is edited through its last column.
-			c = merged.DefaultSettings == CellAnchor.Far ? merged.EndCol : merged.StartCol;
+			c = merged.DefaultSettings == DataRangeDependencies.Far ? merged.EndCol : merged.StartCol;
 		}
 
-		if (_g.Engine.IsEditing(r, c) || !_g.CanBeginEdit(r, c))
+		if (_g.IsEditingCell(r, c) || !_g.CanBeginEdit(r, c))
 			return false;
 
 		su = _g.Cursor.GetAllowEditing(r, c);

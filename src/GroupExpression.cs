@@ -52,13 +52,13 @@ internal class GroupExpression : DataSourceBinding
     // 
     public override void SetTarget(object target)
     {
-        if (_accessor == null || _accessor.FlexGrid == null)
+        if (_accessor == null || _accessor.Grid == null)
         {
             Name = ITEM_NAME;
         }
         else
         {
-            Name = _accessor.FlexGrid.Name + ITEM_NAME;
+            Name = _accessor.Grid.Name + ITEM_NAME;
         }
         base.SetTarget(target);
     }

@@ -184,8 +184,8 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
         foreach (KeyValuePair<int, Column> item in _multiRowColmns)
         {
             Column col = item.Value;
-            if (_ext.ColumnsInternal.Contains(col))
-                _ext.ColumnsInternal.Remove(col);
+            if (_ext.Cols.Contains(col))
+                _ext.Cols.Remove(col);
         }
 
         _multiRowColmns.Clear();
@@ -193,11 +193,11 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
     private int GetGroupFirstCellIndex(int rowIndex, int groupIndex)
     {
-        RowCollection rows = _ext.RowsInternal;
+        RowCollection rows = _ext.Rows;
         int result = rowIndex;
         for (int i = rowIndex - 1; i >= 0; i--)
         {
-            if (rows[i].GroupIndex != groupIndex)
+            if (rows[i].DataIndex != groupIndex)
                 break;
             result = i;
         }
@@ -244,8 +244,8 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
         // Cells with no field: fixed rows span the whole fixed area in that column, and data rows
         // stay a single cell.
-        if (groupRowIndex < _ext.RowsInternal.Fixed)
-            return new CellRange(_ext, 0, colIndex, _ext.RowsInternal.Fixed - 1, colIndex);
+        if (groupRowIndex < _ext.Rows.Fixed)
+            return new CellRange(_ext, 0, colIndex, _ext.Rows.Fixed - 1, colIndex);
         else
             return new CellRange(_ext, groupRowIndex, colIndex, groupRowIndex, colIndex);
     }
@@ -294,13 +294,13 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
                 {
                     // Positions past the grid's current rows or columns are skipped rather than
                     // raising an error.
-                    if (i >= _ext.RowsInternal.Count)
+                    if (i >= _ext.Rows.Count)
                         break;
 
-                    Row row = _ext.RowsInternal[i];
+                    Row row = _ext.Rows[i];
                     for (int j = info.FirstCol; j <= info.LastCol; j++)
                     {
-                        if (j >= _ext.ColumnsInternal.Count)
+                        if (j >= _ext.Cols.Count)
                             break;
                         row[j] = info.Caption;
                     }
@@ -316,13 +316,13 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
             {
                 for (int i = info.FirstRow; i <= info.LastRow; i++)
                 {
-                    if (i >= _ext.RowsInternal.Count)
+                    if (i >= _ext.Rows.Count)
                         break;
 
-                    Row row = _ext.RowsInternal[i];
+                    Row row = _ext.Rows[i];
                     for (int j = info.FirstCol; j <= info.LastCol; j++)
                     {
-                        if (j >= _ext.ColumnsInternal.Count)
+                        if (j >= _ext.Cols.Count)
                             break;
                         row[j] = info.Caption;
                     }
@@ -338,25 +338,25 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
         {
             // An unbound grid gets its fixed rows inserted or removed here to match. Rows are
             // added after the existing fixed rows and removed from the end of the new fixed count.
-            int oldFixedCount = _ext.RowsInternal.Fixed;
+            int oldFixedCount = _ext.Rows.Fixed;
             int newFixedCount = _fieldRowCount + _headerRowCount;
 
             int rowCountDiff = newFixedCount - oldFixedCount;
             if (rowCountDiff > 0)
-                _ext.RowsInternal.InsertRange(oldFixedCount, rowCountDiff);
+                _ext.Rows.InsertRange(oldFixedCount, rowCountDiff);
             else if (rowCountDiff < 0)
-                _ext.RowsInternal.RemoveRange(newFixedCount, -1 * rowCountDiff); // Removes rows from the end
+                _ext.Rows.RemoveRange(newFixedCount, -1 * rowCountDiff); // Removes rows from the end
         }
 
-        _ext.RowsInternal.Fixed = _fieldRowCount + _headerRowCount;
+        _ext.Rows.Fixed = _fieldRowCount + _headerRowCount;
     }
 
     private int GetSourceIndex(int index)
     {
-        RowCollection fieldRows = _ext.RowsInternal;
+        RowCollection fieldRows = _ext.Rows;
         // For data rows, this is the offset within the record's group. For fixed rows, it is the
         // row index minus the header rows.
-        return (index >= fieldRows.Fixed) ? index - GetGroupFirstCellIndex(index, fieldRows[index].GroupIndex) : index - _headerRowCount;
+        return (index >= fieldRows.Fixed) ? index - GetGroupFirstCellIndex(index, fieldRows[index].DataIndex) : index - _headerRowCount;
     }
 
     #endregion
@@ -400,10 +400,10 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
         if (!Enabled)
             return false;
 
-        if (col == 0 && row < _ext.RowsInternal.Fixed)
+        if (col == 0 && row < _ext.Rows.Fixed)
             return true;
 
-        if (row < _ext.RowsInternal.Fixed) // for column headers
+        if (row < _ext.Rows.Fixed) // for column headers
             return true;
 
         return _multiRowColmns.ContainsKey(col);
@@ -411,7 +411,7 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
     public bool IsHeaderFieldCell(int row, int col)
     {
-        if (!Enabled || col < _ext.ColumnsInternal.Fixed || row >= _headerRowCount + _fieldRowCount)
+        if (!Enabled || col < _ext.Cols.Fixed || row >= _headerRowCount + _fieldRowCount)
             return false;
 
         // With at most one data row, header field cells are also looked up in the first header
@@ -444,7 +444,7 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
                         if (_multiRowColmns.ContainsKey(i))
                             continue;
 
-                        Column newColumn = _ext.ColumnsInternal.Insert(i);
+                        Column newColumn = _ext.Cols.Insert(i);
                         newColumn.Name = string.Format(c_nameFormat, i);
                         _multiRowColmns.Add(i, newColumn);
                     }
@@ -457,12 +457,12 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
                 // out of range, are skipped.
                 foreach (KeyValuePair<string, IMultiRowFieldInfo> item in _dataFieldInfos)
                 {
-                    Column column = _ext.ColumnsInternal[item.Key];
+                    Column column = _ext.Cols[item.Key];
                     if (column == null)
                         continue;
 
                     int index = item.Value.FirstCol;
-                    if (index < _ext.ColumnsInternal.Count)
+                    if (index < _ext.Cols.Count)
                     {
                         if (column.Index != index)
                             column.Move(index);
@@ -476,9 +476,9 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
     public string GetFieldNameByPos(int row, int col)
     {
-        var cols = _ext.ColumnsInternal;
+        var cols = _ext.Cols;
 
-        if (col < _ext.ColumnsInternal.Fixed)
+        if (col < _ext.Cols.Fixed)
             return null;
 
         if (Enabled)
@@ -491,10 +491,10 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
                 // The data field is resolved from the bottom row of the merged cell. When that row
                 // is still a header row, the cell has no data field.
                 CellRange hitRange = this.GetCellRange(row, col);
-                if (hitRange.r2 < _headerRowCount)
+                if (hitRange.EndRow < _headerRowCount)
                     return null; // fixed headers
 
-                row = hitRange.r2;
+                row = hitRange.EndRow;
             }
 
             if (this.IsMultiRow)
@@ -515,19 +515,19 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
         string name = GetFieldNameByPos(row, col);
         if (name != null)
-            col = _ext.ColumnsInternal[name].Index;
+            col = _ext.Cols[name].Index;
         return col;
     }
 
     public string GetFieldCaption(string name)
     {
-        Column col = _ext.ColumnsInternal[name];
+        Column col = _ext.Cols[name];
         if (col == null)
             return null;
 
         // Prefers the caption text in the first data field row, right under the headers, when that
         // row is a fixed row. Otherwise the column's caption is used.
-        if (_headerRowCount > 0 && _headerRowCount < _ext.RowsInternal.Fixed)
+        if (_headerRowCount > 0 && _headerRowCount < _ext.Rows.Fixed)
         {
             string caption = _ext.GetData(_headerRowCount, col.Index) as string;
             if (caption != null)
@@ -564,7 +564,7 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
             {
                 headersList = _dataHeaderInfos;
                 fieldRowCount = _fieldRowCount;
-                if (row < _ext.RowsInternal.Fixed)
+                if (row < _ext.Rows.Fixed)
                 {
                     rowOfGroup = row - _headerRowCount;
                     fieldStartRow = row - rowOfGroup;
@@ -572,7 +572,7 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
                 }
                 else
                 {
-                    int groupIndex = _ext.RowsInternal[row].GroupIndex;
+                    int groupIndex = _ext.Rows[row].DataIndex;
                     if (groupIndex >= 0)
                     {
                         fieldStartRow = GetGroupFirstCellIndex(row, groupIndex);
@@ -608,7 +608,7 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
         // that group.
         for (int i = row; i >= 0; i--)
         {
-            if (_ext.RowsInternal[i].GroupIndex != col)
+            if (_ext.Rows[i].DataIndex != col)
                 break;
             result = i;
         }

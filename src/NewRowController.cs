@@ -40,7 +40,7 @@ internal class NewRowController {
         if( ( !AddAllowed ) )
             return false;
         if( Owner.IsBound() ) {
-            var bl = Owner.Binder.BindingList;
+            var bl = Owner.Binding.BindingList;
             if( bl == null || !bl.AllowNew )
                 return false;
         }
@@ -51,7 +51,7 @@ internal class NewRowController {
         if( ( !DeleteAllowed ) )
             return false;
         if( Owner.IsBound() ) {
-            var bl = Owner.Binder.BindingList;
+            var bl = Owner.Binding.BindingList;
             if( bl == null || !bl.AllowRemove )
                 return false;
         }
@@ -64,7 +64,7 @@ internal class NewRowController {
         if( rc == null )
             return false;
 
-        if( Owner.Control.IsDesignMode() || Owner.Control.IsEditing )
+        if( Owner.Grid.IsDesignMode() || Owner.Grid.IsEditing )
             return false;
 
         bool mustAddNew = CanAddNew();
@@ -78,7 +78,7 @@ internal class NewRowController {
             if( !curRowIsNew )
                 // add new row, only if previous is not new row, in other case don't add a line
                 rc.InsertRowWithFlags( rc.Count, false, RowFlags.NewRow, 0 ).Style = Owner.Styles[CellStyleEnum.NewRow];
-            NewRowIndex = rc.InnerList.IndexOf( rc.GetLastDataRow() );
+            NewRowIndex = rc._list.IndexOf( rc.GetLastDataRow() );
         }
         if( curRowIsNew && ( !mustAddNew ) ) {
             // removing
@@ -154,9 +154,9 @@ internal class NewRowController {
                 Navigating = true;
                 if( TryAddNewRow() ) {
                     Pending = true;
-                    C1FlexGridBase grid = Owner.Control;
+                    C1FlexGridBase grid = Owner.Grid;
                     if( ( grid.Row != rw || grid.Col != cl ) && ( grid.RowSel != rw || grid.ColSel != cl ) )
-                        Owner.Control.Select( rw, cl );
+                        Owner.Grid.Select( rw, cl );
                 }
                 else {
                     cancelled = true;
@@ -172,7 +172,7 @@ internal class NewRowController {
 
     private int GetMergedBottomRow( int rw, int cl ) {
         int result = rw;
-        var flex = Owner.Control as C1FlexGrid;
+        var flex = Owner.Grid as C1FlexGrid;
         if( flex != null )
             result = flex.GetMergedRange( rw, cl ).BottomRow;
         return result;
@@ -189,7 +189,7 @@ internal class NewRowController {
                 Pending = false;
                 if( rw >= NewRowIndex )
                     rw = NewRowIndex;
-                Owner.Control.Select( rw, cl );
+                Owner.Grid.Select( rw, cl );
             }
             Navigating = false;
         }
@@ -200,7 +200,7 @@ internal class NewRowController {
     }
 
     internal bool TryAddNewRow() {
-        C1FlexGridBase grid = Owner.Control;
+        C1FlexGridBase grid = Owner.Grid;
         if( !CanAddNew() || Updating )
             return false;
 
@@ -222,7 +222,7 @@ internal class NewRowController {
             curRow.Selected = false;
             curRow.Style = null;
             curRow.SetFlag( RowFlags.NewRow, false );
-            rc._updateBindingList();
+            rc.UpdateIndicies();
             rc.Update( rc.Count - 1 );
             grid.Selection2.UpdateInner_();
             if( curRow != null )
@@ -252,7 +252,7 @@ internal class NewRowController {
     }
 
     internal bool CancelAddNew() {
-        C1FlexGridBase currentGrid = Owner.Control;
+        C1FlexGridBase currentGrid = Owner.Grid;
         if( !CanAddNew() || Updating )
             return false;
         RowCollection rc = currentGrid.Rows;

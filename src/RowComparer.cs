@@ -36,14 +36,14 @@ internal class RowComparer : System.Collections.IComparer
         {
             // column sorting: get next col's sort order
             if ((this.flags & C1.Win.FlexGrid.SortFlags.UseColSort) != 0)
-                this.ApplySortFlags(Grid.uz[i].Sort);
+                this.ApplySortFlags(Grid.Cols[i].Sort);
             // sorting flags
             if (!skipColumn)
             {
                 if (this.asDisplayed || this.compareAsText)
                 {
-                    string sa = Grid.cd(ra.Index, i);
-                    string sb = Grid.cd(rb.Index, i);
+                    string sa = Grid.GetDataDisplay(ra.Index, i);
+                    string sb = Grid.GetDataDisplay(rb.Index, i);
                     if (this.compareAsText && C1.Win.FlexGrid.Util.Types.IsNumeric(sa) && C1.Win.FlexGrid.Util.Types.IsNumeric(sb))
                     {
                         double v1 = C1.Win.FlexGrid.Util.Types.ParseDouble(sa);
@@ -55,8 +55,8 @@ internal class RowComparer : System.Collections.IComparer
                 }
                 else
                 {
-                    object va = Grid.bz(ra.Index, i);
-                    object vb = Grid.bz(rb.Index, i);
+                    object va = Grid.GetData(ra.Index, i);
+                    object vb = Grid.GetData(rb.Index, i);
                     n = va is string && vb is string ? string.Compare((string)va, (string)vb, this.ignoreCase, System.Globalization.CultureInfo.CurrentCulture) : C1.Win.FlexGrid.Util.Types.Compare(va, vb);
                     // A result below -1 from the typed compare switches this comparer to text mode
                     // for good; the retry rereads the shown text, and every later call also
@@ -73,7 +73,7 @@ internal class RowComparer : System.Collections.IComparer
         // Ties fall back to the original row order, so equal rows keep their relative positions.
         // This runs after the descending flip, so tied rows stay in original order even in a
         // descending sort.
-        if (n == 0) n = ra.i() - rb.i();
+        if (n == 0) n = ra.GetCachedIndex() - rb.GetCachedIndex();
         return n;
     }
 }

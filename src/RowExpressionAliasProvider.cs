@@ -67,7 +67,7 @@ internal class ColumnAliasExpression : ReflectiveGridBinding
     {
         // A column is editable only when the data source has no property of that name, i.e. it is
         // not a bound field.
-        return _accessor.Data.Properties?[column.Name] == null;
+        return _accessor.Binding?.Properties?[column.Name] == null;
     }
 
     public void OpenExpressionEditorForm(int col)
@@ -159,7 +159,7 @@ internal class ColumnAliasExpression : ReflectiveGridBinding
     {
         // The column is looked up by name with the second argument true; its index is passed to
         // the grid setter.
-        _accessor.SetValue(rowIndex, _accessor.Cols.IndexOf(columnName, true), value);
+        _accessor.SetData(rowIndex, _accessor.Cols.IndexOf(columnName, true), value);
     }
 
     // Returns the value corresponding to the row position.
@@ -192,7 +192,7 @@ internal class ColumnAliasExpression : ReflectiveGridBinding
     // 
     protected override bool ShouldInitialize(string columnName)
     {
-        return _accessor.Cols[columnName].IsExpressionColumn;
+        return _accessor.Cols[columnName].HasExpression;
     }
 
     protected override bool ShouldUpdateImmediately(string columnName)
@@ -204,7 +204,7 @@ internal class ColumnAliasExpression : ReflectiveGridBinding
     {
         foreach (Column col in this._accessor.Cols)
         {
-            if (col.IsExpressionColumn)
+            if (col.HasExpression)
             {
                 RefreshColumnAlias(col);
             }
@@ -213,12 +213,12 @@ internal class ColumnAliasExpression : ReflectiveGridBinding
 
     protected override void OnCellUpdated(int rowIndex, string columnName)
     {
-        _accessor.Repaint(GridChangedTypeEnum.RepaintRange, rowIndex, _accessor.Cols[columnName].Index);
+        _accessor.OnGridChanged(GridChangedTypeEnum.RepaintRange, rowIndex, _accessor.Cols[columnName].Index);
     }
 
     protected override void OnColumnUpdated(string columnName)
     {
-        _accessor.Repaint(GridChangedTypeEnum.RepaintGrid);
+        _accessor.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
     }
 
     protected override void OnRowUpdated(int index)

@@ -44,13 +44,13 @@ internal class SelectionManager
             // clear old list selection before changing the selection mode
             if (CurrentSelectionMode == SelectionModeEnum.ListBox)
             {
-                var rows = context.uy;
-                for (int i = 0; i < context.uy.Count; i++)
-                    rows[i].b(RowFlags.c, false);
+                var rows = context.Rows;
+                for (int i = 0; i < context.Rows.Count; i++)
+                    rows[i].SetFlag(RowFlags.Selected, false);
             }
             //
             CurrentSelectionMode = value;
-            context.bh(GridChangedTypeEnum.RepaintGrid);
+            context.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
         }
     }
 
@@ -78,7 +78,7 @@ internal class SelectionManager
         this.NewRange = ranges.Last();
 
         // raise event
-        this.context.bh(GridChangedTypeEnum.BeforeSelChange);
+        this.context.OnGridChanged(GridChangedTypeEnum.BeforeSelChange);
 
         // if the application cancels it, we're done
         if (IsLocked && !force) return;
@@ -87,7 +87,7 @@ internal class SelectionManager
         this.ClearMultiRanges();
         this.multiRanges.AddRange(ranges);
         foreach (var range in ranges.Take(ranges.Count - 1))
-            this.context.bh(GridChangedTypeEnum.RepaintRange, range);
+            this.context.OnGridChanged(GridChangedTypeEnum.RepaintRange, range);
         IsBatchSelecting = true;
         this.ApplySelection(grid, ranges.Last(), showCell, force, true);
         IsBatchSelecting = false;
@@ -125,7 +125,7 @@ internal class SelectionManager
 
         if (CurrentSelectionMode == SelectionModeEnum.ListBox)
         {
-            context.uy.abl = true;
+            context.Rows.HasSelection = true;
         }
 
         // update current range
@@ -135,7 +135,7 @@ internal class SelectionManager
         if (!skipEvent)
         {
             // raise event
-            context.bh(GridChangedTypeEnum.BeforeSelChange);
+            context.OnGridChanged(GridChangedTypeEnum.BeforeSelChange);
 
             // if the application cancels it, we're done
             if (IsLocked && !force) return;
@@ -147,15 +147,15 @@ internal class SelectionManager
             // min, max and cnt count only rows whose flag actually changed, so an unchanged row
             // never widens the signalled span.
             int min = -1, max = -1, cnt = 0;
-            var rows = this.context.uy;
+            var rows = this.context.Rows;
             for (int row = 0; row < rows.Count; row++)
             {
                 // determine new selection state
                 bool selected = range.ContainsRow(row);
-                if (context.bc_.ViewPort == VisibilityMode.i || context.bc_.ViewPort == VisibilityMode.j || context.bc_.ViewPort == VisibilityMode.k)
-                    selected = selected && context.uy[row].IsVisible;
+                if (context.Grid.ViewPort == GridActivity.Navigating || context.Grid.ViewPort == GridActivity.ExtendingSelection || context.Grid.ViewPort == GridActivity.AutoSearching)
+                    selected = selected && context.Rows[row].IsVisible;
                 // update selection of row
-                if (rows[row].b(RowFlags.c, selected))
+                if (rows[row].SetFlag(RowFlags.Selected, selected))
                 {
                     // update min/max
                     if (min < 0) min = row;
@@ -166,12 +166,12 @@ internal class SelectionManager
             // signal rows selected
             if (cnt > 0 && cnt <= 2)
             {
-                context.bh(GridChangedTypeEnum.RowSelected, min, -1, min, -1);
+                context.OnGridChanged(GridChangedTypeEnum.RowSelected, min, -1, min, -1);
                 if (max != min)
-                    context.bh(GridChangedTypeEnum.RowSelected, max, -1, max, -1);
+                    context.OnGridChanged(GridChangedTypeEnum.RowSelected, max, -1, max, -1);
             }
             else
-                context.bh(GridChangedTypeEnum.RowSelected, min, -1, max, -1);
+                context.OnGridChanged(GridChangedTypeEnum.RowSelected, min, -1, max, -1);
         }
 
         // get rectangle to invalidate + cell to show (if appropriate)
@@ -181,30 +181,30 @@ internal class SelectionManager
         switch (this.CurrentSelectionMode)
         {
             case SelectionModeEnum.ListBox:
-                old = new CellRange(this.context, this.CurrentRange.r1, this.CurrentRange.c1);
-                r1 = new CellRange(this.context, range.r1, range.c1);
+                old = new CellRange(this.context, this.CurrentRange.StartRow, this.CurrentRange.StartCol);
+                r1 = new CellRange(this.context, range.StartRow, range.StartCol);
                 break;
             case SelectionModeEnum.Row:
             case SelectionModeEnum.RowRange:
                 // Row modes repaint the full width from the first scrollable column to the last,
                 // whatever columns the range holds.
-                int firstCol = this.context.uz.Fixed;
-                int lastCol = this.context.uz.Count - 1;
-                old = new CellRange(this.context, this.CurrentRange.r1, firstCol, this.CurrentRange.r2, lastCol);
-                r1 = new CellRange(this.context, range.r1, firstCol, range.r2, lastCol);
+                int firstCol = this.context.Cols.Fixed;
+                int lastCol = this.context.Cols.Count - 1;
+                old = new CellRange(this.context, this.CurrentRange.StartRow, firstCol, this.CurrentRange.EndRow, lastCol);
+                r1 = new CellRange(this.context, range.StartRow, firstCol, range.EndRow, lastCol);
                 break;
             case SelectionModeEnum.Column:
             case SelectionModeEnum.ColumnRange:
                 // Column modes likewise repaint the full height from the first scrollable row to
                 // the last.
-                int firstRow = this.context.uy.Fixed;
-                int lastRow = this.context.uy.Count - 1;
-                old = new CellRange(context, firstRow, this.CurrentRange.c1, lastRow, this.CurrentRange.c2);
-                r1 = new CellRange(context, firstRow, range.c1, lastRow, range.c2);
+                int firstRow = this.context.Rows.Fixed;
+                int lastRow = this.context.Rows.Count - 1;
+                old = new CellRange(context, firstRow, this.CurrentRange.StartCol, lastRow, this.CurrentRange.EndCol);
+                r1 = new CellRange(context, firstRow, range.StartCol, lastRow, range.EndCol);
                 break;
             default:
                 {
-                    CellRange intsc = this.CurrentRange.g(range);
+                    CellRange intsc = this.CurrentRange.Intersection(range);
                     if (intsc.IsValid)
                     {
                         old = r1 = intsc;
@@ -215,44 +215,44 @@ internal class SelectionManager
 
         // update selection & current cell
         this.AssignCurrentRange(range);
-        this.context.vj.i(r1.r1, r1.c1);
+        this.context.CellFocus.SetCurrentCell(r1.StartRow, r1.StartCol);
 
         // signal that selection has changed
-        this.context.bh(GridChangedTypeEnum.AfterSelChange);
+        this.context.OnGridChanged(GridChangedTypeEnum.AfterSelChange);
 
         // invalidate selection rectangle
-        if (this.context.bc_.MarqueeStyle.BorderMode == MarqueeBorderMode.CellRange) old.i(5, 5);
+        if (this.context.Grid.MarqueeStyle.BorderMode == MarqueeBorderMode.CellRange) old.Expand(5, 5);
         Rectangle r = Rectangle.Empty;
         if (grid != null)
         {
             r = grid.ScrollableRectangle;
         }
-        if (grid != null && !grid.IsCellEditable(old.r1, old.c1) && !grid.IsCellEditable(old.r2, old.c2) && r.Width > 0 && r.Height > 0)
+        if (grid != null && !grid.IsCellEditable(old.StartRow, old.StartCol) && !grid.IsCellEditable(old.EndRow, old.EndCol) && r.Width > 0 && r.Height > 0)
         {
-            CellRange clipped = old.f(grid.CurrentRange);
+            CellRange clipped = old.Intersection(grid.CurrentRange);
             if (clipped.IsValid)
             {
                 old = clipped;
             }
         }
         // The old area is repainted before ShowCell may scroll, and the new area after it.
-        context.bh(GridChangedTypeEnum.RepaintRange, old);
+        context.OnGridChanged(GridChangedTypeEnum.RepaintRange, old);
         if (showCell && grid != null)
         {
-            context.bh(GridChangedTypeEnum.Update);
-            grid.ShowCell(CurrentRange.r2, CurrentRange.c2);
+            context.OnGridChanged(GridChangedTypeEnum.Update);
+            grid.ShowCell(CurrentRange.EndRow, CurrentRange.EndCol);
         }
         // invalidate new selection only
-        if (this.context.bc_.MarqueeStyle.BorderMode == MarqueeBorderMode.CellRange) r1.i(5, 5);
-        if (grid != null && !grid.IsCellEditable(r1.r1, r1.c1) && !grid.IsCellEditable(r1.r2, r1.c2) && r.Width > 0 && r.Height > 0)
+        if (this.context.Grid.MarqueeStyle.BorderMode == MarqueeBorderMode.CellRange) r1.Expand(5, 5);
+        if (grid != null && !grid.IsCellEditable(r1.StartRow, r1.StartCol) && !grid.IsCellEditable(r1.EndRow, r1.EndCol) && r.Width > 0 && r.Height > 0)
         {
-            CellRange clipped = r1.f(grid.CurrentRange);
+            CellRange clipped = r1.Intersection(grid.CurrentRange);
             if (clipped.IsValid)
             {
                 r1 = clipped;
             }
         }
-        context.bh(GridChangedTypeEnum.RepaintRange, r1);
+        context.OnGridChanged(GridChangedTypeEnum.RepaintRange, r1);
     }
 
     /// <summary>
@@ -262,52 +262,52 @@ internal class SelectionManager
     internal void SelectRow(C1FlexGridBase grid, int row, int col, bool select, RowCollection previousSelection)
     {
         GridContext ctx = this.context;
-        RowCollection rows = ctx.uy;
+        RowCollection rows = ctx.Rows;
 
         if (!grid.FinishEditing())
             return;
         // This flag is reset by IsSelectionCancelled when a handler cancels, so each early return
         // after this point must go through it.
-        rows.abl = true;
+        rows.HasSelection = true;
         if (previousSelection == null)
         {
             //
             this.OldRange = this.NewRange = this.CurrentRange;
-            this.NewRange.r1 = this.NewRange.r2 = row;
+            this.NewRange.StartRow = this.NewRange.EndRow = row;
             // raise event
-            ctx.bh(GridChangedTypeEnum.BeforeSelChange);
+            ctx.OnGridChanged(GridChangedTypeEnum.BeforeSelChange);
 
             // if the application cancels it, we're done
             if (this.IsSelectionCancelled(rows)) return;
 
             // signal ALL rows repainted
-            ctx.bh(GridChangedTypeEnum.RepaintRange, this.CurrentRange);
+            ctx.OnGridChanged(GridChangedTypeEnum.RepaintRange, this.CurrentRange);
             // update range
-            this.CurrentRange.r1 = this.CurrentRange.r2 = row;
+            this.CurrentRange.StartRow = this.CurrentRange.EndRow = row;
             // A column inside the fixed area leaves the current column unchanged.
-            if (col >= ctx.uz.Fixed)
-                this.CurrentRange.c1 = this.CurrentRange.c2 = col;
+            if (col >= ctx.Cols.Fixed)
+                this.CurrentRange.StartCol = this.CurrentRange.EndCol = col;
 
             // update row starts/ends
             this.LastRowAnchor = this.FirstRowAnchor = rows[row];
 
             // update row selection
-            rows[row].b(RowFlags.c, select);
+            rows[row].SetFlag(RowFlags.Selected, select);
 
             // signal ALL rows selected
-            ctx.bh(GridChangedTypeEnum.RowSelected, this.CurrentRange);
+            ctx.OnGridChanged(GridChangedTypeEnum.RowSelected, this.CurrentRange);
 
             // notify edited row
-            ctx.bh(GridChangedTypeEnum.AfterSelChange, row, -1);
+            ctx.OnGridChanged(GridChangedTypeEnum.AfterSelChange, row, -1);
         }
         else
         {
             int start = -1, end = -1;
             //
             this.OldRange = this.NewRange = this.CurrentRange;
-            this.NewRange.r2 = row;
+            this.NewRange.EndRow = row;
             // raise event
-            ctx.bh(GridChangedTypeEnum.BeforeSelChange);
+            ctx.OnGridChanged(GridChangedTypeEnum.BeforeSelChange);
 
             // if the application cancels it, we're done
             if (this.IsSelectionCancelled(rows)) return;
@@ -318,7 +318,7 @@ internal class SelectionManager
                 if (!this.NewRange.ContainsRow(r))
                 {
                     bool wasSelected = previousSelection.Contains(rows[r]);
-                    if (rows[r].b(RowFlags.c, wasSelected))
+                    if (rows[r].SetFlag(RowFlags.Selected, wasSelected))
                     {
                         if (start < 0) start = r;
                         end = r;
@@ -331,7 +331,7 @@ internal class SelectionManager
             // scan new selection to select rows
             for (int r = CurrentRange.TopRow; r <= CurrentRange.BottomRow; r++)
             {
-                if (rows[r].b(RowFlags.c, select))
+                if (rows[r].SetFlag(RowFlags.Selected, select))
                 {
                     if (start < 0) start = r;
                     end = r;
@@ -339,10 +339,10 @@ internal class SelectionManager
             }
 
             // signal rows selected
-            ctx.bh(GridChangedTypeEnum.RowSelected, start, -1, end, -1);
+            ctx.OnGridChanged(GridChangedTypeEnum.RowSelected, start, -1, end, -1);
 
             // notify edited rows
-            ctx.bh(GridChangedTypeEnum.AfterSelChange, start, -1, end, -1);
+            ctx.OnGridChanged(GridChangedTypeEnum.AfterSelChange, start, -1, end, -1);
             grid.ScrollToCell(row, col, true, false);
         }
     }
@@ -354,7 +354,7 @@ internal class SelectionManager
     {
         if (this.IsLocked)
         {
-            rows.abl = false;
+            rows.HasSelection = false;
             return true;
         }
         return false;
@@ -366,12 +366,12 @@ internal class SelectionManager
     /// </summary>
     internal bool IsCellSelected(int row, int col)
     {
-        if (this.context.g(row, col))
+        if (this.context.IsInvalidCell(row, col))
             return false;
         switch (this.CurrentSelectionMode)
         {
             case SelectionModeEnum.Cell:
-                if (row == this.CurrentRange.r1 && col == this.CurrentRange.c1)
+                if (row == this.CurrentRange.StartRow && col == this.CurrentRange.StartCol)
                     return true;
                 break;
             case SelectionModeEnum.CellRange:
@@ -383,7 +383,7 @@ internal class SelectionManager
                     return true;
                 break;
             case SelectionModeEnum.Row:
-                if (row == this.CurrentRange.r1)
+                if (row == this.CurrentRange.StartRow)
                     return true;
                 break;
             case SelectionModeEnum.RowRange:
@@ -391,7 +391,7 @@ internal class SelectionManager
                     return true;
                 break;
             case SelectionModeEnum.Column:
-                if (col == this.CurrentRange.c1)
+                if (col == this.CurrentRange.StartCol)
                     return true;
                 break;
             case SelectionModeEnum.ColumnRange:
@@ -410,9 +410,9 @@ internal class SelectionManager
         }
 
         GridContext ctx = this.context;
-        if (row < ctx.uy.Count && col < ctx.uz.Count)
+        if (row < ctx.Rows.Count && col < ctx.Cols.Count)
         {
-            if (ctx.uy[row].Selected || ctx.uz[col].Selected)
+            if (ctx.Rows[row].Selected || ctx.Cols[col].Selected)
                 return true;
         }
         return false;
@@ -436,12 +436,12 @@ internal class SelectionManager
 
     internal bool IsFocusCell(int row, int col)
     {
-        return (row == this.CurrentRange.r1 && col == this.CurrentRange.c1);
+        return (row == this.CurrentRange.StartRow && col == this.CurrentRange.StartCol);
     }
 
     internal bool IsFocusHidden()
     {
-        return !this.context.d(this.CurrentRange.r1, this.CurrentRange.c1);
+        return !this.context.IsCellVisible(this.CurrentRange.StartRow, this.CurrentRange.StartCol);
     }
 
     // accessors
@@ -466,14 +466,14 @@ internal class SelectionManager
         {
             case SelectionModeEnum.Column:
             case SelectionModeEnum.ColumnRange:
-                range.r1 = this.context.uy.Fixed;
-                range.r2 = this.context.uy.Count - 1;
+                range.StartRow = this.context.Rows.Fixed;
+                range.EndRow = this.context.Rows.Count - 1;
                 break;
             case SelectionModeEnum.Row:
             case SelectionModeEnum.RowRange:
             case SelectionModeEnum.ListBox:
-                range.c1 = this.context.uz.Fixed;
-                range.c2 = this.context.uz.Count - 1;
+                range.StartCol = this.context.Cols.Fixed;
+                range.EndCol = this.context.Cols.Count - 1;
                 break;
         }
         return range;
@@ -484,7 +484,7 @@ internal class SelectionManager
     /// </summary>
     internal Point GetFocusPoint()
     {
-        return new Point(this.CurrentRange.c1, this.CurrentRange.r1);
+        return new Point(this.CurrentRange.StartCol, this.CurrentRange.StartRow);
     }
 
     /// <summary>
@@ -494,15 +494,15 @@ internal class SelectionManager
     internal bool IsOutOfBounds(CellRange range)
     {
         // check range
-        if (range.r1 < -2 || range.c1 < -2 || range.r2 < -2 || range.c2 < -2)
+        if (range.StartRow < -2 || range.StartCol < -2 || range.EndRow < -2 || range.EndCol < -2)
             return true;
 
         // check rows and columns
         var ctx = this.context;
-        int max = ctx.uy.Count - 1;
-        if (range.r1 > max || range.r2 > max) return true;
-        max = ctx.uz.Count - 1;
-        if (range.c1 > max || range.c2 > max)
+        int max = ctx.Rows.Count - 1;
+        if (range.StartRow > max || range.EndRow > max) return true;
+        max = ctx.Cols.Count - 1;
+        if (range.StartCol > max || range.EndCol > max)
             return true;
 
         return false;
@@ -517,18 +517,18 @@ internal class SelectionManager
     {
         this.NewRange = this.OldRange = this.CurrentRange;
         var ctx = this.context;
-        int start = this.NewRange.r1;
-        this.ResolveIndex(ctx.uy, ref start, ref this.FirstRowAnchor);
-        this.NewRange.r1 = start;
-        int end = this.NewRange.r2;
-        this.ResolveIndex(ctx.uy, ref end, ref this.LastRowAnchor);
-        this.NewRange.r2 = end;
-        int firstcol = this.NewRange.c1;
-        this.ResolveIndex(ctx.uz, ref firstcol, ref this.FirstColAnchor);
-        this.NewRange.c1 = firstcol;
-        int lastcol = this.NewRange.c2;
-        this.ResolveIndex(ctx.uz, ref lastcol, ref this.LastColAnchor);
-        this.NewRange.c2 = lastcol;
+        int start = this.NewRange.StartRow;
+        this.ResolveIndex(ctx.Rows, ref start, ref this.FirstRowAnchor);
+        this.NewRange.StartRow = start;
+        int end = this.NewRange.EndRow;
+        this.ResolveIndex(ctx.Rows, ref end, ref this.LastRowAnchor);
+        this.NewRange.EndRow = end;
+        int firstcol = this.NewRange.StartCol;
+        this.ResolveIndex(ctx.Cols, ref firstcol, ref this.FirstColAnchor);
+        this.NewRange.StartCol = firstcol;
+        int lastcol = this.NewRange.EndCol;
+        this.ResolveIndex(ctx.Cols, ref lastcol, ref this.LastColAnchor);
+        this.NewRange.EndCol = lastcol;
         if (!this.NewRange.Equals(this.OldRange))
         {
             this.SelectRange(null, this.NewRange, false, true);
@@ -562,7 +562,7 @@ internal class SelectionManager
             return;
         if (anchor != null && items.Count >= items.Fixed)
         {
-            int found = items.m.IndexOf(anchor);
+            int found = items._list.IndexOf(anchor);
             if (found > -1 && found >= items.Fixed)
             {
                 index = found;
@@ -590,9 +590,9 @@ internal class SelectionManager
     {
         if (this.CurrentSelectionMode == SelectionModeEnum.ListBox && from != to)
         {
-            var rows = this.context.uy;
-            rows[from].b(RowFlags.c, false);
-            rows[to].b(RowFlags.c, true);
+            var rows = this.context.Rows;
+            rows[from].SetFlag(RowFlags.Selected, false);
+            rows[to].SetFlag(RowFlags.Selected, true);
         }
     }
 
@@ -604,10 +604,10 @@ internal class SelectionManager
     {
         var ctx = this.context;
         this.CurrentRange = range;
-        this.FirstRowAnchor = ctx.b(range.r1) ? null : ctx.uy[range.r1];
-        this.LastRowAnchor = ctx.b(range.r2) ? null : ctx.uy[range.r2];
-        this.FirstColAnchor = ctx.c(range.c1) ? null : ctx.uz[range.c1];
-        this.LastColAnchor = ctx.c(range.c2) ? null : ctx.uz[range.c2];
+        this.FirstRowAnchor = ctx.IsInvalidRow(range.StartRow) ? null : ctx.Rows[range.StartRow];
+        this.LastRowAnchor = ctx.IsInvalidRow(range.EndRow) ? null : ctx.Rows[range.EndRow];
+        this.FirstColAnchor = ctx.IsInvalidCol(range.StartCol) ? null : ctx.Cols[range.StartCol];
+        this.LastColAnchor = ctx.IsInvalidCol(range.EndCol) ? null : ctx.Cols[range.EndCol];
     }
 
     /// <summary>
@@ -643,7 +643,7 @@ internal class SelectionManager
     /// </summary>
     internal void ExtendMultiRange(int r2, int c2)
     {
-        CellRange range = new CellRange(context, CurrentRange.r1, CurrentRange.c1, r2, c2);
+        CellRange range = new CellRange(context, CurrentRange.StartRow, CurrentRange.StartCol, r2, c2);
         //update multiranges
         ReplaceLastRange(range);
     }
@@ -651,7 +651,7 @@ internal class SelectionManager
     internal void ClearMultiRanges()
     {
         foreach (var r in multiRanges)            
-            this.context.bh(GridChangedTypeEnum.RepaintRange, r);
+            this.context.OnGridChanged(GridChangedTypeEnum.RepaintRange, r);
         multiRanges.Clear();
     }
 }

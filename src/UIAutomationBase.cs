@@ -451,9 +451,9 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
         {
             if (cr.IsValid)
             {
-                for (int r = cr.r1; r <= cr.r2; r++)
+                for (int r = cr.StartRow; r <= cr.EndRow; r++)
                 {
-                    for (int c = cr.c1; c <= cr.c2; c++)
+                    for (int c = cr.StartCol; c <= cr.EndCol; c++)
                     {
                         ret.Add(GetCellProvider(r, c));
                     }

@@ -205,8 +205,8 @@ namespace C1.Win.FlexGrid
             get
             {
                 CellRange cr = Selection2.GetHighlight();
-                cr.r2 = cr.r1;
-                cr.c2 = cr.c1;
+                cr.EndRow = cr.StartRow;
+                cr.EndCol = cr.StartCol;
                 return cr;
             }
         }
@@ -340,16 +340,16 @@ namespace C1.Win.FlexGrid
 
             // A negative column with a valid row means the whole row, so it spans every column; a
             // negative row with a valid column likewise means the whole column.
-            if (rg.c1 < 0 && rg.r1 > -1)
+            if (rg.StartCol < 0 && rg.StartRow > -1)
             {
-                rg.c1 = 0;
-                rg.c2 = Cols.Count - 1;
+                rg.StartCol = 0;
+                rg.EndCol = Cols.Count - 1;
             }
 
-            if (rg.r1 < 0 && rg.c1 > -1)
+            if (rg.StartRow < 0 && rg.StartCol > -1)
             {
-                rg.r1 = 0;
-                rg.r2 = Rows.Count - 1;
+                rg.StartRow = 0;
+                rg.EndRow = Rows.Count - 1;
             }
 
             // The footer area is repainted on every call, even when the range turns out to be off
@@ -367,17 +367,17 @@ namespace C1.Win.FlexGrid
             // Ranges that start in scrollable rows or columns are skipped when they lie wholly
             // outside the visible rows or columns; ranges starting in fixed or frozen parts are
             // always repainted.
-            if (rg.r1 > Rows.Fixed + Rows.Frozen)
+            if (rg.StartRow > Rows.Fixed + Rows.Frozen)
             {
-                if (rg.r1 > BottomRow || rg.r2 < TopRow)
+                if (rg.StartRow > BottomRow || rg.EndRow < TopRow)
                 {
                     return;
                 }
             }
 
-            if (rg.c1 > Cols.Fixed + Cols.Frozen)
+            if (rg.StartCol > Cols.Fixed + Cols.Frozen)
             {
-                if (rg.c1 > RightCol || rg.c2 < LeftCol)
+                if (rg.StartCol > RightCol || rg.EndCol < LeftCol)
                 {
                     return;
                 }
@@ -385,9 +385,9 @@ namespace C1.Win.FlexGrid
 
             // The repaint area is the union of the corner cells' display rectangles, covering the
             // whole range.
-            Rectangle rc = GetCellRectDisplay(rg.r1, rg.c1);
+            Rectangle rc = GetCellRectDisplay(rg.StartRow, rg.StartCol);
             if (!rg.IsSingleCell)
-                rc = Rectangle.Union(rc, GetCellRectDisplay(rg.r2, rg.c2));
+                rc = Rectangle.Union(rc, GetCellRectDisplay(rg.EndRow, rg.EndCol));
             base.Invalidate(rc);
         }
 
@@ -430,7 +430,7 @@ namespace C1.Win.FlexGrid
 
                 // set value
                 engine.Styles = value;
-                engine.Styles.AttachGrid(engine);
+                engine.Styles.SetGrid(engine);
                 // The control's back color follows the Normal style so areas the grid does not
                 // paint match the cells.
                 base.BackColor = Styles.Normal.BackColor;
@@ -464,7 +464,7 @@ namespace C1.Win.FlexGrid
                         // setting is saved and restored afterwards.
                         bool tx = UseCompatibleTextRendering;
 
-                        Styles.ClearAll();
+                        Styles.Clear();
                         Styles.ParseString(value);
                         // Parsed styles carry no layout state, so the check-box style map is given
                         // the current right-to-left and transposed settings.
@@ -933,9 +933,9 @@ namespace C1.Win.FlexGrid
                 rg.Normalize();
                 // Rows and columns outside the range are hidden for the drawing so the image packs
                 // only the requested cells; fixed and frozen ones stay visible and are drawn too.
-                if (rg.r1 > 0 || rg.r2 < Rows.Count - 1)
+                if (rg.StartRow > 0 || rg.EndRow < Rows.Count - 1)
                 {
-                    for (r = Rows.Fixed + Rows.Frozen; r <= rg.r2; r++)
+                    for (r = Rows.Fixed + Rows.Frozen; r <= rg.EndRow; r++)
 					{
                         if (Rows[r].Visible && !rg.ContainsRow(r))
 						{
@@ -944,9 +944,9 @@ namespace C1.Win.FlexGrid
 						}
 					}
 				}
-                if (rg.c1 > 0 || rg.c2 < Cols.Count - 1)
+                if (rg.StartCol > 0 || rg.EndCol < Cols.Count - 1)
                 {
-                    for (c = Cols.Fixed + Cols.Frozen; c <= rg.c2; c++)
+                    for (c = Cols.Fixed + Cols.Frozen; c <= rg.EndCol; c++)
 					{
                         if (Cols[c].Visible && !rg.ContainsCol(c))
 						{
@@ -959,7 +959,7 @@ namespace C1.Win.FlexGrid
                 // The image runs from the grid origin to the bottom-right of the range's last
                 // cell; a zero width or height is raised to 1 because the metafile needs a
                 // non-empty frame.
-                var rc = new Rectangle(0, 0, Cols[rg.c2].Right, Rows[rg.r2].Bottom);
+                var rc = new Rectangle(0, 0, Cols[rg.EndCol].Right, Rows[rg.EndRow].Bottom);
 		        if (rc.Width == 0) rc.Width = 1;
 		        if (rc.Height == 0) rc.Height = 1;
 
@@ -990,11 +990,11 @@ namespace C1.Win.FlexGrid
                     rg.Normalize();
                     // Rows and columns start at 0, so fixed headers are included; hidden ones have
                     // zero size and drop out in DrawCellImage's intersect test.
-                    for (r = 0; r <= rg.r2; r++)
+                    for (r = 0; r <= rg.EndRow; r++)
 					{
                         if (Rows[r].HeightDisplay > 0)
                         {
-                            for (c = 0; c <= rg.c2; c++)
+                            for (c = 0; c <= rg.EndCol; c++)
                             {
                                 DrawCellImage(gg, r, c, rc, colorMode);
                             }
@@ -1055,7 +1055,7 @@ namespace C1.Win.FlexGrid
 
         protected internal virtual void DrawCellImage(Graphics g, int row, int col, Rectangle rcBounds, DrawColorMode colorMode)
         {
-            Rectangle bounds = engine.GetCellOuter(row, col);
+            Rectangle bounds = GetCellRectDisplay(row, col);
 
             // quick intersect test
             bounds.Intersect(rcBounds);
@@ -1250,7 +1250,7 @@ namespace C1.Win.FlexGrid
             // If the cell is not selected, fixed, or the current merged range, it is selected
             // first (the whole merged range if there is one); editing starts only if it ended up
             // selected.
-            if(!IsCellSelected(row, col) && !IsCellFixed(row, col) && !Selection.IsEqualsRange(range))
+            if(!IsCellSelected(row, col) && !IsCellFixed(row, col) && !Selection.Equals(range))
             {
                 if (range.IsValid)
                     Select(range);
@@ -1258,7 +1258,7 @@ namespace C1.Win.FlexGrid
                     Select(row, col);
             }
 
-            if ((IsCellSelected(row, col) || IsCellFixed(row, col) || Selection.IsEqualsRange(range)))
+            if ((IsCellSelected(row, col) || IsCellFixed(row, col) || Selection.Equals(range)))
                 return Cursor.StartEditing(row, col, key, force, ptMouse, dblClick);
             return false;
         }
@@ -1430,7 +1430,7 @@ namespace C1.Win.FlexGrid
                     engine = grid;
                     if (engine != null)
                     {
-                        engine.Owner = this;
+                        engine.Grid = this;
                         engine.GridChanged += new GridChangedEventHandler(OnGridChanged);
                     }
 

@@ -199,8 +199,8 @@ namespace C1.Win.FlexGrid
 		[C1Category("Behavior")]
 		public bool ColumnCaptionAsAlias
 		{
-			get { return Engine.bd_.e; }
-			set { Engine.bd_.e = value; }
+			get { return Engine.Expression.AliasesEnabled; }
+			set { Engine.Expression.AliasesEnabled = value; }
 		}
 
 		#endregion
@@ -412,8 +412,8 @@ namespace C1.Win.FlexGrid
 						this.ForeColor = clr;
 					}
 
-					selectedColumnHeaderDefined = Styles.SelectedColumnHeader.DefinedElements != SelectedStateElements.None;
-					selectedRowHeaderDefined = Styles.SelectedRowHeader.DefinedElements != SelectedStateElements.None;
+					selectedColumnHeaderDefined = Styles.SelectedColumnHeader.DefinedElements != StyleElementFlags.None;
+					selectedRowHeaderDefined = Styles.SelectedRowHeader.DefinedElements != StyleElementFlags.None;
 
 					// Repaints wait while updates are suspended (UpdateDepth above zero) or during
 					// owner drawing.
@@ -452,16 +452,16 @@ namespace C1.Win.FlexGrid
 					break;
 
 				case GridChangedTypeEnum.BeforeCollapse:
-					RowColEventArgs ca = new RowColEventArgs(e.StartRow, engine.bb_.Column);
+					RowColEventArgs ca = new RowColEventArgs(e.StartRow, engine.Tree.Column);
 					this.OnBeforeCollapse(ca);
 					// The handler's cancel choice is handed back so the collapse can be stopped.
-					engine.bb_.acq = ca.Cancel;
+					engine.Tree.isSuspended = ca.Cancel;
 					break;
 
 				case GridChangedTypeEnum.AfterCollapse:
 					this.UpdateScrollSize();
 					this.Invalidate();
-					ca = new RowColEventArgs(e.StartRow, engine.bb_.Column);
+					ca = new RowColEventArgs(e.StartRow, engine.Tree.Column);
 					this.OnAfterCollapse(ca);
 					break;
 
@@ -497,8 +497,8 @@ namespace C1.Win.FlexGrid
 				case GridChangedTypeEnum.RowAdded:
 					// Moved or added rows either re-sort through the engine or clear the sort
 					// glyph, since the old order no longer holds.
-					if (engine.ar())
-						engine.ba_.m();
+					if (engine.HasActiveSort())
+						engine.ReapplySort();
 					else
 						ShowSortAt(SortFlags.None, -1);
 					filterLogBuildStarter();
@@ -647,12 +647,12 @@ namespace C1.Win.FlexGrid
 				i += coll.Frozen;
 			if (i > 0 && Transposed)
 			{
-				r.Y = coll[i - 1].n;
+				r.Y = coll[i - 1].PositionEnd;
 				r.Height -= r.Y;
 			}
 			else if (i > 0 && !Transposed)
 			{
-				r.X = coll[i - 1].n;
+				r.X = coll[i - 1].PositionEnd;
 				r.Width -= r.X;
 			}
 			coll = Rows;
@@ -661,12 +661,12 @@ namespace C1.Win.FlexGrid
 				i += coll.Frozen;
 			if (i > 0 && Transposed)
 			{
-				r.X = coll[i - 1].n;
+				r.X = coll[i - 1].PositionEnd;
 				r.Width -= r.X;
 			}
 			else if (i > 0 && !Transposed)
 			{
-				r.Y = coll[i - 1].n;
+				r.Y = coll[i - 1].PositionEnd;
 				r.Height -= r.Y;
 			}
 			// The footer height is also removed from the bottom.
@@ -735,8 +735,8 @@ namespace C1.Win.FlexGrid
 		/// <param name="e">Event parameter.</param>
 		protected override void OnRightToLeftChanged(EventArgs e)
 		{
-			Styles.acg.dc_ = IsRightToLeftLayout;
-			Cols.cf_ = RightToLeft;
+			Styles.Context.RightToLeft = IsRightToLeftLayout;
+			Cols.RightToLeft = RightToLeft;
 			base.OnRightToLeftChanged(e);
 		}
 
@@ -893,7 +893,7 @@ namespace C1.Win.FlexGrid
 			Styles.Normal.ResetFont();
 
 			// adjust sizes for various styles
-			Styles.l(Font);
+			Styles.SetBaseFont(Font);
 
 			// recalculate aprroximate grid sizes
 			if (!Style.FontsEqual(oldFont, Font) && oldFont != null && Font != null)
@@ -921,7 +921,7 @@ namespace C1.Win.FlexGrid
 				int baseHeight = CalcRowHeight(Styles.Normal.Font, Styles.Normal.Margins);
 				int baseWidth = CalcColumnWidth(Styles.Normal.Font, Styles.Normal.Margins);
 
-				foreach (object o in Styles.acg.q())
+				foreach (object o in Styles.Context.GetStyleValues())
 				{
 					Style st = o as Style;
 					// Normal is skipped because its font was reset to follow the control font.
@@ -1142,7 +1142,7 @@ namespace C1.Win.FlexGrid
 							// Finds the first row whose bottom lies below the visible area and
 							// scrolls just enough to show it whole. Example: with the view bottom
 							// at 300 and that row ending at 318, the position grows by 18.
-							for (int r = Rows.d(rc.Bottom); r > -1 && r < Rows.Count; r++)
+							for (int r = Rows.GetItemAt(rc.Bottom); r > -1 && r < Rows.Count; r++)
 							{
 								int bottom = Rows[r].Bottom;
 								if (bottom > rc.Bottom)
@@ -1157,7 +1157,7 @@ namespace C1.Win.FlexGrid
 						{
 							// Walks up to the first row whose top lies above the visible area and
 							// returns a negative step that aligns the view top with that row.
-							for (int r = Rows.d(rc.Top); r >= 0; r--)
+							for (int r = Rows.GetItemAt(rc.Top); r >= 0; r--)
 							{
 								int top = Rows[r].Top;
 								if (top < rc.Top)
@@ -1173,7 +1173,7 @@ namespace C1.Win.FlexGrid
 							// Starts two rows before the row one page below, so a page step keeps
 							// a partially shown row in view; past the last row the result clamps
 							// to the maximum.
-							for (int r = Rows.d(rc.Bottom + rc.Height) - 2; r > -1 && r < Rows.Count; r++)
+							for (int r = Rows.GetItemAt(rc.Bottom + rc.Height) - 2; r > -1 && r < Rows.Count; r++)
 							{
 								int bottom = Rows[r].Bottom;
 								if (bottom > rc.Bottom)
@@ -1188,7 +1188,7 @@ namespace C1.Win.FlexGrid
 						{
 							// Mirror of page down; the index is clamped to the last row, and the
 							// loop stops above row 0, returning 0 when nothing qualifies.
-							for (int r = Math.Min(Rows.Count - 1, Rows.d(rc.Top - rc.Height) + 2); r > 0; r--)
+							for (int r = Math.Min(Rows.Count - 1, Rows.GetItemAt(rc.Top - rc.Height) + 2); r > 0; r--)
 							{
 								int top = Rows[r].Top;
 								if (top < rc.Top)
@@ -1262,7 +1262,7 @@ namespace C1.Win.FlexGrid
 
 		private int ScrollOffsetToRight(int curPos, Rectangle rc)
 		{
-			for (int c = Cols.d(rc.Right); c > -1 && c < Cols.Count; c++)
+			for (int c = Cols.GetItemAt(rc.Right); c > -1 && c < Cols.Count; c++)
 			{
 				int right = Cols[c].Right;
 				if (right > rc.Right)
@@ -1275,7 +1275,7 @@ namespace C1.Win.FlexGrid
 
 		private int ScrollOffsetToLeft(int curPos, Rectangle rc)
 		{
-			for (int c = Cols.d(rc.Left); c >= 0; c--)
+			for (int c = Cols.GetItemAt(rc.Left); c >= 0; c--)
 			{
 				int left = Cols[c].Left;
 				if (left < rc.Left)
@@ -1290,7 +1290,7 @@ namespace C1.Win.FlexGrid
 		{
 			// Same start-two-back rule as vertical paging; returns int.MaxValue when no column
 			// ends beyond the view, which scrolls to the far end.
-			for (int c = Cols.d(rc.Right + rc.Width) - 2; c > -1 && c < Cols.Count; c++)
+			for (int c = Cols.GetItemAt(rc.Right + rc.Width) - 2; c > -1 && c < Cols.Count; c++)
 			{
 				int right = Cols[c].Right;
 				if (right > rc.Right)
@@ -1304,7 +1304,7 @@ namespace C1.Win.FlexGrid
 		private int ScrollOffsetToLeftEnd(int curPos, Rectangle rc)
 		{
 			// Returns 0 when no column starts left of the view, which scrolls to the start.
-			for (int c = Math.Min(Cols.Count - 1, Cols.d(rc.Left - rc.Width) + 2); c > 0; c--)
+			for (int c = Math.Min(Cols.Count - 1, Cols.GetItemAt(rc.Left - rc.Width) + 2); c > 0; c--)
 			{
 				int left = Cols[c].Left;
 				if (left < rc.Left)

@@ -220,7 +220,7 @@ namespace C1.Win.FlexGrid
             var ms = MarqueeStyle;
             // With Inside alignment only selected cells carry a border. With no border mode
             // nothing is drawn at all, including the background padding.
-            if (ms.BorderMode == BorderMode.None || (ms.BorderAlign == BorderAlign.Inside && !selCell))
+            if (ms.BorderMode == MarqueeBorderMode.None || (ms.BorderAlign == BorderAlign.Inside && !selCell))
                 return;
 
             var border = BorderState.None;
@@ -629,7 +629,7 @@ namespace C1.Win.FlexGrid
             if (IsCellCursor(row, col) && Focused && FocusRectStyle != FocusRectEnum.None && !IsCellFixed(row, col))
             {
                 rc = st.GetBounds(rc);
-                int indent = engine.TreeLayout.GetNodeIndent(row, col);
+                int indent = engine.Tree.GetIndentWidth(row, col);
                 // Tree indent is taken off the focus rectangle only when the cell is wider than 12
                 // pixels. In right-to-left layout the indent is on the right, so only the width
                 // shrinks.

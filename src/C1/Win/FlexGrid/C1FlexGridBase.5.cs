@@ -41,9 +41,9 @@ namespace C1.Win.FlexGrid
 				// Outline level buttons go only in the first fixed row of an indented column, and
 				// only when the outline bar shows buttons or columns.
 				if (r == 0 && Rows.Fixed > 0 && level > 0 &&
-					(engine.OutlineBar.IsSet(TreeStyleFlags.ButtonBar) || engine.OutlineBar.IsSet(TreeStyleFlags.Columns)))
+					(engine.Tree.HasStyle(TreeStyleFlags.ButtonBar) || engine.Tree.HasStyle(TreeStyleFlags.Columns)))
 				{
-					rThorned = DrawOutlineButtons(g, r, c, cs, flags, rThorned, text, img, drawColorMode, engine.OutlineBar.IsSet(TreeStyleFlags.Columns));
+					rThorned = DrawOutlineButtons(g, r, c, cs, flags, rThorned, text, img, drawColorMode, engine.Tree.HasStyle(TreeStyleFlags.Columns));
 					// The buttons and the remaining header content are already drawn, so every
 					// flag is cleared and the final PaintCell below has nothing left to draw.
 					flags &= ~DrawCellFlags.All;
@@ -57,7 +57,7 @@ namespace C1.Win.FlexGrid
 							// The indent grows with the node depth; a level 0 node is indented by
 							// one step, e.g. with Indent 16 it gets 16 pixels and a level 2 node
 							// gets 48.
-							var indentSize = (node.Level + 1) * engine.OutlineBar.Indent;
+							var indentSize = (node.Level + 1) * engine.Tree.Indent;
 							// This changes the style's own Padding object in place and restores it
 							// right after painting, so the added indent never persists into later
 							// cells that share the style.
@@ -68,7 +68,7 @@ namespace C1.Win.FlexGrid
 
 							// The owner-draw tree lines are drawn after the content and use the
 							// full cell rectangle, not the indented one.
-							engine.OutlineBar.InvokeOnOwnerDrawOutlineBar(this, g, rThorned, node, r, drawColorMode);
+							engine.Tree.DrawTree(this, g, rThorned, node, r, drawColorMode);
 							return;
 						}
 					}
@@ -222,7 +222,7 @@ namespace C1.Win.FlexGrid
 								textRect = errorIndex.ToString();
 								CssP = cs.DeepClone(false);
 								Font fontGlyph = cs.GetAttribute("Font") as Font;
-								CssP.SetAttribute("AlignHorz", CellHorzAlignment.Center2, false);
+								CssP.SetAttribute("AlignHorz", CellHorzAlignment.Center, false);
 								CssP.SetAttribute("AlignVert", CellVertAlignment.Middle, false);
 								if (fontGlyph != null)
 								{
@@ -383,7 +383,7 @@ namespace C1.Win.FlexGrid
 
 			for (int i = 0; i <= numberOfOutlineElements; i++)
 			{
-				newcs.SetAttribute("AlignHorz", CellHorzAlignment.Center2, false);
+				newcs.SetAttribute("AlignHorz", CellHorzAlignment.Center, false);
 				rTemp = Tree.MarginRect(rThorned, i, IsRightToLeftLayout);
 				textTemp = i != numberOfOutlineElements ? (i + 1).ToString() : "*";
 
@@ -667,9 +667,9 @@ namespace C1.Win.FlexGrid
 			Image glyphSort = null;
 			int iColPosIndex = -1;
 			// There is no break, so when a column appears more than once, the last match is used.
-			for (int i = 0; i < engine.ColumnsSortedByPosition.Count; i++)
+			for (int i = 0; i < engine.SortedColumns.Count; i++)
 			{
-				if (Cols[col] == engine.ColumnsSortedByPosition[i])
+				if (Cols[col] == engine.SortedColumns[i])
 				{
 					iColPosIndex = i;
 				}
@@ -680,7 +680,7 @@ namespace C1.Win.FlexGrid
 				// only the glyph row can.
 				if ((gridLayout.HasTopRows ? row >= gridLayout.TopRowCount && row < Rows.Fixed : row == Rows.GetGlyphRowIndex()) && Rows.GlyphVisible)
 				{
-					SortFlags flags = engine.ColumnsSortedByPosition[iColPosIndex].Sort;
+					SortFlags flags = engine.SortedColumns[iColPosIndex].Sort;
 					if ((flags & (SortFlags.Ascending | SortFlags.Descending)) != 0)
 					{
 						GlyphEnum glyph = (flags & SortFlags.Ascending) != 0 ? GlyphEnum.Ascending : GlyphEnum.Descending;
@@ -744,7 +744,7 @@ namespace C1.Win.FlexGrid
 
 		private Image GetAddGlyph(int row, int col, ref Rectangle rc, Image glyphLeft)
 		{
-			if (glyphLeft == null && col == 0 && Cols.Fixed > 0 && (Rows[row]._state & RowFlags.Dirty) != 0 && rc.Width > 12)
+			if (glyphLeft == null && col == 0 && Cols.Fixed > 0 && (Rows[row].flags & RowFlags.Dirty) != 0 && rc.Width > 12)
 			{
 				glyphLeft = GetGlyphImage(row, col, ref rc, GlyphEnum.DBAdd);
 			}

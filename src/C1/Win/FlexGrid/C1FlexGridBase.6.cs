@@ -34,7 +34,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal Style ResolveCellStyle(int row, int col)
         {
-            Style baseStyle = engine.GetCellStyle(row, col);
+            Style baseStyle = engine.GetStyleDisplay(row, col);
             if (IsCellHovered(row, col))
             {
                 return new Style(engine.GetBuiltInStyle(CellStyleEnum.Hover), baseStyle);
@@ -167,7 +167,7 @@ namespace C1.Win.FlexGrid
         {
             lock (paintLock)
             {
-                bool set = engine.SetCellDataLowLevel(row, col, value, validate, true);
+                bool set = engine.SetData(row, col, value, validate, true);
                 if (!set)
                 {
                     Exception ex = new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Cannot assign value '{0}' to column {1}.", value, col));
@@ -189,7 +189,7 @@ namespace C1.Win.FlexGrid
         /// <returns>CheckState value.</returns>
         public virtual CheckEnum GetCellCheck(int row, int col)
         {
-            return engine.GetCellCheckLowLevel(row, col);
+            return engine.GetCheck(row, col);
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace C1.Win.FlexGrid
         /// <param name="check">CheckState value.</param>
         public virtual void SetCellCheck(int row, int col, CheckEnum check)
         {
-            engine.SetCellCheckLowLevel(row, col, check);
+            engine.SetCheck(row, col, check);
         }
 
         /// <summary>
@@ -299,7 +299,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal Rectangle GetCellContentRect(int row, int col, Style style, Rectangle rc)
         {
-            int indent = engine.TreeInfo.GetTreeIndent(row, col);
+            int indent = engine.Tree.GetIndentWidth(row, col);
             // Tree indent is skipped for cells 12 pixels wide or less, so very narrow cells keep
             // their whole width.
             if (indent > 0 && rc.Width > 12)
@@ -1047,9 +1047,9 @@ namespace C1.Win.FlexGrid
                 InvalidatePoint(Selection2.GetCursorPosition());
             }
             // Losing focus ends any incremental search, so typing later starts a fresh one.
-            if (engine.HasSearchString())
+            if (behavior.HasSearchText())
             {
-                engine.Searcher.ResetIncrementalSearch();
+                behavior.ResetSearch();
             }
             base.OnLostFocus(e);
         }
@@ -1168,7 +1168,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         private void UpdateHoverState()
         {
-            if (View.Appearance == VisibilityMode.Default)
+            if (View.Appearance == ViewAppearance.Default)
                 return;
             
             C1FlexGridRenderer renderer = GetRenderer();
@@ -1468,7 +1468,7 @@ namespace C1.Win.FlexGrid
                     return;
                 }
                 var y = (Rows[newTopRow].Top + Rows[newTopRow].Bottom)/2 + newValue;
-                newTopRow = Rows.GetVisibleRowIndex(y);
+                newTopRow = Rows.GetItemAt(y);
                 while (newTopRow < Rows.Count - 1 && Rows[newTopRow].HeightDisplay == 0)
                     newTopRow++;
 

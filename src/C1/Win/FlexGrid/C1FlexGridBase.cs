@@ -373,7 +373,7 @@ namespace C1.Win.FlexGrid
         /// <returns>Returns an Image object, or null if no image is attached to the cell.</returns>
         public Image GetCellImage(int row, string colName)
         {
-            return ou.GetImage(row, this.Cols.IndexOf(colName, true));
+            return ou.GetCellImage(row, this.Cols.IndexOf(colName, true));
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace C1.Win.FlexGrid
         /// <returns>Returns an Image object, or null if no image is attached to the cell.</returns>
         public Image GetCellImage(int row, int col)
         {
-            return ou.GetImage(row, col);
+            return ou.GetCellImage(row, col);
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace C1.Win.FlexGrid
         /// <param name="newImage">Image object to attach to the cell, or null to delete an existing image.</param>
         public void SetCellImage(int row, string colName, Image newImage)
         {
-            ou.SetImage(row, this.Cols.IndexOf(colName, true), newImage);
+            ou.SetCellImage(row, this.Cols.IndexOf(colName, true), newImage);
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace C1.Win.FlexGrid
         /// <param name="newImage">Image object to attach to the cell, or null to delete an existing image.</param>
         public void SetCellImage(int row, int col, Image newImage)
         {
-            ou.SetImage(row, col, newImage);
+            ou.SetCellImage(row, col, newImage);
         }
 
         /// <summary>
@@ -1216,9 +1216,9 @@ namespace C1.Win.FlexGrid
                 }
 
                 // In buffered mode the buffer area is invalidated explicitly after the bulk write.
-                if (ou.IsBufferedMode())
+                if (ou.IsVirtual())
                 {
-                    ou.BufferArea.Invalidate();
+                    ou.Grid.Invalidate();
                 }
                 this.EndUpdate();
             }
@@ -1749,7 +1749,7 @@ namespace C1.Win.FlexGrid
         {
             IList<GroupDescription> groups = this.GroupDescriptions;
 
-            if (checkGroupDescriptions && !this.ou.IsBufferedMode() && groups != null && groups.Count > 0)
+            if (checkGroupDescriptions && !this.ou.IsVirtual() && groups != null && groups.Count > 0)
             {
                 // Only the last column of the list decides the grouping change.
                 int col = columns.Last();

@@ -109,10 +109,10 @@ namespace C1.Win.FlexGrid
 			{
 				// data cell
 				if (flex.IsCellHighlighted(e.Row, e.Col))
-					ct = flex.FocusRect == FocusRectMode.None ||
+					ct = flex.FocusRect == FocusRectEnum.None ||
 						!(flex.IsCellCursor(e.Row, e.Col) && flex.ContainsFocus) ?
 						CellType.Highlight : CellType.Cursor;
-				else if (flex.Rows[e.Row].IsFooter)
+				else if (flex.Rows[e.Row].IsGroupRow)
 					ct = CellType.Footer;
 			}
 			OnDrawCell(flex, e, ct);
@@ -145,7 +145,7 @@ namespace C1.Win.FlexGrid
 				return;
 			Graphics g = e.Graphics;
 			DrawCellFlags flags = DrawCellFlags.All;
-			C1.Win.FlexGrid.Util.Styles.Style cellStyle = flex.Engine.GetCellStyle(null, e.Row, e.Col);
+			C1.Win.FlexGrid.Util.Styles.Style cellStyle = flex.Engine.GetStyleDisplay(e.Row, e.Col);
 			CellStyle additionalStyle = cellStyle != null ? new CellStyle(cellStyle) : null;
 			// if it's the cursor, update the draw style
 			if (cellType == CellType.Cursor)

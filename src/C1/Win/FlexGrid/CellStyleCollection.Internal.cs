@@ -100,7 +100,7 @@ namespace C1.Win.FlexGrid
 
 			// Grid is dereferenced without a check, so a grid must be attached before calling
 			// this.
-			Grid.Owner.ResetItems();
+			Grid.Grid.ResetItems();
 		}
 
 		// create a base for built-in styles
@@ -119,7 +119,7 @@ namespace C1.Win.FlexGrid
 			// Margins takes (left, right, top, bottom), so this is 1 pixel left and right and 3
 			// pixels top and bottom.
 			normal.SetAttribute("Padding", new System.Drawing.Printing.Margins(1, 1, 3, 3), true);
-			normal.SetAttribute("AlignHorz", CellHorzAlignment.Auto2, true);
+			normal.SetAttribute("AlignHorz", CellHorzAlignment.Auto, true);
 			normal.SetAttribute("AlignVert", CellVertAlignment.Middle, true);
 			normal.SetAttribute("AlignImage", ImageAlignment.MiddleLeft, true);
 			normal.SetAttribute("Spacing", 2, true);
@@ -231,11 +231,11 @@ namespace C1.Win.FlexGrid
 			if (Grid != null && Context != null)
 			{
 				Context.StyleChanged += new StyleChangedHandler(Grid.OnStyleChanged);
-				Grid.ScrollableHasChanged(GridChangedTypeEnum.RepaintGrid);
+				Grid.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
 
 				// if font was changed, fix style font
-				if (Grid.Owner != null && !Style.FontsEqual(Context.Font, Grid.Owner.Font))
-					Context.Font = Grid.Owner.Font;
+				if (Grid.Grid != null && !Style.FontsEqual(Context.Font, Grid.Grid.Font))
+					Context.Font = Grid.Grid.Font;
 			}
 		}
 

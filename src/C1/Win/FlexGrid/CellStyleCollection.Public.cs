@@ -253,20 +253,20 @@ namespace C1.Win.FlexGrid
 			Style st = (Style)Items[index];
 
 			// columns
-			for (int i = 0; i < Grid._cols.Count; i++)
-				if (Grid._cols[i]._style == st)
-					Grid._cols[i]._style = null;
+			for (int i = 0; i < Grid.Cols.Count; i++)
+				if (Grid.Cols[i].cellStyle == st)
+					Grid.Cols[i].cellStyle = null;
 			
 			// rows
-			for (int i = 0; i < Grid._rows.Count; i++)
-				if (Grid._rows[i]._style == st)
-					Grid._rows[i]._style = null;
+			for (int i = 0; i < Grid.Rows.Count; i++)
+				if (Grid.Rows[i].cellStyle == st)
+					Grid.Rows[i].cellStyle = null;
 
 			// cells
-			for (int r = 0; r < Grid._rows.Count; r ++)
-				for (int c = 0; c < Grid._cols.Count; c++)
-					if (Grid.GetCellStyle(r, c) == st)
-						Grid.SetCellStyle(r, c, null);
+			for (int r = 0; r < Grid.Rows.Count; r ++)
+				for (int c = 0; c < Grid.Cols.Count; c++)
+					if (Grid.GetStyle(r, c) == st)
+						Grid.SetStyle(r, c, null);
 	
 			// The style leaves the context first and then Items, so both reads use the same
 			// still-valid index.
@@ -308,21 +308,21 @@ namespace C1.Win.FlexGrid
 			// Kept in a local because SetGrid(null) below clears the field.
 			GridContext grid = Grid;
 
-			for (int r = 0; r < grid._rows.Count; r++)
+			for (int r = 0; r < grid.Rows.Count; r++)
 			{
-				grid._rows[r]._style = null;
-				grid._rows[r]._styleFixed = null;
+				grid.Rows[r].cellStyle = null;
+				grid.Rows[r].fixedCellStyle = null;
 			}
 
-			for (int c = 0; c < grid._cols.Count; c++)
+			for (int c = 0; c < grid.Cols.Count; c++)
 			{
-				grid._cols[c]._style = null;
-				grid._cols[c]._styleFixed = null;
+				grid.Cols[c].cellStyle = null;
+				grid.Cols[c].fixedCellStyle = null;
 			}
 
-			for (int r = 0; r < grid._rows.Count; r++)
-				for (int c = 0; c < grid._cols.Count; c++)
-					Grid.SetCellStyle(r, c, null);
+			for (int r = 0; r < grid.Rows.Count; r++)
+				for (int c = 0; c < grid.Cols.Count; c++)
+					Grid.SetStyle(r, c, null);
 
 			// Detaching first removes the handler from the old context before ResetStyles replaces
 			// it. Reattaching subscribes to the new context and repaints.
@@ -346,31 +346,31 @@ namespace C1.Win.FlexGrid
 				return;
 
 			// collect all styles that are used
-			for (int i = 0; i < Grid._rows.Count; i++)
+			for (int i = 0; i < Grid.Rows.Count; i++)
 			{
-				if (Grid._rows[i].Style != null)
-					usedStyles[Grid._rows[i].Style._style] = true;
+				if (Grid.Rows[i].Style != null)
+					usedStyles[Grid.Rows[i].Style._style] = true;
 
-				if (Grid._rows[i].StyleFixed != null)
-					usedStyles[Grid._rows[i].StyleFixed._style] = true;
+				if (Grid.Rows[i].StyleFixed != null)
+					usedStyles[Grid.Rows[i].StyleFixed._style] = true;
 			}
-			for (int i = 0; i < Grid._cols.Count; i++)
+			for (int i = 0; i < Grid.Cols.Count; i++)
 			{
-				if (Grid._cols[i].Style != null)
-					usedStyles[Grid._cols[i].Style._style] = true;
+				if (Grid.Cols[i].Style != null)
+					usedStyles[Grid.Cols[i].Style._style] = true;
 
-				if (Grid._cols[i].StyleFixed != null)
-					usedStyles[Grid._cols[i].StyleFixed._style] = true;
+				if (Grid.Cols[i].StyleFixed != null)
+					usedStyles[Grid.Cols[i].StyleFixed._style] = true;
 			}
 
 			// Holds the highest column _index, or Int32.MinValue when there are no columns.
 			int cols = Int32.MinValue;
-			for (int j = 0; j < Grid._cols.Count; j ++)
-				cols = Math.Max(cols, Grid._cols[j]._index);
+			for (int j = 0; j < Grid.Cols.Count; j ++)
+				cols = Math.Max(cols, Grid.Cols[j].dataIndexValue);
 
-			for (int i = 0; i < Grid._rows.Count; i++)
+			for (int i = 0; i < Grid.Rows.Count; i++)
 			{
-				ArrayList arrayList = Grid._rows[i]._extended;
+				ArrayList arrayList = Grid.Rows[i].cellData;
 				if (arrayList == null)
 					continue;
 				
@@ -378,9 +378,9 @@ namespace C1.Win.FlexGrid
 					continue; 
 
 				// traverse items only of columns that are available
-				for (int j = 0; j < Grid._cols.Count; j ++)
+				for (int j = 0; j < Grid.Cols.Count; j ++)
 				{
-					Style st = Grid.GetCellStyle(i, j);
+					Style st = Grid.GetStyle(i, j);
 					if (st != null)
 						usedStyles[st] = true;
 				}
@@ -398,7 +398,7 @@ namespace C1.Win.FlexGrid
 				}
 
 			// force grid repainting
-			Grid.ScrollableHasChanged(GridChangedTypeEnum.RepaintGrid);
+			Grid.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
 		}
 
 		/// <summary>

@@ -20,7 +20,7 @@ namespace C1.Win.FlexGrid
             Grid = fg;
             StartRow = EndRow = r;
             StartCol = EndCol = c;
-            DefaultSettings = DataRangeDependencies.none;
+            DefaultSettings = DataRangeDependencies.None;
         }
         internal CellRange( GridContext fg, int row1, int col1, int row2, int col2 ) {
             Grid = fg;
@@ -28,7 +28,7 @@ namespace C1.Win.FlexGrid
             this.StartCol = col1;
             this.EndRow = row2 >= 0 ? row2 : row1;
             this.EndCol = col2 >= 0 ? col2 : col1;
-            DefaultSettings = DataRangeDependencies.none;
+            DefaultSettings = DataRangeDependencies.None;
         }
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace C1.Win.FlexGrid
                 CellStyle style = Style;
                 if( style != null )
                     return style;
-                style = new CellStyle( Grid.Styles.CreateStyle() );
+                style = new CellStyle( Grid.Styles.CreateUnnamedStyle() );
                 Style = style;
                 return style;
             }
@@ -403,11 +403,11 @@ namespace C1.Win.FlexGrid
         public string Clip {
             get {
                 ValidateRange();
-                return Grid.Clip( this, ClipboardCopyModeEnum.DataOnly, false, true );
+                return Grid.BuildClipString( this, ClipboardCopyModeEnum.DataOnly, false, true );
             }
             set {
                 ValidateRange();
-                Grid.Clip( null, this, value, false, true, true, true );
+                Grid.SetClipString( null, this, value, false, true, true, true );
             }
         }
 
@@ -433,7 +433,7 @@ namespace C1.Win.FlexGrid
         }
 
         internal void ClearOutside( CellRange rangeToExclude ) {
-            var fg = this.Grid.Control;
+            var fg = this.Grid.Grid;
             if( fg != null && fg.AllowEditing ) {
                 for( int r = StartRow; r <= EndRow; r++ ) {
                     for( int c = StartCol; c <= EndCol; c++ ) {
@@ -538,10 +538,10 @@ namespace C1.Win.FlexGrid
             var result = Normalized();
 
             result.StartRow = Math.Max( 0, StartRow - rc );
-            result.EndRow = Math.Min( fg.Control.Rows.Count - 1, EndRow + rc );
+            result.EndRow = Math.Min( fg.Rows.Count - 1, EndRow + rc );
 
             result.StartCol = Math.Max( 0, StartCol - cc );
-            result.EndCol = Math.Min( fg.Control.Cols.Count - 1, EndCol + cc );
+            result.EndCol = Math.Min( fg.Cols.Count - 1, EndCol + cc );
 
             this = result;
         }

@@ -317,7 +317,7 @@ namespace C1.Win.FlexGrid
 			{
 				GridContext provider = Owner;
 				// In bound mode the data field is found by column name.
-				if (provider.IsBoundMode())
+				if (provider.IsBound())
 				{
 					return provider.Binding.GetColumnIndex(columnName);
 				}
@@ -325,7 +325,7 @@ namespace C1.Win.FlexGrid
 				{
 					// Unbound data indexes skip the fixed columns: with one fixed column, Index 3
 					// gives 2, and a fixed column gives -1.
-					int dataIndex = Index - parentCollection.FixedInternal;
+					int dataIndex = Index - parentCollection.Fixed;
 
 					if (dataIndex >= 0)
 						return dataIndex;
@@ -353,10 +353,10 @@ namespace C1.Win.FlexGrid
             {
                 _allowNull = value;
 
-                GridContext grid = parentCollection.FlexGridInternal;
+                GridContext grid = parentCollection._owner;
 
                 // Bound grids only record the flag.
-                if (grid.IsBoundMode())
+                if (grid.IsBound())
                     return;
 
                 Type type = DataType;
@@ -364,7 +364,7 @@ namespace C1.Win.FlexGrid
                 {
                     if (CreateDetailControl() || type == typeof(string))
                     {
-                        C1FlexGridBase cgrid = grid.Gridbase;
+                        C1FlexGridBase cgrid = grid.Grid;
                         RowCollection rows = cgrid.Rows;
                         for (int i = rows.Fixed; i < rows.Count; i++)
                         {
@@ -508,9 +508,9 @@ namespace C1.Win.FlexGrid
                     // again under the new one.
                     if (HasExpression)
                     {
-                        parentCollection.FlexGridInternal.ChildItemsInternal.Rename(oldName, this);
+                        parentCollection._owner.Expression.Rename(oldName, this);
                     }
-                    parentCollection.FlexGridInternal.ChildItemsInternal.AddAlias(this);
+                    parentCollection._owner.Expression.AddAlias(this);
                     NotifyGridChangedType(GridChangedTypeEnum.RepaintGrid);
                 }
             }
@@ -543,10 +543,10 @@ namespace C1.Win.FlexGrid
 				// -1 while the column is not attached to a grid's column list; the search is
 				// linear on every call.
 				return (parentCollection == null
-					|| parentCollection.FlexGridInternal == null
-					|| parentCollection.FlexGridInternal.ColsInternal == null)
+					|| parentCollection._owner == null
+					|| parentCollection._owner.Cols == null)
 				   ? -1
-				   : parentCollection.FlexGridInternal.ColsInternal.InternalList.IndexOf(this);
+				   : parentCollection._owner.Cols._list.IndexOf(this);
 			}
 		}
 
@@ -557,7 +557,7 @@ namespace C1.Win.FlexGrid
 		[DefaultValue(false)]
 		public override bool Selected
 		{
-			get { return (flags & RowFlags.Sel) != 0; }
+			get { return (flags & RowFlags.Selected) != 0; }
 			set 
 			{
 				// Setting the current value raises no selection events.
@@ -567,7 +567,7 @@ namespace C1.Win.FlexGrid
 				// Order matters: listeners see BeforeSelChange before the flag changes, then
 				// ColSelected and AfterSelChange once it has changed.
 				NotifyGridChangedType(GridChangedTypeEnum.BeforeSelChange);
-				SetFlag(RowFlags.Sel, value);
+				SetFlag(RowFlags.Selected, value);
 
 				NotifyGridChangedRange(GridChangedTypeEnum.ColSelected, -1, Index);
                 NotifyGridChangedRange(GridChangedTypeEnum.AfterSelChange, -1, Index);
@@ -581,8 +581,8 @@ namespace C1.Win.FlexGrid
 		{
 			// Repaints are suppressed while InCollectionDisabledInternal is positive.
 			if (parentCollection != null
-				&& parentCollection.FlexGridInternal != null
-				&& parentCollection.FlexGridInternal.InCollectionDisabledInternal <= 0)
+				&& parentCollection._owner != null
+				&& parentCollection._owner.UpdateDepth <= 0)
 			{
 				NotifyGridChangedRange(GridChangedTypeEnum.RepaintRange, -1, Index);
 			}
@@ -601,16 +601,16 @@ namespace C1.Win.FlexGrid
                 GridContext provider = Owner;
                 // The caption lives in the row 0 cell; with no fixed rows the getter returns an
                 // empty string and the setter does nothing.
-                return (provider == null || provider.RowsInternal.FixedInternal <= 0) ? string.Empty : provider.GetDataDisplay(0, SafeIndex);
+                return (provider == null || provider.Rows.Fixed <= 0) ? string.Empty : provider.GetDataDisplay(0, SafeIndex);
 			}
 			set
 			{
                 GridContext provider = Owner;
-                if (provider != null && provider.RowsInternal.FixedInternal > 0)
+                if (provider != null && provider.Rows.Fixed > 0)
                 {
                     provider.SetData(0, SafeIndex, value, false, true);
                     // Registered again as an alias so the new caption can be used for lookups.
-                    parentCollection.FlexGridInternal.ChildItemsInternal.AddAlias(this);
+                    parentCollection._owner.Expression.AddAlias(this);
                 }
 			}
 		}
@@ -642,7 +642,7 @@ namespace C1.Win.FlexGrid
                 int col = Index;
 
                 // Starts at row 0, so fixed header cells such as the caption are cleared too.
-                for (int r = 0; r < provider.RowsInternal.Count; r++)
+                for (int r = 0; r < provider.Rows.Count; r++)
                     provider.Clear(r, col, ClearFlags.Content);
             }
         }

@@ -25,7 +25,7 @@ namespace C1.Win.FlexGrid
 		{
 			// Any missing piece of context, such as no owning column, other column, grid or
 			// current row, counts as a failed comparison.
-			var columnCollection = this.RuleCollection?.Column?.Collection as ColumnCollection;
+			var columnCollection = this.RuleCollection?.Column?.parentCollection as ColumnCollection;
 			if (columnCollection == null) return EditorValidationFailedReason.Compare;
 
 			var otherFieldName = OtherProperty;

@@ -9,7 +9,6 @@ using System.Drawing.Design;
 using System.Security;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using C1.Win.FlexGrid.Design;
 
 #endregion
 

@@ -59,10 +59,10 @@ namespace C1.Win.FlexGrid
         internal GridGlyphs(GridContext owner)
         {
             gridContext = owner;
-            var context = gridContext?.va?.acg;
+            var context = gridContext?.Styles?.Context;
             if (context != null)
             {
-                context.a += OnStyleChanged;
+                context.StyleChanged += OnStyleChanged;
             }
         }
 
@@ -157,7 +157,7 @@ namespace C1.Win.FlexGrid
         private void EnsureThemeIcons()
         {
             // With no grid control attached the table stays null, so the next call tries again.
-            if (gridContext?.bc_ == null)
+            if (gridContext?.Grid == null)
             {
                 return;
             }
@@ -277,7 +277,7 @@ namespace C1.Win.FlexGrid
             // rebuilt on next use. Only the given style's entry is removed, although the user icon
             // applies to every style.
             iconRenderers.Remove(Tuple.Create(iconsStyle, glyph));
-            gridContext?.bh(GridChangedTypeEnum.GridChanged);
+            gridContext?.OnGridChanged(GridChangedTypeEnum.GridChanged);
         }
 
 
@@ -320,10 +320,10 @@ namespace C1.Win.FlexGrid
 
             if (disposing)
             {
-                var context = gridContext?.va?.acg;
+                var context = gridContext?.Styles?.Context;
                 if (context != null)
                 {
-                    context.a -= OnStyleChanged;
+                    context.StyleChanged -= OnStyleChanged;
                 }
             }
 
@@ -340,7 +340,7 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                var grid = gridContext?.bc_;
+                var grid = gridContext?.Grid;
                 if (grid == null)
                 {
                     currentDpi = DefaultDpi;
@@ -415,9 +415,9 @@ namespace C1.Win.FlexGrid
         /// Refreshes only the renderers whose key matches the changed style, across all glyphs and
         /// icon styles.
         /// </summary>
-        private void OnStyleChanged(object sender, global::ch e)
+        private void OnStyleChanged(object sender, global::StyleChangedEventArgs e)
         {
-            var cs = new CellStyle(e.a);
+            var cs = new CellStyle(e.Style);
             var point = GetRendererKey(cs);
 
             foreach (var dict in iconRenderers.Values)

@@ -120,8 +120,8 @@ namespace C1.Win.FlexGrid
         {
             // The grid gets a fresh tree with default settings. This instance is no longer the one
             // the grid uses, so later changes made through it do not reach the grid.
-            grid.bb_ = new GridTree(grid);
-            grid.bh(GridChangedTypeEnum.GridChanged);
+            grid.Tree = new GridTree(grid);
+            grid.OnGridChanged(GridChangedTypeEnum.GridChanged);
         }
 
         #region visible if tree displayed
@@ -218,10 +218,10 @@ namespace C1.Win.FlexGrid
                 if (treeColumn == value)
                     return;
 
-                // A valid tree column forces grid.bj_ off; setting NoColumn leaves that flag
+                // A valid tree column forces grid._noTreeColumn off; setting NoColumn leaves that flag
                 // unchanged.
-                if ((value > NoColumn) && grid.bj_)
-                    grid.bj_ = false;
+                if ((value > NoColumn) && grid._noTreeColumn)
+                    grid._noTreeColumn = false;
 
                 treeColumn = value;
                 Update(true);
@@ -272,12 +272,12 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return grid.vk.b(GlyphEnum.Collapsed);
+                return grid.Glyphs.GetCustomIcon(GlyphEnum.Collapsed);
             }
             set
             {
                 // Update measures the new glyph again, which can also widen Indent.
-                grid.vk.f(GlyphEnum.Collapsed, value, IconsStyle);
+                grid.Glyphs.SetIcon(GlyphEnum.Collapsed, value, IconsStyle);
                 this.Update(true);
             }
         }
@@ -293,11 +293,11 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return grid.vk.b(GlyphEnum.Expanded);
+                return grid.Glyphs.GetCustomIcon(GlyphEnum.Expanded);
             }
             set
             {
-                grid.vk.f(GlyphEnum.Expanded, value, IconsStyle);
+                grid.Glyphs.SetIcon(GlyphEnum.Expanded, value, IconsStyle);
                 this.Update(true);
             }
         }
@@ -321,7 +321,7 @@ namespace C1.Win.FlexGrid
                 {
                     _handleInvisibleChildren = value;
                     // Only repaints; the flag is read when drawing.
-                    grid.bc_.Invalidate();
+                    grid.Grid.Invalidate();
                 }
             }
         }
@@ -343,20 +343,20 @@ namespace C1.Win.FlexGrid
                 level = int.MaxValue;
             }
 
-            grid.bh(GridChangedTypeEnum.BeforeCollapse, -1, -1);
+            grid.OnGridChanged(GridChangedTypeEnum.BeforeCollapse, -1, -1);
             // The flag is read after the BeforeCollapse notification, so anything that sets it
             // while that notification runs cancels the whole call, and AfterCollapse is then not
             // raised.
-            if (grid.bb_.isSuspended)
+            if (grid.Tree.isSuspended)
                 return;
 
             try
             {
                 // Every increment is undone in the finally block, so an exception never leaves bk_
                 // raised.
-                grid.bk_++;
+                grid._eventsBlocked++;
 
-                RowCollection rows = grid.uy;
+                RowCollection rows = grid.Rows;
                 rows.Update();
                 for (int r = rows.Fixed; r < rows.Count; r++)
                 {
@@ -371,18 +371,18 @@ namespace C1.Win.FlexGrid
                         {
                             // The flag is cleared only for the single Collapsed assignment and is
                             // restored right after it.
-                            rows.abe = false;
+                            rows.AutoInvalidate = false;
                             row.Node.Collapsed = (row.IsNode && nlvl == level);
-                            rows.abe = true;
+                            rows.AutoInvalidate = true;
                         }
                     }
                 }
             }
             finally
             {
-                grid.bk_--;
+                grid._eventsBlocked--;
             }
-            grid.bh(GridChangedTypeEnum.AfterCollapse, -1, -1);
+            grid.OnGridChanged(GridChangedTypeEnum.AfterCollapse, -1, -1);
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return grid.uy.CurrentMaxLevel;
+                return grid.Rows.CurrentMaxLevel;
             }
         }
 
@@ -425,9 +425,9 @@ namespace C1.Win.FlexGrid
         {
             try
             {
-                grid.bk_++;
+                grid._eventsBlocked++;
 
-                RowCollection rows = grid.uy;
+                RowCollection rows = grid.Rows;
                 for (int r = rows.Fixed; r < rows.Count; r++)
                 {
                     Row row = rows[r];
@@ -461,7 +461,7 @@ namespace C1.Win.FlexGrid
             }
             finally
             {
-                grid.bk_--;
+                grid._eventsBlocked--;
             }
         }
 
@@ -477,9 +477,9 @@ namespace C1.Win.FlexGrid
 
         internal void Update(bool notify)
         {
-            CellStyle s = grid?.va?.Normal;
-            Image cImg = grid.vk.GetIconImage(GlyphEnum.Collapsed, s, IconsStyle);
-            Image eImg = grid.vk.GetIconImage(GlyphEnum.Expanded, s, IconsStyle);
+            CellStyle s = grid?.Styles?.Normal;
+            Image cImg = grid.Glyphs.GetIconImage(GlyphEnum.Collapsed, s, IconsStyle);
+            Image eImg = grid.Glyphs.GetIconImage(GlyphEnum.Expanded, s, IconsStyle);
             // The symbol size changes only when both glyphs exist; otherwise the last size is
             // kept, which is 0 x 0 until then.
             if (cImg != null && eImg != null)
@@ -517,7 +517,7 @@ namespace C1.Win.FlexGrid
             }
 
             if (notify)
-                grid.bh(GridChangedTypeEnum.RepaintGrid);
+                grid.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
         }
 
         internal void SetRowNodeState(Row row, bool check)
@@ -527,9 +527,9 @@ namespace C1.Win.FlexGrid
 
             if (check)
             {
-                row.SetFlag(RowFlags.i, true);
+                row.SetFlag(RowFlags.Node, true);
                 // Children are moved under the row only when the row is not the last one.
-                if (grid.uy.Count > 1 && row.Index < grid.uy.Count - 1)
+                if (grid.Rows.Count > 1 && row.Index < grid.Rows.Count - 1)
                 {
                     foreach (Node node in row.Node.Nodes)
                         node.Row.MoveUnder(row);
@@ -549,15 +549,15 @@ namespace C1.Win.FlexGrid
                 row.RemoveFromParent();
                 // The node flag is cleared only after the detail control is created and the row is
                 // removed from its parent.
-                row.SetFlag(RowFlags.i, false);
+                row.SetFlag(RowFlags.Node, false);
             }
 
             // Show and Sort raise bk_ around their loops, so refreshing the row collection and
             // repainting are skipped per row while they run.
-            if (grid.bk_ <= 0)
+            if (grid._eventsBlocked <= 0)
             {
-                row.parentCollection.e();
-                grid.bh(GridChangedTypeEnum.RepaintGrid);
+                row.parentCollection.Invalidate();
+                grid.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
             }
         }
 
@@ -567,8 +567,8 @@ namespace C1.Win.FlexGrid
             if (row.IsNode)
                 return new Node(row);
 
-            RowCollection rows = grid.uy;
-            if (grid.bn_ == SubtotalPositionEnum.AboveData)
+            RowCollection rows = grid.Rows;
+            if (grid._subtotalPosition == SubtotalPositionEnum.AboveData)
             {
                 // nodes are above their data: search upwards
                 for (int r = row.Index; r >= 0; r--)
@@ -592,21 +592,21 @@ namespace C1.Win.FlexGrid
         // get the collapsed/expanded icon for the node at the specified row
         internal Image GetNodeIcon(int index)
         {
-            Row row = grid.uy[index];
+            Row row = grid.Rows[index];
             if (!row.IsNode)
                 return null; // only nodes display an icon
 
             Row prevRow = null;
-            bool above = grid.vd == SubtotalPositionEnum.AboveData;
+            bool above = grid._subtotalPosition == SubtotalPositionEnum.AboveData;
 
             // With nodes above their data the children follow the node, otherwise they precede it.
             // A node at the edge of the rows has no children and gets no icon.
-            if (above && index < grid.uy.Count - 1)
-                prevRow = grid.uy[index + 1];
+            if (above && index < grid.Rows.Count - 1)
+                prevRow = grid.Rows[index + 1];
 
             // Index must be past the fixed rows, so a fixed row is never taken as a child.
-            if (!above && index > grid.uy.Fixed)
-                prevRow = grid.uy[index - 1];
+            if (!above && index > grid.Rows.Fixed)
+                prevRow = grid.Rows[index - 1];
 
             if (prevRow == null)
                 return null; // no next/prev row
@@ -620,10 +620,10 @@ namespace C1.Win.FlexGrid
                 return null;
 
             // RowFlags.j selects the collapsed glyph; any other row gets the expanded one.
-            GlyphEnum gly = (grid.uy[index].flags & RowFlags.j) != 0 ? GlyphEnum.Collapsed : GlyphEnum.Expanded;
+            GlyphEnum gly = (grid.Rows[index].flags & RowFlags.Collapsed) != 0 ? GlyphEnum.Collapsed : GlyphEnum.Expanded;
 
-            CellStyle s = grid.bc_.GetCellStyleDisplay(index, treeColumn);
-            return grid.vk.GetIconImage(gly, s, IconsStyle);
+            CellStyle s = grid.Grid.GetCellStyleDisplay(index, treeColumn);
+            return grid.Glyphs.GetIconImage(gly, s, IconsStyle);
         }
 
         internal bool HasSymbol(int r, int c)
@@ -633,7 +633,7 @@ namespace C1.Win.FlexGrid
 
         internal Rectangle GetSymbolCellRect(int r, int c)
         {
-            C1FlexGridBase g = grid.bc_;
+            C1FlexGridBase g = grid.Grid;
             // Zero width covers a different column, the None style and an absence of levels.
             if (GetTreeWidth(c) == 0)
                 return Rectangle.Empty;
@@ -722,7 +722,7 @@ namespace C1.Win.FlexGrid
             if (grid == null)
                 return 0;
 
-            RowCollection rows = grid.uy;
+            RowCollection rows = grid.Rows;
             if (rows == null)
                 return 0;
 
@@ -762,12 +762,12 @@ namespace C1.Win.FlexGrid
 
             if (HasStyle(TreeStyleFlags.Lines))
             {
-                RowCollection rows = grid.uy;
+                RowCollection rows = grid.Rows;
                 bool isNode = rows[r].IsNode;
                 bool isCollapsed = isNode && rows[r].Node.Collapsed;
                 bool isFirstLevel = level <= 0;
                 bool showLeaf = HasStyle(TreeStyleFlags.Leaf);
-                bool beforeData = grid.bn_ == SubtotalPositionEnum.AboveData;
+                bool beforeData = grid._subtotalPosition == SubtotalPositionEnum.AboveData;
                 if (r < g.Rows.Fixed || rows[r].IsMerged)
                     showLeaf = false;
 
@@ -900,7 +900,7 @@ namespace C1.Win.FlexGrid
                 // draw outline symbol
                 Image icon = GetNodeIcon(r);
                 if (icon != null)
-                    GridContext.uu.s(dc, rcs, icon, colorMode, null);
+                    GridContext.DefaultStyle.DrawImageOnly(dc, rcs, icon, colorMode, null);
             }
         }
 
@@ -930,13 +930,13 @@ namespace C1.Win.FlexGrid
 
         internal int NavigateTree(int r, MoveCursorEnum mov)
         {
-            if (grid.c(Column) || !HasStyle(TreeStyleFlags.Symbols))
+            if (grid.IsInvalidCol(Column) || !HasStyle(TreeStyleFlags.Symbols))
                 return r;
 
-            if (!grid.uy[r].IsNode)
+            if (!grid.Rows[r].IsNode)
                 return r;
 
-            Node node = grid.uy[r].Node;
+            Node node = grid.Rows[r].Node;
             if (node.Level < 0)
                 return r;
 

@@ -49,35 +49,35 @@ namespace C1.Win.FlexGrid
         [DefaultValue(0)]
 		public int Level
         {
-            get { return _row._level; }
+            get { return _row.level; }
             set
             {
                 // The compare casts to short like the stored level, so values that differ only
                 // above 16 bits count as equal and the setter returns early.
-                if (_row._level == (short)value)
+                if (_row.level == (short)value)
                     return;
 
-                var grid = _row._g._context;
+                var grid = _row.Owner;
                 if (value >= 0)
                 {
                     // A root node that becomes nested is attached to the parent found by walking
                     // back from the row above, rather than through the general re-parenting path.
-                    if (Row._level == 0 && value > 0)
+                    if (Row.level == 0 && value > 0)
                     {
-                        Row prev = Row.Index > 0 ? grid._rows[Row.Index - 1] : null;
+                        Row prev = Row.Index > 0 ? grid.Rows[Row.Index - 1] : null;
                         if (prev != null && prev.IsNode)
                         {
                             // GetRowForAdd may return null when no ancestor fits; the level is
                             // still set, and the node is left without a parent link.
                             Row add = GetRowForAdd(prev, value);
                             if (add != null)
-                                add.AddNode(Row);
+                                add.AddChild(Row);
 
-                            _row._level = (short)value;
+                            _row.level = (short)value;
                         }
                         else
                         {
-                            _row._level = (short)value;
+                            _row.level = (short)value;
                             RefreshParent();
                         }
                     }
@@ -86,31 +86,31 @@ namespace C1.Win.FlexGrid
                         // The row is collapsed first so child rows are not left hidden or shown
                         // inconsistently while parents are rewired.
                         Row.Collapsing();
-                        bool incdec = _row._level < value;
-                        _row._level = (short)value;
+                        bool incdec = _row.level < value;
+                        _row.level = (short)value;
 
                         // On a deeper level the first child gets a new parent; the remaining
                         // children follow it to its new parent, or are detached when it has none.
-                        if (incdec && Row.ChildNodes.Count > 0)
+                        if (incdec && Row.Children.Count > 0)
                         {
                             // getting first child
-                            Row first = Row.ChildNodes.First();
+                            Row first = Row.Children.First();
 
-                            Row.RemoveChildNode(first);
+                            Row.RemoveChild(first);
                             first.Node.RefreshParent();
 
                             // move children
-                            if (first.CollapsedParent != null)
+                            if (first.Parent2 != null)
                             {
                                 // move all children together to the same place
-                                foreach (Row child in Row.ChildNodes.ToList())
-                                    child.SetParentNode(first.CollapsedParent);
+                                foreach (Row child in Row.Children.ToList())
+                                    child.MoveUnder(first.Parent2);
                             }
                             else
                             {
                                 // detach the remaining children
-                                foreach (Row child in Row.ChildNodes.ToList())
-                                    this.Row.RemoveChildNode(child);
+                                foreach (Row child in Row.Children.ToList())
+                                    this.Row.RemoveChild(child);
                             }
                         }
 
@@ -119,13 +119,13 @@ namespace C1.Win.FlexGrid
                         // After re-parenting this node, each direct child is pointed back at it so
                         // the parent links match the new level.
                         foreach (Node nt in Row.Node.Nodes)
-                            nt.Row.SetParentNode(Row);
+                            nt.Row.MoveUnder(Row);
                     }
                 }
                 else
                 {
                     // Negative levels are stored without any tree rewiring.
-                    _row._level = (short)value;
+                    _row.level = (short)value;
                 }
 
                 // Visibility follows the new parent's collapsed state, so moving under a collapsed
@@ -138,8 +138,8 @@ namespace C1.Win.FlexGrid
                 {
                     // The tree is rebuilt and repainted only when events are not blocked; batched
                     // edits rely on the caller to refresh later.
-                    _row._g.EnsureTree();
-                    _row._g.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
+                    _row.Owner.EnsureTree();
+                    _row.Owner.OnGridChanged(GridChangedTypeEnum.RepaintGrid);
                 }
             }
 		}
@@ -153,7 +153,7 @@ namespace C1.Win.FlexGrid
             Node parent = this.Parent;
             if (parent != null)
             {
-                parent.Row.AddNode(this.Row);
+                parent.Row.AddChild(this.Row);
                 // Parent visibility is only enforced outside a batch update, to avoid repeated
                 // work while rows are in flux.
                 if(this.Row.Grid.UpdateDepth == 0)
@@ -164,16 +164,16 @@ namespace C1.Win.FlexGrid
         private Row GetRowForAdd(Row prev, int level)
         {
             Row row;
-            if (prev._level > level)
+            if (prev.level > level)
             {
-                if (prev.CollapsedParent == null)
+                if (prev.Parent2 == null)
                     return null;
 
-                row = GetRowForAdd(prev.CollapsedParent, level);
+                row = GetRowForAdd(prev.Parent2, level);
             }
-            else if (prev._level == level)
+            else if (prev.level == level)
             {
-                row = prev.CollapsedParent;
+                row = prev.Parent2;
             }
             else
             {
@@ -198,7 +198,7 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-				return (_row._flags & RowFlags.Collapsed) != 0;
+				return (_row.flags & RowFlags.Collapsed) != 0;
 			}
 			set
 			{
@@ -208,11 +208,11 @@ namespace C1.Win.FlexGrid
                 // The index is taken before any change so the Before and After events report the
                 // same row.
                 int oldRow = _row.SafeIndex;
-                var grid = _row._g._context;
+                var grid = _row.Owner;
                 grid.OnGridChanged(GridChangedTypeEnum.BeforeCollapse, oldRow, -1);
 
                 // check if operation was cancelled
-                if (grid._cells._isCancelled)
+                if (grid.Tree.isSuspended)
 					return;
 
                 var range = GetSubtreeRange();
@@ -234,17 +234,17 @@ namespace C1.Win.FlexGrid
 
                 _row.SetFlag(RowFlags.Collapsed, value);
 
-                var rows = _row._g._context._rows;
+                var rows = _row.Owner.Rows;
                 // With summaries above the details, children follow the node downward; otherwise
                 // they come before it, so the walk runs backward.
-                if (grid._summaryPosition == 0)
+                if (grid._subtotalPosition == 0)
                 {
                     for (int r = range.X; r <= range.Y; r++)
                     {
                         Row row = rows[r];
                         // Heading and detail rows keep their own visibility and are never hidden
                         // by a parent.
-                        if (row.IsHeading || row is DetailRow)
+                        if (row.IsGroupRow || row is DetailRow)
                             continue;
 
                         var rwd = row as RowWithDetails;
@@ -255,7 +255,7 @@ namespace C1.Win.FlexGrid
 
                         // When expanding, the subtree of a nested node that is still collapsed is
                         // skipped, so it stays hidden.
-                        if (!value && row.IsNode && (row._flags & RowFlags.Collapsed) != 0)
+                        if (!value && row.IsNode && (row.flags & RowFlags.Collapsed) != 0)
                         {
                             var children = row.Node.GetSubtreeRange();
                             // Jumping to the end of the nested subtree means the loop's r++
@@ -271,7 +271,7 @@ namespace C1.Win.FlexGrid
                     for (int r = range.Y; r >= range.X; r--)
                     {
                         Row row = rows[r];
-                        if (row.IsHeading || row is DetailRow)
+                        if (row.IsGroupRow || row is DetailRow)
                             continue;
 
                         var rwd = row as RowWithDetails;
@@ -279,7 +279,7 @@ namespace C1.Win.FlexGrid
                             rwd.DetailVisible = value;
                         else
                             row.SetFlag(RowFlags.HiddenByParent, value);
-                        if (!value && row.IsNode && (row._flags & RowFlags.Collapsed) != 0) // get top node if any
+                        if (!value && row.IsNode && (row.flags & RowFlags.Collapsed) != 0) // get top node if any
                         {
                             var children = row.Node.GetSubtreeRange();
                             // In the reverse walk the jump goes to the nested subtree's first row,
@@ -329,12 +329,12 @@ namespace C1.Win.FlexGrid
                 if (p.X < 0 || p.Y < 0)
                     return 0;
 
-                int count = 0, lvl = _row._level + 1;
-                var rows = _row._g._context._rows;
+                int count = 0, lvl = _row.level + 1;
+                var rows = _row.Owner.Rows;
 
                 for (int r = p.X; r <= p.Y; r++)
                 {
-                    if (rows[r].IsNode && rows[r]._level == lvl)
+                    if (rows[r].IsNode && rows[r].level == lvl)
                         count++;
                 }
 
@@ -357,8 +357,8 @@ namespace C1.Win.FlexGrid
         {
             // Image, Data and Checked all read or write the cell in the current column through
             // GetTreeColumn, so they throw when that column is out of range.
-            get { var range = new CellRange(_row._g._context, _row.SafeIndex, GetTreeColumn()); return range.Image; }
-            set { var range = new CellRange(_row._g._context, _row.SafeIndex, GetTreeColumn()); range.Image = value; }
+            get { var range = new CellRange(_row.Owner, _row.SafeIndex, GetTreeColumn()); return range.Image; }
+            set { var range = new CellRange(_row.Owner, _row.SafeIndex, GetTreeColumn()); range.Image = value; }
         }
 
         /// <summary>
@@ -375,8 +375,8 @@ namespace C1.Win.FlexGrid
         /// </summary>
         public object Data
         {
-            get { var grid = _row._g._context; return grid.GetData(_row.SafeIndex, GetTreeColumn()); }
-            set { var grid = _row._g._context; grid.SetData(_row.SafeIndex, GetTreeColumn(), value); }
+            get { var grid = _row.Owner; return grid.GetData(_row.SafeIndex, GetTreeColumn()); }
+            set { var grid = _row.Owner; grid.SetData(_row.SafeIndex, GetTreeColumn(), value); }
         }
 
         /// <summary>
@@ -384,8 +384,8 @@ namespace C1.Win.FlexGrid
         /// </summary>
         public CheckEnum Checked
         {
-            get { var grid = _row._g._context; return grid.GetCellCheck(_row.SafeIndex, GetTreeColumn()); }
-            set { var grid = _row._g._context; grid.SetCellCheck(_row.SafeIndex, GetTreeColumn(), value); }
+            get { var grid = _row.Owner; return grid.GetCheck(_row.SafeIndex, GetTreeColumn()); }
+            set { var grid = _row.Owner; grid.SetCheck(_row.SafeIndex, GetTreeColumn(), value); }
         }
 
         /// <summary>
@@ -451,7 +451,7 @@ namespace C1.Win.FlexGrid
         /// </example>
         public CellRange GetCellRange()
         {
-            var grid = _row._g._context;
+            var grid = _row.Owner;
             var p = GetSubtreeRange();
             int index = _row.SafeIndex;
             // A node with no subtree, or one whose children come before it, still gets a range
@@ -461,7 +461,7 @@ namespace C1.Win.FlexGrid
             if (p.Y < 0 || p.Y < index)
                 p.Y = index;
             // The range always spans every column, fixed ones included.
-            return new CellRange(grid, p.X, 0, p.Y, grid._cols.Count - 1);
+            return new CellRange(grid, p.X, 0, p.Y, grid.Cols.Count - 1);
         }
 
         /// <summary>
@@ -471,14 +471,14 @@ namespace C1.Win.FlexGrid
         /// <returns>The requested node, or null if the node doesn't exists.</returns>
         public Node GetNode(NodeTypeEnum position)
 		{
-			var grid = _row._g._context;
+			var grid = _row.Owner;
 			// Each call builds a new Node wrapper, so wrappers for the same row are different
 			// objects; compare Row, not Node.
 			int index = FindRelatedIndex(position);
 			if(index < 0)
 				return null;
 			else
-				return new Node(grid._rows[index]);
+				return new Node(grid.Rows[index]);
 		}
 
         /// <summary>
@@ -714,7 +714,7 @@ namespace C1.Win.FlexGrid
                 var range = GetCellRange();
                 // The range includes this node's row, which is skipped; any other visible row in
                 // the span counts, node or not.
-                for (int r = range.r1; r <= range.r2; r++)
+                for (int r = range.StartRow; r <= range.EndRow; r++)
                 {
                     if (_row.Index != r && rows[r].Visible)
                         return true;
@@ -741,8 +741,8 @@ namespace C1.Win.FlexGrid
                 throw new ArgumentException(RuntimeStrings.Errors.CannotAddParentNode);
 
 			// get insert row
-			var grid = _row._g._context;
-			int level = _row._level;
+			var grid = _row.Owner;
+			int level = _row.level;
             // Child positions put the new node one level deeper; sibling positions keep this
             // node's level.
             if (position == NodeTypeEnum.LastChild ||
@@ -797,8 +797,8 @@ namespace C1.Win.FlexGrid
 			{
 				if(position == NodeTypeEnum.LastChild)
 				{
-					var parent = grid._rows[row];
-					if (parent.ChildNodes.Count == 0)
+					var parent = grid.Rows[row];
+					if (parent.Children.Count == 0)
 					{
 						row++;
 					}
@@ -806,16 +806,16 @@ namespace C1.Win.FlexGrid
 					{
 						// The last child goes after the deepest last descendant. Example: parent
 						// at 2, last child at 5 whose last child is at 7 gives row 8.
-						while (parent.ChildNodes.Count > 0)
+						while (parent.Children.Count > 0)
 						{
-							parent = parent.ChildNodes.Last();
+							parent = parent.Children.Last();
 							row = parent.Index + 1;
 						}
 					}
 				}
 				else
 				{
-					Point pt = grid._rows[row].Node.GetSubtreeRange();
+					Point pt = grid.Rows[row].Node.GetSubtreeRange();
 					// Inserting after a node skips its whole subtree; with no subtree it goes
 					// right after the row.
 					row = pt.Y > -1 ? pt.Y+1 : row+1;
@@ -823,7 +823,7 @@ namespace C1.Win.FlexGrid
 			}
 
 			// InsertRowCore can adjust row by ref, so the final index is used from here on.
-			Row node = grid._rows.InsertRowCore(ref row, false, RowFlags.None, level);
+			Row node = grid.Rows.InsertRowCore(ref row, false, RowFlags.Node, level);
             // A cached index of 0 is read as unassigned, so a row really inserted at index 0 is
             // also reset to the ref result.
             if (node.GetCachedIndex() == 0)                // row index not assigned yet
@@ -832,11 +832,11 @@ namespace C1.Win.FlexGrid
             switch (position)
             {
                 case NodeTypeEnum.LastChild:
-                    _row.AddNode(node);
+                    _row.AddChild(node);
                     break;
                 case NodeTypeEnum.FirstChild:
                 case NodeTypeEnum.FirstVisibleChild:
-                    _row.InsertNode(node, 0);
+                    _row.InsertChild(node, 0);
                     break;
                 case NodeTypeEnum.FirstSibling:
                 case NodeTypeEnum.LastSibling:
@@ -848,10 +848,10 @@ namespace C1.Win.FlexGrid
                 case NodeTypeEnum.PreviousVisibleSibling:
                     // Sibling positions attach to this node's parent; for a root node no parent
                     // link is added.
-                    Row parent = _row.CollapsedParent;
+                    Row parent = _row.Parent2;
                     if (parent != null)
                     {
-                        parent.AddNode(node);
+                        parent.AddChild(node);
                         if(grid._eventsBlocked == 0)
                             parent.EnsureVisibleParent();
                     }
@@ -900,14 +900,14 @@ namespace C1.Win.FlexGrid
             var range = GetCellRange();
             int start = range.TopRow;
             int count = range.BottomRow - range.TopRow + 1;
-            var grid = _row._g._context;
+            var grid = _row.Owner;
             try
             {
                 // Events stay blocked for the whole removal, and the finally block lowers the
                 // count even when a removal throws.
                 grid._eventsBlocked++;
                 for(int i = 0; i < count; i++)
-                    grid._rows.RemoveRowAt(start, false, false);
+                    grid.Rows.RemoveRowAt(start, false, false);
 
                 // The collapse reset runs on the detached row after its rows are gone.
                 Row.Collapsing();
@@ -933,7 +933,7 @@ namespace C1.Win.FlexGrid
 		{
             Point pt;
             int nodeIndex, rangecount;
-            var rows = _row._g._context._rows;
+            var rows = _row.Owner.Rows;
 
 			switch(moveTo)
 			{
@@ -953,7 +953,7 @@ namespace C1.Win.FlexGrid
 						while(nodeIndex <= pt.Y && pt.Y > -1)
 						{
 							if(rows[nodeIndex].IsNode)
-								rows[nodeIndex]._level++;
+								rows[nodeIndex].level++;
 							nodeIndex++;
 						}
 						Level++;
@@ -973,7 +973,7 @@ namespace C1.Win.FlexGrid
 						while(nodeIndex <= pt.Y && pt.Y > -1)
 						{
 							if(rows[nodeIndex].IsNode)
-								rows[nodeIndex]._level--;
+								rows[nodeIndex].level--;
 							nodeIndex++;
 						}
 						Level--;
@@ -998,7 +998,7 @@ namespace C1.Win.FlexGrid
 						rangecount = pt.Y - pt.X + 1;
 						rows.MoveRange(pt.X, rangecount, nodeIndex);
                         if(Row.Grid.UpdateDepth == 0)
-						    Row.CollapsedParent?.EnsureVisibleParent();
+						    Row.Parent2?.EnsureVisibleParent();
                     }
 					break;
 
@@ -1027,7 +1027,7 @@ namespace C1.Win.FlexGrid
                         nodeIndex -= rangecount;
 						rows.MoveRange(pt.X, rangecount, nodeIndex);
                         if (Row.Grid.UpdateDepth == 0)
-                            Row.CollapsedParent?.EnsureVisibleParent();
+                            Row.Parent2?.EnsureVisibleParent();
                     }
 					break;
 
@@ -1059,7 +1059,7 @@ namespace C1.Win.FlexGrid
 					if(nodeIndex > pt.X && nodeIndex <= pt.Y)
 						return false;
 
-					_row.SetParentNode(targetNode.Row);
+					_row.MoveUnder(targetNode.Row);
                     if (Row.Grid.UpdateDepth == 0)
                         targetNode.Row.EnsureVisibleParent();
 
@@ -1073,7 +1073,7 @@ namespace C1.Win.FlexGrid
 					for(int i = pt.X; i <= pt.Y; i++)
 					{
 						if(rows[i].IsNode)
-							rows[i]._level += deltaLevel;
+							rows[i].level += deltaLevel;
 						rows[i].SetFlag(RowFlags.HiddenByParent, deltaCollapsed);
 					}
 					rangecount = pt.Y - pt.X + 1;
@@ -1115,10 +1115,10 @@ namespace C1.Win.FlexGrid
 					node.Collapsed = false;
 			}
 			// Scroll
-			var grid = _row._g._context;
+			var grid = _row.Owner;
 			int r = this.Row.SafeIndex;
             // The scroll and select events use the grid's current column, not the tree column.
-            int c = grid._cells.Column;
+            int c = grid.Tree.Column;
 			grid.OnGridChanged(GridChangedTypeEnum.EnsureVisible, r, c);
 		}
 
@@ -1133,9 +1133,9 @@ namespace C1.Win.FlexGrid
 		{
 			EnsureVisible();
 			// Scroll
-			var grid = _row._g._context;
+			var grid = _row.Owner;
 			int r = Row.SafeIndex;
-            int c = grid._cells.Column;
+            int c = grid.Tree.Column;
 			grid.OnGridChanged(GridChangedTypeEnum.Select, r, c);
 		}
 
@@ -1162,7 +1162,7 @@ namespace C1.Win.FlexGrid
         /// <param name="order">The sort order, as defined in the <see cref="SortFlags"/> enum.</param>
         public void Sort(SortFlags order)
 		{
-			int col = _row._g._context._cells.Column;
+			int col = _row.Owner.Tree.Column;
 			Sort(order, col, col);
 		}
 
@@ -1182,10 +1182,10 @@ namespace C1.Win.FlexGrid
         // Called by all functions to determine the column index to work with
         internal int GetTreeColumn()
 		{
-            var grid = _row._g._context;
-			int c = grid._cells.Column;
+            var grid = _row.Owner;
+			int c = grid.Tree.Column;
             // A current column outside the grid is refused rather than clamped.
-            if (c < 0 || c >= grid._cols.Count)
+            if (c < 0 || c >= grid.Cols.Count)
 				throw new ArgumentException(RuntimeStrings.Errors.InvalidTreeColumnIndex);
 			return c;
 		}
@@ -1193,7 +1193,7 @@ namespace C1.Win.FlexGrid
         // Gets the start-end row range of the node's subtree
         internal Point GetSubtreeRange()
         {
-            return ComputeSubtreeRange(_row._g._context, _row.SafeIndex);
+            return ComputeSubtreeRange(_row.Owner, _row.SafeIndex);
         }
 
         // Gets start-end range with ordered indices
@@ -1219,7 +1219,7 @@ namespace C1.Win.FlexGrid
         {
             var pt = new Point(-1,-1);
 
-            var rows = grd._rows;
+            var rows = grd.Rows;
             if (rows[i].IsNode == false)
             {
                 return pt;
@@ -1230,10 +1230,10 @@ namespace C1.Win.FlexGrid
                 {
                     return pt;
                 }
-                var cLvl = rows[i]._level;
+                var cLvl = rows[i].level;
                 // A following node at the same or a higher level means no children, even if data
                 // rows come later.
-                if (rows[i + 1].IsNode == true && rows[i + 1]._level <= cLvl)
+                if (rows[i + 1].IsNode == true && rows[i + 1].level <= cLvl)
                 {
                     return pt;
                 }
@@ -1241,7 +1241,7 @@ namespace C1.Win.FlexGrid
                 pt.X = pt.Y = i + 1;
                 for (int r = pt.X; r < rows.Count; r++)
                 {
-                    if (rows[r].IsNode == true && rows[r]._level <= cLvl)
+                    if (rows[r].IsNode == true && rows[r].level <= cLvl)
                     {
                         return pt;
                     }
@@ -1261,8 +1261,8 @@ namespace C1.Win.FlexGrid
                 {
                     return pt;
                 }
-                var cLvl = rows[i]._level;
-                if (rows[i - 1].IsNode == true && rows[i - 1]._level <= cLvl)
+                var cLvl = rows[i].level;
+                if (rows[i - 1].IsNode == true && rows[i - 1].level <= cLvl)
                 {
                     return pt;
                 }
@@ -1270,7 +1270,7 @@ namespace C1.Win.FlexGrid
                 pt.X = pt.Y = i - 1;
                 for (int r = pt.X; r >= rows.Fixed; r--)
                 {
-                    if (rows[r].IsNode == true && rows[r]._level <= cLvl)
+                    if (rows[r].IsNode == true && rows[r].level <= cLvl)
                     {
                         return pt;
                     }
@@ -1286,17 +1286,17 @@ namespace C1.Win.FlexGrid
 		internal int FindParentIndex(bool visible)
 		{
             int i, lvl;
-            var grd = _row._g._context;
+            var grd = _row.Owner;
 
-            var rows = grd._rows;
-            lvl = _row._level;
-            if (grd._summaryPosition == 0)
+            var rows = grd.Rows;
+            lvl = _row.level;
+            if (grd._subtotalPosition == 0)
             {
                 for (i = _row.SafeIndex - 1; i >= 0; i--)
                 {
                     if (rows[i].IsNode)
                     {
-                        int nlvl = rows[i]._level;
+                        int nlvl = rows[i].level;
                         if (nlvl < lvl)
                         {
                             if (!visible)
@@ -1319,7 +1319,7 @@ namespace C1.Win.FlexGrid
                 {
                     if (rows[i].IsNode)
                     {
-                        var nlvl = rows[i]._level;
+                        var nlvl = rows[i].level;
                         if (nlvl < lvl)
                         {
                             if (!visible)
@@ -1340,8 +1340,8 @@ namespace C1.Win.FlexGrid
         // Get a child
 		internal int FindChildIndex(int index, bool visible)
 		{
-			var rows = _row._g._context._rows;
-			int lvl = _row._level + 1;
+			var rows = _row.Owner.Rows;
+			int lvl = _row.level + 1;
 			var pt = GetSubtreeRange();
 
             if (pt.X < 0) // no node childs
@@ -1352,7 +1352,7 @@ namespace C1.Win.FlexGrid
 				// Any node up to one level deeper counts as a child; the subtree range keeps
 				// shallower ones out.
 				if (rows[r].IsNode &&
-					rows[r]._level <= lvl && 
+					rows[r].level <= lvl && 
 					(!visible || rows[r].IsVisible))
 				{
 					if(index == 0)
@@ -1366,8 +1366,8 @@ namespace C1.Win.FlexGrid
         // Search for a sibling node
 		internal int FindSiblingIndex(NodeTypeEnum position, bool visible)
 		{
-			var rows = _row._g._context._rows;
-			int lvl = _row._level;
+			var rows = _row.Owner.Rows;
+			int lvl = _row.level;
             int ind = _row.SafeIndex;
             int result = -1;
 			switch (position)
@@ -1377,7 +1377,7 @@ namespace C1.Win.FlexGrid
 					{
 						if (rows[ind].IsNode)
 						{
-							int c_lvl = rows[ind]._level;
+							int c_lvl = rows[ind].level;
 							if (c_lvl <= lvl)
 							{
 								// Reaching a shallower node means the sibling group has ended, so
@@ -1399,7 +1399,7 @@ namespace C1.Win.FlexGrid
 					{
 						if (rows[ind].IsNode)
 						{
-							int c_lvl = rows[ind]._level;
+							int c_lvl = rows[ind].level;
 							if (c_lvl <= lvl)
 							{
 								if (c_lvl < lvl)
@@ -1420,7 +1420,7 @@ namespace C1.Win.FlexGrid
 					{
 						if (rows[ind].IsNode)
 						{
-							int c_lvl = rows[ind]._level;
+							int c_lvl = rows[ind].level;
 							if (c_lvl <= lvl)
 							{
 								// First and Last keep scanning and keep the farthest match, and
@@ -1441,7 +1441,7 @@ namespace C1.Win.FlexGrid
                     {
                         if (rows[ind].IsNode)
                         {
-                            int c_lvl = rows[ind]._level;
+                            int c_lvl = rows[ind].level;
                             if (c_lvl <= lvl)
                             {
                                 if (c_lvl < lvl)
@@ -1484,9 +1484,9 @@ namespace C1.Win.FlexGrid
 				case NodeTypeEnum.LastChild:
 					// LastChild comes from the stored child list, unlike the other lookups, which
 					// scan rows.
-					if (_row.ChildNodes.Count <= 0)
+					if (_row.Children.Count <= 0)
 						return -1;
-					return _row.ChildNodes.Last().Index;
+					return _row.Children.Last().Index;
 				
 				case NodeTypeEnum.FirstSibling:
 				case NodeTypeEnum.LastSibling:
@@ -1515,14 +1515,14 @@ namespace C1.Win.FlexGrid
         // Sorting function
         internal static void SortSiblingRows(Node root, IComparer c)
 		{
-			var g = root.Row._g._context;
-			g.start_sort();
+			var g = root.Row.Owner;
+			g.CheckBeginEndEditCalled();
 
 			// Sort nodes at this level
-            Row parent = root._row.CollapsedParent;
+            Row parent = root._row.Parent2;
             // The parent's stored child list is sorted with the same comparer so it matches the
             // new row order.
-            parent?.SortNodes(c);
+            parent?.SortChildren(c);
 
             // Get range to sort
             CellRange range = root.GetCellRange();
@@ -1544,7 +1544,7 @@ namespace C1.Win.FlexGrid
 			// add all the indices prior to root to new order
 			for (int i = 0; i < range.TopRow; i++)
 			{
-				Row r = g._rows[i];
+				Row r = g.Rows[i];
                 tempord.Add(r);
 			}
 
@@ -1558,28 +1558,28 @@ namespace C1.Win.FlexGrid
 
 				// add it to new order
 				for (int j = sr.TopRow; j <= sr.BottomRow; j++)
-                    tempord.Add(g._rows[j]);
+                    tempord.Add(g.Rows[j]);
 			}
 
 			// add any left over rows
-			for (int i = tempord.Count; i < g._rows.Count; i++)
+			for (int i = tempord.Count; i < g.Rows.Count; i++)
 			{
-				var r = g._rows[i];
+				var r = g.Rows[i];
                 tempord.Add(r);
 			}
 
 			// Rebuild the outline rowset, based on the new positions.
-			g._rows._rows = tempord;
+			g.Rows._list = tempord;
 
-			g._rows.InvalidateIfNeeded();
+			g.Rows.InvalidateIfNeeded();
 			g.OnGridChanged(GridChangedTypeEnum.RowMoved);
 		}
 
         // Initial (root) default sort
         internal static void SortSiblingRange(Node root, SortFlags order, int start, int end)
         {
-            var g = root.Row._g._context;
-            g.start_sort();
+            var g = root.Row.Owner;
+            g.CheckBeginEndEditCalled();
 
             // Build index array from start-end range
             var z = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Range(start, end-start+1));

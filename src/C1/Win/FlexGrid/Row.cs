@@ -14,7 +14,7 @@ namespace C1.Win.FlexGrid
     /// Defines rows.
     /// </summary>
     /// <seealso cref="P:C1.Win.FlexGrid.C1FlexGridBase.Rows"/>
-    public class Row : RowCol, ITypedList
+    public partial class Row : RowCol, ITypedList
     {
         #region Constructors
         /// <summary>
@@ -39,7 +39,7 @@ namespace C1.Win.FlexGrid
 
         #region Node fields
 
-        Row _node;
+        internal Row _node;
         bool _dirty;
         /// <summary>
         /// The child list mirrors the outline structure, and _dirty marks that its order may no
@@ -263,8 +263,8 @@ namespace C1.Win.FlexGrid
                 // A cached 0 is treated as "not yet known", so a row that really sits at index 0
                 // is rescanned on every call.
                 if (this.GetCachedIndex() == 0)
-                    for (int i = 0; i < parentCollection._cRowCols.Count; i++)
-                        if (parentCollection._cRowCols[i] == this)
+                    for (int i = 0; i < parentCollection._list.Count; i++)
+                        if (parentCollection._list[i] == this)
                         {
                             this.SetCachedIndex(i);
                             return this.GetCachedIndex();
@@ -313,14 +313,14 @@ namespace C1.Win.FlexGrid
             {
                 GridContext grid = this.Owner;
                 // The caption is the cell in column 0; it is empty when there are no columns.
-                if (grid != null && grid.Cols._count > 0)
+                if (grid != null && grid.Cols.Count > 0)
                     return grid.GetDataDisplay(SafeIndex, 0);
                 return string.Empty;
             }
             set
             {
                 GridContext grid = this.Owner;
-                if (grid != null && grid.Cols._count > 0)
+                if (grid != null && grid.Cols.Count > 0)
                     grid.SetData(SafeIndex, 0, value, false, true);
             }
         }
@@ -346,9 +346,9 @@ namespace C1.Win.FlexGrid
             get
             {
                 GridContext grid = this.Owner;
-                if (!grid.IsDataBound()) return null;
+                if (!grid.IsBound()) return null;
                 // The item is looked up by grid row index, not by DataIndex.
-                return grid._dataBinding.GetDataItem(Index);
+                return grid.Binding.GetDataItem(Index);
             }
         }
 
@@ -411,13 +411,13 @@ namespace C1.Win.FlexGrid
                     this.Node.Collapsed = false; // Expand node before removing node
                 else
                     SetFlag(RowFlags.Collapsed, false);
-                grid._outline.SetIsNodeAndMoveInStructure(this, value);
+                grid.Tree.SetRowNodeState(this, value);
             }
         }
 
         public Node Node
         {
-            get { return Owner._outline.GetNodeByRow(this); }
+            get { return Owner.Tree.GetNodeForRow(this); }
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace C1.Win.FlexGrid
         {
             // Repaint requests are dropped while the grid is updating (_updating above zero), and
             // also when the row is detached.
-            if (this.parentCollection != null && this.parentCollection._grid != null && this.parentCollection._grid._updating <= 0)
+            if (this.parentCollection != null && this.parentCollection._owner != null && this.parentCollection._owner.UpdateDepth <= 0)
                 NotifyGridChangedRange(GridChangedTypeEnum.RepaintRange, Index, -1);
         }
 
@@ -464,7 +464,7 @@ namespace C1.Win.FlexGrid
         }
         PropertyDescriptorCollection ITypedList.GetItemProperties(PropertyDescriptor[] listAccessors)
         {
-            return parentCollection._grid._dataMaps.GetProperties(this);
+            return parentCollection._owner.GetRowProperties(this);
         }
         #endregion
 

@@ -84,7 +84,7 @@ namespace C1.Win.FlexGrid
         [Browsable(false)]
         public bool IsCollapsed
         {
-            get { return (flags & RowFlags.Collapsed) != 0; }
+            get { return (flags & RowFlags.HiddenByParent) != 0; }
         }
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace C1.Win.FlexGrid
 				if (parentCollection == null) return -1;
 				// This is a linear search of the collection, so its cost grows with the number of
 				// rows or columns.
-				return parentCollection._cRowCols.IndexOf(this);
+				return parentCollection._list.IndexOf(this);
 			}
         }
 
@@ -610,8 +610,8 @@ namespace C1.Win.FlexGrid
 
             // The removal happens before the insert, so indexNew is a position in the list after
             // this item is taken out.
-            parentCollection._cRowCols.RemoveAt(this.Index);
-            parentCollection._cRowCols.Insert(indexNew, this);
+            parentCollection._list.RemoveAt(this.Index);
+            parentCollection._list.Insert(indexNew, this);
             parentCollection.Invalidate();
         }
 		#endregion
@@ -663,7 +663,7 @@ namespace C1.Win.FlexGrid
             {
                 bool vis = Visible;
                 // Hidden columns keep their width while filter buttons are shown.
-                if (!vis && this is Column && parentCollection != null && parentCollection._grid._showFilterButtons)
+                if (!vis && this is Column && parentCollection != null && parentCollection._owner._showFilterButtons)
                     vis = true;
 				if (!vis || IsCollapsed) return 0;
                 // With no collection there is no default size, so an unset (negative) size yields
@@ -721,7 +721,7 @@ namespace C1.Win.FlexGrid
         {
             RowFlags oldFlags = flags;
             if (value) flags |= mask;
-            else flags = (RowFlags)((short)flags & ~(short)mask);
+            else flags &= ~mask;
             // The return is true only when a bit actually changed; callers use it to skip
             // redundant notifications.
             if (flags == oldFlags) return false;
@@ -776,8 +776,8 @@ namespace C1.Win.FlexGrid
                 // Both failures surface as NullReferenceException carrying a message, rather than
                 // a plain null dereference.
                 if (parentCollection == null) throw new NullReferenceException(RuntimeStrings.Errors.RowColRemoved);
-                if (parentCollection._grid == null) throw new NullReferenceException(RuntimeStrings.Errors.RowsColsHaveNoParent);
-                return parentCollection._grid;
+                if (parentCollection._owner == null) throw new NullReferenceException(RuntimeStrings.Errors.RowsColsHaveNoParent);
+                return parentCollection._owner;
             }
         }
 

@@ -8,7 +8,7 @@ namespace C1.Win.FlexGrid
 	/// Represents a collection of <see cref="Row"/> objects in the <see cref="C1FlexGridBase"/> control.
 	/// </summary>
     [TypeConverter(typeof(ExpandableObjectConverter))]
-    public class RowCollection : RowColCollection
+    public partial class RowCollection : RowColCollection
 	{
 		internal int MaxLevel;
 		internal int MinLevel;
@@ -53,8 +53,8 @@ namespace C1.Win.FlexGrid
 
 						if (_owner.IsVirtual())
 						{
-							parent._FlatIndex = detailIndex;
-							detail._FlatIndex = detailIndex;
+							parent.dataIndexValue = detailIndex;
+							detail.dataIndexValue = detailIndex;
 						}
 
 						_list.Add(parent);
@@ -274,10 +274,10 @@ namespace C1.Win.FlexGrid
 		/// <returns>A Node object associated to the new row that has been added to the grid.</returns>
 		public Node InsertNode(int index, int level)
 		{
-			Row r = InsertRowCore(ref index, false, RowFlags.IsNode, level); 
+			Row r = InsertRowCore(ref index, false, RowFlags.Node, level); 
 			// A row still reporting index 0 gets the index it was actually inserted at, which may
 			// have shifted past group or placeholder rows.
-			if(r.GetIndex() == 0) r.SetIndex(index);
+			if(r.GetCachedIndex() == 0) r.SetCachedIndex(index);
 			r.Node.RefreshParent();
 			return r.Node;
 		}
@@ -293,9 +293,9 @@ namespace C1.Win.FlexGrid
 		public Node InsertNode(int index, bool collapsed, bool parentCollapsed, int level)
 		{	
 			Row r;
-			RowFlags flags = RowFlags.IsNode;				
+			RowFlags flags = RowFlags.Node;				
 			if (collapsed)  flags |= RowFlags.Collapsed;
-			if (parentCollapsed)  flags |= RowFlags.ParentCollapsed;
+			if (parentCollapsed)  flags |= RowFlags.HiddenByParent;
 			if(level <= 0)
 			{
 				r = InsertRowCore(ref index, false, flags, level); 				
@@ -304,7 +304,7 @@ namespace C1.Win.FlexGrid
 			{
 				r = InsertRowCore(ref index, false, flags, level); 
 			}
-			if(r.GetIndex() == 0) r.SetIndex(index);
+			if(r.GetCachedIndex() == 0) r.SetCachedIndex(index);
 			r.Node.RefreshParent();
 
 			return r.Node;
@@ -378,8 +378,8 @@ namespace C1.Win.FlexGrid
 
 						if (_owner.IsVirtual())
 						{
-							parent._FlatIndex = detailIndex;
-							detail._FlatIndex = detailIndex;
+							parent.dataIndexValue = detailIndex;
+							detail.dataIndexValue = detailIndex;
 						}
 
 						_list.Insert(insertIndex, parent);
@@ -431,7 +431,7 @@ namespace C1.Win.FlexGrid
 			{
 				// Group rows belong to footer descriptions; removing the description removes the
 				// row.
-				_owner.Grid.Footers.Descriptions.RemoveAt(_owner.Grid.Footers.GroupRows.IndexOf(row));
+				_owner.Grid.Footers.Descriptions.RemoveAt(_owner.Grid.Footers.FooterRows.IndexOf(row));
 				return row;
 			}
 			return RemoveRowAt(index, true, false);
@@ -472,7 +472,7 @@ namespace C1.Win.FlexGrid
 				}
 				else if (row.IsGroupRow)
 				{
-					_owner.Grid.Footers.Descriptions.RemoveAt(_owner.Grid.Footers.GroupRows.IndexOf(row));
+					_owner.Grid.Footers.Descriptions.RemoveAt(_owner.Grid.Footers.FooterRows.IndexOf(row));
 					continue;
 				}
 				// dispose associated detail control
@@ -546,7 +546,7 @@ namespace C1.Win.FlexGrid
 			// stay at the end and are not counted.
 			if (excludeGroupRows)
 			{
-				foreach (Row r in Grid.Footers.GroupRows)
+				foreach (Row r in Grid.Footers.FooterRows)
 					_list.Remove(r);
 			}
 
@@ -565,7 +565,7 @@ namespace C1.Win.FlexGrid
                     if (lastAddedRow != null && lastAddedRow.IsNew)
                     {
 						lastAddedRow.Style = null;
-						lastAddedRow._SetFlags(RowFlags.IsNewRow, false);
+						lastAddedRow.SetFlag(RowFlags.NewRow, false);
                     }
                 }
 
@@ -609,8 +609,8 @@ namespace C1.Win.FlexGrid
 
 							if (_owner.IsVirtual())
 							{
-								parent._FlatIndex = detailIndex;
-								detail._FlatIndex = detailIndex;
+								parent.dataIndexValue = detailIndex;
+								detail.dataIndexValue = detailIndex;
 							}
 
 							_list.Add(parent);
@@ -645,7 +645,7 @@ namespace C1.Win.FlexGrid
 				// removes group descriptions from the front instead.
 				int removeCount = cnt - (count);
 
-				int removeofseed = cnt - (excludeGroupRows ? 0 : _owner.Grid.Footers.GroupRows.Count);
+				int removeofseed = cnt - (excludeGroupRows ? 0 : _owner.Grid.Footers.FooterRows.Count);
 
 				int i1 = Math.Max(0, removeofseed - removeCount);
 				int i2 = Math.Max(0, removeCount - removeofseed);
@@ -674,7 +674,7 @@ namespace C1.Win.FlexGrid
 
 			if (excludeGroupRows)
 			{
-				foreach (Row r in Grid.Footers.GroupRows)
+				foreach (Row r in Grid.Footers.FooterRows)
 					_list.Add(r);
 			}
 
@@ -758,7 +758,7 @@ namespace C1.Win.FlexGrid
 			// returned row is whatever now sits at the index. An insert at the end returns null.
 			if (recalcSizes && _owner.IsVirtual())
 			{
-				_owner._BaseVm.InvokeInsertedRow(index - _fixed);
+				_owner.Binding.InvokeInsertedRow(index - _fixed);
 				if (index >= _list.Count)
 				{
 					return null;  //index == Count for _baseVM.InvokeInsertedRow case
@@ -798,8 +798,8 @@ namespace C1.Win.FlexGrid
 			// whatever the detail provider says.
 			if (fg != null && fg.RowDetailProvider != null &&
 				((naturalRowFlags & RowFlags.IsNaturalRow) != RowFlags.IsNaturalRow) &&
-				((naturalRowFlags & RowFlags.IsNode) != RowFlags.IsNode) &&
-				((naturalRowFlags & RowFlags.IsNewRow) != RowFlags.IsNewRow)
+				((naturalRowFlags & RowFlags.Node) != RowFlags.Node) &&
+				((naturalRowFlags & RowFlags.NewRow) != RowFlags.NewRow)
 				)
 			{
 				IList list = GridDataList;
@@ -843,8 +843,8 @@ namespace C1.Win.FlexGrid
 
 					if (_owner.IsVirtual())
 					{
-						parent._FlatIndex = detailIndex;
-						detail._FlatIndex = detailIndex;
+						parent.dataIndexValue = detailIndex;
+						detail.dataIndexValue = detailIndex;
 					}
 
 					_list.Insert(index, parent);
@@ -873,8 +873,8 @@ namespace C1.Win.FlexGrid
 			bool fullichange = false;
 			if (naturalRowFlags != 0)
 			{
-				row._level = (short)level;
-				row._flags |= naturalRowFlags;
+				row.level = (short)level;
+				row.flags |= naturalRowFlags;
 				fullichange = true;
 			}
 
@@ -887,20 +887,20 @@ namespace C1.Win.FlexGrid
 				while (n != null)
 				{
 					bool col = n.Row.IsCollapsed || n.Collapsed;
-					if (col && _owner._doNotUpdate <= 0)
+					if (col && _owner._eventsBlocked <= 0)
 						fullichange = true;
 					if (col)
 					{
-						row._flags |= RowFlags.ParentCollapsed;
+						row.flags |= RowFlags.HiddenByParent;
 						break;
 					}
 					n = n.GetNode(NodeTypeEnum.Parent);
 				}
 			}
 
-			if (_owner._doNotUpdate <= 0)
+			if (_owner._eventsBlocked <= 0)
 			{
-				row._node.Update();
+				row._node?.EnsureChildrenSorted();
 			}
 			// Flags or collapse state changed after the first index pass, so indices are rebuilt
 			// before listeners are told.
@@ -948,7 +948,7 @@ namespace C1.Win.FlexGrid
 			{
 				if (row.DataIndex > -1)
 				{
-					_owner._BaseVm.InvokeRemovedRow(row.DataIndex, clear);
+					_owner.Binding.InvokeRemovedRow(row.DataIndex, clear);
 					row._node = null;
 					return row;
 				}
@@ -1008,7 +1008,7 @@ namespace C1.Win.FlexGrid
                 int dataIndexNew = this[indexNew].DataIndex;
                 if (dataIndexOld > -1 && dataIndexNew > -1)
 				{
-                    _owner._BaseVm.InvokeMovedRow(dataIndexOld, dataIndexNew);
+                    _owner.Binding.InvokeMovedRow(dataIndexOld, dataIndexNew);
                     NotifyGridChanged(GridChangedTypeEnum.RowMoved, indexOld, -1, indexNew, -1); 
                     return;
                 }
@@ -1025,7 +1025,7 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-				return _owner?._BaseVm?.BindingInformation?.List;
+				return _owner?.Binding?.List;
 			}
 		}
 
@@ -1039,7 +1039,7 @@ namespace C1.Win.FlexGrid
 
 			Update(startRow, _list.Count - 1);
 			m_HasFlatWasChanged = false;
-			_owner._vscroll.ScrollWasChanged();
+			_owner.ScrollSizeChanged();
 		}
 
         internal void Update(int startRow, int lastRow)
@@ -1066,8 +1066,8 @@ namespace C1.Win.FlexGrid
 				// offset, e.g. RowPos 40 and height 20 start this pass at 60. If that row has no
 				// flat index (fixed, node, group or trailing new row), the whole list is
 				// recomputed from row 0 instead.
-				curpos = row.RowPos + row._height;
-				firstflat = row._FlatIndex;
+				curpos = row.offsetCache + row.SizeDisplay;
+				firstflat = row.dataIndexValue;
 				if (firstflat < 0)
 				{
 					startRow = 0;
@@ -1083,20 +1083,20 @@ namespace C1.Win.FlexGrid
 
 			// The cursor starts just before startRow at the flat index resumed from the previous
 			// row, or -1 when counting from the top.
-			MultiRowManager.RowCursor ff = new MultiRowManager.RowCursor(_columnGroupSplit, startRow - 1, firstflat);
+			MultiRowManager.RowCursor ff = new MultiRowManager.RowCursor(_owner.MultiRow, startRow - 1, firstflat);
 			for (int i = startRow; i <= lastRow; i++)
 			{
 				Row row = (Row)_list[i];
-				row.SetIndex(i);	// fast update Index property
-				row.RowPos = curpos;
-				curpos += row._height;
+				row.SetCachedIndex(i);	// fast update Index property
+				row.offsetCache = curpos;
+				curpos += row.SizeDisplay;
 				if (row.IsNode || row.IsGroupRow)
 				{
-					row._FlatIndex = -1;
-					if (MaxLevel < row._level)
-						MaxLevel = row._level;
-					if (MinLevel > row._level)
-						MinLevel = row._level;
+					row.dataIndexValue = -1;
+					if (MaxLevel < row.level)
+						MaxLevel = row.level;
+					if (MinLevel > row.level)
+						MinLevel = row.level;
 				}
 				else
 				{
@@ -1106,24 +1106,24 @@ namespace C1.Win.FlexGrid
 						// as a data item.
 						if (row == GetLastDataRow())
 						{
-							row._FlatIndex = -1;
+							row.dataIndexValue = -1;
 							continue;
 						}
 						// A new-row flag on a row that is not last and has no style is dropped
 						// together with its row, then the whole list is recomputed from scratch
 						// and this pass stops.
-						if (row.m_style == null)
+						if (row.cellStyle == null)
 						{
                             _list.Remove(row);
                             UpdateIndicies();
                             Update();
 							return;
 						}
-						row._SetFlags(RowFlags.IsNewRow, false);
+						row.SetFlag(RowFlags.NewRow, false);
 					}
 					if (i < _fixed)
 					{
-						row._FlatIndex = -1; // fixed
+						row.dataIndexValue = -1; // fixed
 					}
 					else
 					{
@@ -1133,7 +1133,7 @@ namespace C1.Win.FlexGrid
                         {
                             ff.Advance();
                         }
-						row._FlatIndex = ff.Position;
+						row.dataIndexValue = ff.Position;
 					}
 				}
 			}
@@ -1145,7 +1145,7 @@ namespace C1.Win.FlexGrid
 			if (a < 0) a = 0;
 			for (int i=a; i<=b; i++)
 			{
-				((Row)_list[i]).SetIndex (i);
+				((Row)_list[i]).SetCachedIndex (i);
 			}
 			return;
 		}

@@ -448,17 +448,17 @@ namespace C1.Win.FlexGrid.Util.Styles
 
         internal void DrawImage(Graphics g, Rectangle bounds, string text, Image image, DrawColorMode colorMode = DrawColorMode.Color, Image errorImage = null)
         {
-            DrawContent(g, bounds, text, null, image, BorderDefaults.@default, null, false, colorMode, errorImage);
+            DrawContent(g, bounds, text, null, image, BorderDefaults.Content, null, false, colorMode, errorImage);
         }
 
         internal void DrawString(Graphics g, Rectangle bounds, string text, DrawColorMode colorMode = DrawColorMode.Color, Image errorImage = null)
         {
-            DrawContent(g, bounds, text, null, null, BorderDefaults.@default, null, false, colorMode, errorImage);
+            DrawContent(g, bounds, text, null, null, BorderDefaults.Content, null, false, colorMode, errorImage);
         }
 
         internal void DrawImageOnly(Graphics g, Rectangle bounds, Image image, DrawColorMode colorMode = DrawColorMode.Color, Image errorImage = null)
         {
-            DrawContent(g, bounds, null, null, image, BorderDefaults.@default, null, false, colorMode, errorImage);
+            DrawContent(g, bounds, null, null, image, BorderDefaults.Content, null, false, colorMode, errorImage);
         }
 
         internal void PaintCell(Graphics g, Rectangle bounds, string text, Image image)

@@ -154,15 +154,15 @@ namespace C1.Win.FlexGrid.Util.Styles
 			baseStyle.SetAttribute("Margins", new Margins(0, 0, 0, 0), false);
 			baseStyle.SetAttribute("Padding", new Margins(0, 0, 0, 0), false);
 			baseStyle.SetAttribute("Border", new BorderPainter(), false);
-			baseStyle.SetAttribute("AlignHorz", CellHorzAlignment.Auto2, false);
-			baseStyle.SetAttribute("AlignVert", CellVertAlignment.Top2, false);
+			baseStyle.SetAttribute("AlignHorz", CellHorzAlignment.Auto, false);
+			baseStyle.SetAttribute("AlignVert", CellVertAlignment.Top, false);
 			baseStyle.SetAttribute("TextEffect", TextEffect.None, false);
 			baseStyle.SetAttribute("AlignImage", ImageAlignment.MiddleLeft, false);
 			baseStyle.SetAttribute("Spacing", 2, false);
 			baseStyle.SetAttribute("Display", DisplayMode.Both, false);
 			baseStyle.SetAttribute("Direction", LineBreakMode.Default, false);
 			baseStyle.SetAttribute("BackImage", null, false);
-			baseStyle.SetAttribute("BackImageLayout", ImageAlignment.None2, false);
+			baseStyle.SetAttribute("BackImageLayout", ImageAlignment.None, false);
 		}
 
 		internal Font Font
@@ -366,7 +366,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 			if ( ( what & BorderDefaults.Background ) != 0 || s.IsDirty )
 			{
 				ImageAlignment backImageLayout = (ImageAlignment)s.GetAttribute("BackImageLayout");
-				if( backImageLayout != ImageAlignment.None2 )
+				if( backImageLayout != ImageAlignment.None )
 				{
 					Image backImage = (Image)s.GetAttribute("BackImage");
 					if (backImage != null)
@@ -1116,7 +1116,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 			switch (ah)
 			{
 				case CellHorzAlignment.Near:
-				case CellHorzAlignment.Start2:
+				case CellHorzAlignment.Start:
 					format.Alignment = StringAlignment.Near;
 					break;
 				case CellHorzAlignment.Far:
@@ -1124,14 +1124,14 @@ namespace C1.Win.FlexGrid.Util.Styles
 					break;
 				// Auto2 aligns Near in right-to-left mode. Otherwise numeric values go Far and the
 				// rest Near.
-				case CellHorzAlignment.Auto2:
+				case CellHorzAlignment.Auto:
 					format.Alignment = (_RTL)
 						? StringAlignment.Near
 						: (Types.IsNumeric(value))
 							? StringAlignment.Far
 							: StringAlignment.Near;
 					break;
-				case CellHorzAlignment.Center2:
+				case CellHorzAlignment.Center:
 					format.Alignment = StringAlignment.Center;
 					break;
 			}
@@ -1162,7 +1162,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 				// AlignVert values other than these three leave LineAlignment unchanged.
 				switch (av)
 				{
-					case CellVertAlignment.Top2:
+					case CellVertAlignment.Top:
 						format.LineAlignment = StringAlignment.Near;
 						break;
 					case CellVertAlignment.Bottom:
