@@ -139,7 +139,7 @@ internal class CellTooltip : ScrollTipWindow
 		}
 
 		rc = cs.GetContentRectangle(rc);
-		int tlw = grid.Tree.GetIndent(r, c);
+		int tlw = grid.Tree.GetIndentWidth(r, c);
 		// With tree indentation the text starts after the indent, so narrow the rectangle by the
 		// indent width. In right-to-left layout X stays and only the width shrinks.
 		if (tlw > 0 && rc.Width > 12)

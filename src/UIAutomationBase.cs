@@ -790,7 +790,7 @@ internal class TreeCellProvider : IRawElementProviderFragment, IInvokeProvider
             var tree = fg.Tree;
             if (tree == null)
                 return Rect.Empty;
-            var rct = tree.Inner0(_rownum, _colnum);
+            var rct = tree.GetSymbolCellRect(_rownum, _colnum);
             // The rectangle is treated as client coordinates of the grid.
             var rect = fg.RectangleToScreen(rct);
 

@@ -36,7 +36,7 @@ namespace C1.Win.FlexGrid
 				if (IsEditingCell(r, c))
 					flags &= ~DrawCellFlags.Content;
 
-				var level = !Rows[r].IsOutlineExcluded ? Tree.GetIndentLevel(c) : 0;
+				var level = !Rows[r].IsOutlineExcluded ? Tree.GetTreeWidth(c) : 0;
 
 				// Outline level buttons go only in the first fixed row of an indented column, and
 				// only when the outline bar shows buttons or columns.
@@ -384,7 +384,7 @@ namespace C1.Win.FlexGrid
 			for (int i = 0; i <= numberOfOutlineElements; i++)
 			{
 				newcs.SetAttribute("AlignHorz", CellHorzAlignment.Center, false);
-				rTemp = Tree.MarginRect(rThorned, i, IsRightToLeftLayout);
+				rTemp = Tree.GetLevelRect(rThorned, i, IsRightToLeftLayout);
 				textTemp = i != numberOfOutlineElements ? (i + 1).ToString() : "*";
 
 				imgTemp = null;

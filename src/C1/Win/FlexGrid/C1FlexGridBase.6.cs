@@ -552,7 +552,7 @@ namespace C1.Win.FlexGrid
                 // are measured even when hidden.
                 if (!(Cols[c].DataType == typeof(byte[]) || typeof(IList).IsAssignableFrom(Cols[c].DataType)) || Cols[c].Visible)
                 {
-                    int treeIndent = Tree.Levels(c);
+                    int treeIndent = Tree.GetTreeWidth(c);
                     bool showButton = Cols[c].ShowButtons == ShowButtonsEnum.Always ||
                         Cols[c].ShowButtons == ShowButtonsEnum.Inherit &&
                         ShowButtons == ShowButtonsEnum.Always;
@@ -930,7 +930,7 @@ namespace C1.Win.FlexGrid
             }
             // Wrapped text is measured in the width left after the tree indent; in transposed mode
             // the row's layout width is used instead.
-            int leftIdent = Rows[row].IsNode ? 0 : Tree.Levels(col);
+            int leftIdent = Rows[row].IsNode ? 0 : Tree.GetTreeWidth(col);
             int width = (Transposed ? Rows[row].LayoutWidth : Cols[col].WidthDisplay) - leftIdent;
             return style.HitTest(g, width, s, img, measureSymbol, out symbolRight);
         }

@@ -336,8 +336,12 @@ namespace C1.Win.FlexGrid
         /// </summary>
         protected internal override void Update()
         {
-            _filterChanged = false;
-            _allowHiding = false;
+            // an update asked for after a filter change (SetAllowHiding) completes that change
+            if (_allowHiding)
+            {
+                _filterChanged = false;
+                _allowHiding = false;
+            }
             base.Update();
         }
 

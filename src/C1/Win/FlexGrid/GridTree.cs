@@ -16,7 +16,7 @@ namespace C1.Win.FlexGrid
     /// Defines the properties for displaying hierarchical data in a FlexGrid.
     /// </summary>
     [TypeConverter(typeof(ExpandableObjectConverter))]
-    public class GridTree : IDisposable
+    public partial class GridTree : IDisposable
     {
         #region ** fields:
 

@@ -88,6 +88,33 @@ namespace C1.Win.FlexGrid
             if (changed && parentCollection != null)
                 parentCollection.Invalidate();
         }
+
+        /// <summary>
+        /// Before this node row is removed: its child nodes move up to its parent node (or
+        /// become roots), so the outline below it stays linked.
+        /// </summary>
+        internal void _UpdateDownPathToRow()
+        {
+            if (!IsNode)
+                return;
+            Row parent = Parent2;
+            foreach (Row child in Children.ToArray())
+            {
+                if (parent != null)
+                    child.MoveUnder(parent);
+                else
+                    RemoveChild(child);
+            }
+        }
+
+        /// <summary>
+        /// Before this node row is removed: it leaves the child list of its parent node.
+        /// </summary>
+        internal void _UpdateLinks()
+        {
+            if (IsNode)
+                RemoveFromParent();
+        }
         #endregion
     }
 }

@@ -35,10 +35,24 @@ namespace C1.Win.FlexGrid
         /// (data) indices are recomputed by <see cref="Update()"/> on the next read.
         /// </summary>
         internal bool m_HasFlatWasChanged = true;
+        bool _hasSelection;
+        #endregion
+
+        #region Flags
         /// <summary>
-        /// Set when an item's Selected (or any other) flag was changed.
+        /// Set when a flag of an item (Selected, Visible, collapsed...) was changed. Flags decide
+        /// sizes and flat indices, so setting it also marks the positions for recalculation.
         /// </summary>
-        internal bool HasSelection;
+        internal bool HasSelection
+        {
+            get { return _hasSelection; }
+            set
+            {
+                _hasSelection = value;
+                if (value)
+                    Invalidate();
+            }
+        }
         /// <summary>
         /// While set, a DataType assignment only stores the type (used while binding).
         /// </summary>
