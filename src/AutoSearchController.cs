@@ -150,7 +150,7 @@ internal class AutoSearchController : IDisposable
         if (gridHost.CellFocus.HandleKeyDown(grid, e)) return true;
 
         // check important flag
-        if (!grid.ax())
+        if (!grid.IsKeyboardEnabled())
             return false;
 
         var shift = (Control.ModifierKeys & Keys.Shift) != 0;
@@ -182,13 +182,13 @@ internal class AutoSearchController : IDisposable
         {
             ResetSearch();
             // extend selection with shift arrow keys
-            var extend = shift && grid.Selection2.g() && e.KeyCode != Keys.Tab;
+            var extend = shift && grid.Selection2.SupportsRangeSelection() && e.KeyCode != Keys.Tab;
             if (grid.SelectionMode == SelectionModeEnum.MultiRange && !extend && !ctrl)
-                grid.Selection2.x();
+                grid.Selection2.ClearMultiRanges();
             grid.MoveSelection(act, extend);
 
             // With PreserveEditMode on and an editor open, the editor is reopened on the new cell.
-            return !grid.PreserveEditMode || !grid.Cursor.nh || TypeIntoEditor('\r');
+            return !grid.PreserveEditMode || !grid.cellEditor.finishingEdit || TypeIntoEditor('\r');
         }
 
         // Keys not handled above return false even after F3 moves the cursor.
@@ -199,7 +199,7 @@ internal class AutoSearchController : IDisposable
     // return true if key processed
     internal bool HandleKeyPress(KeyPressEventArgs e)
     {
-        if (!grid.ax())
+        if (!grid.IsKeyboardEnabled())
             return false;
 
         // Escape (27) only ends a search in progress.
@@ -246,7 +246,7 @@ internal class AutoSearchController : IDisposable
     /// </summary>
     internal bool ProcessSearchChar(char c)
     {
-        var pos = grid.Selection2.m();
+        var pos = grid.Selection2.GetFocusPoint();
 
         if (searchMode == AutoSearchEnum.None || (c > (char)0 && c < ' '))
         {
@@ -256,7 +256,7 @@ internal class AutoSearchController : IDisposable
 
         // Space with no search text in progress is left for editing the cell, for example toggling
         // a check box.
-        if (c == ' ' && !HasSearchText() && grid.AllowEditing && grid.Cursor.e(pos.Y, pos.X) == CellEditState.Checkbox)
+        if (c == ' ' && !HasSearchText() && grid.AllowEditing && grid.cellEditor.GetEditorKind(pos.Y, pos.X) == CellEditState.Checkbox)
         {
             return false;
         }
@@ -309,7 +309,7 @@ internal class AutoSearchController : IDisposable
         if (HasSearchText() && grid.Selection2 != null)
         {
             searchText = string.Empty;
-            grid.InvalidatePoint(grid.Selection2.m());
+            grid.InvalidatePoint(grid.Selection2.GetFocusPoint());
         }
     }
 
@@ -351,9 +351,9 @@ internal class AutoSearchController : IDisposable
         }
 
         // (re)start editing with this character
-        if (!grid.AllowEditing || !grid.ax())
+        if (!grid.AllowEditing || !grid.IsKeyboardEnabled())
             return false;
-        var sel = grid.Selection2.m();
+        var sel = grid.Selection2.GetFocusPoint();
         if (sel.X < 0 || sel.Y < 0)
             return false;
 
@@ -445,7 +445,7 @@ internal class AutoSearchController : IDisposable
         {
             var row = grid.Row;
             var col = grid.Col;
-            var state = grid.cellEditor.e(row, col);
+            var state = grid.cellEditor.GetEditorKind(row, col);
             if (state == CellEditState.DropDown || state == CellEditState.DateTime || state == CellEditState.DateTimeEdit)
             {
                 handled = TypeIntoEditor('\n');
@@ -568,7 +568,7 @@ internal class AutoSearchController : IDisposable
     // F3 goes to next highlighted cell
     private void FindNextHighlighted(Keys key, bool shift)
     {
-        if (key == Keys.F3 && grid.aw_ != null)
+        if (key == Keys.F3 && grid._highlightSearch != null)
         {
             var row = grid.Row;
             var col = grid.Col;

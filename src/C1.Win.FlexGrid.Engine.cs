@@ -1176,7 +1176,7 @@ internal class CellEditor : IDisposable
                 // After the edit ends, the key goes on to the grid, for example for navigation.
                 // keyHandled then swallows the KeyPress that follows.
                 if (!e.Handled)
-                    grid.behavior.NotifyKeyDown(e);
+                    grid.behavior.HandleKeyDown(e);
                 e.Handled = true;
                 keyHandled = true;
             }

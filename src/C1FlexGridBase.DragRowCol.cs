@@ -458,7 +458,7 @@ internal class DragStarter
 			: _owner.Engine.BuildClipString(rgSelectSave, C1.Win.FlexGrid.ClipboardCopyModeEnum.DataOnly, true, true));
 
 		// add us per FG to create the data object and to provide another point for oohms
-		_owner.HandleStartDragData(iDataObject, ref allowed);
+		_owner.StartDragOperation(iDataObject, ref allowed);
 
 		// don't initiate a drag if the application's oohms said no
 		if (allowed == System.Windows.Forms.DragDropEffects.None)

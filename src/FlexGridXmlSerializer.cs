@@ -168,9 +168,9 @@ internal class FlexGridXmlSerializer {
         }
         if (saveRanges) {
             C1.Win.FlexGrid.C1FlexGrid grid = this._flex as C1.Win.FlexGrid.C1FlexGrid;
-            if (grid != null && grid.oc != null && grid.oc.Count > 0) {
+            if (grid != null && grid.MergedRanges != null && grid.MergedRanges.Count > 0) {
                 writer.WriteStartElement("MergedRanges");
-                foreach (C1.Win.FlexGrid.CellRange range in grid.oc) {
+                foreach (C1.Win.FlexGrid.CellRange range in grid.MergedRanges) {
                     writer.WriteStartElement("Range");
                     writer.WriteAttributeString("r1", range.StartRow.ToString());
                     writer.WriteAttributeString("c1", range.StartCol.ToString());

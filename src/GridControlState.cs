@@ -181,7 +181,7 @@ internal class GridControlState : IDisposable
 			// are we over an 'active' element? like a checkbox, button or outline?
 			if (htt == HitTestTypeEnum.Cell || htt == HitTestTypeEnum.ColumnHeader || htt == HitTestTypeEnum.RowHeader)
 			{
-				CellEditState allow = _g.Cursor.GetAllowEditing(r, c);
+				CellEditState allow = _g.cellEditor.GetEditorKind(r, c);
 				switch (allow)
 				{
 					case CellEditState.CheckBox:
@@ -203,7 +203,7 @@ internal class GridControlState : IDisposable
 						if (htt == HitTestTypeEnum.Cell && _g.ShouldShowEditButtons(r, c, allow))
 						{
 							cellRect = _g.GetCellRectDisplay(r, c);
-							cellRect = _g.cellEditor.GetButtonRect(cellRect);
+							cellRect = _g.cellEditor.GetNormalDropButtonRect(cellRect);
 							if (cellRect.Contains(x, y))
 								htt = HitTestTypeEnum.EditButton;
 						}
@@ -218,7 +218,7 @@ internal class GridControlState : IDisposable
 			{
 				// look for filter icon and editor button
 				cellRect = _g.GetCellRectDisplay(r, c);
-				var flt = _g.columnHeaderInfo.GetFilter(c);
+				var flt = _g.columnHeaderInfo.GetColumnFilter(c);
 				bool hasEditor = _g.Engine.Expression.IsExpressionEditable(c);
 				bool hasPinning = _g.AllowPinning != AllowPinning.None;
 				if (flt != null || hasEditor || hasPinning)
@@ -482,7 +482,7 @@ internal class GridControlState : IDisposable
 			default:
 				_state = VisibilityMode.None;
 				_g.SetCursor(InteractionCursor.Default);
-				if (_g.dragSettings.OnMouseDown(e))
+				if (_g.dragSettings.CanStartDrag(e))
 				{
 					_state = VisibilityMode.DragDrop;
 					_g.SetCursor(InteractionCursor.Grab);
@@ -633,7 +633,7 @@ internal class GridControlState : IDisposable
 		if (_state == VisibilityMode.DragDrop)
 		{
 			EndInteraction();
-			_g.dragSettings.OnMouseUp(e);
+			_g.dragSettings.StartDrag(e);
 			return true;
 		}
 
@@ -658,7 +658,7 @@ internal class GridControlState : IDisposable
 			return true;
 
 		// This counts as handled only if the active selection did not change during the click.
-		return HandleCellSelection(e) && !_g.Selection2.ActiveSelectionChanged;
+		return HandleCellSelection(e) && !_g.Selection2.IsLocked;
 	}
 
 	internal bool TryBeginResize(MouseEventArgs e)
@@ -725,7 +725,7 @@ internal class GridControlState : IDisposable
 			// filter actions
 			case HitTestTypeEnum.FilterIcon:
 				EndInteraction();
-				_g.columnHeaderInfo.ShowFilterEditor(_eDown);
+				_g.columnHeaderInfo.ShowEditor(_eDown);
 				return true;
 			case HitTestTypeEnum.PinIcon:
 				EndInteraction();
@@ -986,9 +986,9 @@ internal class GridControlState : IDisposable
 				if (fixedCol)
 					rgnMouse.StartCol = rgnMouse.EndCol = _g.Col;
 				if (shiftDown)
-					_g.Selection2.AddRange(rgnMouse);
+					_g.Selection2.ReplaceLastRange(rgnMouse);
 				else if (!ctrlDown)
-					_g.Selection2.Clear();
+					_g.Selection2.ClearMultiRanges();
 				break;
 			case SelectionModeEnum.Row:
 			case SelectionModeEnum.RowRange:
@@ -1023,7 +1023,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// list box toggling with Ctrl
-		if (ctrlDown && _g.SelectionMode == SelectionModeEnum.ListBox && !_g.Selection2.ActiveSelectionChanged)
+		if (ctrlDown && _g.SelectionMode == SelectionModeEnum.ListBox && !_g.Selection2.IsLocked)
 		{
 			_state = VisibilityMode.ListBox;
 			_rowColl_DS = _g.Rows.Selected;
@@ -1048,7 +1048,7 @@ internal class GridControlState : IDisposable
 		if (_g.Cols.Count == _g.Cols.Fixed)
 			rgnMouse.StartCol = rgnMouse.EndCol = -1;
 
-		if (shiftDown && _g.Selection2.IsExtending())
+		if (shiftDown && _g.Selection2.SupportsRangeSelection())
 		{
 			UpdateDragTarget(e);
 		}
@@ -1058,7 +1058,7 @@ internal class GridControlState : IDisposable
 
 			// The retry is skipped while any change notification is in progress, so it cannot
 			// re-enter those handlers.
-			if (!object.Equals(_g.Selection, rgnMouse) && rgnMouse.IsValid && !_g.Selection2.ActiveSelectionChanged
+			if (!object.Equals(_g.Selection, rgnMouse) && rgnMouse.IsValid && !_g.Selection2.IsLocked
 				&& !_g.inRowChange && !_g.inColChange && !_g.inSelChange && !_g.inScrollChange && !_g.inRangeChange)
 			{
 				_g.Select(rgnMouse, false);
@@ -1191,7 +1191,7 @@ internal class GridControlState : IDisposable
 				cell.X++;
 		}
 
-		bool extending = _g.Selection2.IsExtending();
+		bool extending = _g.Selection2.SupportsRangeSelection();
 		switch (_state)
 		{
 			case VisibilityMode.Selecting:
@@ -1199,9 +1199,9 @@ internal class GridControlState : IDisposable
 				if (_g.SelectionMode == SelectionModeEnum.MultiRange)
 				{
 					if ((Control.ModifierKeys & Keys.Shift) != 0)
-						_g.Selection2.AddCell(cell.Y, cell.X);
+						_g.Selection2.ExtendMultiRange(cell.Y, cell.X);
 					else if ((Control.ModifierKeys & Keys.Control) == 0)
-						_g.Selection2.Clear();
+						_g.Selection2.ClearMultiRanges();
 				}
 				if (extending)
 					_g.ExtendSelectionTo(cell, true);
@@ -1323,7 +1323,7 @@ internal class GridControlState : IDisposable
 					target--;
 				int rowIndex = -1;
 				// The press row is passed along when row/column dragging lets it pin the column.
-				if (_g.RowColumnDragging.Enabled && _g.RowColumnDragging.CanPinRow(_eDown.Row, old))
+				if (_g.gridLayout.Enabled && _g.gridLayout.IsHeaderFieldCell(_eDown.Row, old))
 				{
 					rowIndex = _eDown.Row;
 				}
@@ -1375,10 +1375,10 @@ internal class GridControlState : IDisposable
 			// row/column dragging swallow the click.
 			if (_p.X == col)
 			{
-				col = _g.RowColumnDragging.ResolveColumn(row, col);
+				col = _g.gridLayout.GetFieldColumnIndex(row, col);
 				if (_ColumnAllowSorting(col))
 				{
-					if (_g.RowColumnDragging.Enabled && row < _g.RowColumnDragging.HeaderRows)
+					if (_g.gridLayout.Enabled && row < _g.gridLayout.HeaderRowCount)
 						return true;
 					if (_g.Engine.IsFixed(row, col))
 					{
@@ -1393,14 +1393,14 @@ internal class GridControlState : IDisposable
 		// finish selecting
 		if (_state == VisibilityMode.Selecting || _state == VisibilityMode.SelectingMoved)
 		{
-			if (!_g.Selection2.ActiveSelectionChanged)
+			if (!_g.Selection2.IsLocked)
 			{
-				CellRange rg = _g.Selection2.GetActiveRange();
+				CellRange rg = _g.Selection2.GetCurrentRange();
 				_g.ShowCell(rg.EndRow, rg.EndCol);
 			}
 			// A MultiRange selection is committed on release unless Shift keeps it open.
-			if (_g.Selection2.Mode == SelectionModeEnum.MultiRange && (Control.ModifierKeys & Keys.Shift) == 0)
-				_g.Selection2.Commit();
+			if (_g.Selection2.SelectionMode == SelectionModeEnum.MultiRange && (Control.ModifierKeys & Keys.Shift) == 0)
+				_g.Selection2.CommitCurrentRange();
 			EndInteraction();
 			return true;
 		}
@@ -1650,7 +1650,7 @@ internal class GridControlState : IDisposable
 		if (_g.IsEditingCell(r, c) || !_g.CanBeginEdit(r, c))
 			return false;
 
-		su = _g.Cursor.GetAllowEditing(r, c);
+		su = _g.cellEditor.GetEditorKind(r, c);
 		if (su != CellEditState.CheckBox)
 		{
 			// Fixed cells never edit except check boxes, and a single click edits only where edit

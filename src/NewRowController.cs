@@ -224,15 +224,15 @@ internal class NewRowController {
             curRow.SetFlag( RowFlags.NewRow, false );
             rc.UpdateIndicies();
             rc.Update( rc.Count - 1 );
-            grid.Selection2.UpdateInner_();
+            grid.Selection2.ClearRowAnchors();
             if( curRow != null )
                 curRow.Invalidate();
         }
         else {
-            grid.Selection2.UpdateInner_();
+            grid.Selection2.ClearRowAnchors();
             Row tad = Owner.Rows.Add();
             if( tad != null ) {
-                grid.Selection2.ExecuteRowCoreChanged( tad.Index, grid.Row );
+                grid.Selection2.MoveListBoxHighlight( tad.Index, grid.Row );
             }
         }
         if( rc.Count == totalCount ) {

@@ -4,8 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 using System.Drawing.Text;
 using System.Globalization;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace C1.Framework
@@ -142,26 +144,77 @@ namespace C1.Framework
         {
         }
 
+        /// <summary>How many times finer (in each direction) the shape is drawn before its pixels' coverage is measured.</summary>
+        private const int Supersampling = 8;
+
         internal override void Draw(Graphics g, Rectangle bounds)
         {
             var icon = (C1PathIcon)Icon;
+            int width = Math.Max(1, bounds.Width);
+            int height = Math.Max(1, bounds.Height);
+            // The shape is drawn without smoothing at a finer scale, and each pixel of the icon gets
+            // the share of its fine pixels that the shape covers. Smoothed icons use that share as
+            // their opacity; the others keep exactly the pixels the shape covers at least half of.
+            // (Drawing the coverage this way, instead of filling the path at the icon's own size,
+            // gives the same pixels on every GDI+ implementation.)
+            byte[] fine;
             using (GraphicsPath path = PathData.Parse(icon.Data))
             using (var matrix = new Matrix())
-            using (var brush = new SolidBrush(DrawingColor))
+            using (var big = new Bitmap(width * Supersampling, height * Supersampling, PixelFormat.Format32bppArgb))
             {
-                float scale = DeviceDpi / 96f;
+                float scale = DeviceDpi / 96f * Supersampling;
                 float sx = scale, sy = scale;
                 if (!icon.ViewBox.IsEmpty)
                 {
                     sx *= (float)icon.Size.Width / icon.ViewBox.Width;
                     sy *= (float)icon.Size.Height / icon.ViewBox.Height;
                 }
-                matrix.Translate(bounds.X, bounds.Y);
                 matrix.Scale(sx, sy);
                 path.Transform(matrix);
-                g.SmoothingMode = icon.AllowSmoothing ? SmoothingMode.AntiAlias : SmoothingMode.None;
-                g.PixelOffsetMode = icon.AllowSmoothing ? PixelOffsetMode.HighQuality : PixelOffsetMode.None;
-                g.FillPath(brush, path);
+                using (Graphics bg = Graphics.FromImage(big))
+                {
+                    bg.SmoothingMode = SmoothingMode.None;
+                    bg.PixelOffsetMode = PixelOffsetMode.Half;
+                    bg.FillPath(Brushes.Black, path);
+                }
+                BitmapData data = big.LockBits(new Rectangle(0, 0, big.Width, big.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                try
+                {
+                    fine = new byte[data.Stride * big.Height];
+                    Marshal.Copy(data.Scan0, fine, 0, fine.Length);
+                    using (var mask = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+                    {
+                        Color color = DrawingColor;
+                        for (int y = 0; y < height; y++)
+                        {
+                            for (int x = 0; x < width; x++)
+                            {
+                                int covered = 0;
+                                for (int fy = y * Supersampling; fy < (y + 1) * Supersampling; fy++)
+                                {
+                                    for (int fx = x * Supersampling; fx < (x + 1) * Supersampling; fx++)
+                                    {
+                                        if (fine[fy * data.Stride + fx * 4 + 3] >= 128)
+                                        {
+                                            covered++;
+                                        }
+                                    }
+                                }
+                                double share = covered / (double)(Supersampling * Supersampling);
+                                if (!icon.AllowSmoothing)
+                                {
+                                    share = share >= 0.5 ? 1 : 0;
+                                }
+                                mask.SetPixel(x, y, Color.FromArgb((int)Math.Round(share * color.A), color));
+                            }
+                        }
+                        g.DrawImage(mask, bounds.X, bounds.Y, width, height);
+                    }
+                }
+                finally
+                {
+                    big.UnlockBits(data);
+                }
             }
         }
     }

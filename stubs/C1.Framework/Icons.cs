@@ -162,7 +162,7 @@ namespace C1.Framework
         private const string Box9 = "M0,0 H9 V9 H0 Z M1,1 V8 H8 V1 Z ";
 
         /// <summary>A checked check box, 13 x 13: a frame with a check mark.</summary>
-        public static readonly string Checked = Box13 + "M3,6 L5,8 L10,3 L10,5 L5,10 L3,8 Z";
+        public static readonly string Checked = Box13 + "M2.5,6 L5,8.5 L10.5,3 V5.5 L5,11 L2.5,8.5 Z";
 
         /// <summary>An unchecked check box, 13 x 13: an empty frame.</summary>
         public static readonly string Unchecked = Box13.TrimEnd();

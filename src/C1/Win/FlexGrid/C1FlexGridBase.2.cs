@@ -190,7 +190,7 @@ namespace C1.Win.FlexGrid
             {
                 if (Selection2 != null)
                 {
-                    CellRange cr = Selection2.GetHighlight();
+                    CellRange cr = Selection2.GetCurrentRange();
                     cr.Normalize();
                     return cr;
                 }
@@ -204,7 +204,7 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                CellRange cr = Selection2.GetHighlight();
+                CellRange cr = Selection2.GetCurrentRange();
                 cr.EndRow = cr.StartRow;
                 cr.EndCol = cr.StartCol;
                 return cr;
@@ -743,11 +743,11 @@ namespace C1.Win.FlexGrid
                 // the cell selection.
                 return SelectionMode == SelectionModeEnum.ListBox
                     ? engine.BuildListBoxClipString(ClipboardCopyMode, false)
-                    : engine.BuildClipString(GetReallyInternalSelection(), ClipboardCopyMode, false, true);
+                    : engine.BuildClipString(Selection2.GetFullSelectionRange(), ClipboardCopyMode, false, true);
             }
             set
             {
-                PasteText(Selection2.GetRealRange(), value, false, true, true, true);
+                PasteText(Selection2.GetFullSelectionRange(), value, false, true, true, true);
             }
         }
 
@@ -1102,14 +1102,14 @@ namespace C1.Win.FlexGrid
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Control Editor
         {
-            get { return Cursor.Editor; }
+            get { return cellEditor.EditorControl; }
             set
             {
                 // The editor can be replaced only while editorSettable allows it; otherwise an
                 // exception is thrown.
                 if (!editorSettable)
                     throw new ApplicationException(RuntimeStrings.Errors.EditorCannotBeSet);
-                Cursor.Editor = value;
+                cellEditor.EditorControl = value;
             }
         }
 
@@ -1204,7 +1204,7 @@ namespace C1.Win.FlexGrid
         /// <returns>True if the editor was active.</returns>
         public bool FinishEditing(bool cancel) 
         {
-            return Cursor?.FinishEditing(cancel) ?? false;
+            return cellEditor?.EndEdit(cancel) ?? false;
         }
 
 		#endregion
@@ -1259,7 +1259,7 @@ namespace C1.Win.FlexGrid
             }
 
             if ((IsCellSelected(row, col) || IsCellFixed(row, col) || Selection.Equals(range)))
-                return Cursor.StartEditing(row, col, key, force, ptMouse, dblClick);
+                return cellEditor.BeginEdit(row, col, key, force, ptMouse, dblClick);
             return false;
         }
 		#endregion

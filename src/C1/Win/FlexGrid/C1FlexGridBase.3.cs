@@ -86,11 +86,11 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-				return hitTester.bv_;
+				return hitTester.ToolTipProvider;
 			}
 			set
 			{
-				hitTester.bv_ = value;
+				hitTester.ToolTipProvider = value;
 			}
 		}
 
@@ -606,8 +606,8 @@ namespace C1.Win.FlexGrid
 		private void OnContextMenuClosed(object sender, ToolStripDropDownClosedEventArgs e)
 		{
 			// The handler removes itself so repeated menu openings do not stack subscriptions.
-			if (this.StyleCache != null)
-				this.StyleCache.Closed -= this.OnContextMenuClosed;
+			if (this.ColumnContextMenu != null)
+				this.ColumnContextMenu.Closed -= this.OnContextMenuClosed;
 			// Except for case, when column context menu is open, and user clicks on subitem with Checkbox,
 			// Clear the table that contains bindFields parameters so that menu can be recreated with th new data.
 			if (e.CloseReason != ToolStripDropDownCloseReason.ItemClicked)
@@ -764,7 +764,7 @@ namespace C1.Win.FlexGrid
 		protected override void OnParentChanged(EventArgs e)
 		{
 			base.OnParentChanged(e);
-			ad_ = FindForm();
+			_parent = FindForm();
 		}
 		#endregion
 
@@ -1326,7 +1326,7 @@ namespace C1.Win.FlexGrid
 		{
 			// Cancels validation while the active editor reports its state flag is set, so focus
 			// cannot leave mid-edit; handlers of RowValidating can still change this.
-			if (Editor != null && cellEditor.my)
+			if (Editor != null && cellEditor.validationFailed)
 				e.Cancel = true;
 
 			// Row validation events fire only when a row is current.

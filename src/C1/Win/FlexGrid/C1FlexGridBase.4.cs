@@ -170,7 +170,7 @@ namespace C1.Win.FlexGrid
                     // The button is cut from the content rectangle. It sits on the right, or on
                     // the left in right-to-left layout, where the text origin moves past it. The
                     // button is drawn on the full cell rectangle saved in cellRC.
-                    btnRC = Cursor.GetButtonRect(rc, st);
+                    btnRC = cellEditor.GetDropButtonRect(rc, st);
                     rc.Width -= btnRC.Width;
                     if (base.IsRightToLeftLayout)
                         rc.X += btnRC.Width;
@@ -198,10 +198,10 @@ namespace C1.Win.FlexGrid
                 // Painting the focused cursor cell can open the editor automatically unless edits
                 // start only on request. A repaint is requested once an editor actually becomes
                 // active.
-                if (currCell && Focused && cellEditor.ActiveEditor == null && !HasEditOption(EditFlags.EditOnRequest))
+                if (currCell && Focused && cellEditor.EditorControl == null && !HasEditOption(EditFlags.EditOnRequest))
                 {
-                    cellEditor.StartEditing();
-                    if (cellEditor.ActiveEditor != null)
+                    cellEditor.TryStartEdit();
+                    if (cellEditor.EditorControl != null)
                         Invalidate();
                 }
             }
@@ -609,7 +609,7 @@ namespace C1.Win.FlexGrid
 
         private bool TryGetEditState(int row, int col, out CellEditState state)
         {
-            state = Cursor.GetEditState(row, col);
+            state = cellEditor.GetEditorKind(row, col);
             switch (state)
             {
                 case CellEditState.DropDown:
@@ -784,15 +784,15 @@ namespace C1.Win.FlexGrid
             // Owner-draw is raised for the OwnerDraw mode or a custom renderer. The internal
             // handler runs after those and only if they did not handle the cell.
             var raiseOwnerDraw = drawMode == DrawModeEnum.OwnerDraw || GetRenderer() != null;
-            if (raiseOwnerDraw || _ownerDraw)
+            if (raiseOwnerDraw || HasOwnerDrawHandlers)
             {
                 var cs = new CellStyle(s);
                 var e = new OwnerDrawCellEventArgs(this, g, row, col, cs, rc, str, mbList, img, spk, colorMode, checkImg);
 
                 if (raiseOwnerDraw)
                     RaiseOwnerDrawCell(e);
-                if (_ownerDraw && !e.Handled)
-                    _OnOwnerDrawCell(e);
+                if (HasOwnerDrawHandlers && !e.Handled)
+                    InvokeOwnerDrawHandlers(e);
                 // A handled cell is fully drawn by the handler. Otherwise only the text, image and
                 // display style it changed are passed on, and other changes are ignored.
                 if (e.Handled) return;

@@ -94,7 +94,7 @@ namespace C1.Win.FlexGrid
 						out glyphPin, out glyphBinding, out glyphDailog
 				))
 				{
-					int col = gridLayout.GetColBind(r, c);
+					int col = gridLayout.GetFieldColumnIndex(r, c);
 					// The style's Padding is widened so the text avoids the glyphs, then set back
 					// from the clone once the cell is painted; the glyphs are drawn afterwards on
 					// top of the painted cell.
@@ -326,26 +326,26 @@ namespace C1.Win.FlexGrid
 					if (HoverCell.X == r && HoverCell.Y == c)
 					{
 						Rectangle rbuttonTool = rThorned;
-						rbuttonTool.Width = bmpToolButton.Width;
+						rbuttonTool.Width = ColumnPickerIcon.Width;
 
 						// In left-to-right layout the tool button is placed by cell width alone,
 						// which matches the right edge only when the cell starts at 0.
 						if (!IsRightToLeftLayout)
-							rbuttonTool.X = rThorned.Width - bmpToolButton.Width;
+							rbuttonTool.X = rThorned.Width - ColumnPickerIcon.Width;
 
 						Margins margins = (Margins)cs.GetAttribute("Padding");
 						int newrmargin = margins.Right;
 						margins.Right = margins.Right + rbuttonTool.Width;
 						PaintCell(g, r, c, cs, rThorned, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
 						margins.Right = newrmargin;
-						GridContext.DefaultStyle.DrawImageOnly(g, rbuttonTool, bmpToolButton, drawColorMode, null);
+						GridContext.DefaultStyle.DrawImageOnly(g, rbuttonTool, ColumnPickerIcon, drawColorMode, null);
 						return;
 					}
 				}
 				else if (r == 0 && c == 0 && ColumnPickerInfo.ShowToolButton && text.Length == 0)
 				{
 					PaintCell(g, r, c, cs, rThorned, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
-					GridContext.DefaultStyle.DrawImageOnly(g, rThorned, bmpToolButton, drawColorMode, null);
+					GridContext.DefaultStyle.DrawImageOnly(g, rThorned, ColumnPickerIcon, drawColorMode, null);
 					return;
 				}
 			}
@@ -596,7 +596,7 @@ namespace C1.Win.FlexGrid
 			if (rc.Height <= 10)
 				return false;
 
-			int fcol = gridLayout.GetColBind(row, col);
+			int fcol = gridLayout.GetFieldColumnIndex(row, col);
 			// Each getter may narrow rc by the width of its glyph, so the order of these calls
 			// decides which glyph is dropped first when space runs out.
 			glyphLeft = GetErrorGlyph(row, col, ref rc);
@@ -678,7 +678,7 @@ namespace C1.Win.FlexGrid
 			{
 				// With top rows, every fixed row below them can show the sort glyph; otherwise
 				// only the glyph row can.
-				if ((gridLayout.HasTopRows ? row >= gridLayout.TopRowCount && row < Rows.Fixed : row == Rows.GetGlyphRowIndex()) && Rows.GlyphVisible)
+				if ((gridLayout.Enabled ? row >= gridLayout.HeaderRowCount && row < Rows.Fixed : row == Rows.GetGlyphRowIndex()) && Rows.GlyphVisible)
 				{
 					SortFlags flags = engine.SortedColumns[iColPosIndex].Sort;
 					if ((flags & (SortFlags.Ascending | SortFlags.Descending)) != 0)
@@ -964,13 +964,13 @@ namespace C1.Win.FlexGrid
 
 		private void SetValidationErrorText(GetErrorInfoEventArgs evtArgs, int row, int col)
 		{
-			CellEditor info = Cursor;
+			CellEditor info = cellEditor;
 			if (info == null)
 			{
 				return;
 			}
-			int row2 = info._row;
-			int col2 = info._col;
+			int row2 = info.EditRow;
+			int col2 = info.EditCol;
 			// Only the cell under the active editor gets a validation message.
 			if (row2 != row || col2 != col)
 			{

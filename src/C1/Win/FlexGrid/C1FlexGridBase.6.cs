@@ -171,7 +171,7 @@ namespace C1.Win.FlexGrid
                 if (!set)
                 {
                     Exception ex = new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Cannot assign value '{0}' to column {1}.", value, col));
-                    RaiseDataError(row, col, ex, true);
+                    HandleGridError(row, col, ex, true);
                 }
                 return set;
             }
@@ -1006,7 +1006,7 @@ namespace C1.Win.FlexGrid
             }
             else if (!IsScrollWindowing)
             {
-                InvalidatePoint(Selection2.GetCursorPosition());
+                InvalidatePoint(Selection2.GetFocusPoint());
             }            
             base.OnGotFocus(e);
         }
@@ -1044,7 +1044,7 @@ namespace C1.Win.FlexGrid
             }
             else if (!IsScrollWindowing)
             {
-                InvalidatePoint(Selection2.GetCursorPosition());
+                InvalidatePoint(Selection2.GetFocusPoint());
             }
             // Losing focus ends any incremental search, so typing later starts a fresh one.
             if (behavior.HasSearchText())
@@ -1092,7 +1092,7 @@ namespace C1.Win.FlexGrid
         {
             // Any key except Ctrl stops a running mouse operation; Ctrl alone is let through
             // because it can change a drag in progress.
-            if (hitTester != null && e.KeyCode != Keys.ControlKey) hitTester.Stop();
+            if (hitTester != null && e.KeyCode != Keys.ControlKey) hitTester.CancelInteraction();
 
             base.OnKeyDown(e);
             if (e.Handled)
@@ -1187,7 +1187,7 @@ namespace C1.Win.FlexGrid
             }
             if (!need)
             {
-                if (hoverCell.Y < Rows.Fixed && columnHeaderInfo.GetTreeIconRect(hoverCell.X) != null)
+                if (hoverCell.Y < Rows.Fixed && columnHeaderInfo.GetColumnFilter(hoverCell.X) != null)
                 {
                     need = true;
                 }
@@ -1207,7 +1207,7 @@ namespace C1.Win.FlexGrid
         /// <param name="e">An <see cref="EventArgs"/> that contains the event data.</param>
         protected override void OnMouseEnter(EventArgs e)
         {
-            hitTester.EnterGrid(e);
+            hitTester.BeginDrag(e);
             base.OnMouseEnter(e);
         }
 
@@ -1226,7 +1226,7 @@ namespace C1.Win.FlexGrid
                 }
             }
             lastMouseArgs = null;
-            hitTester.ExitGrid(e);
+            hitTester.EndDrag(e);
             base.OnMouseLeave(e);
         }
 
@@ -1250,7 +1250,7 @@ namespace C1.Win.FlexGrid
             {
                 if (b || lastMouseArgs.Button != MouseButtons.None)
                 {
-                    hitTester.MoveMouse(e);
+                    hitTester.HandleMouseDown(e);
                 }
                 base.OnMouseMove(e);
                 lastMouseArgs = e;
@@ -1295,7 +1295,7 @@ namespace C1.Win.FlexGrid
                 if (!Focused) return;
             }
             if (hitTester != null)
-                hitTester.DownMouse(e);
+                hitTester.HandleMouseUp(e);
             base.OnMouseDown(e);
         }
 
@@ -1305,9 +1305,9 @@ namespace C1.Win.FlexGrid
         /// <param name="e">An <see cref="MouseEventArgs"/> that contains the event data.</param>
         protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
         {
-            if (cellEditor != null) cellEditor.bPressed = false;
+            if (cellEditor != null) IsCellPressed = false;
             if (hitTester != null)
-                hitTester.UpMouse(e);
+                hitTester.HandleMouseRelease(e);
             base.OnMouseUp(e);
         }
 
@@ -1333,7 +1333,7 @@ namespace C1.Win.FlexGrid
             {
                 var local = PointToClient(MousePosition);
                 var args = new MouseEventArgs(pressedButtons, 1, local.X, local.Y, 0);
-                hitTester.DblClick(args);
+                hitTester.AutoSizeOnDoubleClick(args);
             }
             base.OnDoubleClick(e);
         }
@@ -1391,7 +1391,7 @@ namespace C1.Win.FlexGrid
             // editor outline must be repainted by hand.
             if (UseScrollWindow)
             {
-                Point curCell = Selection2.GetCursorPosition();
+                Point curCell = Selection2.GetFocusPoint();
                 if (Editor == null)
                 {
                     InvalidatePoint(curCell);

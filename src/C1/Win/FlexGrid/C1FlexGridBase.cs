@@ -22,15 +22,15 @@ namespace C1.Win.FlexGrid
         /// <summary>
         /// Runs the column's validation rules and then the ValidateEdit event for the value being
         /// committed. It returns true when the edit is rejected, so callers must treat the result
-        /// as a cancel flag, not as success. It also records the failure reason in rs.
+        /// as a cancel flag, not as success. It also records the failure reason in validationFailure.
         /// </summary>
         internal bool CommitCellEdit(int r, int c, bool isValid)
         {
             CheckEnum check = GetToggledCheck(r, c);
             ValidateEditEventArgs e = new ValidateEditEventArgs(r, c, check);
-            // rd starts true and is cleared only in one case: the focused control sits on this
+            // focusCausesValidation starts true and is cleared only in one case: the focused control sits on this
             // grid's form, has CausesValidation off, and is not inside the grid.
-            rd = true;
+            focusCausesValidation = true;
             Control control = Win32.GetFocusedControl();
             if (control != null)
             {
@@ -46,7 +46,7 @@ namespace C1.Win.FlexGrid
                          for (; root != this && root != focusedForm; root = root.Parent) { }
                          if (root == focusedForm)
                          {
-                             rd = false;
+                             focusCausesValidation = false;
                          }
                     }
                 }
@@ -69,14 +69,14 @@ namespace C1.Win.FlexGrid
             {
                 // If a handler clears Cancel, the stored reason becomes None even when a rule had
                 // failed.
-                rs = EditorValidationFailedReason.None;
+                validationFailure = EditorValidationFailedReason.None;
             }
             else
             {
-                rs = e.FailedReason;
+                validationFailure = e.FailedReason;
             }
 
-            if (failedBefore != rs)
+            if (failedBefore != validationFailure)
             {
                 Invalidate(r,c);
             }
@@ -166,19 +166,19 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>
-        /// sn is true only while StartEdit handlers run. The finally resets it even if a handler
+        /// editorSettable is true only while StartEdit handlers run. The finally resets it even if a handler
         /// throws.
         /// </summary>
         internal void RaiseStartEdit(RowColEventArgs e)
         {
             try
             {
-                sn = true;
+                editorSettable = true;
                 this.OnStartEdit(e);
             }
             finally
             {
-                sn = false;
+                editorSettable = false;
             }
         }
 
@@ -189,15 +189,15 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void HandleGridError(int r, int c, Exception ex, bool e)
         {
-            // so blocks re-entry. An error raised while a GridError handler runs is not reported
+            // reportingGridError blocks re-entry. An error raised while a GridError handler runs is not reported
             // again and goes straight to the handled check.
-            if ((this.GridError != null) && !so)
+            if ((this.GridError != null) && !reportingGridError)
             {
-                so = true;
+                reportingGridError = true;
                 GridErrorEventArgs ge = new GridErrorEventArgs(r, c, ex, e);
                 this.OnGridError(ge);
                 e = ge.Handled;
-                so = false;
+                reportingGridError = false;
             }
             if (!e)
                 throw ex;
@@ -314,7 +314,7 @@ namespace C1.Win.FlexGrid
         {
             // Null when the cell has no style of its own. GetCellStyleDisplay resolves the
             // inherited style instead.
-            Style s = ou.GetStyle(row, col);
+            Style s = engine.GetStyle(row, col);
             return s == null ? null : new CellStyle(s);
         }
 
@@ -345,7 +345,7 @@ namespace C1.Win.FlexGrid
         [EditorBrowsable(EditorBrowsableState.Never)]
         protected void SetCellStyle(int row, int col, Style newStyle)
         {
-            ou.SetStyle(row, col, newStyle);
+            engine.SetStyle(row, col, newStyle);
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace C1.Win.FlexGrid
         /// <returns>Returns an Image object, or null if no image is attached to the cell.</returns>
         public Image GetCellImage(int row, string colName)
         {
-            return ou.GetCellImage(row, this.Cols.IndexOf(colName, true));
+            return engine.GetCellImage(row, this.Cols.IndexOf(colName, true));
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace C1.Win.FlexGrid
         /// <returns>Returns an Image object, or null if no image is attached to the cell.</returns>
         public Image GetCellImage(int row, int col)
         {
-            return ou.GetCellImage(row, col);
+            return engine.GetCellImage(row, col);
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace C1.Win.FlexGrid
         /// <param name="newImage">Image object to attach to the cell, or null to delete an existing image.</param>
         public void SetCellImage(int row, string colName, Image newImage)
         {
-            ou.SetCellImage(row, this.Cols.IndexOf(colName, true), newImage);
+            engine.SetCellImage(row, this.Cols.IndexOf(colName, true), newImage);
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace C1.Win.FlexGrid
         /// <param name="newImage">Image object to attach to the cell, or null to delete an existing image.</param>
         public void SetCellImage(int row, int col, Image newImage)
         {
-            ou.SetCellImage(row, col, newImage);
+            engine.SetCellImage(row, col, newImage);
         }
 
         /// <summary>
@@ -478,12 +478,12 @@ namespace C1.Win.FlexGrid
         C1Category("Appearance")]
         public IconsStyle IconsStyle
         {
-            get { return qa; }
+            get { return iconsStyle; }
             set
             {
-                if (qa != value)
+                if (iconsStyle != value)
                 {
-                    qa = value;
+                    iconsStyle = value;
                     // The tree column icons follow the grid setting. PropertyChanged is raised
                     // before the repaint.
                     this.Tree.IconsStyle = value;
@@ -588,7 +588,7 @@ namespace C1.Win.FlexGrid
                 FocusRectStyle = value;
                 // Only the current cell is repainted, because the focus rectangle is drawn there
                 // alone.
-                InvalidatePoint(Selection2.GetCursorPoint());
+                InvalidatePoint(Selection2.GetFocusPoint());
             }
         }
 
@@ -669,7 +669,7 @@ namespace C1.Win.FlexGrid
         /// Gets the column picker view.
         /// </summary>
         [Browsable(false), EditorBrowsable(EditorBrowsableState.Never), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public IColumnPickerView ColumnPickerView { get { return sd; } }
+        public IColumnPickerView ColumnPickerView { get { return pickerView; } }
 
         /// <summary>
         /// Sets the column picker view.
@@ -689,7 +689,7 @@ namespace C1.Win.FlexGrid
                 throw new ArgumentException("Column picker view must implement IColumnPickerView.");
             }
 
-            sd = (IColumnPickerView)columnPickerView;
+            pickerView = (IColumnPickerView)columnPickerView;
         }
 
         /// <summary>
@@ -700,18 +700,18 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                if (null == rz)
+                if (null == columnPickerIcon)
                 {
-                    rz = CreateColumnPickerIcon(SystemColors.WindowText);
+                    columnPickerIcon = CreateColumnPickerIcon(SystemColors.WindowText);
                 }
 
-                return rz;
+                return columnPickerIcon;
             }
         }
 
         private protected void SetColumnPickerColor(Color color)
         {
-            rz = CreateColumnPickerIcon(color);
+            columnPickerIcon = CreateColumnPickerIcon(color);
         }
 
         private Image CreateColumnPickerIcon(Color color)
@@ -828,22 +828,22 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                return rq;
+                return cellLabelDelay;
             }
             set
             {
                 // Changes are pushed to the live tooltip only while labels are on. Otherwise the
                 // value is applied when labels are next turned on.
-                if (value != rq)
+                if (value != cellLabelDelay)
                 {
-                    rq = value;
+                    cellLabelDelay = value;
                     if (ShowCellLabels)
                     {
                         if (columnPicker == null)
                         {
                             columnPicker = new CellTooltip(this);
                         }
-                        columnPicker.Delay = rq;
+                        columnPicker.Delay = cellLabelDelay;
                     }
                 }
             }
@@ -895,7 +895,7 @@ namespace C1.Win.FlexGrid
             {
                 // Returns -1 before the selection object exists.
                 if (Selection2 != null)
-                    return Selection2.Selection.StartRow;
+                    return Selection2.CurrentRange.StartRow;
                 return -1;
             }
             set
@@ -916,7 +916,7 @@ namespace C1.Win.FlexGrid
             get
             {
                 if (Selection2 != null)
-                    return Selection2.Selection.StartCol;
+                    return Selection2.CurrentRange.StartCol;
                 return -1;
             }
             set
@@ -932,11 +932,11 @@ namespace C1.Win.FlexGrid
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int RowSel
         {
-            get { return Selection2.Selection.EndRow; }
+            get { return Selection2.CurrentRange.EndRow; }
             set
             {
                 // Moves only the selection end and keeps the anchor cell. It does not scroll.
-                Selection2.SetSelection(value, this.ColSel);
+                Selection2.ExtendMultiRange(value, this.ColSel);
                 this.ExtendSelection(value, this.ColSel, false);
             }
         }
@@ -947,10 +947,10 @@ namespace C1.Win.FlexGrid
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int ColSel
         {
-            get { return Selection2.Selection.EndCol; }
+            get { return Selection2.CurrentRange.EndCol; }
             set
             {
-                Selection2.SetSelection(this.RowSel, value);
+                Selection2.ExtendMultiRange(this.RowSel, value);
                 this.ExtendSelection(this.RowSel, value, false);
             }
         }
@@ -963,7 +963,7 @@ namespace C1.Win.FlexGrid
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public RowCollection Rows
         {
-            get { return ou.Rows; }
+            get { return engine.Rows; }
         }
 
         /// <summary>
@@ -976,8 +976,8 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                if (ou != null)
-                    return ou.Cols;
+                if (engine != null)
+                    return engine.Cols;
                 return null;
             }
             // The column collection cannot be replaced, only modified.
@@ -993,14 +993,14 @@ namespace C1.Win.FlexGrid
             get { return Cols.BuildString(false); }
             set
             {
-                // While py is set, the layout string is stored in rk instead of being parsed.
-                if (!py)
+                // While ignoreGridChanges is set, the layout string is stored in pendingColumnInfo instead of being parsed.
+                if (!ignoreGridChanges)
                 {
                     Cols.ParseString(this, value);
                 }
                 else
                 {
-                    rk = value;
+                    pendingColumnInfo = value;
                 }
             }
         }
@@ -1016,13 +1016,13 @@ namespace C1.Win.FlexGrid
             get
             {
                 // force refresh before returning
-                if (!pe.IsValid)
+                if (!lastScrollRange.IsValid)
                 {
                     UpdateVisibleRange();
                 }
 
                 // return view value
-                return pe.StartCol;
+                return lastScrollRange.StartCol;
             }
             // Scrolls so the given column is the leftmost non-frozen column, clamped to the
             // scrollable range.
@@ -1075,13 +1075,13 @@ namespace C1.Win.FlexGrid
             get
             {
                 // force refresh before returning
-                if (!pe.IsValid)
+                if (!lastScrollRange.IsValid)
                 {
                     UpdateVisibleRange();
                 }
 
                 // return view value
-                return pe.StartRow;
+                return lastScrollRange.StartRow;
             }
             // Same clamping and scrolling rules as LeftCol, applied to rows and to the vertical
             // scroll offset.
@@ -1128,13 +1128,13 @@ namespace C1.Win.FlexGrid
             get
             {
                 // force refresh before returning
-                if (!pe.IsValid)
+                if (!lastScrollRange.IsValid)
                 {
                     UpdateVisibleRange();
                 }
 
                 // return view value
-                return pe.EndCol;
+                return lastScrollRange.EndCol;
             }
         }
 
@@ -1147,13 +1147,13 @@ namespace C1.Win.FlexGrid
             get
             {
                 // force refresh before returning
-                if (!pe.IsValid)
+                if (!lastScrollRange.IsValid)
                 {
                     UpdateVisibleRange();
                 }
 
                 // return view value
-                return pe.EndRow;
+                return lastScrollRange.EndRow;
             }
         }
 
@@ -1216,9 +1216,9 @@ namespace C1.Win.FlexGrid
                 }
 
                 // In buffered mode the buffer area is invalidated explicitly after the bulk write.
-                if (ou.IsVirtual())
+                if (engine.IsVirtual())
                 {
-                    ou.Grid.Invalidate();
+                    engine.Grid.Invalidate();
                 }
                 this.EndUpdate();
             }
@@ -1291,9 +1291,9 @@ namespace C1.Win.FlexGrid
         /// <returns>The normalized value.</returns>
         internal object TrimEmptyValue(object value)
         {
-            // Only a zero-length string becomes null, and only while rj is set. Whitespace-only
+            // Only a zero-length string becomes null, and only while emptyAsNullValue is set. Whitespace-only
             // strings and non-string values pass through unchanged.
-            if (rj)
+            if (emptyAsNullValue)
             {
                 string valueAsString = value as string;
                 if (valueAsString != null && valueAsString.Length == 0)
@@ -1318,7 +1318,7 @@ namespace C1.Win.FlexGrid
         /// </remarks>
         public virtual object GetData(int row, int col)
         {
-            return ou.GetData(row, col);
+            return engine.GetData(row, col);
         }
 
         /// <summary>
@@ -1335,7 +1335,7 @@ namespace C1.Win.FlexGrid
         /// </remarks>
         public virtual object GetData(int row, int col, bool getCheck)
         {
-            return ou.GetData(row, col, getCheck);
+            return engine.GetData(row, col, getCheck);
         }
 
         /// <summary>
@@ -1369,7 +1369,7 @@ namespace C1.Win.FlexGrid
         /// </remarks>
         public virtual object GetUserData(int row, int col)
         {
-            return ou.GetUserData(row, col);
+            return engine.GetUserData(row, col);
         }
 
         /// <summary>
@@ -1405,7 +1405,7 @@ namespace C1.Win.FlexGrid
         /// </remarks>
         public virtual void SetUserData(int row, int col, object data)
         {
-            ou.SetUserData(row, col, data);
+            engine.SetUserData(row, col, data);
         }
 
         /// <summary>
@@ -1434,7 +1434,7 @@ namespace C1.Win.FlexGrid
         /// <returns>The formatted contents of the cell.</returns>
         public virtual string GetDataDisplay(int row, int col)
         {
-            return ou.GetDataDisplay(row, col);
+            return engine.GetDataDisplay(row, col);
         }
 
         /// <summary>
@@ -1445,7 +1445,7 @@ namespace C1.Win.FlexGrid
         /// <returns>The formatted contents of the cell.</returns>
         public virtual string GetDataDisplay(int row, string colName)
         {
-            return ou.GetDataDisplay(row, this.Cols.IndexOf(colName, true));
+            return engine.GetDataDisplay(row, this.Cols.IndexOf(colName, true));
         }
 
         /// <summary>
@@ -1458,7 +1458,7 @@ namespace C1.Win.FlexGrid
         /// <returns>The formatted contents of the cell.</returns>
         public virtual string GetDataDisplay(int row, int col, out Image img, out CheckEnum chk)
         {
-            return ou.GetDataDisplay(row, col, out img, out chk);
+            return engine.GetDataDisplay(row, col, out img, out chk);
         }
 
         /// <summary>
@@ -1471,7 +1471,7 @@ namespace C1.Win.FlexGrid
         /// <returns>The formatted contents of the cell.</returns>
         public virtual string GetDataDisplay(int row, string colName, out Image img, out CheckEnum chk)
         {
-            return ou.GetDataDisplay(row, this.Cols.IndexOf(colName, true), out img, out chk);
+            return engine.GetDataDisplay(row, this.Cols.IndexOf(colName, true), out img, out chk);
         }
 
         /// <summary>
@@ -1509,9 +1509,9 @@ namespace C1.Win.FlexGrid
                 // selection under its rules without scrolling.
                 if (value != this.SelectionMode)
                 {
-                    // qv is set only while the mode changes and the reselection runs, and the
+                    // changingSelectionMode is set only while the mode changes and the reselection runs, and the
                     // finally always clears it.
-                    qv = true;
+                    changingSelectionMode = true;
                     try
                     {
                         Selection2.SelectionMode = value;
@@ -1519,7 +1519,7 @@ namespace C1.Win.FlexGrid
                     }
                     finally
                     {
-                        qv = false;
+                        changingSelectionMode = false;
                     }
                 }
             }
@@ -1538,7 +1538,7 @@ namespace C1.Win.FlexGrid
         /// </remarks>
         public void Select(CellRange rg, bool show)
         {
-            Selection2.Select(this, rg, show, false);
+            Selection2.SelectRange(this, rg, show, false);
         }
 
         /// <summary>
@@ -1597,7 +1597,7 @@ namespace C1.Win.FlexGrid
         /// </remarks>
         public void Select(int row, int col, int rowSel, int colSel, bool show)
         {
-            Select(new CellRange(this.ou, row, col, rowSel, colSel), show);
+            Select(new CellRange(this.engine, row, col, rowSel, colSel), show);
         }
 
         /// <summary>
@@ -1644,7 +1644,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void ExtendSelection(int rowSel, int colSel, bool show)
         {
-            CellRange ss = Selection2.GetSelection();
+            CellRange ss = Selection2.GetCurrentRange();
             if (ss.EndRow != rowSel || ss.EndCol != colSel)
             {
                 Select(ss.StartRow, ss.StartCol, rowSel, colSel, show);
@@ -1658,12 +1658,12 @@ namespace C1.Win.FlexGrid
 
         internal void ApplyTreeSelection(int r0, int r1, bool show, RowCollection dataSource)
         {
-            Selection2.SelectRows(this, r0, r1, show, dataSource);
+            Selection2.SelectRow(this, r0, r1, show, dataSource);
         }
 
         internal bool HasPendingSelection()
         {
-            return Selection2.HasSelectedRow();
+            return engine.Rows.HasSelection;
         }
 
         //----------------------------------------------------------------------------
@@ -1682,7 +1682,7 @@ namespace C1.Win.FlexGrid
         {
             // Covers every non-fixed row. With Rows.Fixed = 1 and Rows.Count = 20, rows 1..19 are
             // sorted.
-            Sort(order, new CellRange(this.ou, this.Rows.Fixed, col1, this.Rows.Count - 1, col2));
+            Sort(order, new CellRange(this.engine, this.Rows.Fixed, col1, this.Rows.Count - 1, col2));
         }
 
         /// <summary>
@@ -1712,7 +1712,7 @@ namespace C1.Win.FlexGrid
 
             var columns = Enumerable.Range(startIndex, endIndex - startIndex + 1).ToList();
 
-            rv.Update(columns, order);
+            columnList.Update(columns, order);
 
             this.Sort(order, rg.StartRow, rg.EndRow, columns, true);
         }
@@ -1723,7 +1723,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         public virtual void Sort(int rowStart, int rowCount, IComparer comparer)
         {
-            ou.Sort(rowStart, rowCount, comparer);
+            engine.Sort(rowStart, rowCount, comparer);
             // A comparer sort has no column, so the sort glyphs are cleared by passing None and
             // column -1.
             ShowSortAt(SortFlags.None, -1);
@@ -1736,7 +1736,7 @@ namespace C1.Win.FlexGrid
         {
             // Row count excludes fixed rows. With Fixed = 1 and Count = 11 the sort starts at row
             // 1 and covers 10 rows.
-            ou.Sort(this.Rows.Fixed, this.Rows.Count - this.Rows.Fixed, comparer);
+            engine.Sort(this.Rows.Fixed, this.Rows.Count - this.Rows.Fixed, comparer);
             ShowSortAt(SortFlags.None, -1);
         }
 
@@ -1749,7 +1749,7 @@ namespace C1.Win.FlexGrid
         {
             IList<GroupDescription> groups = this.GroupDescriptions;
 
-            if (checkGroupDescriptions && !this.ou.IsVirtual() && groups != null && groups.Count > 0)
+            if (checkGroupDescriptions && !this.engine.IsVirtual() && groups != null && groups.Count > 0)
             {
                 // Only the last column of the list decides the grouping change.
                 int col = columns.Last();
@@ -1788,14 +1788,14 @@ namespace C1.Win.FlexGrid
             }
 
             // sort
-            this.ou.Sort(order, r1, r2, columns);
+            this.engine.Sort(order, r1, r2, columns);
 
             // optionally update sort glyphs
             if (order == SortFlags.UseColSort)
             {
                 // With UseColSort every sorted column gets the same UseColSort glyph flag.
                 List<SortFlags> orders = Enumerable.Repeat(order, columns.Count()).ToList();
-                this.ou.UpdateSortGlyphs(orders, columns);
+                this.engine.UpdateSortGlyphs(orders, columns);
             }
             else
             {
@@ -1811,7 +1811,7 @@ namespace C1.Win.FlexGrid
         public void ShowSortAt(SortFlags order, int col)
         {
             // A column of -1 with None is used to clear glyphs after comparer sorts.
-            this.ou.UpdateSortGlyphs(new List<SortFlags>() { order }, new List<int>() { col });
+            this.engine.UpdateSortGlyphs(new List<SortFlags>() { order }, new List<int>() { col });
         }
         #endregion
     }

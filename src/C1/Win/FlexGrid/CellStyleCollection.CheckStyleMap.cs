@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using C1.Win.FlexGrid.Util.Drawing;
 
 namespace C1.Win.FlexGrid
 {
@@ -21,7 +22,10 @@ namespace C1.Win.FlexGrid
 			}
 		}
 	}
+}
 
+namespace C1.Win.FlexGrid.Util.Drawing
+{
 	/// <summary>
 	/// Keeps the check box images drawn during one paint of the grid, per check state and size;
 	/// the layout settings (right-to-left, transposed) are part of the key, and the grid drops the

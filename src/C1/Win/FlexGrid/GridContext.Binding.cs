@@ -352,30 +352,18 @@ namespace C1.Win.FlexGrid
         {
             PropertyDescriptorCollection props = Binding.Properties;
             int fixedCols = Cols.Fixed;
+            // the scrollable columns are replaced by new ones (with new storage slots)
+            Cols.Count = fixedCols;
             Cols.Count = fixedCols + props.Count;
-            Cols.DelaySetDataType = true;
-            try
-            {
-                for (int i = 0; i < props.Count; i++)
-                {
-                    Column col = Cols[fixedCols + i];
-                    col.Clear(ClearFlags.All);
-                    col.columnName = props[i].Name;
-                    col.DataType = props[i].PropertyType;
-                    col.AllowEditing = !props[i].IsReadOnly;
-                }
-            }
-            finally
-            {
-                Cols.DelaySetDataType = false;
-            }
             for (int i = 0; i < props.Count; i++)
             {
                 Column col = Cols[fixedCols + i];
-                // sets the alignment and format for the type
+                col.columnName = props[i].Name;
+                // sets the alignment and format for the type too
                 col.DataType = props[i].PropertyType;
+                col.AllowEditing = !props[i].IsReadOnly;
                 if (Rows.Fixed > 0)
-                    SetData(Rows.Fixed - 1, fixedCols + i, props[i].DisplayName, false, false);
+                    SetData(0, fixedCols + i, props[i].DisplayName, false, false);
             }
         }
 

@@ -160,6 +160,11 @@ namespace C1.Win.FlexGrid
             return s == null ? null : s.GetAttribute("DataType") as Type;
         }
 
+        static bool IsBoolType(Type t)
+        {
+            return t == typeof(bool) || t == typeof(bool?);
+        }
+
         /// <summary>
         /// Gets the text shown in a cell.
         /// </summary>
@@ -200,7 +205,7 @@ namespace C1.Win.FlexGrid
                 img = imageMap[value] as Image;
 
             // boolean values show as check boxes in scrollable cells
-            if (row >= Rows.Fixed && col >= Cols.Fixed && (value is bool || GetCellType(row, col) == typeof(bool)))
+            if (row >= Rows.Fixed && col >= Cols.Fixed && (value is bool || IsBoolType(GetCellType(row, col))))
             {
                 if (chk == CheckEnum.None)
                     chk = value is bool && (bool)value ? CheckEnum.Checked : CheckEnum.Unchecked;
@@ -271,26 +276,41 @@ namespace C1.Win.FlexGrid
         {
             if (IsInvalidCell(row, col))
                 return GetBuiltInStyle(CellStyleEnum.Normal);
-            Style s = GetStyle(row, col);
-            if (s != null) return s;
+            Style cell = GetStyle(row, col);
 
+            // The styles are stacked: the attributes the cell's own style sets come first, then
+            // those of its row, then those of its column, then the built-in style of its position.
             Row r = Rows[row];
             Column c = Cols[col];
+            Style basis;
+            Style rowStyle, colStyle;
             if (row < Rows.Fixed || col < Cols.Fixed)
             {
-                s = row < Rows.Fixed
-                    ? (c.fixedCellStyle ?? r.fixedCellStyle ?? r.cellStyle)
-                    : (r.fixedCellStyle ?? c.fixedCellStyle ?? c.cellStyle);
-                return s ?? GetBuiltInStyle(CellStyleEnum.Fixed);
+                basis = GetBuiltInStyle(CellStyleEnum.Fixed);
+                rowStyle = r.fixedCellStyle;
+                colStyle = c.fixedCellStyle;
             }
-            s = r.cellStyle ?? c.cellStyle;
-            if (s != null) return s;
-            if (r.IsNew)
-                return GetBuiltInStyle(CellStyleEnum.NewRow);
-            if (c.Index >= Cols.Fixed && c.Index < Cols.Fixed + Cols.Frozen)
-                return GetBuiltInStyle(CellStyleEnum.Frozen);
-            CellStyle rs = r.StyleDisplay;
-            return rs != null ? rs._style : GetBuiltInStyle(CellStyleEnum.Normal);
+            else
+            {
+                if (r.IsNew)
+                    basis = GetBuiltInStyle(CellStyleEnum.NewRow);
+                else if (col < Cols.Fixed + Cols.Frozen)
+                    basis = GetBuiltInStyle(CellStyleEnum.Frozen);
+                else
+                {
+                    CellStyle rs = r.StyleDisplay;
+                    basis = rs != null ? rs._style : GetBuiltInStyle(CellStyleEnum.Normal);
+                }
+                rowStyle = r.cellStyle;
+                colStyle = c.cellStyle;
+            }
+            if (colStyle != null)
+                basis = new Style(colStyle, basis);
+            if (rowStyle != null)
+                basis = new Style(rowStyle, basis);
+            if (cell != null)
+                basis = new Style(cell, basis);
+            return basis;
         }
 
         /// <summary>
@@ -318,8 +338,8 @@ namespace C1.Win.FlexGrid
                 object value = GetData(row, col);
                 if (value is bool)
                     return (bool)value ? CheckEnum.Checked : CheckEnum.Unchecked;
-                if (GetCellType(row, col) == typeof(bool))
-                    return value == null ? CheckEnum.Grayed : CheckEnum.Unchecked;
+                if (IsBoolType(GetCellType(row, col)))
+                    return CheckEnum.Unchecked;
             }
             return CheckEnum.None;
         }
@@ -330,7 +350,7 @@ namespace C1.Win.FlexGrid
         internal void SetCheck(int row, int col, CheckEnum check)
         {
             if (row >= Rows.Fixed && col >= Cols.Fixed &&
-                (GetData(row, col) is bool || GetCellType(row, col) == typeof(bool)) &&
+                (GetData(row, col) is bool || IsBoolType(GetCellType(row, col))) &&
                 (check == CheckEnum.Checked || check == CheckEnum.Unchecked || check == CheckEnum.TSChecked || check == CheckEnum.TSUnchecked))
             {
                 bool value = check == CheckEnum.Checked || check == CheckEnum.TSChecked;

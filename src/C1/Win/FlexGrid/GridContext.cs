@@ -238,8 +238,13 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void ScrollSizeChanged()
         {
-            if (_inScrollSizeChanged || Grid == null || UpdateDepth > 0)
+            if (_inScrollSizeChanged || Grid == null || UpdateDepth > 0 || Rows == null)
                 return;
+            // only a change of the total height changes the scroll range
+            int total = Rows.TotalSize;
+            if (total == _lastRowsSize)
+                return;
+            _lastRowsSize = total;
             _inScrollSizeChanged = true;
             try
             {
@@ -251,6 +256,7 @@ namespace C1.Win.FlexGrid
             }
         }
         bool _inScrollSizeChanged;
+        int _lastRowsSize = -1;
         #endregion
 
         #region Cell index checks

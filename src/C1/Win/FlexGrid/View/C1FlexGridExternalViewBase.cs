@@ -194,10 +194,10 @@ namespace C1.Win.FlexGrid.View
 
                 // Headers and DataFields are set inside one multi-row update so the layout is not
                 // rebuilt between the two assignments.
-                this.FlexGrid._multiRow.BeginUpdate();
+                this.FlexGrid.gridLayout.BeginUpdate();
                 fg.Headers = headers;
                 fg.DataFields = dataFields;
-                this.FlexGrid._multiRow.EndUpdate();
+                this.FlexGrid.gridLayout.EndUpdate();
             }
             this.FlexGrid?.EndUpdate();
         }
