@@ -33,14 +33,14 @@ internal class CellTooltip : ScrollTipWindow
 
 		BackColor = SystemColors.Info;
 		ForeColor = SystemColors.InfoText;
-		label.TextAlign = ContentAlignment.MiddleLeft;
+		ScrollTipLabel.TextAlign = ContentAlignment.MiddleLeft;
 		// Turn off mnemonics so an '&' in cell text shows literally.
-		label.UseMnemonic = false;
+		ScrollTipLabel.UseMnemonic = false;
 	}
 
 	private void UpdateTooltip()
 	{
-		label.UseCompatibleTextRendering = grid.UseCompatibleTextRendering;
+		ScrollTipLabel.UseCompatibleTextRendering = grid.UseCompatibleTextRendering;
 		HitTestInfo hitInfo = grid.HitTest();
 		int r = hitInfo.Row, c = hitInfo.Column;
 		if (r < 0 || c < 0 || MouseButtons != MouseButtons.None || grid.Editor != null)
@@ -108,21 +108,21 @@ internal class CellTooltip : ScrollTipWindow
 			case TextAlignEnum.CenterBottom:
 			case TextAlignEnum.RightBottom:
 			case TextAlignEnum.GeneralBottom:
-				label.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.BottomRight : ContentAlignment.BottomLeft;
+				ScrollTipLabel.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.BottomRight : ContentAlignment.BottomLeft;
 				break;
 			case TextAlignEnum.LeftCenter:
 			case TextAlignEnum.CenterCenter:
 			case TextAlignEnum.RightCenter:
 			case TextAlignEnum.GeneralCenter:
-				label.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
+				ScrollTipLabel.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
 				break;
 			default:
-				label.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.TopRight : ContentAlignment.TopLeft;
+				ScrollTipLabel.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.TopRight : ContentAlignment.TopLeft;
 				break;
 		}
 		Font = cs.Font;
 
-		label.Text = displayText;
+		ScrollTipLabel.Text = displayText;
 		// For wrapped text, if the full wrapped height already fits the cell, no tip is needed.
 		if (cs.WordWrap)
 		{
@@ -172,7 +172,7 @@ internal class CellTooltip : ScrollTipWindow
 		if (topControl != null)
 			rc = grid.RectangleToScreen(rc);
 
-		label.Size = rc.Size;
+		ScrollTipLabel.Size = rc.Size;
 		rc.Inflate(1, 1);
 		Bounds = rc;
 
@@ -180,7 +180,7 @@ internal class CellTooltip : ScrollTipWindow
 		if (f != null && f.IsHandleCreated)
 			Win32.SetWindowLong(Handle, Win32.GWL_HWNDPARENT, f.Handle);
 
-		base.a();
+		base.ShowTip();
 	}
 
 	public Size MeasureTextSize(Rectangle bounds, CellStyle style, int row, int col)
@@ -198,7 +198,7 @@ internal class CellTooltip : ScrollTipWindow
 
 			bool needsAdjust = false;
 
-			string s = label.Text;
+			string s = ScrollTipLabel.Text;
 			if (style.WordWrap && bounds.Height > fh)
 			{
 				needsAdjust = true;
@@ -232,7 +232,7 @@ internal class CellTooltip : ScrollTipWindow
 			if (s.IndexOfAny(lineBreakChars) > -1)
 			{
 				Size sz;
-				if (!label.UseCompatibleTextRendering)
+				if (!ScrollTipLabel.UseCompatibleTextRendering)
 					sz = TextRenderer.MeasureText(s, Font, bounds.Size, TextFormatFlags.WordBreak);
 				else
 					sz = Size.Ceiling(g.MeasureString(s, Font, bounds.Width));
@@ -245,9 +245,9 @@ internal class CellTooltip : ScrollTipWindow
 			{
 				// For single-line text, AutoSize is switched on briefly only to read the label's
 				// natural width.
-				label.AutoSize = true;
-				bounds.Width = label.Width;
-				label.AutoSize = false;
+				ScrollTipLabel.AutoSize = true;
+				bounds.Width = ScrollTipLabel.Width;
+				ScrollTipLabel.AutoSize = false;
 			}
 
 			return bounds.Size;
@@ -267,7 +267,7 @@ internal class CellTooltip : ScrollTipWindow
 	{
 		if (timer != null)
 			timer.Stop();
-		b();
+		lastCell = new Point(-1, -1);
 		Visible = false;
 	}
 

@@ -90,7 +90,7 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
         var desc = grid.GroupDescriptions;
         if (desc != null && desc.Count > 0)
-            grid.ReBinding();
+            grid.RefreshDataSource();
         return true;
     }
 

@@ -227,7 +227,7 @@ internal class SelectionManager
         {
             r = grid.ScrollableRectangle;
         }
-        if (grid != null && !grid.IsCellEditable(old.StartRow, old.StartCol) && !grid.IsCellEditable(old.EndRow, old.EndCol) && r.Width > 0 && r.Height > 0)
+        if (grid != null && !grid.IsCellInView(old.StartRow, old.StartCol) && !grid.IsCellInView(old.EndRow, old.EndCol) && r.Width > 0 && r.Height > 0)
         {
             CellRange clipped = old.Intersection(grid.CurrentRange);
             if (clipped.IsValid)
@@ -244,7 +244,7 @@ internal class SelectionManager
         }
         // invalidate new selection only
         if (this.context.Grid.MarqueeStyle.BorderMode == MarqueeBorderMode.CellRange) r1.Expand(5, 5);
-        if (grid != null && !grid.IsCellEditable(r1.StartRow, r1.StartCol) && !grid.IsCellEditable(r1.EndRow, r1.EndCol) && r.Width > 0 && r.Height > 0)
+        if (grid != null && !grid.IsCellInView(r1.StartRow, r1.StartCol) && !grid.IsCellInView(r1.EndRow, r1.EndCol) && r.Width > 0 && r.Height > 0)
         {
             CellRange clipped = r1.Intersection(grid.CurrentRange);
             if (clipped.IsValid)

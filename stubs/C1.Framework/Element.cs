@@ -203,9 +203,6 @@ namespace C1.Framework
         /// <summary>Occurs when the element gets the focus.</summary>
         public event EventHandler GotFocus;
 
-        /// <summary>Occurs when the element loses the focus.</summary>
-        public event EventHandler LostFocus;
-
         /// <summary>Gives the element the keyboard focus; returns whether it took it.</summary>
         public bool Focus()
         {
@@ -219,11 +216,10 @@ namespace C1.Framework
             GotFocus?.Invoke(this, e);
         }
 
-        /// <summary>Raises <see cref="LostFocus"/>.</summary>
+        /// <summary>Called when the element loses the focus.</summary>
         public virtual void OnLostFocus(EventArgs e)
         {
             Invalidate();
-            LostFocus?.Invoke(this, e);
         }
 
         #endregion
@@ -232,9 +228,6 @@ namespace C1.Framework
 
         /// <summary>Gets the bounds of the element, relative to the top-left corner of its parent.</summary>
         public Rectangle Bounds => _bounds;
-
-        /// <summary>Gets the distance of the element from the left of its parent.</summary>
-        public int Left => _bounds.X;
 
         /// <summary>Gets the distance of the element from the top of its parent.</summary>
         public int Top => _bounds.Y;

@@ -32,7 +32,7 @@ namespace C1.Framework
         }
 
         /// <summary>Gets the icon that is drawn.</summary>
-        public C1Icon Icon { get; }
+        protected C1Icon Icon { get; }
 
         /// <summary>Gets or sets the color the icon is drawn in, when it has none of its own.</summary>
         public Color Color

@@ -207,14 +207,6 @@ namespace C1.Framework
 
         internal override void ArrangeContent(Graphics g, Rectangle content, Style renderStyle)
         {
-            var lefts = new int[_columns.Count];
-            var widths = new int[_columns.Count];
-            SplitColumns(content.Width, lefts, widths);
-            for (int c = 0; c < _columns.Count; c++)
-            {
-                _columns[c].Left = content.X + lefts[c];
-                _columns[c].Width = widths[c];
-            }
             int y = content.Y;
             foreach (Element row in Children)
             {
@@ -225,18 +217,12 @@ namespace C1.Framework
         }
     }
 
-    /// <summary>A column of a <see cref="GridPanel"/>, with the place the last layout gave it.</summary>
+    /// <summary>A column of a <see cref="GridPanel"/>; the columns share the grid's width equally.</summary>
     public class GridColumn
     {
         internal GridColumn()
         {
         }
-
-        /// <summary>Gets the distance of the column from the left of the grid.</summary>
-        public int Left { get; internal set; }
-
-        /// <summary>Gets the width of the column.</summary>
-        public int Width { get; internal set; }
     }
 
     /// <summary>A cell of a <see cref="GridPanel"/>.</summary>

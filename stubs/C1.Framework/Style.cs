@@ -44,7 +44,7 @@ namespace C1.Framework
         }
 
         /// <summary>Occurs when a value of the style changes.</summary>
-        public event EventHandler StyleChanged;
+        internal event EventHandler StyleChanged;
 
         /// <summary>Gets or sets the background color; empty paints no background.</summary>
         public Color BackColor

@@ -66,6 +66,10 @@ namespace System.Windows.Automation
         public static readonly ControlType Custom = new ControlType(50025, "ControlType.Custom");
         /// <summary>Identifies a group control.</summary>
         public static readonly ControlType Group = new ControlType(50026, "ControlType.Group");
+        /// <summary>Identifies a data item control (an item of a table or grid).</summary>
+        public static readonly ControlType DataItem = new ControlType(50029, "ControlType.DataItem");
+        /// <summary>Identifies a header item control (a row or column header).</summary>
+        public static readonly ControlType HeaderItem = new ControlType(50035, "ControlType.HeaderItem");
         /// <summary>Identifies a table control.</summary>
         public static readonly ControlType Table = new ControlType(50036, "ControlType.Table");
     }

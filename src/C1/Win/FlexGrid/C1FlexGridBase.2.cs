@@ -354,9 +354,9 @@ namespace C1.Win.FlexGrid
 
             // The footer area is repainted on every call, even when the range turns out to be off
             // screen.
-            if (Footers.Visible)
+            if (Footers.HasFixedRows)
             {
-                base.Invalidate(Footers.GetFooterRect());
+                base.Invalidate(Footers.GetDisplayRectangle());
             }
 
             if (!rg.IsValid) 

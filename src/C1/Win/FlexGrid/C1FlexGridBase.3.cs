@@ -526,7 +526,7 @@ namespace C1.Win.FlexGrid
 							// The render cache is cleared only when a handle exists and the
 							// control is visible; otherwise the next show recomputes sizes in
 							// OnVisibleChanged.
-							RenderCache.c();
+							RenderCache.Reset();
 							this.UpdateScrollSize();
 							this.Invalidate();
 						}
@@ -670,7 +670,7 @@ namespace C1.Win.FlexGrid
 				r.Height -= r.Y;
 			}
 			// The footer height is also removed from the bottom.
-			r.Height -= Footers.f;
+			r.Height -= Footers.TotalHeight;
 			// In right-to-left layout the fixed area sits on the right, so the left edge stays at
 			// the client edge.
 			if (IsRightToLeftLayout)

@@ -601,7 +601,7 @@ namespace C1.Win.FlexGrid
             return rcResult;
         }
 
-        private bool CanEditCell(int row, int col)
+        internal bool CanEditCell(int row, int col)
         {
             CellEditState state;
             return TryGetEditState(row, col, out state);

@@ -478,7 +478,7 @@ namespace C1.Win.FlexGrid
 
 			// Only the first footer row counts as a footer; this is the row's index within the
 			// footer list.
-			bool isFooter = (Footers.Indices.IndexOf(Rows[r]) == 0);
+			bool isFooter = (Footers.FooterRows.IndexOf(Rows[r]) == 0);
 			cs.DrawContent(g, rThorned,
 				text, matchRanges, img, (BorderDefaults)flags,
 				Spk, isFooter, drawColorMode, defaultimg);

@@ -1097,6 +1097,7 @@ namespace C1.Win.FlexGrid
             base.OnKeyDown(e);
             if (e.Handled)
                 return;
+            if (NewRowController.HandleKeyDown(this, e)) return;
             if (behavior != null)
                 behavior.HandleKeyDown(e);
         }

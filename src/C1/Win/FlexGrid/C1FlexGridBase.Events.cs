@@ -210,6 +210,10 @@ namespace C1.Win.FlexGrid
         /// <param name="e">The event data.</param>
         protected internal virtual void OnCellChanged(RowColEventArgs e)
         {
+            // a value typed into the new-row template makes it a data row, and a new template
+            // follows it
+            if (AllowAddNew && e.Row >= 0 && NewRowController.OnCellChanged(e.Row, e.Col))
+                NewRowController.UpdateNewRowState();
             CellChanged?.Invoke(this, e);
         }
 

@@ -147,12 +147,12 @@ namespace C1.Win.FlexGrid
             // column (see DrawOutlineButtons): one button per level and one more for all levels
             if (row != 0 || Rows.Fixed == 0 || row >= Rows.Count || Rows[row].IsOutlineExcluded)
                 return 0;
-            int level = Tree.GetIndentLevel(col);
+            int level = Tree.GetTreeWidth(col);
             if (level <= 0)
                 return 0;
-            if (!engine.OutlineBar.IsSet(TreeStyleFlags.ButtonBar) && !engine.OutlineBar.IsSet(TreeStyleFlags.Columns))
+            if (!engine.Tree.HasStyle(TreeStyleFlags.ButtonBar) && !engine.Tree.HasStyle(TreeStyleFlags.Columns))
                 return 0;
-            Rectangle button = Tree.MarginRect(rc, 0, IsRightToLeftLayout);
+            Rectangle button = Tree.GetLevelRect(rc, 0, IsRightToLeftLayout);
             return button.Width * (Rows.CurrentMaxLevel + 2);
         }
 

@@ -224,7 +224,7 @@ namespace C1.Win.FlexGrid
 						}
 					}
 					// theming now draws a lines on bottom (left top right) of footers, so replicate theme's behavior
-					if (flex.Footers.Rows.IndexOf(flex.Rows[e.Row]) == 0)
+					if (flex.Footers.FooterRows.IndexOf(flex.Rows[e.Row]) == 0)
 					{
 						g.DrawLine(borderPen, rc.X, rc.Y, rc.Right, rc.Y);
 					}

@@ -182,7 +182,7 @@ namespace C1.Win.FlexGrid
             // Matches on the simple names of the base types only. A name that matches neither
             // leaves both sub-filters as they are.
             if(activeFilter == typeof(ConditionFilter).Name)
-                this.ConditionFilter.ReadXmlDefinition(xr, dataType);
+                this.ConditionFilter.ReadConditions(xr, dataType);
             else if(activeFilter == typeof(ValueFilter).Name)
                 this.ValueFilter.ReadValues(xr, dataType);
         }

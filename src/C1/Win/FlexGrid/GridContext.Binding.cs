@@ -337,11 +337,7 @@ namespace C1.Win.FlexGrid
             {
                 Grid?.EndUpdate();
             }
-            if (_expression != null)
-            {
-                _expression.ApplyDataSource();
-                _expression.Refresh();
-            }
+            RebindExpressions();
             OnGridChanged(GridChangedTypeEnum.GridChanged);
         }
 

@@ -71,6 +71,8 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal object GetData(int row, int col)
         {
+            if (IsExpressionCell(row, col))
+                return GetExpressionValue(row, col);
             int prop = GetBoundProperty(row, col);
             if (prop >= 0)
                 return Binding.GetValue(Rows[row].DataIndex, prop);

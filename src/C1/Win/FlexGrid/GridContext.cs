@@ -229,6 +229,9 @@ namespace C1.Win.FlexGrid
                     if (Rows != null) Rows.Invalidate();
                     if (Cols != null) Cols.Invalidate();
                     break;
+                case GridChangedTypeEnum.ExpressionChanged:
+                    OnExpressionChanged(e.StartColumn);
+                    break;
             }
             GridChanged?.Invoke(this, e);
         }

@@ -190,7 +190,7 @@ namespace C1.Win.FlexGrid
             this._list.Margin = new System.Windows.Forms.Padding(2);
             this._list.Name = "_list";
             this._list.SelectionMode = System.Windows.Forms.SelectionMode.MultiExtended;
-            this._list.Size = new System.Drawing.Size(296, 186);
+            this._list.Size = new System.Drawing.Size(296, 146);
             this._list.TabIndex = 1;
             this._list.ItemCheck2 += new CheckStateChangedEventHandler(this._list_ItemCheck2);
             // 
@@ -203,7 +203,7 @@ namespace C1.Win.FlexGrid
             this.Controls.Add(this._list);
             this.Margin = new System.Windows.Forms.Padding(2);
             this.Name = "ValueFilterEditor";
-            this.Size = new System.Drawing.Size(304, 220);
+            this.Size = new System.Drawing.Size(304, 180);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
