@@ -84,6 +84,18 @@ internal abstract class AlignedTextBox : TextBox
 			OnTextChanged(null);
 		}
 	}
+	/// <summary>
+	/// Gets or sets the edit mask the text is typed into (null or empty for none).
+	/// </summary>
+	public string EditMask
+	{
+		get { return _doc.Mask; }
+		set
+		{
+			_doc.Mask = value;
+			OnTextChanged(null);
+		}
+	}
 	public int GetCharOffset(int pos)
 	{
 		return _doc.CharIndexFromPos(pos);

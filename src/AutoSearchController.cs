@@ -332,10 +332,10 @@ internal class AutoSearchController : IDisposable
             {
                 var tb = ctl as GridEditorTextBox;
                 if (tb != null)
-                    tb.g(0x102, key);
+                    tb.SendMessageWithValue(0x102, key);
                 var editor = ctl as GridEditorComboBox;
                 if (editor != null)
-                    editor.e(0x102, key);
+                    editor.SendWindowMessage(0x102, key);
 
                 // The control may not have handled the event, so pass the character as a string
                 if (tb == null && editor == null)

@@ -23,12 +23,12 @@ internal abstract class EditableComboBox : ComboBox
 	/// </summary>
 	public string EditableText
 	{
-		get { return _textState.x; }
+		get { return _textState.TextMasked; }
 		set
 		{
-			if (_textState.x != value)
+			if (_textState.TextMasked != value)
 			{
-				_textState.x = value;
+				_textState.TextMasked = value;
 				// Passes null event args; overrides of OnTextChanged and handlers of TextChanged
 				// must accept a null argument.
 				OnTextChanged(null);
@@ -41,7 +41,7 @@ internal abstract class EditableComboBox : ComboBox
 	/// </summary>
 	public string DisplayText
 	{
-		get { return _textState.d(); }
+		get { return _textState.GetRawText(); }
 	}
 
 	/// <summary>
@@ -49,12 +49,12 @@ internal abstract class EditableComboBox : ComboBox
 	/// </summary>
 	public string GetCommittedText()
 	{
-		string committed = _textState.e();
+		string committed = _textState.GetTextUnmasked();
 		if (committed != null)
 		{
 			return committed;
 		}
-		// Falls back to Text when e() returns null.
+		// Falls back to Text when GetTextUnmasked() returns null.
 		return this.Text;
 	}
 
@@ -63,7 +63,7 @@ internal abstract class EditableComboBox : ComboBox
 	/// </summary>
 	public bool HasCommittedText()
 	{
-		return _textState.e() != null;
+		return _textState.GetTextUnmasked() != null;
 	}
 
 	/// <summary>
@@ -71,10 +71,10 @@ internal abstract class EditableComboBox : ComboBox
 	/// </summary>
 	public char MaskChar
 	{
-		get { return _textState.w; }
+		get { return _textState.MaskChar; }
 		set
 		{
-			_textState.w = value;
+			_textState.MaskChar = value;
 			OnTextChanged(null);
 		}
 	}
@@ -84,7 +84,7 @@ internal abstract class EditableComboBox : ComboBox
 	/// </summary>
 	public int ResolveOffset(int position)
 	{
-		return _textState.a(position);
+		return _textState.CharIndexFromPos(position);
 	}
 
 	/// <summary>
@@ -97,9 +97,9 @@ internal abstract class EditableComboBox : ComboBox
 
 	protected override void OnKeyPress(KeyPressEventArgs e)
 	{
-		// In a DropDownList style every key press passes through; otherwise _textState.g decides
+		// In a DropDownList style every key press passes through; otherwise _textState.OnKeyPress decides
 		// whether the key reaches the base handler and KeyPress subscribers.
-		if (!IsEditable || _textState.g(e))
+		if (!IsEditable || _textState.OnKeyPress(e))
 		{
 			base.OnKeyPress(e);
 		}
@@ -112,8 +112,8 @@ internal abstract class EditableComboBox : ComboBox
 
 	protected override void OnTextChanged(EventArgs e)
 	{
-		// When editable, TextChanged is raised only if _textState.h allows it.
-		if (!IsEditable || _textState.h(e))
+		// When editable, TextChanged is raised only if _textState.OnTextChanged allows it.
+		if (!IsEditable || _textState.OnTextChanged(e))
 		{
 			base.OnTextChanged(e);
 		}
@@ -124,7 +124,7 @@ internal abstract class EditableComboBox : ComboBox
 	/// </summary>
 	protected bool CanCommit()
 	{
-		return _textState.c();
+		return _textState.CanCommit();
 	}
 
 	/// <summary>

@@ -88,6 +88,13 @@ namespace C1.Win.FlexGrid
         public virtual CellRange GetMergedRange(int row, int col, bool clip)
         {
             CellRange rg = GetCellRange(row, col);
+            // the cells a field of a multi-row layout covers are shown as one
+            if (gridLayout.Enabled && rg.IsValid)
+            {
+                CellRange field = gridLayout.GetCellRange(row, col);
+                if (!field.IsSingleCell)
+                    return field;
+            }
             if (allowMerging == AllowMergingEnum.None || mergedRanges == null || !rg.IsValid)
                 return rg;
 

@@ -368,8 +368,8 @@ namespace C1.Win.FlexGrid
                 for (int r = Rows.Fixed; r < Rows.Count; r++)
                 {
                     Row row = Rows[r];
-                    // group rows and the new row template are never filtered
-                    if (row.IsNode || row.IsNew)
+                    // group rows, footers, detail rows and the new row template are never filtered
+                    if (row.IsNode || row.IsInternal)
                         continue;
                     bool show = true;
                     foreach (var f in filters)

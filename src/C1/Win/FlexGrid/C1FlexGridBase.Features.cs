@@ -311,6 +311,8 @@ namespace C1.Win.FlexGrid
                         break;
                     }
                 }
+                // the values of the columns' group expressions in the group rows
+                engine.ApplyGroupExpressions();
             }
             finally
             {
@@ -558,6 +560,8 @@ namespace C1.Win.FlexGrid
                 {
                     Row row = Rows.InsertRowWithFlags(Rows.Count, false, RowFlags.IsNaturalRow, 0);
                     row.AllowEditing = false;
+                    // marks the row as a footer (IsMerged): it is not deleted, nor given tree buttons
+                    row.SetFlag(RowFlags.Frozen, true);
                     rowsList.Add(row);
                 }
 

@@ -271,6 +271,9 @@ namespace C1.Win.FlexGrid
             if (engine == null)
                 return;
             lastScrollRange = ComputeVisibleRange(ScrollPosition);
+            // the open row details move with their rows
+            if (rowDetailProvider != null && Rows.Count > Rows.Fixed)
+                UpdateDetailRows(new CellRange(engine, Rows.Fixed, 0, Rows.Count - 1, 0));
         }
 
         /// <summary>

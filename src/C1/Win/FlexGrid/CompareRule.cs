@@ -36,7 +36,7 @@ namespace C1.Win.FlexGrid
 #pragma warning restore 618
 			if (flex == null) return EditorValidationFailedReason.Compare;
 
-			var cp = flex?.Cursor;
+			var cp = flex;
 			if (cp == null) return EditorValidationFailedReason.Compare;
 
 			int row = cp.Row;

@@ -46,8 +46,12 @@ namespace C1.Win.FlexGrid
 		Sort = 0x1000,
 		/// <summary>The column's content is not cleared with the other content.</summary>
 		Special = 0x2000,
-		/// <summary>The detail row is shown.</summary>
-		DetailVisible = 0x4000,
+		/// <summary>
+		/// Row details: set on a detail row while its detail is closed, and on a row with details
+		/// while a collapsed parent node hides it. It is the <see cref="HiddenByParent"/> bit, so
+		/// such a row takes no space.
+		/// </summary>
+		DetailVisible = HiddenByParent,
 		/// <summary>The row has changes not yet written to the data source.</summary>
 		Dirty = 0x8000,
 		/// <summary>An insertion flag: the row goes exactly at the index given, not above group or new rows.</summary>

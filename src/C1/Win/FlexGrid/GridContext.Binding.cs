@@ -332,6 +332,7 @@ namespace C1.Win.FlexGrid
                 else if (IsBound())
                     UpdateColumnTypes();
                 LoadRows();
+                ApplyMultiRowLayout();
             }
             finally
             {
@@ -385,7 +386,7 @@ namespace C1.Win.FlexGrid
             if (!IsBound())
                 return;
             int count = Binding.Count;
-            Rows.ResizeRows(Rows.Fixed + count, true, false);
+            ResizeItemRows(count);
             Rows.UpdateIndicies();
             Rows.Update();
         }
@@ -396,6 +397,7 @@ namespace C1.Win.FlexGrid
         internal void UpdateGridRows(C1FlexGridBase grid, bool notify)
         {
             LoadRows();
+            ApplyMultiRowLayout();
             if (notify)
                 OnGridChanged(GridChangedTypeEnum.GridChanged);
         }

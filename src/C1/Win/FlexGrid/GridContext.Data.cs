@@ -61,7 +61,7 @@ namespace C1.Win.FlexGrid
             Row r = Rows[row];
             if (r.DataIndex < 0 || r.DataIndex >= Binding.Count)
                 return -1;
-            return Binding.GetColumnIndex(Cols[col].columnName);
+            return Binding.GetColumnIndex(GetBoundFieldName(row, col));
         }
         #endregion
 

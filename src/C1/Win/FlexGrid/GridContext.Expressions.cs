@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace C1.Win.FlexGrid
 {
     public partial class GridContext
@@ -57,6 +60,59 @@ namespace C1.Win.FlexGrid
             binding.ApplyDataMember();
             _expression.ApplyDataSource();
             _expression.Refresh();
+        }
+        #endregion
+
+        #region Group expressions
+        /// <summary>
+        /// Fills the group (node) rows, in the columns that have a
+        /// <see cref="Column.GroupExpression"/>, with that expression evaluated over the rows of
+        /// the group (for example "Sum(Price)" gives the total price of the group).
+        /// </summary>
+        internal void ApplyGroupExpressions()
+        {
+            if (Rows == null || Cols == null)
+                return;
+            var cols = new List<int>();
+            for (int c = Cols.Fixed; c < Cols.Count; c++)
+            {
+                // the tree column holds the captions of the groups
+                if (c != Tree.Column && !string.IsNullOrEmpty(Cols[c].GroupExpression))
+                    cols.Add(c);
+            }
+            if (cols.Count == 0)
+                return;
+
+            var nodes = new List<int>();
+            for (int r = Rows.Fixed; r < Rows.Count; r++)
+            {
+                if (Rows[r].IsNode)
+                    nodes.Add(r);
+            }
+            if (nodes.Count == 0)
+                return;
+
+            // The cells are cleared first and the outer groups computed before the groups nested
+            // in them, so the values of the nested group rows are not counted again.
+            foreach (int r in nodes)
+                foreach (int c in cols)
+                    SetData(r, c, null, false, false);
+
+            using (var expression = new GroupExpression(this))
+            {
+                foreach (int r in nodes.OrderBy(r => Rows[r].Node.Level))
+                {
+                    CellRange range = Rows[r].Node.GetCellRange();
+                    if (range.BottomRow <= r)
+                        continue;
+                    foreach (int c in cols)
+                    {
+                        object value = expression.EvaluateRange(null, Cols[c].GroupExpression, r + 1, range.BottomRow);
+                        SetData(r, c, value, false, false);
+                    }
+                }
+            }
+            OnGridChanged(GridChangedTypeEnum.RepaintGrid);
         }
         #endregion
     }

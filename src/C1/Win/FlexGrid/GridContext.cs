@@ -232,6 +232,9 @@ namespace C1.Win.FlexGrid
                 case GridChangedTypeEnum.ExpressionChanged:
                     OnExpressionChanged(e.StartColumn);
                     break;
+                case GridChangedTypeEnum.GroupExpressionChanged:
+                    ApplyGroupExpressions();
+                    break;
             }
             GridChanged?.Invoke(this, e);
         }
