@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
+using System.Reflection;
 using System.Windows.Forms;
 using C1.Win;
 using C1.Win.FlexGrid;
@@ -58,6 +59,9 @@ internal class GridEditorDatePicker : DateTimePicker, IEmbeddedEditor, IC1Embedd
 	/// </summary>
 	public object GetValue()
 	{
+		// Mono's picker keeps typed digits aside until another part of the date is selected
+		if (s_endDateEdit != null)
+			s_endDateEdit.Invoke(this, new object[] { true });
 		if (ShowCheckBox && !Checked)
 			return null;
 		return Value;
@@ -110,6 +114,24 @@ internal class GridEditorDatePicker : DateTimePicker, IEmbeddedEditor, IC1Embedd
 	#endregion
 
 	#region ** implementation
+
+	// Mono's picker selects no part of the date when it gets the focus (so typed digits are
+	// ignored), and keeps typed digits aside until another part is selected; these are its own
+	// methods for that (null elsewhere).
+	static readonly bool s_onMono = Type.GetType("Mono.Runtime") != null;
+	static readonly MethodInfo s_getSelectedPartIndex = s_onMono ? typeof(DateTimePicker).GetMethod("GetSelectedPartIndex", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null) : null;
+	static readonly MethodInfo s_selectNextPart = s_onMono ? typeof(DateTimePicker).GetMethod("SelectNextPart", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null) : null;
+	static readonly MethodInfo s_endDateEdit = s_onMono ? typeof(DateTimePicker).GetMethod("EndDateEdit", BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(bool) }, null) : null;
+
+	/// <summary>
+	/// Selects the first part of the date when none is, so a typed digit edits it.
+	/// </summary>
+	protected override void OnGotFocus(EventArgs e)
+	{
+		base.OnGotFocus(e);
+		if (s_getSelectedPartIndex != null && s_selectNextPart != null && (int)s_getSelectedPartIndex.Invoke(this, null) < 0)
+			s_selectNextPart.Invoke(this, null);
+	}
 
 	/// <summary>
 	/// Gets whether a key ends editing in a date picker: Enter, Tab, Escape (which also marks the

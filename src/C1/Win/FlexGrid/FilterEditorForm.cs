@@ -84,6 +84,8 @@ namespace C1.Win.FlexGrid
 			_editor.Initialize(grid, columnIndex, filter);
 
 			FormBorderStyle = FormBorderStyle.None;
+			// Sized here to fit editor and toolbar (Mono's auto-sizing of a form leaves the docked toolbar out).
+			AutoSize = false;
 			// The form keeps at least its designer width and grows to fit the editor plus a margin
 			// on each side. Its height is editor, toolbar and margins.
 			Width = Math.Max(Width, editorControl.Width + MARGIN * 2);
