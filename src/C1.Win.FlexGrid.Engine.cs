@@ -541,7 +541,7 @@ internal class CellEditor : IDisposable
 
     internal Rectangle GetNormalDropButtonRect(Rectangle rc)
     {
-        return this.GetDropButtonRect(rc, grid.Styles.Normal.InnerStyle);
+        return this.GetDropButtonRect(rc, grid.Styles.Normal._style);
     }
 
     private Rectangle GetEditingButtonRect(int row, int col)
@@ -1110,7 +1110,7 @@ internal class CellEditor : IDisposable
 
     private void _SetProp(CellStyle cs, string attrName, string editorPropName)
     {
-        object val = cs.InnerStyle.GetAttribute(attrName);
+        object val = cs._style.GetAttribute(attrName);
         // Unset attributes add no entry, so the editor keeps its own value.
         if (val == null)
             return;

@@ -33,14 +33,14 @@ internal class CellTooltip : ScrollTipWindow
 
 		BackColor = SystemColors.Info;
 		ForeColor = SystemColors.InfoText;
-		ScrollTipLabel.TextAlign = ContentAlignment.MiddleLeft;
+		label.TextAlign = ContentAlignment.MiddleLeft;
 		// Turn off mnemonics so an '&' in cell text shows literally.
-		ScrollTipLabel.UseMnemonic = false;
+		label.UseMnemonic = false;
 	}
 
 	private void UpdateTooltip()
 	{
-		ScrollTipLabel.UseCompatibleTextRendering = grid.UseCompatibleTextRendering;
+		label.UseCompatibleTextRendering = grid.UseCompatibleTextRendering;
 		HitTestInfo hitInfo = grid.HitTest();
 		int r = hitInfo.Row, c = hitInfo.Column;
 		if (r < 0 || c < 0 || MouseButtons != MouseButtons.None || grid.Editor != null)
@@ -108,27 +108,27 @@ internal class CellTooltip : ScrollTipWindow
 			case TextAlignEnum.CenterBottom:
 			case TextAlignEnum.RightBottom:
 			case TextAlignEnum.GeneralBottom:
-				ScrollTipLabel.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.BottomRight : ContentAlignment.BottomLeft;
+				label.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.BottomRight : ContentAlignment.BottomLeft;
 				break;
 			case TextAlignEnum.LeftCenter:
 			case TextAlignEnum.CenterCenter:
 			case TextAlignEnum.RightCenter:
 			case TextAlignEnum.GeneralCenter:
-				ScrollTipLabel.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
+				label.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
 				break;
 			default:
-				ScrollTipLabel.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.TopRight : ContentAlignment.TopLeft;
+				label.TextAlign = grid.IsRightToLeftLayout ? ContentAlignment.TopRight : ContentAlignment.TopLeft;
 				break;
 		}
 		Font = cs.Font;
 
-		ScrollTipLabel.Text = displayText;
+		label.Text = displayText;
 		// For wrapped text, if the full wrapped height already fits the cell, no tip is needed.
 		if (cs.WordWrap)
 		{
 			using (Graphics g = base.CreateGraphics())
 			{
-				Style st = cs.NativeStyle;
+				Style st = cs._style;
 				int h = st.MeasureRowText(g, rc.Width, displayText);
 				if (rc.Height >= h)
 				{
@@ -147,7 +147,7 @@ internal class CellTooltip : ScrollTipWindow
 			Rectangle r2 = grid.GetCellRectDisplay(r, c, false, false);
 			if (rc.X - r2.X < 12)
 			{
-				rc = cs.NativeStyle.GetTextBounds(rc, null, null);
+				rc = cs._style.GetTextBounds(rc, null, null);
 				if (!grid.IsRightToLeftLayout)
 					rc.X += tlw;
 				rc.Width -= tlw;
@@ -172,7 +172,7 @@ internal class CellTooltip : ScrollTipWindow
 		if (topControl != null)
 			rc = grid.RectangleToScreen(rc);
 
-		ScrollTipLabel.Size = rc.Size;
+		label.Size = rc.Size;
 		rc.Inflate(1, 1);
 		Bounds = rc;
 
@@ -188,7 +188,7 @@ internal class CellTooltip : ScrollTipWindow
 		bounds.Intersect(grid.ClientRectangle);
 		using (Graphics g = base.CreateGraphics())
 		{
-			Style st = style.NativeStyle;
+			Style st = style._style;
 			// Height of one text line, measured with a very wide width so "a" cannot wrap, less 2
 			// pixels.
 			int fh = st.MeasureRowText(g, 32000, "a");
@@ -198,7 +198,7 @@ internal class CellTooltip : ScrollTipWindow
 
 			bool needsAdjust = false;
 
-			string s = ScrollTipLabel.Text;
+			string s = label.Text;
 			if (style.WordWrap && bounds.Height > fh)
 			{
 				needsAdjust = true;
@@ -232,7 +232,7 @@ internal class CellTooltip : ScrollTipWindow
 			if (s.IndexOfAny(lineBreakChars) > -1)
 			{
 				Size sz;
-				if (!ScrollTipLabel.UseCompatibleTextRendering)
+				if (!label.UseCompatibleTextRendering)
 					sz = TextRenderer.MeasureText(s, Font, bounds.Size, TextFormatFlags.WordBreak);
 				else
 					sz = Size.Ceiling(g.MeasureString(s, Font, bounds.Width));
@@ -245,9 +245,9 @@ internal class CellTooltip : ScrollTipWindow
 			{
 				// For single-line text, AutoSize is switched on briefly only to read the label's
 				// natural width.
-				ScrollTipLabel.AutoSize = true;
-				bounds.Width = ScrollTipLabel.Width;
-				ScrollTipLabel.AutoSize = false;
+				label.AutoSize = true;
+				bounds.Width = label.Width;
+				label.AutoSize = false;
 			}
 
 			return bounds.Size;
@@ -267,7 +267,7 @@ internal class CellTooltip : ScrollTipWindow
 	{
 		if (timer != null)
 			timer.Stop();
-		lastCell = new Point(-1, -1);
+		HideTip();
 		Visible = false;
 	}
 

@@ -1018,12 +1018,12 @@ namespace C1.Win.FlexGrid
                     // on the left, right and top edges.
                     if (styleEmptyArea_.Border.Style != BorderStyleEnum.None)
                     {
-                        styleEmptyArea_.Display.DrawWithStyle(gg, rc, string.Empty, null, BorderDefaults.Default, colorMode, null);
+                        styleEmptyArea_._style.DrawWithStyle(gg, rc, string.Empty, null, BorderDefaults.Default, colorMode, null);
                         var bounds = rc; bounds.Width = 1;
-                        styleEmptyArea_.Display.DrawWithStyle(gg, bounds, string.Empty, null, BorderDefaults.Default, colorMode, null);
-                        bounds.X = rc.Right - 1; styleEmptyArea_.Display.DrawWithStyle(gg, bounds, string.Empty, null, BorderDefaults.Default, colorMode, null);
+                        styleEmptyArea_._style.DrawWithStyle(gg, bounds, string.Empty, null, BorderDefaults.Default, colorMode, null);
+                        bounds.X = rc.Right - 1; styleEmptyArea_._style.DrawWithStyle(gg, bounds, string.Empty, null, BorderDefaults.Default, colorMode, null);
                         bounds = rc; bounds.Height = 1;
-                        styleEmptyArea_.Display.DrawWithStyle(gg, bounds, string.Empty, null, BorderDefaults.Default, colorMode, null);
+                        styleEmptyArea_._style.DrawWithStyle(gg, bounds, string.Empty, null, BorderDefaults.Default, colorMode, null);
                     }
                 }
 				if (emf != null)

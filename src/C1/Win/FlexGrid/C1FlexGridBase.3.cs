@@ -526,7 +526,7 @@ namespace C1.Win.FlexGrid
 							// The render cache is cleared only when a handle exists and the
 							// control is visible; otherwise the next show recomputes sizes in
 							// OnVisibleChanged.
-							RenderCache.Reset();
+							RenderCache.Clear();
 							this.UpdateScrollSize();
 							this.Invalidate();
 						}

@@ -332,7 +332,7 @@ namespace C1.Win.FlexGrid
         public void SetCellStyle(int row, int col, CellStyle newStyle)
         {
             // A null CellStyle is passed on as a null Style.
-            Style s = (newStyle == null) ? null : newStyle.InnerStyle;
+            Style s = (newStyle == null) ? null : newStyle._style;
             SetCellStyle(row, col, s);
         }
 

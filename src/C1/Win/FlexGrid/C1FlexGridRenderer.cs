@@ -254,12 +254,12 @@ namespace C1.Win.FlexGrid
 
 		bool HasBackground(CellStyle style)
 		{
-			return style != null && (style.InnerStyle.HasAttributeInherited("BackColor", true) || style.InnerStyle.HasAttributeInherited("BackImage", true));
+			return style != null && (style._style.HasAttributeInherited("BackColor", true) || style._style.HasAttributeInherited("BackImage", true));
 		}
 
 		bool HasBorder(CellStyle style)
 		{
-			return style != null && style.InnerStyle.HasAttributeInherited("Border", true);
+			return style != null && style._style.HasAttributeInherited("Border", true);
 		}
 
 		/// <summary>

@@ -194,14 +194,14 @@ namespace C1.Win.FlexGrid
 			Items.Add(style);
 
 			if (basedOn != null)
-			style.CopyAttributesFrom(basedOn.Style, false, true);
+			style.CopyAttributesFrom(basedOn._style, false, true);
 
 			return new CellStyle(style);
 		}
 
 		internal CellStyle AddExisting(CellStyle style)
 		{
-			Style wrapped = style.Style;
+			Style wrapped = style._style;
 			// No name check is done here, unlike Add. The caller must pass a style whose name is
 			// not already in the collection.
 			Context.styles.Add(wrapped.GetName(), wrapped);

@@ -305,7 +305,7 @@ namespace C1.Win.FlexGrid
                 return new CellStyle( style );
             }
             set {
-                Style style = value != null ? value.InnerStyle : null;
+                Style style = value != null ? value._style : null;
                 for( int r = TopRow; r <= BottomRow; r++ ) {
                     for( int c = LeftCol; c <= RightCol; c++ ) {
                         Grid.SetStyle( r, c, style );

@@ -178,7 +178,7 @@ namespace C1.Win.FlexGrid
                 {
                     throw new NullReferenceException(RuntimeStrings.Errors.NullStyleInOwnerDraw);
                 }
-                var origStyle = Style.acj;
+                var origStyle = Style._style;
                 var origParent = origStyle.GetParent();
                 var defStyle = _grid.ResolveCellStyle(Row, Col);
                 // When the cell's resolved style already is this style or its parent, it is used

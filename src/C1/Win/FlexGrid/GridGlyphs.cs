@@ -486,7 +486,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         private static Point GetRendererKey(CellStyle cs)
         {
-            var style = cs.Style;
+            var style = cs._style;
             var parent = style.GetParent();
             var realStyle = parent != null ? parent : style;
             return new Point(style.GetHashCode() + cs.BackColor.GetHashCode(), realStyle.GetHashCode());
@@ -515,7 +515,7 @@ namespace C1.Win.FlexGrid
                     fontRenderer.Font = cs.Font;
                     // Flags come from the cell style, so glyph text is aligned the same way as
                     // cell text.
-                    fontRenderer.TextFormatFlags = ImagePainter.GetTextFormatFlags(cs.Style, null, fontRenderer.Text, false);
+                    fontRenderer.TextFormatFlags = ImagePainter.GetTextFormatFlags(cs._style, null, fontRenderer.Text, false);
                     break;
                 case CompositeIconRenderer compositeRenderer:
                     foreach (var r in compositeRenderer.IconRenderers)

@@ -197,7 +197,7 @@ namespace C1.Win.FlexGrid
 			{
 				if (_style == null)
 					throw new System.NullReferenceException(RuntimeStrings.Errors.NullStyleInOwnerDraw);
-				var ownStyle = _style.IgnoreStyle;
+				var ownStyle = _style._style;
 				var bracketsStyle = ownStyle.GetParent();
 				var cellStyle = _view.ResolveCellStyle(Row, Col);
 				// Hash codes compare the styles; the cell's own style is made the parent only when

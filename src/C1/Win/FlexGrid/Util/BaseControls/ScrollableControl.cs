@@ -1280,12 +1280,12 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 				scrollTip.Visible = false;
 				return;
 			}
-			if (scrollTip.ScrollTipLabel.Text != this.scrollTipText)
+			if (scrollTip.label.Text != this.scrollTipText)
 			{
 				scrollTip.Visible = false;
-				scrollTip.ScrollTipLabel.Text = this.scrollTipText.Replace("\t", new string(' ', 4));
-				scrollTip.ScrollTipLabel.AutoSize = true;
-				scrollTip.ClientSize = scrollTip.ScrollTipLabel.Size;
+				scrollTip.label.Text = this.scrollTipText.Replace("\t", new string(' ', 4));
+				scrollTip.label.AutoSize = true;
+				scrollTip.ClientSize = scrollTip.label.Size;
 			}
 			Point popPt = Control.MousePosition;
 			Point pos = PointToScreen(new Point(ClientSize.Width, 0));
