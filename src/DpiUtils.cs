@@ -3,7 +3,36 @@ internal static class DpiExtensions
     internal static int GetDpi(this System.Windows.Forms.Control control)
     {
         // A null control falls back to 96, the standard DPI at 100% scaling.
-        return control?.DeviceDpi ?? 96;
+        if (control == null)
+            return 96;
+        if (!s_noDeviceDpi)
+        {
+            try
+            {
+                return ReadDeviceDpi(control);
+            }
+            catch (System.MissingMethodException)
+            {
+                // Control.DeviceDpi is missing from older WinForms (Mono): use the screen's DPI
+                s_noDeviceDpi = true;
+            }
+        }
+        if (s_screenDpi == 0)
+        {
+            using (var g = System.Drawing.Graphics.FromHwnd(System.IntPtr.Zero))
+                s_screenDpi = (int)System.Math.Round(g.DpiX);
+        }
+        return s_screenDpi;
+    }
+
+    private static bool s_noDeviceDpi;
+    private static int s_screenDpi;
+
+    // kept apart so that a WinForms without DeviceDpi fails here, where GetDpi can catch it
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static int ReadDeviceDpi(System.Windows.Forms.Control control)
+    {
+        return control.DeviceDpi;
     }
 }
 

@@ -108,7 +108,7 @@ internal class GridCellRenderer
 		BorderPainter border = (BorderPainter)styleForImpl.GetAttribute("Border");
 		// Order matters: margins, then border, then padding; each step shrinks the rectangle the
 		// next one starts from.
-		rect = border.Inflate(rect, IsRtl);
+		rect = border.GetInnerRect(rect, IsRtl);
 		// ajust for padding
 		m = (Margins)styleForImpl.GetAttribute("Padding");
 		rect = StyleContext.InnerRect(rect, m, IsRtl);
@@ -294,7 +294,7 @@ internal class GridCellRenderer
 				// Raised shadows sit 1px down-right and inset ones 1px up-left; the rectangle is
 				// restored before the real text.
 				int offs = (textEffect == TextEffectEnum.Raised) ? 1 : -1;
-				SolidBrush br = (textEffect == TextEffectEnum.Raised) ? StyleContext.FarShadowBrush : StyleContext.FarShadowCircleBrush;
+				SolidBrush br = (textEffect == TextEffectEnum.Raised) ? StyleContext.ShadowBrush : StyleContext.EmbossBrush;
 				rect.Offset(offs, offs);
 				TextRenderer.DrawText(de.Graphics, text, font, rect, br.Color, format);
 				rect.Offset(-offs, -offs);
@@ -314,7 +314,7 @@ internal class GridCellRenderer
 				if (textEffect != TextEffectEnum.Flat)
 				{
 					int offs = (textEffect == TextEffectEnum.Raised) ? 1 : -1;
-					SolidBrush br = (textEffect == TextEffectEnum.Raised) ? StyleContext.FarShadowBrush : StyleContext.FarShadowCircleBrush;
+					SolidBrush br = (textEffect == TextEffectEnum.Raised) ? StyleContext.ShadowBrush : StyleContext.EmbossBrush;
 					rect.Offset(offs, offs);
 					de.Graphics.DrawString(text, font, br, rect, format);
 					rect.Offset(-offs, -offs);

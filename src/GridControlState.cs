@@ -238,7 +238,7 @@ internal class GridControlState : IDisposable
 							if (rowMapRow >= 0)
 							{
 								CellStyle style = _g.GetCellStyleDisplay(rowMapRow, c);
-								filterWidth = _g.Glyphs.GetWidth(GlyphEnum.FilterEditor, style, _g.IconsStyle);
+								filterWidth = _g.Glyphs.GetIconWidth(GlyphEnum.FilterEditor, style, _g.IconsStyle);
 							}
 
 							bool isInFilterArea = _g.IsRightToLeftLayout ? x <= cellRect.X + filterWidth : x >= cellRect.Right - filterWidth;
@@ -256,7 +256,7 @@ internal class GridControlState : IDisposable
 							if (rowMapRow >= 0)
 							{
 								CellStyle style = _g.GetCellStyleDisplay(rowMapRow, c);
-								expressionWidth = _g.Glyphs.GetWidth(GlyphEnum.ExpressionEditor, style, _g.IconsStyle);
+								expressionWidth = _g.Glyphs.GetIconWidth(GlyphEnum.ExpressionEditor, style, _g.IconsStyle);
 							}
 
 							// Header glyphs are laid out inward from the far edge: filter, then
@@ -281,11 +281,11 @@ internal class GridControlState : IDisposable
 								{
 									if (_g.Cols.IsFrozen(c))
 									{
-										pinWidth = _g.Glyphs.GetWidth(GlyphEnum.Unpin, style, _g.IconsStyle);
+										pinWidth = _g.Glyphs.GetIconWidth(GlyphEnum.Unpin, style, _g.IconsStyle);
 									}
 									else
 									{
-										pinWidth = _g.Glyphs.GetWidth(GlyphEnum.Pin, style, _g.IconsStyle);
+										pinWidth = _g.Glyphs.GetIconWidth(GlyphEnum.Pin, style, _g.IconsStyle);
 									}
 								}
 							}
@@ -513,7 +513,7 @@ internal class GridControlState : IDisposable
 			if (rowMapRow >= 0)
 			{
 				CellStyle style = _g.GetCellStyleDisplay(rowMapRow, col);
-				errWidth = _g.Glyphs.GetWidth(GlyphEnum.ErrorInfo, style, _g.IconsStyle);
+				errWidth = _g.Glyphs.GetIconWidth(GlyphEnum.ErrorInfo, style, _g.IconsStyle);
 			}
 			// The error text is kept only within the glyph width plus 4 px of the left edge.
 			// Right-to-left keeps it over the whole cell.
@@ -912,7 +912,7 @@ internal class GridControlState : IDisposable
 			{
 				GlyphEnum glyph = rd.Collapsed ? GlyphEnum.DetailCollapsed : GlyphEnum.DetailExpanded;
 				CellStyle cs = _g.GetCellStyleDisplay(r, c);
-				Size size = _g.Glyphs.GetSize(glyph, cs, _g.IconsStyle);
+				Size size = _g.Glyphs.GetIconSize(glyph, cs, _g.IconsStyle);
 
 				Rectangle pCell = Rectangle.Empty;
 				if (_g.IsRightToLeftLayout)

@@ -977,9 +977,9 @@ namespace C1.Win.FlexGrid
 				using (var gg = Graphics.FromImage(emf))
 				{
                     // paint background
-                    var bBkgrnd = Styles.Normal.BackBrush;
+                    var bBkgrnd = Styles.Normal.BackgroundBrush;
                     if (colorMode == DrawColorMode.Grayscale)
-                        bBkgrnd = ImagePainter.ToGrayscale(Styles.Normal.BackBrush);
+                        bBkgrnd = ImagePainter.ToGrayscale(Styles.Normal.BackgroundBrush);
                     gg.FillRectangle(bBkgrnd, rc);
 
                     // Cells are painted against this brush while the image is drawn; it is cleared

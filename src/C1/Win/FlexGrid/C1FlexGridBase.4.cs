@@ -231,8 +231,8 @@ namespace C1.Win.FlexGrid
             if ((selCell && selBorder == BorderState.None) || (!selCell && border == BorderState.None))
                 return;
 
-            var borderPen = colorMode == DrawColorMode.Color ? ms.BorderPen : ms.GrayBorderPen;
-            var bgPen = colorMode == DrawColorMode.Color ? ms.BackgroundPen : ms.GrayBackgroundPen;
+            var borderPen = colorMode == DrawColorMode.Color ? ms.ColorPen : ms.GrayColorPen;
+            var bgPen = colorMode == DrawColorMode.Color ? ms.BackgroundPaddingPen : ms.GrayBackgroundPaddingPen;
 
             var cs = new CellStyle(style);
             var r = rect;

@@ -361,7 +361,7 @@ namespace C1.Win.FlexGrid
             }
             // Border and padding are taken off after the glyph adjustments, so glyph widths are
             // measured from the outer cell edge.
-            rc = ((BorderPainter)style.GetAttribute("Border")).GetAdjustedRectangleOuter(rc, IsRightToLeftLayout);
+            rc = ((BorderPainter)style.GetAttribute("Border")).GetInnerRect(rc, IsRightToLeftLayout);
             // calc the check box area so it wouldn't overlap it
             GlyphEnum glyph = GlyphEnum.Checked;
             CellStyle cstyle = new CellStyle(style);

@@ -543,7 +543,7 @@ namespace C1.Win.FlexGrid
         /// </returns>
         protected bool ShouldSerializeMarqueeStyle()
         {
-            return MarqueeStyle.ShouldSerialize();
+            return MarqueeStyle.HasSerializableValues();
         }
 
         /// <summary>

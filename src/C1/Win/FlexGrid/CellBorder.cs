@@ -325,6 +325,8 @@ namespace C1.Win.FlexGrid
         {
             private bool m_disposed;
             internal Color PrimaryColor, HorizontalEdgeColor, VerticalEdgeColor;
+            // the pen of the horizontal edges (it hides the base flag of the same name)
+            internal new Pen AlternateColors;
 
             /// <summary>
             /// Only the outline pen is built here, so this overload suits painters drawn in one

@@ -347,7 +347,7 @@ namespace C1.Win.FlexGrid
                     return currentDpi;
                 }
 
-                int w = grid.DeviceDpi;
+                int w = grid.GetDpi();
                 if (currentDpi != w)
                 {
                     currentDpi = w;

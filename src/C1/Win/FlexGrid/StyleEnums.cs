@@ -72,6 +72,44 @@ namespace C1.Win.FlexGrid
 		DataMap = 4,
 		/// <summary>The image map.</summary>
 		ImageMap = 8,
+		/// <summary>The background color.</summary>
+		BackColor = 16,
+		/// <summary>The font.</summary>
+		Font = 32,
+		/// <summary>The margins between the border and the content.</summary>
+		Margins = 64,
+		/// <summary>The border.</summary>
+		Border = 128,
+		/// <summary>The text alignment.</summary>
+		TextAlign = 256,
+		/// <summary>The 3D effect of the text.</summary>
+		TextEffect = 512,
+		/// <summary>The image alignment.</summary>
+		ImageAlign = 1024,
+		/// <summary>The space between the image and the text.</summary>
+		ImageSpacing = 2048,
+		/// <summary>What the cell shows (text, image or both).</summary>
+		Display = 4096,
+		/// <summary>The direction of the text.</summary>
+		TextDirection = 8192,
+		/// <summary>Whether the text wraps.</summary>
+		WordWrap = 16384,
+		/// <summary>How text that does not fit is trimmed.</summary>
+		Trimming = 32768,
+		/// <summary>The display format.</summary>
+		Format = 65536,
+		/// <summary>The edit mask.</summary>
+		EditMask = 131072,
+		/// <summary>The list of the drop-down editor.</summary>
+		ComboList = 262144,
+		/// <summary>The data type.</summary>
+		DataType = 524288,
+		/// <summary>The layout of the background image.</summary>
+		BackgroundImageLayout = 1048576,
+		/// <summary>The custom editor.</summary>
+		Editor = 2097152,
+		/// <summary>The background color of text found by a search.</summary>
+		SearchBackColor = 4194304,
 	}
 
 	/// <summary>

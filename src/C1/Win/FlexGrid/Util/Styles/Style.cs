@@ -134,7 +134,7 @@ namespace C1.Win.FlexGrid.Util.Styles
         /// </summary>
         private void Duplicate(StyleContext context, string name)
         {
-            if ((context != null) && context.HasStyle(name))
+            if ((context != null) && context.ContainsStyle(name))
                 throw new ArgumentException("Style is already defined.", name);		
         }
 
@@ -261,7 +261,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 			if (CanSetParent(parent))
                 _parent = parent;
 			if (notify)
-				Context_.StyleChanged(this);
+				Context_.NotifyStyleChanged(this);
 			return this;
 		}
 
@@ -312,10 +312,10 @@ namespace C1.Win.FlexGrid.Util.Styles
 		{
 		    // On the context's init style, a new key is always added and always notifies, even
 		    // when notify is false. This path skips the equality check below.
-		    if ((Context_.GetInitStyle() == this) && !Attributes_.Contains(name))
+		    if ((Context_.GetBaseStyle() == this) && !Attributes_.Contains(name))
 			{
 				Attributes_.Add(name, attVal);
-				Context_.StyleChanged(this);
+				Context_.NotifyStyleChanged(this);
 				return;
 			}
 			// Setting a value equal to the current local value does nothing and raises no change
@@ -325,7 +325,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 				return;
 
 			Attributes_[name] = attVal;
-            if (notify) Context_.StyleChanged(this);
+            if (notify) Context_.NotifyStyleChanged(this);
         }
 
 		/// <summary>
@@ -344,9 +344,9 @@ namespace C1.Win.FlexGrid.Util.Styles
 				return _parent.GetAttribute(name);
 			}
 			// special case for Font: use the context font if the actual style has none
-            if (name == "Font" && !Context_.ActualStyle.HasAttribute("Font"))
+            if (name == "Font" && !Context_.GetBaseStyle().HasAttribute("Font"))
                 return Context_.Font;
-  			return Context_.ActualStyle.Attributes_[name];
+  			return Context_.GetBaseStyle().Attributes_[name];
         }
 
 		/// <summary>
@@ -381,7 +381,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 		{
 			// Always notifies the context, even when the name was not present.
 			Attributes_.Remove(name);
-			Context_.StyleChanged(this);
+			Context_.NotifyStyleChanged(this);
 		}
 
 		/// <summary>
@@ -392,7 +392,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 		{
 			Attributes_.Clear();
 			if (notify)
-				Context_.StyleChanged(this);
+				Context_.NotifyStyleChanged(this);
 		}
 
 		/// <summary>
@@ -433,12 +433,12 @@ namespace C1.Win.FlexGrid.Util.Styles
 			}
 
 			if (notify)
-				Context_.StyleChanged(this);			
+				Context_.NotifyStyleChanged(this);			
 		}
         
         internal void DrawContent(Graphics g, Rectangle bounds, string text, IList<CharacterRange> highlightRanges, Image image, BorderDefaults imageAlign, Sparkline sparkline, bool always = false, DrawColorMode colorMode = DrawColorMode.Color, Image errorImage = null)
         {
-            Context_.Draw(this, g, bounds, text, highlightRanges, image, imageAlign, sparkline, always, colorMode, errorImage);
+            Context_.DrawCell(this, g, bounds, text, highlightRanges, image, imageAlign, sparkline, always, colorMode, errorImage);
         }
 
         internal void DrawWithStyle(Graphics g, Rectangle bounds, string text, Image image, BorderDefaults imageAlign, DrawColorMode colorMode = DrawColorMode.Color, Image errorImage = null)
@@ -465,7 +465,7 @@ namespace C1.Win.FlexGrid.Util.Styles
         {
             // Calls a different Draw overload than DrawContent, without image alignment or
             // sparkline arguments.
-            Context_.Draw(this, g, bounds, text, null, image, DrawColorMode.Color, null);
+            Context_.DrawContent(this, g, bounds, text, null, image, DrawColorMode.Color, null);
         }
 
         internal int MeasureCell(Graphics g, bool maxLine, string text, Image image)
@@ -492,7 +492,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 		/// </summary>
 		internal int HitTest(Graphics g, int width, string text, Image image, bool useCache, out int lines)
 		{
-		    return Context_.MeasureHeight(this, g, width, text, image, useCache, out lines);
+		    return Context_.MeasureHeightWithLimit(this, g, width, text, image, useCache, out lines);
 		}
 
         internal int MeasureRowCell(Graphics g, int width, string text, Image image)
@@ -510,25 +510,25 @@ namespace C1.Win.FlexGrid.Util.Styles
 
         internal Rectangle GetBounds(Rectangle bounds)
         {
-            return Context_.TextBounds(this, bounds);
+            return Context_.GetInnerBounds(this, bounds);
         }
 
         internal Rectangle GetContentBounds(Rectangle bounds, Image image, Image errorImage = null)
 		{
-            return Context_.ImageBounds(this, bounds, image, errorImage);
+            return Context_.GetImageBounds(this, bounds, image, errorImage);
 		}
 
         internal Rectangle GetTextBounds(Rectangle bounds, Image image, Image errorImage = null)
         {
-            return ImagePainter.GetRemainingBounds(this, bounds, image, Context_.LayoutPlaceholder, errorImage);
+            return ImagePainter.GetRemainingBounds(this, bounds, image, Context_.RightToLeft, errorImage);
         }
 
         internal StringFormat GetStringFormat()
         {
             // Adjusts the context's shared SingleLineFormat for this style and returns that shared
             // instance, not a copy.
-            Context_.AdjustStringFormat(this, string.Empty, false);
-            return Context_.SingleLineFormat;
+            Context_.ApplyStringFormat(this, string.Empty, false);
+            return Context_.format;
         }
 		#endregion
 

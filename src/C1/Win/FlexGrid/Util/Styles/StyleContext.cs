@@ -302,7 +302,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 			set { _RTL = value; }
 		}
 
-		internal bool Emphasized
+		internal bool Transposed
 		{
 			get { return _emphasized; }
 			set { _emphasized = value; }

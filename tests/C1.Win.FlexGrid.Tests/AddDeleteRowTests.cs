@@ -1,0 +1,167 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+namespace C1.Win.FlexGrid.Tests
+{
+    /// <summary>
+    /// Job 26: typing in the new-row template adds a row (and a record when bound); the Delete key
+    /// removes the selected rows; both with their events.
+    /// </summary>
+    public class AddDeleteRowTests
+    {
+        static TestHost Host()
+        {
+            var host = new TestHost();
+            host.Grid.Rows.Count = 4;
+            host.Grid.Cols.Count = 3;
+            for (int r = 1; r < 4; r++)
+                host.Grid[r, 1] = "r" + r;
+            TestHost.Pump();
+            return host;
+        }
+
+        static DataTable Table()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Name", typeof(string));
+            table.Rows.Add("ann");
+            table.Rows.Add("bob");
+            return table;
+        }
+
+        [Fact]
+        public void TypingInTheNewRow_AddsARow_WithItsEvents()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                var events = new List<string>();
+                grid.BeforeAddRow += (s, e) => events.Add("before " + e.Row);
+                grid.AfterAddRow += (s, e) => events.Add("after " + e.Row);
+                grid.AllowAddNew = true;
+                Assert.Equal(5, grid.Rows.Count);   // the template below the data
+
+                grid.Select(4, 1);
+                UserInput.Type(host.Form, "new");
+                UserInput.Press(host.Form, Keys.Enter);
+
+                Assert.Equal("new", grid[4, 1]);
+                Assert.Equal(6, grid.Rows.Count);   // a new template follows
+                Assert.Equal(new[] { "before 4", "after 4" }, events);
+            }
+        }
+
+        [Fact]
+        public void AddingToABoundGrid_AddsARecord_AndBeforeAddRowCanRefuse()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                var table = Table();
+                grid.DataSource = table;
+                grid.AllowAddNew = true;
+                TestHost.Pump();
+                int template = grid.Rows.Count - 1;
+
+                grid.Select(template, 1);
+                UserInput.Type(host.Form, "cy");
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Equal(3, table.Rows.Count);
+                Assert.Equal("cy", table.Rows[2]["Name"]);
+
+                // a refused add leaves the data alone
+                grid.BeforeAddRow += (s, e) => e.Cancel = true;
+                template = grid.Rows.Count - 1;
+                grid.Select(template, 1);
+                UserInput.Type(host.Form, "dee");
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Equal(3, table.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void TheDeleteKey_RemovesTheSelectedRows_WithItsEvents()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowDelete = true;
+                grid.SelectionMode = SelectionModeEnum.Row;
+                var events = new List<string>();
+                grid.BeforeDeleteRow += (s, e) => events.Add("before " + e.Row);
+                grid.AfterDeleteRow += (s, e) => events.Add("after");
+
+                grid.Select(2, 1);
+                UserInput.Press(host.Form, Keys.Delete);
+                Assert.Equal(3, grid.Rows.Count);
+                Assert.Equal("r3", grid[2, 1]);
+                Assert.Equal(new[] { "before 2", "after" }, events);
+
+                // a refused delete keeps the row, and raises no AfterDeleteRow
+                events.Clear();
+                grid.BeforeDeleteRow += (s, e) => e.Cancel = true;
+                UserInput.Press(host.Form, Keys.Delete);
+                Assert.Equal(3, grid.Rows.Count);
+                Assert.Equal(new[] { "before 2" }, events);
+
+                // without AllowDelete the key deletes nothing
+                var table = Table();
+                grid.AllowDelete = false;
+                grid.DataSource = table;
+                grid.Select(1, 1);
+                UserInput.Press(host.Form, Keys.Delete);
+                Assert.Equal(2, table.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void DeletingFromABoundGrid_RemovesTheRecord()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                var table = Table();
+                grid.DataSource = table;
+                grid.AllowDelete = true;
+                grid.SelectionMode = SelectionModeEnum.Row;
+                grid.Select(1, 1);
+                UserInput.Press(host.Form, Keys.Delete);
+                Assert.Equal(1, table.Rows.Count);
+                Assert.Equal("bob", table.Rows[0]["Name"]);
+            }
+        }
+
+        [Fact]
+        public void TheEmptyNewRow_ShowsTheWatermark()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowAddNew = true;
+                grid.Select(1, 1);
+                var rc = grid.GetCellRect(4, 1);
+                rc.Width += grid.GetCellRect(4, 2).Width;
+                int before, after;
+                using (var bmp = host.Snapshot())
+                    before = Ink(bmp, rc);
+                grid.NewRowWatermark = "Add a row here";
+                using (var bmp = host.Snapshot())
+                    after = Ink(bmp, rc);
+                Assert.True(after > before + 20, before + " -> " + after);
+            }
+        }
+
+        static int Ink(Bitmap bmp, Rectangle rc)
+        {
+            int n = 0;
+            for (int x = rc.Left; x < rc.Right; x++)
+                for (int y = rc.Top + 2; y < rc.Bottom - 2; y++)
+                    if (bmp.GetPixel(x, y).GetBrightness() < 0.6f)
+                        n++;
+            return n;
+        }
+    }
+}

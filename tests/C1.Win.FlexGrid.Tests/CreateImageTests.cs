@@ -1,0 +1,68 @@
+using System.Drawing;
+using Xunit;
+
+namespace C1.Win.FlexGrid.Tests
+{
+    /// <summary>
+    /// Job 25: CreateImage gives a picture of the given cells as painted (with the fixed headers).
+    /// </summary>
+    public class CreateImageTests
+    {
+        static Bitmap ToBitmap(Image image)
+        {
+            var bmp = new Bitmap(image.Width, image.Height);
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.White);
+                g.DrawImage(image, new Rectangle(Point.Empty, bmp.Size));
+            }
+            return bmp;
+        }
+
+        static bool Shows(Bitmap bmp, Color color)
+        {
+            for (int x = 0; x < bmp.Width; x++)
+                for (int y = 0; y < bmp.Height; y++)
+                    if (bmp.GetPixel(x, y).ToArgb() == color.ToArgb())
+                        return true;
+            return false;
+        }
+
+        [Fact]
+        public void CreateImage_PaintsTheGivenCells()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Rows.Count = 5;
+                grid.Cols.Count = 4;
+                grid.Select(4, 3);
+                grid.Styles.Add("Red").BackColor = Color.Red;
+                grid.Styles.Add("Lime").BackColor = Color.Lime;
+                grid.SetCellStyle(2, 2, "Red");
+                grid.SetCellStyle(1, 1, "Lime");
+                grid.SetCellStyle(3, 3, "Lime");
+
+                using (var image = grid.CreateImage(2, 2, 2, 2))
+                using (var bmp = ToBitmap(image))
+                {
+                    // the fixed row and column, then the one cell
+                    Assert.Equal(grid.Cols[0].WidthDisplay + grid.Cols[2].WidthDisplay, image.Width);
+                    Assert.Equal(grid.Rows[0].HeightDisplay + grid.Rows[2].HeightDisplay, image.Height);
+                    Assert.True(Shows(bmp, Color.Red));
+                    Assert.False(Shows(bmp, Color.Lime));
+                }
+                // the rows and columns hidden for the picture are shown again
+                Assert.True(grid.Rows[1].Visible);
+                Assert.True(grid.Cols[1].Visible);
+
+                using (var image = grid.CreateImage())
+                using (var bmp = ToBitmap(image))
+                {
+                    Assert.True(Shows(bmp, Color.Red));
+                    Assert.True(Shows(bmp, Color.Lime));
+                }
+            }
+        }
+    }
+}
