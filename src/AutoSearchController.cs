@@ -281,7 +281,7 @@ internal class AutoSearchController : IDisposable
             start++;
         if (searchMode == AutoSearchEnum.FromTop && c != '\0')
             start = grid.Rows.Fixed;
-        var rw = grid.FindRow(searchText, start, pos.X, false, false, true, true);
+        var rw = grid.FindRow(searchText, start, pos.X, false, false, true, false);
         if (rw >= 0)
         {
             grid.Select(rw, pos.X, true);

@@ -519,6 +519,34 @@ internal class CellEditor : IDisposable
             return CellEditState.CheckboxText;
         return CellEditState.Text;
     }
+
+    /// <summary>
+    /// The editing a cell allows, as hit testing sees it: None when the grid, the row or the
+    /// column is read-only, else the kind of input its editor takes.
+    /// </summary>
+    internal CellEditState GetAllowEditing(int row, int col)
+    {
+        if (!grid.AllowEditing || !grid.IsCellValid(row, col) || !grid.Rows[row].AllowEditing || !grid.Cols[col].AllowEditing)
+            return CellEditState.None;
+        if (GetEditorControl(row, col) != null)
+            return CellEditState.TextBoxEx;
+        switch (GetEditorKind(row, col))
+        {
+            case CellEditState.Checkbox:
+            case CellEditState.CheckboxText:
+                return CellEditState.CheckBox;
+            case CellEditState.Button:
+                return CellEditState.EditButton;
+            case CellEditState.DropDownList:
+                return CellEditState.ListBox;
+            case CellEditState.DropDown:
+            case CellEditState.DateTime:
+            case CellEditState.DateTimeEdit:
+                return CellEditState.ComboBox;
+            default:
+                return CellEditState.TextBox;
+        }
+    }
     #endregion
     #region Drop-down button
 
@@ -733,7 +761,7 @@ internal class CellEditor : IDisposable
                 {
                     for (int c = sel.StartCol; c <= sel.EndCol; c++)
                     {
-                        if (grid.CanEditCell(r, c))
+                        if (grid.CanBeginEdit(r, c))
                         {
                             CheckEnum current = grid.GetCellCheck(r, c);
                             // Cells without a checkbox, or already in the target state, are
@@ -1176,7 +1204,7 @@ internal class CellEditor : IDisposable
                 // After the edit ends, the key goes on to the grid, for example for navigation.
                 // keyHandled then swallows the KeyPress that follows.
                 if (!e.Handled)
-                    grid.behavior.HandleKeyDown(e);
+                    grid.behavior.HandleKeyUp(e);
                 e.Handled = true;
                 keyHandled = true;
             }

@@ -874,7 +874,8 @@ internal class FlexGridXmlSerializer {
         }
         internal static C1.Win.FlexGrid.CellStyle Load(C1.Win.FlexGrid.C1FlexGridBase flex, System.Collections.IList maps, System.Collections.IList images, System.Xml.XmlNode node) {
             System.Xml.XmlNode child = node.SelectSingleNode("Name");
-            string name = ((child != null && child.InnerText.Length > 0) ? child.InnerText : null);
+            // a name in braces is the made-up name of a style without one (of a cell, row or column)
+            string name = ((child != null && child.InnerText.Length > 0 && !child.InnerText.StartsWith("{")) ? child.InnerText : null);
             C1.Win.FlexGrid.CellStyle style = (flex.Styles.Contains(name) ? flex.Styles[name] : flex.Styles.Add(name));
             child = node.SelectSingleNode("Definition");
             if (child != null) {

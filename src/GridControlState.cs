@@ -181,7 +181,7 @@ internal class GridControlState : IDisposable
 			// are we over an 'active' element? like a checkbox, button or outline?
 			if (htt == HitTestTypeEnum.Cell || htt == HitTestTypeEnum.ColumnHeader || htt == HitTestTypeEnum.RowHeader)
 			{
-				CellEditState allow = _g.cellEditor.GetEditorKind(r, c);
+				CellEditState allow = _g.cellEditor.GetAllowEditing(r, c);
 				switch (allow)
 				{
 					case CellEditState.CheckBox:
@@ -1650,7 +1650,7 @@ internal class GridControlState : IDisposable
 		if (_g.IsEditingCell(r, c) || !_g.CanBeginEdit(r, c))
 			return false;
 
-		su = _g.cellEditor.GetEditorKind(r, c);
+		su = _g.cellEditor.GetAllowEditing(r, c);
 		if (su != CellEditState.CheckBox)
 		{
 			// Fixed cells never edit except check boxes, and a single click edits only where edit

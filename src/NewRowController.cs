@@ -235,7 +235,7 @@ internal class NewRowController {
                 grid.Selection2.MoveListBoxHighlight( tad.Index, grid.Row );
             }
         }
-        if( rc.Count == totalCount ) {
+        if( Owner.IsBound() && rc.Count == totalCount ) {
             grid.Select( grid.Row, grid.Col, true );
             grid.OnCancelAddRow( args );
         }

@@ -41,16 +41,28 @@ namespace C1.Win.FlexGrid.Tests
                 var events = new List<string>();
                 grid.BeforeAddRow += (s, e) => events.Add("before " + e.Row);
                 grid.AfterAddRow += (s, e) => events.Add("after " + e.Row);
+                grid.CancelAddRow += (s, e) => events.Add("cancel " + e.Row);
                 grid.AllowAddNew = true;
                 Assert.Equal(5, grid.Rows.Count);   // the template below the data
 
                 grid.Select(4, 1);
                 UserInput.Type(host.Form, "new");
-                UserInput.Press(host.Form, Keys.Enter);
+                UserInput.Press(host.Form, Keys.Down);
 
                 Assert.Equal("new", grid[4, 1]);
                 Assert.Equal(6, grid.Rows.Count);   // a new template follows
                 Assert.Equal(new[] { "before 4", "after 4" }, events);
+
+                // Escape leaves the editor, a second Escape takes the row added back out
+                events.Clear();
+                grid.Select(5, 1);
+                UserInput.Type(host.Form, "x");
+                UserInput.Press(host.Form, Keys.Escape);
+                Assert.Equal(7, grid.Rows.Count);
+                UserInput.Press(host.Form, Keys.Escape);
+                Assert.Equal(6, grid.Rows.Count);
+                Assert.True(grid.Rows[5].IsNew);
+                Assert.Equal(new[] { "before 5", "after 5", "cancel 5" }, events);
             }
         }
 
@@ -68,7 +80,7 @@ namespace C1.Win.FlexGrid.Tests
 
                 grid.Select(template, 1);
                 UserInput.Type(host.Form, "cy");
-                UserInput.Press(host.Form, Keys.Enter);
+                UserInput.Press(host.Form, Keys.Down);
                 Assert.Equal(3, table.Rows.Count);
                 Assert.Equal("cy", table.Rows[2]["Name"]);
 
@@ -77,7 +89,7 @@ namespace C1.Win.FlexGrid.Tests
                 template = grid.Rows.Count - 1;
                 grid.Select(template, 1);
                 UserInput.Type(host.Form, "dee");
-                UserInput.Press(host.Form, Keys.Enter);
+                UserInput.Press(host.Form, Keys.Down);
                 Assert.Equal(3, table.Rows.Count);
             }
         }
@@ -154,12 +166,14 @@ namespace C1.Win.FlexGrid.Tests
             }
         }
 
+        /// <summary>The number of pixels of the area (inside its top and bottom lines) that differ from its background.</summary>
         static int Ink(Bitmap bmp, Rectangle rc)
         {
             int n = 0;
+            Color back = bmp.GetPixel(rc.Right - 3, rc.Top + 2);
             for (int x = rc.Left; x < rc.Right; x++)
                 for (int y = rc.Top + 2; y < rc.Bottom - 2; y++)
-                    if (bmp.GetPixel(x, y).GetBrightness() < 0.6f)
+                    if (bmp.GetPixel(x, y) != back)
                         n++;
             return n;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Reflection;
 using Xunit;
 using static C1.Win.FlexGrid.Tests.Internals;
 
@@ -89,6 +90,24 @@ namespace C1.Win.FlexGrid.Tests
             finally
             {
                 SetStatic(Locator, "ProductKeys", keys);
+            }
+        }
+
+        [Fact]
+        public void CreatingAGrid_AsksTheProductProvider_AndTheGridRunsBehindItsRefusal()
+        {
+            // the provider notes a licence that needs activation once per process: clear that note first
+            var provider = Type("ComponentLicenseProvider`1").MakeGenericType(Type("WinFormsEdition"));
+            var notifier = provider.GetField("_notifier", BindingFlags.Static | BindingFlags.NonPublic);
+            notifier.SetValue(null, null);
+
+            using (var host = new TestHost())
+            {
+                // the grid's creation asked the provider, which found the refused licence (not activated)
+                Assert.NotNull(notifier.GetValue(null));
+                // ... and the grid goes on working
+                host.Grid[1, 1] = "runs";
+                Assert.Equal("runs", host.Grid.GetDataDisplay(1, 1));
             }
         }
     }

@@ -27,15 +27,19 @@ namespace C1.Win.FlexGrid.Tests
             return host;
         }
 
-        /// <summary>A point of the cell where the grid's hit test gives <paramref name="type"/>.</summary>
+        /// <summary>A point of the cell (or its borders) where the grid's hit test gives <paramref name="type"/>.</summary>
         internal static Point Spot(C1FlexGridBase grid, int row, int col, HitTestTypeEnum type)
         {
             var rc = grid.GetCellRect(row, col);
             rc.Inflate(2, 2);
             for (int x = rc.Left; x < rc.Right; x++)
                 for (int y = rc.Top; y < rc.Bottom; y++)
-                    if (grid.HitTest(x, y).Type == type)
+                {
+                    // a border belongs to the cell it ends (the hit gives that row and column)
+                    var ht = grid.HitTest(x, y);
+                    if (ht.Type == type && (type == HitTestTypeEnum.ColumnFreeze || ht.Row == row && ht.Column == col))
                         return new Point(x, y);
+                }
             throw new InvalidOperationException(type + " not found in cell " + row + "," + col);
         }
 
@@ -90,6 +94,7 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(new[] { "before 2", "after 2" }, events);
 
                 // a row header border resizes the row
+                grid.AllowResizing = AllowResizingEnum.Both;
                 int height = grid.Rows[2].HeightDisplay;
                 p = Spot(grid, 2, 0, HitTestTypeEnum.RowResize);
                 UserInput.Drag(grid, p, new Point(p.X, p.Y + 12));
@@ -119,6 +124,7 @@ namespace C1.Win.FlexGrid.Tests
 
                 // uniform resizing sets the default size of all columns
                 grid.AllowResizing = AllowResizingEnum.ColumnsUniform;
+                p = Spot(grid, 0, 2, HitTestTypeEnum.ColumnResize);
                 UserInput.Drag(grid, p, new Point(p.X + 20, p.Y));
                 Assert.Equal(width + 20, grid.Cols.DefaultSize);
                 Assert.Equal(width + 20, grid.Cols[4].WidthDisplay);

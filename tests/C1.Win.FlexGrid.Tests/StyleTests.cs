@@ -14,7 +14,7 @@ namespace C1.Win.FlexGrid.Tests
             var host = new TestHost();
             host.Grid.Rows.Count = 8;
             host.Grid.Cols.Count = 4;
-            host.Grid.Select(1, 1);
+            host.Grid.Select(7, 3);
             TestHost.Pump();
             return host;
         }
@@ -46,11 +46,11 @@ namespace C1.Win.FlexGrid.Tests
                     Assert.Equal(Color.Red.ToArgb(), Painted(bmp, grid, 3, 2).ToArgb());
                     Assert.Equal(Color.Lime.ToArgb(), Painted(bmp, grid, 5, 1).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), Painted(bmp, grid, 3, 3).ToArgb());
-                    // every other data row takes the Alternate style; the rest keep Normal
-                    Assert.Equal(Color.Yellow.ToArgb(), Painted(bmp, grid, 2, 1).ToArgb());
-                    Assert.Equal(grid.Styles.Normal.BackColor.ToArgb(), Painted(bmp, grid, 3, 1).ToArgb());
+                    // every other data row, from the first, takes the Alternate style; the rest keep Normal
+                    Assert.Equal(Color.Yellow.ToArgb(), Painted(bmp, grid, 1, 1).ToArgb());
+                    Assert.Equal(grid.Styles.Normal.BackColor.ToArgb(), Painted(bmp, grid, 2, 1).ToArgb());
                 }
-                Assert.Same(red, grid.GetCellStyle(3, 2));
+                Assert.Equal(red, grid.GetCellStyle(3, 2));
 
                 // a style's Format applies to the text shown
                 grid.Styles["Red"].Format = "0.00";

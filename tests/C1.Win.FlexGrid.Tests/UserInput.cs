@@ -16,7 +16,7 @@ namespace C1.Win.FlexGrid.Tests
     {
         const int WM_KEYDOWN = 0x100, WM_KEYUP = 0x101, WM_CHAR = 0x102;
         const int WM_MOUSEMOVE = 0x200, WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_LBUTTONDBLCLK = 0x203, WM_MOUSEWHEEL = 0x20A;
-        const int MK_LBUTTON = 1;
+        const int MK_LBUTTON = 1, WM_NCLBUTTONDOWN = 0xA1;
 
         static readonly Type X11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
         static readonly MethodInfo WndProcMethod = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -48,6 +48,9 @@ namespace C1.Win.FlexGrid.Tests
 
         static void Send(Control target, int msg, IntPtr wParam, IntPtr lParam)
         {
+            // a key that closed its window (Escape on a drop-down) leaves no one for the rest of the keystroke
+            if (target.IsDisposed)
+                return;
             var m = Message.Create(target.Handle, msg, wParam, lParam);
             if (msg >= WM_KEYDOWN && msg <= WM_CHAR && target.PreProcessControlMessage(ref m) == PreProcessControlState.MessageProcessed)
                 return;
@@ -76,12 +79,15 @@ namespace C1.Win.FlexGrid.Tests
             try
             {
                 Keys key = keyData & Keys.KeyCode;
-                Send(Focused(root), WM_KEYDOWN, (IntPtr)(int)key, IntPtr.Zero);
+                // the character goes where the key went down (as the message loop translates it),
+                // the key's release to whatever has the focus then
+                Control target = Focused(root);
+                Send(target, WM_KEYDOWN, (IntPtr)(int)key, IntPtr.Zero);
                 TestHost.Pump();
                 char? ch = typed ?? CharOf(key, mods);
                 if (ch.HasValue)
                 {
-                    Send(Focused(root), WM_CHAR, (IntPtr)ch.Value, IntPtr.Zero);
+                    Send(target, WM_CHAR, (IntPtr)ch.Value, IntPtr.Zero);
                     TestHost.Pump();
                 }
                 Send(Focused(root), WM_KEYUP, (IntPtr)(int)key, IntPtr.Zero);
@@ -172,6 +178,18 @@ namespace C1.Win.FlexGrid.Tests
             Move(c, new Point((from.X + to.X) / 2, (from.Y + to.Y) / 2), true);
             Move(c, to, true);
             Up(c, to);
+        }
+
+        /// <summary>
+        /// Presses the left button on the control's frame (its non-client area: the scroll bars), at
+        /// a point given in client coordinates; <see cref="Up"/> releases it.
+        /// </summary>
+        public static void NcDown(Control c, Point p)
+        {
+            Point screen = c.PointToScreen(p);
+            SetMouseState(MouseButtons.Left);
+            Send(c, WM_NCLBUTTONDOWN, IntPtr.Zero, Point(screen));
+            TestHost.Pump();
         }
 
         /// <summary>Turns the wheel by whole notches (positive: away from the user, up).</summary>

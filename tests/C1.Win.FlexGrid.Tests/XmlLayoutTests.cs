@@ -92,25 +92,31 @@ namespace C1.Win.FlexGrid.Tests
         public void XmlOptions_ChooseWhatIsWrittenAndRead()
         {
             var grid = MakeGrid();
+            // the grid's layout as one element of a program's own document
             var text = new StringWriter();
-            grid.WriteXml(text, XmlOptions.ColumnInfo | XmlOptions.Data);
+            var writer = new XmlTextWriter(text);
+            writer.WriteStartElement("Settings");
+            grid.WriteXml(writer, XmlOptions.ColumnInfo | XmlOptions.Data);
+            writer.WriteEndElement();
+            writer.Flush();
 
             var doc = new XmlDocument();
             doc.LoadXml(text.ToString());
             var copy = new C1FlexGrid();
-            copy.Styles.Add("Hot").BackColor = Color.Green;
             copy.ReadXml(doc.DocumentElement, XmlOptions.All);
 
             Assert.Equal("alpha", copy[1, 1]);
             Assert.Equal(123, copy.Cols[2].Width);
-            // styles, images and maps were not written
-            Assert.Equal(Color.Green.ToArgb(), copy.Styles["Hot"].BackColor.ToArgb());
+            // styles (with the column's format), images and maps were not written
+            Assert.Null(copy.Styles["Hot"]);
             Assert.Null(copy.GetCellImage(1, 1));
-            Assert.Equal(42.ToString("0.00"), copy.GetDataDisplay(1, 2));
+            Assert.Equal("42", copy.GetDataDisplay(1, 2));
 
             // reading only the data leaves the columns as they are
             var copy2 = new C1FlexGrid();
-            copy2.ReadXml(new StringReader(text.ToString()), XmlOptions.Data);
+            var plain = new StringWriter();
+            grid.WriteXml(plain);
+            copy2.ReadXml(new StringReader(plain.ToString()), XmlOptions.Data);
             Assert.Equal("alpha", copy2[1, 1]);
             Assert.NotEqual(123, copy2.Cols[2].Width);
         }

@@ -39,8 +39,9 @@ namespace C1.Win.FlexGrid
         #region ** merging
 
         /// <summary>
-        /// Gets or sets how cells are merged: not at all, or along the ranges of
-        /// <see cref="MergedRanges"/>.
+        /// Gets or sets how cells are merged: not at all, along the ranges of
+        /// <see cref="MergedRanges"/>, or where adjacent cells of the rows and columns that allow
+        /// merging have equal contents.
         /// </summary>
         [C1Description("AllowMerging", "Gets or sets how cells are merged.")]
         [DefaultValue(AllowMergingEnum.None), C1Category("Behavior")]
@@ -98,10 +99,19 @@ namespace C1.Win.FlexGrid
             if (allowMerging == AllowMergingEnum.None || mergedRanges == null || !rg.IsValid)
                 return rg;
 
-            int i = mergedRanges.IndexOf(row, col);
-            if (i < 0)
-                return rg;
-            rg = mergedRanges[i];
+            if (allowMerging == AllowMergingEnum.Free)
+            {
+                rg = GetEqualCellsRange(row, col);
+                if (rg.IsSingleCell)
+                    return rg;
+            }
+            else
+            {
+                int i = mergedRanges.IndexOf(row, col);
+                if (i < 0)
+                    return rg;
+                rg = mergedRanges[i];
+            }
             rg.Normalize();
 
             if (clip)
@@ -121,6 +131,34 @@ namespace C1.Win.FlexGrid
                     if (rg.EndCol > view.RightCol && col <= view.RightCol)
                         rg.EndCol = view.RightCol;
                 }
+            }
+            return rg;
+        }
+
+        // the run of adjacent cells that show the same text as a cell (empty cells are not merged):
+        // down its column when the column allows merging, else along its row when the row allows
+        // merging; fixed cells do not merge with scrollable ones
+        private CellRange GetEqualCellsRange(int row, int col)
+        {
+            CellRange rg = GetCellRange(row, col);
+            string text = GetDataDisplay(row, col);
+            if (string.IsNullOrEmpty(text))
+                return rg;
+            if (Cols[col].AllowMerging)
+            {
+                int first = row < Rows.Fixed ? 0 : Rows.Fixed, last = row < Rows.Fixed ? Rows.Fixed - 1 : Rows.Count - 1;
+                while (rg.StartRow > first && GetDataDisplay(rg.StartRow - 1, col) == text)
+                    rg.StartRow--;
+                while (rg.EndRow < last && GetDataDisplay(rg.EndRow + 1, col) == text)
+                    rg.EndRow++;
+            }
+            if (rg.IsSingleCell && Rows[row].AllowMerging)
+            {
+                int first = col < Cols.Fixed ? 0 : Cols.Fixed, last = col < Cols.Fixed ? Cols.Fixed - 1 : Cols.Count - 1;
+                while (rg.StartCol > first && GetDataDisplay(row, rg.StartCol - 1) == text)
+                    rg.StartCol--;
+                while (rg.EndCol < last && GetDataDisplay(row, rg.EndCol + 1) == text)
+                    rg.EndCol++;
             }
             return rg;
         }

@@ -921,7 +921,7 @@ namespace C1.Win.FlexGrid
 		/// content of the grid.</returns>
 		public Image CreateImage(CellRange rg, EmfType emfType, DrawColorMode colorMode = DrawColorMode.Color)
 		{
-			Metafile emf = null;
+			Image emf = null;
 			try
 			{
                 BeginUpdate();
@@ -963,6 +963,11 @@ namespace C1.Win.FlexGrid
 		        if (rc.Width == 0) rc.Width = 1;
 		        if (rc.Height == 0) rc.Height = 1;
 
+		        // Mono's GDI+ (libgdiplus) records nothing into a metafile, so there the cells are
+		        // painted into a bitmap.
+		        if (Type.GetType("Mono.Runtime") != null)
+			        emf = new Bitmap(rc.Width, rc.Height);
+		        else
 		        using (var gr = CreateGraphics())
 		        {
                     gr.PageUnit = GraphicsUnit.Pixel;
@@ -1026,11 +1031,11 @@ namespace C1.Win.FlexGrid
                         styleEmptyArea_._style.DrawWithStyle(gg, bounds, string.Empty, null, BorderDefaults.Default, colorMode, null);
                     }
                 }
-				if (emf != null)
+				if (emf is Metafile)
 				{
 					// The metafile is written to bytes and read back, so the returned image is
 					// independent of the device context and graphics used to record it.
-					var metafileData = C1.Util.Win.Win32.GetMetafileData( emf );
+					var metafileData = C1.Util.Win.Win32.GetMetafileData( (Metafile)emf );
 					emf.Dispose();
 					emf = C1.Util.Win.Win32.ReadMetafileFromMemory(metafileData);
 				}
@@ -1239,6 +1244,9 @@ namespace C1.Win.FlexGrid
 
         private bool StartEditingCore(int row, int col, char key, bool force, Point ptMouse, bool dblClick)
         {
+            // BeforeEdit may refuse; a mouse start ('\0') has asked it already
+            if (key != '\0' && !CanBeginEdit(row, col))
+                return false;
             var mg = this as C1FlexGrid;
             // -2,-2 gives an invalid range when the grid is not a C1FlexGrid, so no merged range
             // is selected.

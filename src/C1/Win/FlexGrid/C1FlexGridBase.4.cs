@@ -127,11 +127,24 @@ namespace C1.Win.FlexGrid
             if (!IntersectsInvalidatedRect(rc) && !isChildInMdi)
                 return col;
 
+            // A merged range is drawn once, by its first cell in view, with the data and style of
+            // its first cell.
+            int dataRow = row, dataCol = col;
+            var mg = this as C1FlexGrid;
+            if (mg != null && !mg.GetMergedRange(row, col, false).IsSingleCell)
+            {
+                CellRange shown = mg.GetMergedRange(row, col, true), all = mg.GetMergedRange(row, col, false);
+                if (shown.TopRow != row || shown.LeftCol != col)
+                    return col;
+                dataRow = all.TopRow;
+                dataCol = all.LeftCol;
+            }
+
             var img = default(Image);
             var fl = default(CheckEnum);
-            var data = GetDataDisplay(row, col, out img, out fl);
-            var st = ResolveCellStyle(row, col);
-            var mbList = FindHighlightRanges(data, row, col);
+            var data = GetDataDisplay(dataRow, dataCol, out img, out fl);
+            var st = ResolveCellStyle(dataRow, dataCol);
+            var mbList = FindHighlightRanges(data, dataRow, dataCol);
             var spk = default(Sparkline);
             // The column's shared Sparkline object is filled with this cell's raw data, not its
             // display string, before it is drawn. Its data is therefore overwritten by every cell

@@ -1218,6 +1218,13 @@ namespace C1.Win.FlexGrid
         /// <param name="e">An <see cref="EventArgs"/> that contains the event data.</param>
         protected override void OnMouseLeave(EventArgs e)
         {
+            // a leave reported while the pointer is still over the grid (Mono's X11 driver sends
+            // them, and so does moving onto the cell label) keeps the hover cell and the label
+            if (ClientRectangle.Contains(PointToClient(MousePosition)))
+            {
+                base.OnMouseLeave(e);
+                return;
+            }
             HoverCell = new Point(-1, -1);
             if (columnPicker != null)
             {

@@ -45,6 +45,10 @@ namespace C1.Win.FlexGrid
         /// <param name="e">The event data.</param>
         protected internal virtual void OnStartEdit(RowColEventArgs e)
         {
+            // editing the new-row template first makes it a row (and a record when bound), so the
+            // value typed goes there; a refused add refuses the edit
+            if (AllowAddNew && e.Row >= 0 && !NewRowController.OnCellChanged(e.Row, e.Col))
+                e.Cancel = true;
             StartEdit?.Invoke(this, e);
         }
 
@@ -90,6 +94,10 @@ namespace C1.Win.FlexGrid
         /// <param name="e">The event data.</param>
         protected internal virtual void OnLeaveEdit(RowColEventArgs e)
         {
+            // a new row added when its editing began keeps a new-row template below it (Escape
+            // then removes it)
+            if (AllowAddNew)
+                NewRowController.UpdateNewRowState();
             LeaveEdit?.Invoke(this, e);
         }
 

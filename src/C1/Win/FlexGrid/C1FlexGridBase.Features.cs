@@ -271,11 +271,15 @@ namespace C1.Win.FlexGrid
                 if (last < first)
                     return;
 
-                // sort them (stable: equal rows keep their order)
-                var order = new Dictionary<Row, int>();
-                for (int r = first; r <= last; r++)
-                    order[Rows[r]] = r;
-                engine.Sort(first, last - first + 1, new GroupRowComparer(this, keys, order));
+                // sort them (stable: equal rows keep their order); the rows of a bound grid show
+                // the records in the list's order, so the list is sorted when it can be
+                if (!SortBoundGroups(keys))
+                {
+                    var order = new Dictionary<Row, int>();
+                    for (int r = first; r <= last; r++)
+                        order[Rows[r]] = r;
+                    engine.Sort(first, last - first + 1, new GroupRowComparer(this, keys, order));
+                }
 
                 // group header rows, one level per grouping description
                 var groupKeys = keys.Where(k => k.Value.Group).ToList();
@@ -318,6 +322,25 @@ namespace C1.Win.FlexGrid
             {
                 EndUpdate();
             }
+        }
+
+        // sorts the list of a bound grid on the descriptions' fields; false when the grid is not
+        // bound to a list that sorts on all of them
+        private bool SortBoundGroups(List<KeyValuePair<int, GroupDescription>> keys)
+        {
+            if (!engine.IsBound() || engine.Binding.BindingList == null || !engine.Binding.BindingList.SupportsSorting)
+                return false;
+            var props = new List<int>();
+            var dirs = new List<ListSortDirection>();
+            foreach (var k in keys)
+            {
+                int p = engine.Binding.GetColumnIndex(Cols[k.Key].Name);
+                if (p < 0)
+                    return false;
+                props.Add(p);
+                dirs.Add(k.Value.SortDirection ?? ListSortDirection.Ascending);
+            }
+            return engine.Binding.ApplySort(props, dirs);
         }
 
         // compares data rows on the values of the grouping and sorting descriptions
@@ -811,7 +834,7 @@ namespace C1.Win.FlexGrid
             if (searchFilter != null || hadFilter)
                 ApplyFilters();
             Invalidate();
-            OnSearchApplied(new SearchAppliedEventArgs(text, highlightMode != SearchHighlightMode.None, filter, onlyVisibleColumns, onlyVisibleRows));
+            OnSearchApplied(new SearchAppliedEventArgs(text, highlightMode, filter, onlyVisibleColumns, onlyVisibleRows));
         }
         private string searchDefinition;
 
@@ -869,13 +892,17 @@ namespace C1.Win.FlexGrid
                 var own = new ColumnPickerView(this);
                 view = own;
             }
+            // the view builds its items when the drop-down initializes it
+            var dropDown = new ColumnPickerDropDown2();
+            dropDown.Initialize(this, view, searchMode);
             var showing = new ColumnPickerShowingArgs(view.ColumnItems);
             ColumnPickerShowing?.Invoke(this, showing);
             if (showing.Cancel)
+            {
+                dropDown.HandleDropDownClosed();
                 return;
-
-            var dropDown = new ColumnPickerDropDown2();
-            dropDown.Initialize(this, view, searchMode);
+            }
+            (view as ColumnPickerView)?.UpdateItemsVisible();
             dropDown.OpenDropDown();
             ColumnPickerShown?.Invoke(this, new ColumnPickerShownArgs(view.ColumnItems));
         }

@@ -86,6 +86,8 @@ namespace C1.Win.FlexGrid
 		None = 0,
 		/// <summary>Only the ranges listed in the grid's merged ranges are merged.</summary>
 		Custom = 1,
+		/// <summary>Adjacent cells with equal contents are merged, down the columns and along the rows whose AllowMerging is set.</summary>
+		Free = 2,
 	}
 
 	/// <summary>

@@ -42,6 +42,23 @@ namespace C1.Win.FlexGrid
 			_style = style;
 		}
 
+		/// <summary>
+		/// Gets whether an object is a <see cref="CellStyle"/> that stands for the same style.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			CellStyle other = obj as CellStyle;
+			return other != null && other._style == _style;
+		}
+
+		/// <summary>
+		/// Gets a hash code of the style this object stands for.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return _style == null ? 0 : _style.GetHashCode();
+		}
+
 		#endregion
 
 		#region identity
@@ -52,7 +69,8 @@ namespace C1.Win.FlexGrid
 		[Description("Gets or sets the name of the style.")]
 		public string Name
 		{
-			get { return _style.GetName(); }
+			// an unnamed style has a generated "{hex}" key in the engine, which is not a name
+			get { string name = _style.GetName(); return name != null && CellStyleCollection.IsValidStyleName(name) ? name : null; }
 			set
 			{
 				if (value == _style.GetName())
@@ -409,18 +427,14 @@ namespace C1.Win.FlexGrid
 		}
 
 		/// <summary>
-		/// Gets the part of a cell rectangle where the style draws the content: the rectangle less
-		/// the style's border and margins.
+		/// Gets the part of a cell rectangle inside the style's border and margins, where the
+		/// content and the space around it (<see cref="Margins"/>) are drawn.
 		/// </summary>
 		/// <param name="rc">The rectangle of the cell.</param>
 		/// <returns>The content rectangle.</returns>
 		public Rectangle GetContentRectangle(Rectangle rc)
 		{
-			rc = _style.GetBounds(rc);
-			Margins padding = _style.GetAttribute("Padding") as Margins;
-			if (padding != null)
-				rc = StyleContext.InnerRect(rc, padding, _style.GetContext().RightToLeft);
-			return rc;
+			return _style.GetBounds(rc);
 		}
 
 		/// <summary>

@@ -427,6 +427,13 @@ namespace C1.Win.FlexGrid
                         break;
                     case ListChangedType.ItemAdded:
                         {
+                            // a data view may report a new item again when it is committed: when
+                            // the rows show every item already, none is added
+                            if (GetRowOfItem(Binding.Count - 1) >= 0)
+                            {
+                                OnGridChanged(GridChangedTypeEnum.RepaintGrid);
+                                break;
+                            }
                             int row = GetRowForNewItem(e.NewIndex);
                             Rows.InsertRowWithFlags(row, false, RowFlags.IsNaturalRow, 0);
                             Rows.Update();

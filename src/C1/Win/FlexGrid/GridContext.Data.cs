@@ -121,7 +121,11 @@ namespace C1.Win.FlexGrid
                 {
                     try
                     {
-                        value = Types.Coerce(value, t);
+                        object coerced = Types.Coerce(value, t);
+                        // Coerce gives null for what it can't convert; only empty text clears
+                        if (coerced == null && !"".Equals(value))
+                            return false;
+                        value = coerced;
                     }
                     catch
                     {
@@ -228,6 +232,9 @@ namespace C1.Win.FlexGrid
             IDictionary dataMap = s == null ? null : s.GetAttribute("DataMap") as IDictionary;
             if (dataMap != null && dataMap.Contains(value))
             {
+                // a multi-column map shows its display column
+                if (dataMap is IC1MultiColumnDictionary)
+                    return ((IC1MultiColumnDictionary)dataMap).GetDisplayValue(value);
                 object mapped = dataMap[value];
                 return mapped == null ? string.Empty : mapped.ToString();
             }

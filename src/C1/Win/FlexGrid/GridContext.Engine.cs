@@ -44,6 +44,9 @@ namespace C1.Win.FlexGrid
         {
             Row = row;
             Col = col;
+            // the new-row controller follows the current cell
+            if (_owner.Grid != null)
+                _owner.Grid.NewRowController.SetCurrentCell(row, col);
         }
 
         /// <summary>
@@ -480,14 +483,17 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void Sort(int rowStart, int rowCount, IComparer comparer)
         {
-            if (comparer == null || rowCount <= 1)
-                return;
             if (rowStart < 0 || rowStart + rowCount > Rows.Count)
                 throw new ArgumentOutOfRangeException("rowStart");
+            // the footer rows and the new-row template stay at the end
+            while (rowCount > 0 && (Rows[rowStart + rowCount - 1].IsGroupRow || Rows[rowStart + rowCount - 1].IsNew))
+                rowCount--;
+            if (comparer == null || rowCount <= 1)
+                return;
             CheckBeginEndEditCalled();
             // keep the row order as the tie-break (see RowComparer)
             Rows.Update();
-            ArrayList range = Rows._list.GetRange(rowStart, rowCount);
+            ArrayList range = new ArrayList(Rows._list.GetRange(rowStart, rowCount));
             range.Sort(comparer);
             Rows._list.SetRange(rowStart, range);
             Rows.UpdateIndicies();
@@ -533,14 +539,13 @@ namespace C1.Win.FlexGrid
 
         /// <summary>
         /// Records the sort of the columns (shown by the sort glyphs); a column of -1 or the flag
-        /// None clears the sort.
+        /// None clears the sort. The columns' own Sort is kept (UseColSort reads it, also after a
+        /// row move cleared the glyphs).
         /// </summary>
         internal void UpdateSortGlyphs(IEnumerable<SortFlags> orders, IEnumerable<int> columns)
         {
             List<SortFlags> o = orders.ToList();
             List<int> c = columns.ToList();
-            foreach (Column col in Cols)
-                col.sortFlags = SortFlags.None;
             _sortedColumns.Clear();
             for (int i = 0; i < c.Count; i++)
             {

@@ -213,7 +213,7 @@ namespace C1.Win.FlexGrid
             if (count <= 0 || index == indexNew) return;
             if (index < 0 || index + count > _list.Count || indexNew < 0 || indexNew + count > _list.Count)
                 throw new IndexOutOfRangeException();
-            ArrayList items = _list.GetRange(index, count);
+            ArrayList items = new ArrayList(_list.GetRange(index, count));
             _list.RemoveRange(index, count);
             _list.InsertRange(indexNew, items);
             UpdateIndicies();

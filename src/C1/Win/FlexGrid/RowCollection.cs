@@ -756,7 +756,8 @@ namespace C1.Win.FlexGrid
 		{
 			// In virtual mode with recalcSizes the data source performs the insert and the
 			// returned row is whatever now sits at the index. An insert at the end returns null.
-			if (recalcSizes && _owner.IsVirtual())
+			// (a bound grid adds and removes its records through the data source)
+			if (recalcSizes && _owner.IsBound())
 			{
 				_owner.Binding.InvokeInsertedRow(index - _fixed);
 				if (index >= _list.Count)
@@ -944,7 +945,7 @@ namespace C1.Win.FlexGrid
 			// In virtual mode a bound row is removed through the data source and returned without
 			// touching the list here. Only unbound rows go on to shift the fixed and offset
 			// counts.
-			if (recalcSizes && _owner.IsVirtual())
+			if (recalcSizes && _owner.IsBound())
 			{
 				if (row.DataIndex > -1)
 				{

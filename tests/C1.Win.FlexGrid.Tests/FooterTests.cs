@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace C1.Win.FlexGrid.Tests
+{
+    /// <summary>
+    /// Job 14: Footers with FooterDescription and AggregateDefinition give footer rows with the
+    /// asked aggregates of the visible data rows.
+    /// </summary>
+    public class FooterTests
+    {
+        static C1FlexGrid NewGrid()
+        {
+            var grid = new C1FlexGrid();
+            grid.Rows.Count = 5;
+            grid.Cols.Count = 3;
+            grid.Cols[1].Name = "Name";
+            grid.Cols[2].Name = "Amount";
+            string[] names = { "a", "b", "c", "d" };
+            int[] amounts = { 4, 3, 6, 5 };
+            for (int i = 0; i < 4; i++)
+            {
+                grid[1 + i, 1] = names[i];
+                grid[1 + i, 2] = amounts[i];
+            }
+            return grid;
+        }
+
+        static FooterDescription Footer(string caption, params AggregateDefinition[] aggregates)
+        {
+            var fd = new FooterDescription { Caption = caption };
+            foreach (var ad in aggregates)
+                fd.Aggregates.Add(ad);
+            return fd;
+        }
+
+        [Fact]
+        public void FooterRow_ShowsTheAggregateOfTheVisibleRows_AndFollowsTheirChanges()
+        {
+            using (var host = new TestHost(NewGrid()))
+            {
+                var grid = host.Grid;
+                grid.Footers.Descriptions.Add(Footer("Total", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Sum }));
+                int footer = grid.Rows.Count - 1;
+                Assert.Equal(6, grid.Rows.Count);
+                Assert.Equal("Total", grid[footer, 1]);
+                Assert.Equal(18, Convert.ToDouble(grid[footer, 2]));
+
+                ((ColumnFilter)grid.Cols[1].Filter).ValueFilter.ShowValues = new object[] { "a", "c", "d" };
+                grid.ApplyFilters();
+                Assert.Equal(15, Convert.ToDouble(grid[footer, 2]));
+
+                grid[1, 2] = 10;
+                Assert.Equal(21, Convert.ToDouble(grid[footer, 2]));
+            }
+        }
+
+        [Fact]
+        public void AggregateFoundByName_WithAFormattedCaption()
+        {
+            var grid = NewGrid();
+            grid.Footers.Descriptions.Add(Footer("Max", new AggregateDefinition { PropertyName = "Amount", Aggregate = AggregateEnum.Max, Caption = "top {0}" }));
+            Assert.Equal("top 6", grid[grid.Rows.Count - 1, 2]);
+        }
+
+        [Fact]
+        public void EachDescription_HasItsRow_AndRemovingOneTakesItsRowAway()
+        {
+            var grid = NewGrid();
+            var count = Footer("Count", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Count });
+            grid.Footers.Descriptions.Add(Footer("Avg", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Average }));
+            grid.Footers.Descriptions.Add(count);
+            Assert.Equal(7, grid.Rows.Count);
+            Assert.Equal(4.5, Convert.ToDouble(grid[5, 2]));
+            Assert.Equal(4, Convert.ToDouble(grid[6, 2]));
+
+            grid.Footers.Descriptions.RemoveAt(0);
+            Assert.Equal(6, grid.Rows.Count);
+            Assert.Equal("Count", grid[5, 1]);
+        }
+
+        [Fact]
+        public void FooterRows_StayLast_AndLeaveSubtotalRowsOut()
+        {
+            var grid = NewGrid();
+            grid.Footers.Descriptions.Add(Footer("Total", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Sum }));
+            grid.Sort(SortFlags.Ascending, 1);
+            grid.Sort(SortFlags.Descending, 2);
+            Assert.Equal("Total", grid[grid.Rows.Count - 1, 1]);
+            Assert.Equal("6,5,4,3", string.Join(",", Enumerable.Range(1, 4).Select(r => grid[r, 2])));
+
+            grid.Subtotal(AggregateEnum.Sum, -1, 2, "Grand Total");
+            Assert.Equal("Total", grid[grid.Rows.Count - 1, 1]);
+            Assert.Equal(18, Convert.ToDouble(grid[grid.Rows.Count - 1, 2]));
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace C1.Win.FlexGrid.Tests
+{
+    /// <summary>
+    /// Job 29: row details: with a RowDetailProvider, each record gets a row with details and a
+    /// detail row; clicking the detail glyph opens the provider's control under the row, clicking
+    /// again closes it.
+    /// </summary>
+    public class RowDetailTests
+    {
+        // a detail control as a program writes one: it tells what the grid asked of it
+        sealed class Detail : Label, IC1FlexGridRowDetail
+        {
+            public readonly List<string> Calls;
+
+            public Detail(List<string> calls)
+            {
+                Calls = calls;
+                Height = 50;
+            }
+
+            public void Setup(C1FlexGrid parentGrid, int rowIndex)
+            {
+                Calls.Add("Setup " + rowIndex);
+            }
+
+            public void UpdateSize(C1FlexGrid parentGrid, int rowIndex, Size proposedSize)
+            {
+                Size = proposedSize;
+            }
+
+            public void Removing(C1FlexGrid parentGrid, int rowIndex)
+            {
+                Calls.Add("Removing " + rowIndex);
+            }
+        }
+
+        static DataTable Table()
+        {
+            var t = new DataTable();
+            t.Columns.Add("Name", typeof(string));
+            t.Columns.Add("Qty", typeof(int));
+            t.Rows.Add("apple", 3);
+            t.Rows.Add("pear", 5);
+            t.Rows.Add("fig", 7);
+            return t;
+        }
+
+        static void ClickGlyph(C1FlexGrid g, int row)
+        {
+            Rectangle r = g.GetCellRect(row, 0);
+            UserInput.Click(g, new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+        }
+
+        static Detail Shown(C1FlexGrid g)
+        {
+            return g.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<Detail>()).SingleOrDefault(d => d.Visible);
+        }
+
+        [Fact]
+        public void ClickingTheDetailGlyph_OpensTheDetailControlUnderTheRow_AndClosesIt()
+        {
+            using (var host = new TestHost())
+            {
+                var g = host.Grid;
+                var calls = new List<string>();
+                g.RowDetailProvider = (grid, row) => new Detail(calls);
+                g.DataSource = Table();
+
+                // one row with details and one detail row per record
+                Assert.Equal(1 + 2 * 3, g.Rows.Count);
+                var pear = (RowWithDetails)g.Rows[3];
+                Assert.Equal("pear", g[3, 1]);
+                Assert.Same(g.Rows[4], pear.DetailRow);
+                Assert.True(pear.Collapsed);
+                Assert.Null(Shown(g));
+
+                ClickGlyph(g, 3);
+                Assert.False(pear.Collapsed);
+                var detail = Shown(g);
+                Assert.NotNull(detail);
+                Assert.Equal(new[] { "Setup 4" }, calls);
+                // it lies over the detail row, which is as high as the control
+                Rectangle under = g.GetCellRect(4, 1);
+                Assert.Equal(under.Top, detail.Parent.Top);
+                Assert.Equal(detail.Height + 1, pear.DetailRow.HeightDisplay);
+
+                ClickGlyph(g, 3);
+                Assert.True(pear.Collapsed);
+                Assert.Null(Shown(g));
+                Assert.True(detail.IsDisposed);
+                Assert.Equal(new[] { "Setup 4", "Removing 4" }, calls);
+            }
+        }
+
+        [Fact]
+        public void RowDetailsApplying_CancelledForARecord_LeavesItAPlainRow()
+        {
+            using (var host = new TestHost())
+            {
+                var g = host.Grid;
+                g.RowDetailsApplying += (s, e) => e.Cancel = ((DataRowView)e.DataObject)["Name"].Equals("pear");
+                g.RowDetailProvider = (grid, row) => new Detail(new List<string>());
+                g.DataSource = Table();
+
+                Assert.Equal(new[] { "apple", "pear", "fig" }, Enumerable.Range(1, g.Rows.Count - 1).Where(r => !(g.Rows[r] is DetailRow)).Select(r => g[r, 1]));
+                Assert.IsType<RowWithDetails>(g.Rows[1]);
+                Assert.IsType<Row>(g.Rows[3]);
+                Assert.IsType<RowWithDetails>(g.Rows[4]);
+
+                // taking the provider away makes every record a plain row again
+                g.RowDetailProvider = null;
+                Assert.Equal(4, g.Rows.Count);
+                Assert.All(Enumerable.Range(1, 3), r => Assert.IsType<Row>(g.Rows[r]));
+            }
+        }
+    }
+}
