@@ -24,8 +24,10 @@ namespace C1.Win.FlexGrid.Tests
 
         public LocalizationTests()
         {
-            // a program's resources: French texts, written as a .resources file
+            // a program's resources, written as .resources files: one neutral text and French texts
             Directory.CreateDirectory(_dir);
+            using (var w = new ResourceWriter(Path.Combine(_dir, "GridStrings.resources")))
+                w.AddResource("ContextMenu.SortAscending", "Sort A to Z");
             using (var w = new ResourceWriter(Path.Combine(_dir, "GridStrings.fr.resources")))
             {
                 w.AddResource("ContextMenu.SortAscending", "Tri croissant");
@@ -68,16 +70,18 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(new[] { "Et", "Égal", "11" }, EditorTexts(grid));
 
                 // the dialogs follow the grid's Language before the UI culture
+                // (the operator list, missing from the English resources, falls back to the UI culture's text)
                 grid.Language = Language.English;
-                Assert.Equal(new[] { "A&nd", "Equals", "11" }, EditorTexts(grid));
+                Assert.Equal(new[] { "A&nd", "Égal", "11" }, EditorTexts(grid));
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
-                Assert.Equal("Sort Ascending", RuntimeStrings.ContextMenu.SortAscending);
+                Assert.Equal("Sort A to Z", RuntimeStrings.ContextMenu.SortAscending);
                 grid.Language = Language.French;
                 Assert.Equal(new[] { "Et", "Égal", "11" }, EditorTexts(grid));
 
                 // no resources: English
                 RuntimeStrings.ResourceManager = null;
                 Assert.Equal(new[] { "A&nd", "Equals", "11" }, EditorTexts(grid));
+                Assert.Equal("Sort Ascending", RuntimeStrings.ContextMenu.SortAscending);
                 RuntimeStrings.ResourceManager = ResourceManager.CreateFileBasedResourceManager("GridStrings", _dir, null);
             }
         }

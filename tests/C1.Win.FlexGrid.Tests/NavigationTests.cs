@@ -27,7 +27,7 @@ namespace C1.Win.FlexGrid.Tests
             return new Point(rc.X + rc.Width / 2, rc.Y + rc.Height / 2);
         }
 
-        static void Keys(TestHost host, params Keys[] keys)
+        static void Press(TestHost host, params Keys[] keys)
         {
             foreach (var k in keys)
                 UserInput.Press(host.Form, k);
@@ -39,25 +39,25 @@ namespace C1.Win.FlexGrid.Tests
             using (var host = Host())
             {
                 var grid = host.Grid;
-                Keys(host, System.Windows.Forms.Keys.Down, System.Windows.Forms.Keys.Right);
+                Press(host, Keys.Down, Keys.Right);
                 Assert.Equal(new Point(2, 2), new Point(grid.Col, grid.Row));
-                Keys(host, System.Windows.Forms.Keys.End);
+                Press(host, Keys.End);
                 Assert.Equal(4, grid.Col);
-                Keys(host, System.Windows.Forms.Keys.Home);
+                Press(host, Keys.Home);
                 Assert.Equal(1, grid.Col);
-                Keys(host, System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.End);
+                Press(host, Keys.Control | Keys.End);
                 Assert.Equal(7, grid.Row);
-                Keys(host, System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Home);
+                Press(host, Keys.Control | Keys.Home);
                 Assert.Equal(1, grid.Row);
                 // the cursor stays on the scrollable cells at the edges
-                Keys(host, System.Windows.Forms.Keys.Up, System.Windows.Forms.Keys.Left);
+                Press(host, Keys.Up, Keys.Left);
                 Assert.Equal(new Point(1, 1), new Point(grid.Col, grid.Row));
                 // Enter edits an editable cell; in a read-only grid it moves down (KeyActionEnter's default)
-                Keys(host, System.Windows.Forms.Keys.Enter);
+                Press(host, Keys.Enter);
                 Assert.NotNull(grid.Editor);
                 grid.FinishEditing(true);
                 grid.AllowEditing = false;
-                Keys(host, System.Windows.Forms.Keys.Enter);
+                Press(host, Keys.Enter);
                 Assert.Equal(2, grid.Row);
                 Assert.Equal(grid.Selection, grid.GetCellRange(2, 1));
             }
@@ -72,23 +72,23 @@ namespace C1.Win.FlexGrid.Tests
                 grid.AllowEditing = false;
                 grid.KeyActionEnter = KeyActionEnum.MoveAcross;
                 grid.KeyActionTab = KeyActionEnum.MoveAcross;
-                Keys(host, System.Windows.Forms.Keys.Enter);
+                Press(host, Keys.Enter);
                 Assert.Equal(new Point(2, 1), new Point(grid.Col, grid.Row));
                 // past the last column the cursor wraps to the next row; Shift+Tab goes back
-                Keys(host, System.Windows.Forms.Keys.Tab);
+                Press(host, Keys.Tab);
                 Assert.Equal(new Point(1, 2), new Point(grid.Col, grid.Row));
-                Keys(host, System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Tab);
+                Press(host, Keys.Shift | Keys.Tab);
                 Assert.Equal(new Point(2, 1), new Point(grid.Col, grid.Row));
 
                 grid.KeyActionEnter = KeyActionEnum.None;
-                Keys(host, System.Windows.Forms.Keys.Enter);
+                Press(host, Keys.Enter);
                 Assert.Equal(new Point(2, 1), new Point(grid.Col, grid.Row));
 
                 // with no Tab action, Tab leaves the grid for the next control of the form
                 var next = new TextBox();
                 host.Form.Controls.Add(next);
                 grid.KeyActionTab = KeyActionEnum.None;
-                Keys(host, System.Windows.Forms.Keys.Tab);
+                Press(host, Keys.Tab);
                 Assert.True(next.Focused);
                 Assert.Equal(new Point(2, 1), new Point(grid.Col, grid.Row));
             }
@@ -102,9 +102,9 @@ namespace C1.Win.FlexGrid.Tests
                 var grid = host.Grid;
                 int page = grid.BottomRow - grid.TopRow;
                 Assert.True(page > 2);
-                Keys(host, System.Windows.Forms.Keys.PageDown);
+                Press(host, Keys.PageDown);
                 Assert.Equal(1 + page, grid.Row);
-                Keys(host, System.Windows.Forms.Keys.PageUp);
+                Press(host, Keys.PageUp);
                 Assert.Equal(1, grid.Row);
             }
         }
@@ -115,15 +115,15 @@ namespace C1.Win.FlexGrid.Tests
             using (var host = Host())
             {
                 var grid = host.Grid;
-                Keys(host, System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Down, System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Right);
+                Press(host, Keys.Shift | Keys.Down, Keys.Shift | Keys.Right);
                 Assert.Equal(grid.GetCellRange(1, 1, 2, 2), grid.Selection);
                 Assert.Equal(new[] { 1, 1, 2, 2 }, new[] { grid.Row, grid.Col, grid.RowSel, grid.ColSel });
                 // an arrow alone collapses the selection onto the moved cursor
-                Keys(host, System.Windows.Forms.Keys.Down);
+                Press(host, Keys.Down);
                 Assert.Equal(grid.GetCellRange(2, 1), grid.Selection);
 
                 grid.SelectionMode = SelectionModeEnum.Cell;
-                Keys(host, System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Down);
+                Press(host, Keys.Shift | Keys.Down);
                 Assert.Equal(grid.GetCellRange(3, 1), grid.Selection);
             }
         }
@@ -142,7 +142,7 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(new Point(1, 2), new Point(grid.Col, grid.Row));
 
                 // Shift+click extends from the cursor
-                UserInput.Click(grid, Center(grid, 5, 2), System.Windows.Forms.Keys.Shift);
+                UserInput.Click(grid, Center(grid, 5, 2), Keys.Shift);
                 Assert.Equal(grid.GetCellRange(2, 1, 5, 2), grid.Selection);
 
                 // without sorting, a column header selects its column; a row header selects its row
@@ -205,7 +205,7 @@ namespace C1.Win.FlexGrid.Tests
 
                 grid.SelectionMode = SelectionModeEnum.MultiRange;
                 UserInput.Click(grid, Center(grid, 2, 1));
-                UserInput.Click(grid, Center(grid, 4, 3), System.Windows.Forms.Keys.Control);
+                UserInput.Click(grid, Center(grid, 4, 3), Keys.Control);
                 int highlight = grid.Styles.Highlight.BackColor.ToArgb();
                 using (var bmp = host.Snapshot())
                 {
@@ -227,7 +227,7 @@ namespace C1.Win.FlexGrid.Tests
                 grid.BeforeSelChange += (s, e) => e.Cancel = e.NewRange.TopRow == 3;
                 grid.AfterSelChange += (s, e) => after.Add(e.NewRange);
 
-                Keys(host, System.Windows.Forms.Keys.Down, System.Windows.Forms.Keys.Down);
+                Press(host, Keys.Down, Keys.Down);
 
                 Assert.Equal(2, grid.Row);
                 Assert.Equal(new[] { grid.GetCellRange(2, 1) }, after);

@@ -134,6 +134,10 @@ namespace C1.Win.FlexGrid.Tests
                 UserInput.Wheel(grid, at, 1);          // nothing above the top
                 Assert.Equal(1, grid.TopRow);
                 Assert.Equal(0, grid.ScrollPosition.Y);
+
+                UserInput.Wheel(grid, at, -1, Keys.Control);
+                Assert.True(grid.ScrollPosition.X < 0);
+                Assert.Equal(0, grid.ScrollPosition.Y);
             }
         }
 

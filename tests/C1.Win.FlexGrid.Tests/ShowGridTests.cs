@@ -9,8 +9,21 @@ namespace C1.Win.FlexGrid.Tests
     /// <summary>
     /// Job 1: a grid on a form shows its header and data cells with the values given.
     /// </summary>
-    public class ShowGridTests
+    public class ShowGridTests : IDisposable
     {
+        // the texts below are of the invariant culture; the culture is given back after each test
+        readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+
+        public ShowGridTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+
         /// <summary>Pixels of a cell (its inside, without the grid lines) that differ from its background.</summary>
         internal static int Ink(Bitmap bmp, Rectangle cell)
         {
@@ -27,7 +40,6 @@ namespace C1.Win.FlexGrid.Tests
         [Fact]
         public void GridOnForm_PaintsHeaderAndCellTexts_AndGivesValuesBack()
         {
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             using (var host = new TestHost())
             {
                 var grid = host.Grid;
@@ -87,7 +99,6 @@ namespace C1.Win.FlexGrid.Tests
         [Fact]
         public void GetDataDisplay_FormatsTheValue_OrFallsBackToItsText()
         {
-            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             var grid = new C1FlexGrid();
             grid.Cols[1].Format = "yyyy-MM-dd";
             grid.Cols[2].Format = "Q";     // not a format for numbers

@@ -192,12 +192,14 @@ namespace C1.Win.FlexGrid.Tests
             TestHost.Pump();
         }
 
-        /// <summary>Turns the wheel by whole notches (positive: away from the user, up).</summary>
-        public static void Wheel(Control c, Point p, int notches)
+        /// <summary>Turns the wheel by whole notches (positive: away from the user, up), Shift/Ctrl held as given.</summary>
+        public static void Wheel(Control c, Point p, int notches, Keys mods = Keys.None)
         {
             Point screen = c.PointToScreen(p);
+            Modifiers(mods);
             Send(c, WM_MOUSEWHEEL, (IntPtr)((notches * 120) << 16), Point(screen));
             TestHost.Pump();
+            Modifiers(Keys.None);
         }
 
         static void Modifiers(Keys mods)
