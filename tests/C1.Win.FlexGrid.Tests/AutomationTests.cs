@@ -10,7 +10,8 @@ using Xunit;
 namespace C1.Win.FlexGrid.Tests
 {
     /// <summary>
-    /// Walks the grid's UI Automation provider through the stand-in's interfaces, as a screen reader would.
+    /// Job 33: the UI Automation providers of the grid, its cells, the column picker and its search
+    /// box, walked through the stand-in's interfaces as a screen reader would.
     /// </summary>
     public class AutomationTests
     {
@@ -41,6 +42,8 @@ namespace C1.Win.FlexGrid.Tests
                 grid[2, 2] = "beta";
                 form.Show();
 
+                // a client asks the grid's window, which answers with its provider
+                AskForProvider(grid);
                 var root = ProviderOf(grid);
                 var table = Pattern<ITableProvider>(root, TablePatternIdentifiers.Pattern);
                 Assert.Equal(4, table.RowCount);

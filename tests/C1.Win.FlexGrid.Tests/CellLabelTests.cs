@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading;
@@ -9,6 +10,7 @@ namespace C1.Win.FlexGrid.Tests
     /// <summary>
     /// Job 28: with ShowCellLabels on, resting the mouse on a cell whose text is cut shows a label
     /// with the whole text over the cell (after CellLabelDelay); a cell whose text fits gets none.
+    /// The tool tip event ShowScrollTip gives the text of the tip shown while the thumb is dragged.
     /// </summary>
     public class CellLabelTests
     {
@@ -88,6 +90,39 @@ namespace C1.Win.FlexGrid.Tests
                 Rectangle r = g.GetCellRect(1, 1);
                 UserInput.Click(g, new Point(r.X + 5, r.Y + 5));
                 Assert.Null(Label(host));
+            }
+        }
+
+        [Fact]
+        public void ShowScrollTip_TheTipBesideTheDraggedThumbShowsTheHandlersText_ACancelShowsNone()
+        {
+            using (var host = new TestHost())
+            {
+                var g = host.Grid;
+                g.Rows.Count = 200;
+                g.ScrollOptions = ScrollFlags.ShowScrollTips;
+                var rows = new List<int>();
+                bool cancel = false;
+                g.ShowScrollTip += (s, e) => { rows.Add(e.Row); e.ToolTipText = "row " + e.Row; e.Cancel = cancel; };
+                int w = SystemInformation.VerticalScrollBarWidth, x = g.ClientSize.Width + w / 2, y = g.ClientSize.Height / 2;
+
+                UserInput.NcDown(g, new Point(x, w + 2));
+                UserInput.Move(g, new Point(x, y), true);
+                var tip = Label(host);
+                Assert.NotNull(tip);
+                Assert.True(rows.Last() > 1);
+                Assert.Equal("row " + rows.Last(), tip.Controls.OfType<Label>().Single().Text);
+                UserInput.Up(g, new Point(x, y));
+                Assert.Null(Label(host));
+                Assert.Equal(rows.Last(), g.TopRow);
+
+                cancel = true;
+                int asked = rows.Count;
+                UserInput.NcDown(g, new Point(x, y));
+                UserInput.Move(g, new Point(x, y + 20), true);
+                Assert.True(rows.Count > asked);
+                Assert.Null(Label(host));
+                UserInput.Up(g, new Point(x, y + 20));
             }
         }
     }

@@ -10,7 +10,7 @@ namespace C1.Win.FlexGrid.Tests
     /// <summary>
     /// Job 29: row details: with a RowDetailProvider, each record gets a row with details and a
     /// detail row; clicking the detail glyph opens the provider's control under the row, clicking
-    /// again closes it.
+    /// again closes it; unless AreRowDetailsFrozen, the control scrolls sideways with the cells.
     /// </summary>
     public class RowDetailTests
     {
@@ -90,6 +90,15 @@ namespace C1.Win.FlexGrid.Tests
                 Rectangle under = g.GetCellRect(4, 1);
                 Assert.Equal(under.Top, detail.Parent.Top);
                 Assert.Equal(detail.Height + 1, pear.DetailRow.HeightDisplay);
+
+                // scrolled sideways, a detail that is not frozen scrolls with the cells
+                g.Cols[2].Width = 600;
+                g.ScrollPosition = new Point(-50, 0);
+                g.AreRowDetailsFrozen = false;
+                Assert.Equal(-50, detail.Left);
+                g.AreRowDetailsFrozen = true;
+                Assert.Equal(0, detail.Left);
+                g.ScrollPosition = Point.Empty;
 
                 ClickGlyph(g, 3);
                 Assert.True(pear.Collapsed);

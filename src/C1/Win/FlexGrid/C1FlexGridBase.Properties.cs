@@ -352,6 +352,23 @@ namespace C1.Win.FlexGrid
         }
         private CellProviderSource accessibilityProvider;
 
+        /// <summary>
+        /// Answers a UI Automation client that asks the grid's window for its provider
+        /// (WM_GETOBJECT with the root object id) with <see cref="AccessibilityProvider"/>.
+        /// </summary>
+        /// <param name="m">The window message.</param>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_GETOBJECT = 0x003D;
+            if (m.Msg == WM_GETOBJECT && m.LParam == (IntPtr)AutomationInteropProvider.RootObjectId && !DesignMode)
+            {
+                m.Result = AutomationInteropProvider.ReturnRawElementProvider(Handle, m.WParam, m.LParam, AccessibilityProvider);
+                return;
+            }
+            base.WndProc(ref m);
+        }
+
         #endregion
     }
 }
