@@ -547,6 +547,31 @@ internal class CellEditor : IDisposable
                 return CellEditState.TextBox;
         }
     }
+
+    /// <summary>
+    /// The button an editable cell shows: Button for "...", ButtonFixed for "|..." (it stays while
+    /// the text is edited), Combo for a list of values, DropDown for a drop-down custom editor,
+    /// Calendar for a date picker, else None.
+    /// </summary>
+    internal CellEditState GetEditState(int row, int col)
+    {
+        if (GetAllowEditing(row, col) == CellEditState.None)
+            return CellEditState.None;
+        switch (GetEditorKind(row, col))
+        {
+            case CellEditState.Button:
+                return CellEditState.Button;
+            case CellEditState.DropDownList:
+                return CellEditState.ButtonFixed;
+            case CellEditState.DropDown:
+                return GetEditorControl(row, col) != null ? CellEditState.DropDown : CellEditState.Combo;
+            case CellEditState.DateTime:
+            case CellEditState.DateTimeEdit:
+                return CellEditState.Calendar;
+            default:
+                return CellEditState.None;
+        }
+    }
     #endregion
     #region Drop-down button
 

@@ -206,5 +206,33 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.False(upDown.Visible);
             }
         }
+
+        [Fact]
+        public void EllipsisComboList_WithShowButtonsAlways_ShowsItsButtonOnEveryRow()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.Cols[2].ComboList = "|...";
+                grid.Cols[2].ShowButtons = ShowButtonsEnum.Always;
+                grid.Invalidate();
+                TestHost.Pump();
+
+                // the "..." button is drawn at the right edge of an empty cell away from the cursor
+                var rc = grid.GetCellRect(3, 2);
+                var colors = new HashSet<int>();
+                using (var bmp = host.Snapshot())
+                    for (int x = rc.Right - SystemInformation.VerticalScrollBarWidth + 1; x < rc.Right - 1; x++)
+                        for (int y = rc.Y + 1; y < rc.Bottom - 1; y++)
+                            colors.Add(bmp.GetPixel(x, y).ToArgb());
+                Assert.True(colors.Count > 1, "no button drawn");
+
+                // and a click on it fires CellButtonClick
+                int clicks = 0;
+                grid.CellButtonClick += (s, e) => clicks++;
+                UserInput.Click(grid, new System.Drawing.Point(rc.Right - 5, rc.Y + rc.Height / 2));
+                Assert.Equal(1, clicks);
+            }
+        }
     }
 }

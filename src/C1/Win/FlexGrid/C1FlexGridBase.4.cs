@@ -622,7 +622,7 @@ namespace C1.Win.FlexGrid
 
         private bool TryGetEditState(int row, int col, out CellEditState state)
         {
-            state = cellEditor.GetEditorKind(row, col);
+            state = cellEditor.GetEditState(row, col);
             switch (state)
             {
                 case CellEditState.DropDown:
