@@ -211,6 +211,15 @@ internal abstract class AlignedTextBox : TextBox
 		return _doc.HasPlaceholder();
 	}
 
+	/// <summary>
+	/// Gets whether the text can be stored: there is no edit mask, nothing was typed, or every
+	/// required position is typed.
+	/// </summary>
+	protected bool CanCommit()
+	{
+		return _doc.CanCommit();
+	}
+
 	// ** implementation
 	void UpdateMargins()
 	{

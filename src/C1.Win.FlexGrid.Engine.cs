@@ -526,7 +526,7 @@ internal class CellEditor : IDisposable
     /// </summary>
     internal CellEditState GetAllowEditing(int row, int col)
     {
-        if (!grid.AllowEditing || !grid.IsCellValid(row, col) || !grid.Rows[row].AllowEditing || !grid.Cols[col].AllowEditing)
+        if (grid.Engine.ShouldCancelEdit(row, col))
             return CellEditState.None;
         if (GetEditorControl(row, col) != null)
             return CellEditState.TextBoxEx;
@@ -555,7 +555,7 @@ internal class CellEditor : IDisposable
     /// </summary>
     internal CellEditState GetEditState(int row, int col)
     {
-        if (GetAllowEditing(row, col) == CellEditState.None)
+        if (grid.Engine.ShouldCancelEdit(row, col))
             return CellEditState.None;
         switch (GetEditorKind(row, col))
         {

@@ -76,7 +76,7 @@ internal class GridEditorTextBox : AlignedTextBox, IEmbeddedEditor, IC1EmbeddedE
 	/// </summary>
 	public virtual bool IsValueValid()
 	{
-		return !HasEditedText() || RawText.Length == 0 || !HasPlaceholder();
+		return CanCommit();
 	}
 
 	/// <summary>

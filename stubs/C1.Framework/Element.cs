@@ -556,8 +556,7 @@ namespace C1.Framework
         /// <summary>Scales a length in logical (96 DPI) pixels to the device pixels of the hosting view.</summary>
         protected int ScaleToDeviceDPI(int value)
         {
-            int dpi = _host != null ? _host.GetDeviceDpi() : 96;
-            return (int)Math.Round(value * dpi / 96.0);
+            return _host != null ? _host.LogicalToDeviceUnits(value) : value;
         }
 
         /// <summary>

@@ -82,16 +82,6 @@ namespace C1.Framework
     /// <summary>An icon that shows a text (usually one glyph of a symbol font) in the renderer's font.</summary>
     public class C1FontIcon : C1Icon
     {
-        /// <summary>Initializes a font icon with no key.</summary>
-        public C1FontIcon()
-        {
-        }
-
-        /// <summary>Initializes a font icon with the given key.</summary>
-        public C1FontIcon(string key) : base(key)
-        {
-        }
-
         /// <summary>Gets or sets the text shown.</summary>
         public string Text { get; set; }
     }

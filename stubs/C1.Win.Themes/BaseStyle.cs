@@ -9,30 +9,11 @@ using System.Collections.Generic;
 namespace C1.Win.Themes
 {
 	/// <summary>
-	/// Describes one property of a <see cref="BaseStyle"/>: its name and the value it starts with.
+	/// Describes one property of a <see cref="BaseStyle"/>. The product's styles pass none (their
+	/// properties start with the values their constructors set), so this stand-in keeps no members.
 	/// </summary>
 	public class StyledPropertyInfo
 	{
-		/// <summary>
-		/// Initializes a new instance of the <see cref="StyledPropertyInfo"/> class.
-		/// </summary>
-		/// <param name="name">Name of the property.</param>
-		/// <param name="defaultValue">Value the property has until it is set.</param>
-		public StyledPropertyInfo(string name, object defaultValue)
-		{
-			Name = name;
-			DefaultValue = defaultValue;
-		}
-
-		/// <summary>
-		/// Gets the name of the property.
-		/// </summary>
-		public string Name { get; }
-
-		/// <summary>
-		/// Gets the value the property has until it is set.
-		/// </summary>
-		public object DefaultValue { get; }
 	}
 
 	/// <summary>
@@ -41,7 +22,6 @@ namespace C1.Win.Themes
 	public abstract class BaseStyle
 	{
 		private readonly BaseThemeProvider _provider;
-		private readonly BaseStyle _parent;
 		private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 		private Dictionary<string, object> _defaults = new Dictionary<string, object>();
 
@@ -49,20 +29,11 @@ namespace C1.Win.Themes
 		/// Initializes a new instance of the <see cref="BaseStyle"/> class.
 		/// </summary>
 		/// <param name="provider">The provider whose current theme this style is, or null.</param>
-		/// <param name="parent">The style that answers for properties this style has no value for, or null.</param>
-		/// <param name="properties">The properties of this style with their starting values.</param>
+		/// <param name="parent">A style that would answer for properties this style has no value for; the product passes null.</param>
+		/// <param name="properties">Descriptions of the properties; the product passes none.</param>
 		protected BaseStyle(BaseThemeProvider provider, BaseStyle parent, StyledPropertyInfo[] properties)
 		{
 			_provider = provider;
-			_parent = parent;
-			if (properties != null)
-			{
-				foreach (StyledPropertyInfo info in properties)
-				{
-					_values[info.Name] = info.DefaultValue;
-					_defaults[info.Name] = info.DefaultValue;
-				}
-			}
 		}
 
 		/// <summary>
@@ -94,21 +65,18 @@ namespace C1.Win.Themes
 		{
 			foreach (string name in new List<string>(_values.Keys))
 			{
-				object value;
-				_defaults.TryGetValue(name, out value);
-				SetProperty(value, name);
+				SetProperty(GetDefault(name), name);
 			}
 		}
 
 		/// <summary>
-		/// Gets the value of a property: its own value, else the parent's, else null.
+		/// Gets the value of a property, or null while it has none.
 		/// </summary>
 		protected internal object GetProperty(string name)
 		{
 			object value;
-			if (_values.TryGetValue(name, out value))
-				return value;
-			return _parent != null ? _parent.GetProperty(name) : null;
+			_values.TryGetValue(name, out value);
+			return value;
 		}
 
 		/// <summary>
@@ -128,9 +96,7 @@ namespace C1.Win.Themes
 		/// </summary>
 		protected internal bool IsDefaultProperty(string name)
 		{
-			object def;
-			_defaults.TryGetValue(name, out def);
-			return Equals(GetProperty(name), def);
+			return Equals(GetProperty(name), GetDefault(name));
 		}
 
 		/// <summary>

@@ -14,7 +14,6 @@ namespace C1.Win.Themes
 	/// </summary>
 	public abstract class BaseThemeProvider : INotifyPropertyChanged, IDisposable
 	{
-		private Control _control;
 		private BaseStyle _current;
 		private bool _creating;
 
@@ -24,7 +23,6 @@ namespace C1.Win.Themes
 		/// <param name="control">The control whose theme this provider holds.</param>
 		protected BaseThemeProvider(Control control)
 		{
-			_control = control;
 		}
 
 		/// <summary>
@@ -92,7 +90,6 @@ namespace C1.Win.Themes
 		{
 			PropertyChanged = null;
 			_current = null;
-			_control = null;
 		}
 
 		internal bool IsCurrent(BaseStyle style)

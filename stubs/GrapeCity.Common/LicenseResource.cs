@@ -72,7 +72,7 @@ namespace GrapeCity.Common.Resources
                     message = string.Format(CultureInfo.InvariantCulture, "No license was found for {0}.", product.Name);
                     break;
             }
-            details = new LicenseDetails(state, message);
+            details = new LicenseDetails();
             return message;
         }
 

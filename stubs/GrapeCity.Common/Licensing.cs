@@ -46,7 +46,6 @@ namespace GrapeCity.Common
         string LicenseNote { get; }
         bool ShowNotice { get; }
         bool IsAccepted { get; set; }
-        bool IsRevoked { get; }
         DateTime BaseDate { get; }
         int GetRemainingDays();
         void GetStatus(out ActivationState state, out string message);
@@ -113,7 +112,6 @@ namespace GrapeCity.Common
         /// </summary>
         public bool IsAccepted { get { return false; } set { } }
 
-        public bool IsRevoked { get { return false; } }
         public DateTime BaseDate { get { return DateTime.MinValue; } }
 
         public int GetRemainingDays()
@@ -129,17 +127,9 @@ namespace GrapeCity.Common
     }
 
     /// <summary>
-    /// What a licence message says: the state it was made for and its text.
+    /// The details of a licence message (handed out by GetLicenseMessage; nothing here reads them).
     /// </summary>
     internal sealed class LicenseDetails
     {
-        public LicenseDetails(ActivationState state, string message)
-        {
-            State = state;
-            Message = message;
-        }
-
-        public ActivationState State { get; private set; }
-        public string Message { get; private set; }
     }
 }

@@ -8,16 +8,8 @@ namespace System.Windows.Automation.Provider
     [Flags]
     public enum ProviderOptions
     {
-        /// <summary>The provider is a client-side provider.</summary>
-        ClientSideProvider = 0x1,
         /// <summary>The provider is a server-side provider.</summary>
         ServerSideProvider = 0x2,
-        /// <summary>The provider serves the non-client area of a window.</summary>
-        NonClientAreaProvider = 0x4,
-        /// <summary>The provider overrides another provider.</summary>
-        OverrideProvider = 0x8,
-        /// <summary>The provider handles focus itself.</summary>
-        ProviderOwnsSetFocus = 0x10,
         /// <summary>Calls reach the provider on the thread of its window.</summary>
         UseComThreading = 0x20,
     }
@@ -173,17 +165,6 @@ namespace System.Windows.Automation.Provider
         void Toggle();
         /// <summary>Gets the state.</summary>
         ToggleState ToggleState { get; }
-    }
-
-    /// <summary>ExpandCollapse pattern: an element that shows or hides its children.</summary>
-    public interface IExpandCollapseProvider
-    {
-        /// <summary>Shows the children.</summary>
-        void Expand();
-        /// <summary>Hides the children.</summary>
-        void Collapse();
-        /// <summary>Gets the state.</summary>
-        ExpandCollapseState ExpandCollapseState { get; }
     }
 
     /// <summary>Scroll pattern: a scrollable container.</summary>

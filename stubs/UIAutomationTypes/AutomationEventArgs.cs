@@ -1,5 +1,6 @@
 // Stand-in for the framework's UIAutomationTypes assembly (Mono has none): the arguments of the
-// events that providers raise, and the exception a disabled element throws.
+// events that providers raise (they keep nothing: with no UI Automation client, no one reads them),
+// and the exception a disabled element throws.
 namespace System.Windows.Automation
 {
     /// <summary>
@@ -12,13 +13,7 @@ namespace System.Windows.Automation
         /// </summary>
         public AutomationEventArgs(AutomationEvent eventId)
         {
-            EventId = eventId;
         }
-
-        /// <summary>
-        /// Gets the event these arguments belong to.
-        /// </summary>
-        public AutomationEvent EventId { get; }
     }
 
     /// <summary>
@@ -32,19 +27,7 @@ namespace System.Windows.Automation
         public AutomationPropertyChangedEventArgs(AutomationProperty property, object oldValue, object newValue)
             : base(AutomationElementIdentifiers.AutomationPropertyChangedEvent)
         {
-            Property = property;
-            OldValue = oldValue;
-            NewValue = newValue;
         }
-
-        /// <summary>Gets the property that changed.</summary>
-        public AutomationProperty Property { get; }
-
-        /// <summary>Gets the value before the change.</summary>
-        public object OldValue { get; }
-
-        /// <summary>Gets the value after the change.</summary>
-        public object NewValue { get; }
     }
 
     /// <summary>
@@ -52,25 +35,12 @@ namespace System.Windows.Automation
     /// </summary>
     public sealed class StructureChangedEventArgs : AutomationEventArgs
     {
-        private readonly int[] _runtimeId;
-
         /// <summary>
         /// Creates the arguments for a change of kind <paramref name="structureChangeType"/> of the element whose runtime id is <paramref name="runtimeId"/>.
         /// </summary>
         public StructureChangedEventArgs(StructureChangeType structureChangeType, int[] runtimeId)
             : base(AutomationElementIdentifiers.StructureChangedEvent)
         {
-            StructureChangeType = structureChangeType;
-            _runtimeId = runtimeId;
-        }
-
-        /// <summary>Gets the kind of change.</summary>
-        public StructureChangeType StructureChangeType { get; }
-
-        /// <summary>Gets the runtime id of the element whose structure changed.</summary>
-        public int[] GetRuntimeId()
-        {
-            return _runtimeId;
         }
     }
 

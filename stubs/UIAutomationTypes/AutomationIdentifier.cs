@@ -4,25 +4,19 @@
 namespace System.Windows.Automation
 {
     /// <summary>
-    /// Base of the UI Automation identifiers: a numeric id and the programmatic name.
+    /// Base of the UI Automation identifiers: a numeric id.
     /// </summary>
     public class AutomationIdentifier
     {
-        internal AutomationIdentifier(int id, string programmaticName)
+        internal AutomationIdentifier(int id)
         {
             Id = id;
-            ProgrammaticName = programmaticName;
         }
 
         /// <summary>
         /// Gets the numeric identifier that UI Automation uses for this item.
         /// </summary>
         public int Id { get; }
-
-        /// <summary>
-        /// Gets the programmatic name of the identifier.
-        /// </summary>
-        public string ProgrammaticName { get; }
     }
 
     /// <summary>
@@ -30,7 +24,7 @@ namespace System.Windows.Automation
     /// </summary>
     public sealed class AutomationProperty : AutomationIdentifier
     {
-        internal AutomationProperty(int id, string programmaticName) : base(id, programmaticName) { }
+        internal AutomationProperty(int id) : base(id) { }
     }
 
     /// <summary>
@@ -38,7 +32,7 @@ namespace System.Windows.Automation
     /// </summary>
     public sealed class AutomationEvent : AutomationIdentifier
     {
-        internal AutomationEvent(int id, string programmaticName) : base(id, programmaticName) { }
+        internal AutomationEvent(int id) : base(id) { }
     }
 
     /// <summary>
@@ -46,7 +40,7 @@ namespace System.Windows.Automation
     /// </summary>
     public sealed class AutomationPattern : AutomationIdentifier
     {
-        internal AutomationPattern(int id, string programmaticName) : base(id, programmaticName) { }
+        internal AutomationPattern(int id) : base(id) { }
     }
 
     /// <summary>
@@ -54,23 +48,23 @@ namespace System.Windows.Automation
     /// </summary>
     public sealed class ControlType : AutomationIdentifier
     {
-        private ControlType(int id, string programmaticName) : base(id, programmaticName) { }
+        private ControlType(int id) : base(id) { }
 
         /// <summary>Identifies a check box control.</summary>
-        public static readonly ControlType CheckBox = new ControlType(50002, "ControlType.CheckBox");
+        public static readonly ControlType CheckBox = new ControlType(50002);
         /// <summary>Identifies an edit control.</summary>
-        public static readonly ControlType Edit = new ControlType(50004, "ControlType.Edit");
+        public static readonly ControlType Edit = new ControlType(50004);
         /// <summary>Identifies a list item control.</summary>
-        public static readonly ControlType ListItem = new ControlType(50007, "ControlType.ListItem");
+        public static readonly ControlType ListItem = new ControlType(50007);
         /// <summary>Identifies a custom control.</summary>
-        public static readonly ControlType Custom = new ControlType(50025, "ControlType.Custom");
+        public static readonly ControlType Custom = new ControlType(50025);
         /// <summary>Identifies a group control.</summary>
-        public static readonly ControlType Group = new ControlType(50026, "ControlType.Group");
+        public static readonly ControlType Group = new ControlType(50026);
         /// <summary>Identifies a data item control (an item of a table or grid).</summary>
-        public static readonly ControlType DataItem = new ControlType(50029, "ControlType.DataItem");
+        public static readonly ControlType DataItem = new ControlType(50029);
         /// <summary>Identifies a header item control (a row or column header).</summary>
-        public static readonly ControlType HeaderItem = new ControlType(50035, "ControlType.HeaderItem");
+        public static readonly ControlType HeaderItem = new ControlType(50035);
         /// <summary>Identifies a table control.</summary>
-        public static readonly ControlType Table = new ControlType(50036, "ControlType.Table");
+        public static readonly ControlType Table = new ControlType(50036);
     }
 }

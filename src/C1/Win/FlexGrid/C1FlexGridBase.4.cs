@@ -131,9 +131,10 @@ namespace C1.Win.FlexGrid
             // its first cell.
             int dataRow = row, dataCol = col;
             var mg = this as C1FlexGrid;
-            if (mg != null && !mg.GetMergedRange(row, col, false).IsSingleCell)
+            CellRange all = mg != null ? mg.GetMergedRange(row, col, false) : default(CellRange);
+            if (mg != null && !all.IsSingleCell)
             {
-                CellRange shown = mg.GetMergedRange(row, col, true), all = mg.GetMergedRange(row, col, false);
+                CellRange shown = mg.GetMergedRange(row, col, true);
                 if (shown.TopRow != row || shown.LeftCol != col)
                     return col;
                 dataRow = all.TopRow;
@@ -614,7 +615,7 @@ namespace C1.Win.FlexGrid
             return rcResult;
         }
 
-        internal bool CanEditCell(int row, int col)
+        private bool CanEditCell(int row, int col)
         {
             CellEditState state;
             return TryGetEditState(row, col, out state);

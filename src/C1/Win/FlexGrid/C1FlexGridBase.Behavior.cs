@@ -179,8 +179,6 @@ namespace C1.Win.FlexGrid
                 inSelChange = false;
             }
             sel.IsLocked = e.Cancel;
-            if (!e.Cancel)
-                selChangeCursor = new Point(sel.OldRange.StartCol, sel.OldRange.StartRow);
         }
 
         /// <summary>

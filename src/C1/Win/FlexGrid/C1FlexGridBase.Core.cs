@@ -54,8 +54,6 @@ namespace C1.Win.FlexGrid
         internal AllowSortingEnum allowSorting = AllowSortingEnum.Auto;
         internal AllowPinning pinMode = AllowPinning.None;
         internal bool allowEditing = true;
-        internal bool allowAddNew;
-        internal bool allowDelete;
         internal bool allowFiltering;
         internal bool autoClipboard;
         internal bool autoGenerateColumns = true;
@@ -133,8 +131,6 @@ namespace C1.Win.FlexGrid
         internal bool inRangeChange;
         internal bool inScrollChange;
         internal bool footerUpdating;
-        // the cursor cell when the last selection change started
-        private Point selChangeCursor = new Point(-1, -1);
 
         // column context menu
         internal ThemedContextMenu ColumnContextMenu;

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Drawing;
 using C1.Win.FlexGrid.Util.Drawing;
 
 namespace C1.Win.FlexGrid
@@ -27,14 +24,12 @@ namespace C1.Win.FlexGrid
 namespace C1.Win.FlexGrid.Util.Drawing
 {
 	/// <summary>
-	/// Keeps the check box images drawn during one paint of the grid, per check state and size;
-	/// the layout settings (right-to-left, transposed) are part of the key, and the grid drops the
-	/// images when it has painted.
+	/// The check box image cache of the styles. Check boxes are drawn directly, so it holds no
+	/// images: the grid only hands it the layout settings (right-to-left, transposed) and clears
+	/// it after painting.
 	/// </summary>
 	internal class CheckBoxImageCache
 	{
-		readonly Dictionary<Tuple<CheckEnum, Size, bool, bool>, Image> _images = new Dictionary<Tuple<CheckEnum, Size, bool, bool>, Image>();
-
 		/// <summary>
 		/// Whether the grid is laid out right to left.
 		/// </summary>
@@ -46,28 +41,10 @@ namespace C1.Win.FlexGrid.Util.Drawing
 		internal bool Transposed { get; set; }
 
 		/// <summary>
-		/// Gets a cached image, or creates it with <paramref name="create"/> and keeps it.
-		/// </summary>
-		internal Image GetImage(CheckEnum state, Size size, Func<Image> create)
-		{
-			var key = Tuple.Create(state, size, IsRightToLeft, Transposed);
-			Image img;
-			if (!_images.TryGetValue(key, out img))
-			{
-				img = create();
-				_images[key] = img;
-			}
-			return img;
-		}
-
-		/// <summary>
-		/// Drops (and disposes) the cached images.
+		/// Drops the cached images (there are none).
 		/// </summary>
 		internal void RemoveFromCache()
 		{
-			foreach (Image img in _images.Values)
-				if (img != null) img.Dispose();
-			_images.Clear();
 		}
 	}
 }

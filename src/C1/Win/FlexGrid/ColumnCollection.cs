@@ -58,13 +58,7 @@ namespace C1.Win.FlexGrid
         /// <param name="columnName">The name of the column.</param>
         public Column this[string columnName]
         {
-            get
-            {
-                int index = IndexOf(columnName);
-                if (index < 0)
-                    throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, RuntimeStrings.Errors.CannotFindColFmt, columnName));
-                return this[index];
-            }
+            get { return this[IndexOf(columnName, true)]; }
         }
 
         /// <summary>

@@ -52,7 +52,6 @@ namespace C1.Win.FlexGrid
                 VirtualSource = BoundControlAdapter.GetDataSource(_dataSource);
                 if (VirtualSource != null)
                     ((IBoundControl)VirtualSource).SetBoundControl(_owner.Grid, _dataMember);
-                VisibleRows = VisibleRowAdapter.Create(_dataSource);
             }
         }
 
@@ -127,11 +126,6 @@ namespace C1.Win.FlexGrid
         /// The data source's virtual-mode proxy, when it offers one.
         /// </summary>
         internal BoundControlAdapter VirtualSource { get; private set; }
-
-        /// <summary>
-        /// The data source's visible-row proxy, when it offers one.
-        /// </summary>
-        internal VisibleRowAdapter VisibleRows { get; private set; }
 
         /// <summary>
         /// Index of the property of the given name, or -1.

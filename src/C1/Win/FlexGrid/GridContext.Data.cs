@@ -162,7 +162,11 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal Type GetCellType(int row, int col)
         {
-            Style s = GetStyleDisplay(row, col);
+            return GetDataType(GetStyleDisplay(row, col));
+        }
+
+        static Type GetDataType(Style s)
+        {
             return s == null ? null : s.GetAttribute("DataType") as Type;
         }
 
@@ -211,7 +215,7 @@ namespace C1.Win.FlexGrid
                 img = imageMap[value] as Image;
 
             // boolean values show as check boxes in scrollable cells
-            if (row >= Rows.Fixed && col >= Cols.Fixed && (value is bool || IsBoolType(GetCellType(row, col))))
+            if (row >= Rows.Fixed && col >= Cols.Fixed && (value is bool || IsBoolType(GetDataType(s))))
             {
                 if (chk == CheckEnum.None)
                     chk = value is bool && (bool)value ? CheckEnum.Checked : CheckEnum.Unchecked;
@@ -239,20 +243,7 @@ namespace C1.Win.FlexGrid
                 return mapped == null ? string.Empty : mapped.ToString();
             }
 
-            string format = s == null ? null : s.GetAttribute("Format") as string;
-            if (!string.IsNullOrEmpty(format) && value is IFormattable)
-            {
-                try
-                {
-                    return ((IFormattable)value).ToString(format, CultureInfo.CurrentCulture);
-                }
-                catch (FormatException)
-                {
-                }
-            }
-            if (value is IFormattable)
-                return ((IFormattable)value).ToString(null, CultureInfo.CurrentCulture);
-            return value.ToString();
+            return GridEditorTextBox.FormatValue(value, s == null ? null : s.GetAttribute("Format") as string);
         }
         #endregion
 

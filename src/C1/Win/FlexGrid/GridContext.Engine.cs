@@ -557,10 +557,7 @@ namespace C1.Win.FlexGrid
                 else
                     col.sortFlags = f;
                 if ((f & (SortFlags.Ascending | SortFlags.Descending)) != 0)
-                {
-                    col.sortFlags = f;
                     _sortedColumns.Add(col);
-                }
             }
             OnGridChanged(GridChangedTypeEnum.RepaintGrid);
         }

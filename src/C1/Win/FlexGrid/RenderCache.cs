@@ -1,5 +1,3 @@
-using System.Drawing;
-
 namespace C1.Win.FlexGrid
 {
 	/// <summary>
@@ -12,7 +10,6 @@ namespace C1.Win.FlexGrid
 		private readonly C1FlexGridBase _grid;
 		private int _editRow = -1;
 		private int _editCol = -1;
-		private int _updating;
 
 		/// <summary>
 		/// Creates the cache of a grid.
@@ -23,19 +20,12 @@ namespace C1.Win.FlexGrid
 		}
 
 		/// <summary>
-		/// Gets whether the cache is being rebuilt. An edit that ends meanwhile writes nothing.
+		/// Gets whether the cache is being rebuilt (an edit that ends meanwhile writes nothing).
+		/// It never is: <see cref="Clear"/> drops the cache at once.
 		/// </summary>
 		internal bool IsUpdating
 		{
-			get { return _updating > 0; }
-		}
-
-		/// <summary>
-		/// Gets the cell being edited, or (-1, -1).
-		/// </summary>
-		internal Point EditCell
-		{
-			get { return new Point(_editCol, _editRow); }
+			get { return false; }
 		}
 
 		/// <summary>
@@ -93,15 +83,7 @@ namespace C1.Win.FlexGrid
 		/// </summary>
 		internal void Clear()
 		{
-			_updating++;
-			try
-			{
-				_grid.textHeightCache.Clear();
-			}
-			finally
-			{
-				_updating--;
-			}
+			_grid.textHeightCache.Clear();
 		}
 
 		/// <summary>

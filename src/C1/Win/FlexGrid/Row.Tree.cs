@@ -21,7 +21,7 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                C1FlexGridBase grid = parentCollection == null || parentCollection._owner == null ? null : parentCollection._owner.Grid;
+                C1FlexGridBase grid = parentCollection?.Grid;
                 return grid != null && grid.Footers != null && grid.Footers.FooterRows.Contains(this);
             }
         }

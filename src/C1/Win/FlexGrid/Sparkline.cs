@@ -229,26 +229,17 @@ namespace C1.Win.FlexGrid
 				return;
 			}
 
-			// Grayscale: the chart is drawn on a transparent bitmap, which is then copied to the
-			// cell through a luminance matrix (0.3 R + 0.59 G + 0.11 B), keeping alpha.
+			// Grayscale: the chart is drawn on a transparent bitmap, which is copied to the cell in
+			// shades of gray.
 			using (var bmp = new Bitmap(bounds.Width, bounds.Height, PixelFormat.Format32bppArgb))
 			{
 				using (var bg = Graphics.FromImage(bmp))
 				{
 					_engine.Paint(bg, new Rectangle(Point.Empty, bounds.Size));
 				}
-				var matrix = new ColorMatrix(new[]
+				using (var gray = bmp.ToGrayscaleBitmap())
 				{
-					new[] { 0.3f, 0.3f, 0.3f, 0, 0 },
-					new[] { 0.59f, 0.59f, 0.59f, 0, 0 },
-					new[] { 0.11f, 0.11f, 0.11f, 0, 0 },
-					new[] { 0f, 0f, 0f, 1f, 0 },
-					new[] { 0f, 0f, 0f, 0f, 1f }
-				});
-				using (var attributes = new ImageAttributes())
-				{
-					attributes.SetColorMatrix(matrix);
-					g.DrawImage(bmp, bounds, 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, attributes);
+					g.DrawImage(gray, bounds, 0, 0, gray.Width, gray.Height, GraphicsUnit.Pixel);
 				}
 			}
 		}
