@@ -119,6 +119,16 @@ namespace C1.Win.FlexGrid.Tests
             Assert.Equal("apple,pear,apple,fig", VisibleNames(grid));
         }
 
+        [Fact]
+        public void FilterOfAMappedColumn_TestsTheMappedValues_AsItsEditorListsThem()
+        {
+            var grid = NewGrid();
+            grid.Cols[2].DataMap = new System.Collections.Hashtable { { 5, "few" }, { 12, "many" }, { 7, "few" }, { 30, "many" }, { 1, "few" } };
+            ((ColumnFilter)grid.Cols[2].Filter).ValueFilter.ShowValues = new object[] { "many" };
+            grid.ApplyFilters();
+            Assert.Equal("pear,plum", VisibleNames(grid));
+        }
+
         [Theory]
         [InlineData(true, "apple,pear,apple")]          // 5 <= Count < 20
         [InlineData(false, "apple,pear,apple,plum,fig")] // 5 <= Count or Count < 20

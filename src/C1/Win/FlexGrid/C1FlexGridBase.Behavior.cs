@@ -372,7 +372,7 @@ namespace C1.Win.FlexGrid
                     bool show = true;
                     foreach (var f in filters)
                     {
-                        if (!f.Value.Apply(GetData(r, f.Key)))
+                        if (!f.Value.Apply(ValueFilterEditor.GetFilterValue(this, r, f.Key)))
                         {
                             show = false;
                             break;
