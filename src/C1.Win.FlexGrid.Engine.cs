@@ -432,8 +432,8 @@ internal class CellEditor : IDisposable
     }
 
     /// <summary>
-    /// Order of precedence: custom control, checkbox, button text, combo list, enum, numeric, date,
-    /// bool with text, then plain text.
+    /// Order of precedence: custom control, checkbox, button text, combo list or data map, enum,
+    /// numeric, date, bool with text, then plain text.
     /// </summary>
     internal CellEditState GetEditorKind(int row, int col)
     {
@@ -465,7 +465,7 @@ internal class CellEditor : IDisposable
                 return CellEditState.DropDownList;
             return CellEditState.DropDown;
         }
-        if (grid.Engine.GetComboList(row, col) != null)
+        if (grid.Engine.GetComboList(row, col) != null || grid.GetCellStyleDisplay(row, col).DataMap != null)
             return CellEditState.DropDown;
 
         Type t = grid.Engine.GetCellType(row, col);

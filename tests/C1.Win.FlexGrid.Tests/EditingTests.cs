@@ -132,6 +132,38 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void ComboBoxEditor_GivesTheEditorsListSelectionAndDataMapKey()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.Cols[1].ComboList = "Red|Green|Blue";
+                grid[1, 1] = "Green";
+                UserInput.Press(host.Form, Keys.F2);
+                Assert.Equal(3, grid.ComboBoxEditor.Items.Count);
+                Assert.Equal(1, grid.ComboBoxEditor.SelectedIndex);
+                Assert.Equal("Green", grid.ComboBoxEditor.SelectedItem);
+                Assert.Null(grid.ComboBoxEditor.SelectedKey);
+                UserInput.Press(host.Form, Keys.Escape);
+
+                grid.Cols[2].DataMap = new MultiColumnDictionary("Ann\tSmith|Bob\tJones", 1, true);
+                grid[1, 2] = 1;
+                grid.Select(1, 2);
+                UserInput.Press(host.Form, Keys.F2);
+                Assert.Equal(2, grid.ComboBoxEditor.Items.Count);
+                Assert.Equal(1, grid.ComboBoxEditor.SelectedIndex);
+                Assert.Equal("Jones", grid.ComboBoxEditor.SelectedItem.ToString());
+                Assert.Equal(1, grid.ComboBoxEditor.SelectedKey);
+                UserInput.Press(host.Form, Keys.Escape);
+
+                Assert.Equal(-1, grid.ComboBoxEditor.SelectedIndex);
+                Assert.Null(grid.ComboBoxEditor.SelectedItem);
+                Assert.Null(grid.ComboBoxEditor.SelectedKey);
+                Assert.Null(grid.ComboBoxEditor.Items);
+            }
+        }
+
+        [Fact]
         public void CheckBoxes_ToggleWithSpaceAndClick()
         {
             using (var host = Host())

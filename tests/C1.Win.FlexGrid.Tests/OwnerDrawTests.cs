@@ -51,6 +51,40 @@ namespace C1.Win.FlexGrid.Tests
             }
         }
 
+        class CellTypeRenderer : C1FlexGridRenderer
+        {
+            public override void OnDrawCell(C1FlexGridBase flex, OwnerDrawCellEventArgs e, CellType cellType)
+            {
+                e.Graphics.FillRectangle(cellType == CellType.ColumnHeader ? Brushes.Yellow : Brushes.Lime, e.Bounds);
+                e.Handled = true;
+            }
+        }
+
+        [Fact]
+        public void Renderer_PaintsTheCellsByType_UntilSetToNull()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Rows.Count = 5;
+                grid.Cols.Count = 4;
+                grid.Renderer = new CellTypeRenderer();
+                using (var bmp = host.Snapshot())
+                {
+                    Assert.True(DataMapImageGlyphTests.CellShows(bmp, grid, 0, 2, Color.Yellow));
+                    Assert.True(DataMapImageGlyphTests.CellShows(bmp, grid, 3, 2, Color.Lime));
+                }
+
+                grid.Renderer = null;
+                using (var bmp = host.Snapshot())
+                {
+                    Assert.False(DataMapImageGlyphTests.CellShows(bmp, grid, 0, 2, Color.Yellow));
+                    var rc = grid.GetCellRect(3, 2);
+                    Assert.Equal(grid.Styles.Normal.BackColor.ToArgb(), bmp.GetPixel(rc.X + 2, rc.Bottom - 3).ToArgb());
+                }
+            }
+        }
+
         [Fact]
         public void OwnerDrawOutlineButton_DrawsTheOutlineButtons()
         {

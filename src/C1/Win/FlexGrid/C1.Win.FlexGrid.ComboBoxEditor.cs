@@ -68,10 +68,9 @@ namespace C1.Win.FlexGrid
 						object selected = _Editor.SelectedItem;
 						foreach(object key in dict.Keys)
 						{
-                            // A multi-column item matches when its columns joined with tabs equal
-                            // the map value.
+                            // A multi-column item matches by the map key it was listed with.
                             if (object.Equals(dict[key], selected) || 
-                               (selected is GridEditorComboBox.MultiColumnItem && object.Equals(dict[key], string.Join("\t", ((GridEditorComboBox.MultiColumnItem)selected).Items))))
+                               (selected is GridEditorComboBox.MultiColumnItem && object.Equals(key, ((GridEditorComboBox.MultiColumnItem)selected).Key)))
 							{
                                 return key;
 							}

@@ -699,6 +699,21 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>
+        /// Gets or sets the <see cref="C1FlexGridRenderer"/> that paints the cells instead of the
+        /// styles, or null to paint them with the styles.
+        /// </summary>
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public C1FlexGridRenderer Renderer
+        {
+            get { return renderer; }
+            set
+            {
+                renderer = value;
+                Invalidate();
+            }
+        }
+
+        /// <summary>
         /// Gets or sets a value indicating whether this control should redraw its surface using a buffer.
         /// </summary>
         [C1Description("DoubleBuffer", "Gets or sets whether the control should use an off-screen buffer when painting to reduce flicker.")]
@@ -1117,6 +1132,23 @@ namespace C1.Win.FlexGrid
                 cellEditor.EditorControl = value;
             }
         }
+
+        /// <summary>
+        /// Gets the <see cref="C1.Win.FlexGrid.ComboBoxEditor"/> that exposes the list, the selection
+        /// and the data map key of the combo box editing a cell.
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public ComboBoxEditor ComboBoxEditor
+        {
+            get
+            {
+                if (comboBoxEditor == null)
+                    comboBoxEditor = new ComboBoxEditor(this);
+                return comboBoxEditor;
+            }
+        }
+        private ComboBoxEditor comboBoxEditor;
 
         [DefaultValue(false)]
         [C1Description("EmptyAsNull", "If True then empty strings from editor are interpreted as null values.")]
