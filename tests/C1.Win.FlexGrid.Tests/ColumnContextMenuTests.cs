@@ -118,6 +118,27 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void GroupByThisColumn_AfterSortDescending_GroupsEachValueOnce()
+        {
+            using (var host = new TestHost())
+            {
+                var g = host.Grid;
+                g.DataSource = Table();
+                g.ColumnContextMenuEnabled = true;
+                var menus = new Menus(g);
+
+                RightClick(g, 0, 1);
+                menus.Choose("Sort Descending");
+                RightClick(g, 0, 1);
+                menus.Choose("Group by This Column");
+                Assert.Equal("Name: apple,Name: fig,Name: pear", string.Join(",", Enumerable.Range(1, g.Rows.Count - 1).Where(r => g.Rows[r].IsNode).Select(r => g.GetDataDisplay(r, 1))));
+                Assert.Equal("apple,apple,fig,pear", Names(g));
+                RightClick(g, 0, 1);
+                Assert.Equal("opened 1", menus.Log.Last());
+            }
+        }
+
+        [Fact]
         public void NoMenu_OffTheHeaders_WhenDisabled_OrWhenOpeningIsCancelled()
         {
             using (var host = new TestHost())

@@ -340,7 +340,12 @@ namespace C1.Win.FlexGrid
                 props.Add(p);
                 dirs.Add(k.Value.SortDirection ?? ListSortDirection.Ascending);
             }
-            return engine.Binding.ApplySort(props, dirs);
+            if (!engine.Binding.ApplySort(props, dirs))
+                return false;
+            // the columns' former sort is over (as when the rows are sorted themselves), so the
+            // rows that the groups add don't sort the list on it again
+            ShowSortAt(SortFlags.None, -1);
+            return true;
         }
 
         // compares data rows on the values of the grouping and sorting descriptions
