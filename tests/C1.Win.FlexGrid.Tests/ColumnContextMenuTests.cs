@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
+using System.Threading;
 using System.Windows.Forms;
+using C1.Util.Localization;
 using Xunit;
 
 namespace C1.Win.FlexGrid.Tests
@@ -135,6 +139,42 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal("apple,apple,fig,pear", Names(g));
                 RightClick(g, 0, 1);
                 Assert.Equal("opened 1", menus.Log.Last());
+            }
+        }
+
+        // a program's resources holding one German text of the menu
+        sealed class GermanTexts : ResourceManager
+        {
+            public override string GetString(string name, CultureInfo culture)
+            {
+                return culture.Name == "de" && name == "ContextMenu.SortAscending" ? "Aufsteigend sortieren" : null;
+            }
+        }
+
+        [Fact]
+        public void MenuTexts_FollowTheGridsLanguage_NotOnlyTheUICulture()
+        {
+            var uiCulture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            RuntimeStrings.ResourceManager = new GermanTexts();
+            try
+            {
+                using (var host = new TestHost())
+                {
+                    var g = host.Grid;
+                    g.DataSource = Table();
+                    g.ColumnContextMenuEnabled = true;
+                    g.Language = Language.German;
+                    var menus = new Menus(g);
+
+                    RightClick(g, 0, 1);
+                    Assert.Equal(new[] { "Aufsteigend sortieren", "Sort Descending" }, menus.Texts.Take(2));
+                }
+            }
+            finally
+            {
+                RuntimeStrings.ResourceManager = null;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
             }
         }
 

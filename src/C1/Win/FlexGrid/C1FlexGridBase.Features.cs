@@ -976,9 +976,13 @@ namespace C1.Win.FlexGrid
         {
             Column column = Cols[col];
             bool sortable = allowSorting != AllowSortingEnum.None && column.AllowSorting;
-            var ascending = new ToolStripMenuItem(RuntimeStrings.ContextMenu.SortAscending, null, (s, a) => SortByMenu(col, SortFlags.Ascending));
+            // the texts for the grid's Language, as its dialogs get theirs (those of the UI culture
+            // where the resources hold none for that language)
+            var culture = RuntimeStrings.GetCultureForLanguage(this);
+            Func<string, string, string> text = (name, uiText) => C1.Win.Localization.StringsManager.GetString(typeof(RuntimeStrings), "ContextMenu." + name, uiText, culture);
+            var ascending = new ToolStripMenuItem(text("SortAscending", RuntimeStrings.ContextMenu.SortAscending), null, (s, a) => SortByMenu(col, SortFlags.Ascending));
             ascending.Enabled = sortable;
-            var descending = new ToolStripMenuItem(RuntimeStrings.ContextMenu.SortDescending, null, (s, a) => SortByMenu(col, SortFlags.Descending));
+            var descending = new ToolStripMenuItem(text("SortDescending", RuntimeStrings.ContextMenu.SortDescending), null, (s, a) => SortByMenu(col, SortFlags.Descending));
             descending.Enabled = sortable;
             menu.Items.Add(ascending);
             menu.Items.Add(descending);
@@ -986,21 +990,21 @@ namespace C1.Win.FlexGrid
 
             GroupDescription group = GetColumnGroup(col);
             if (group == null || !group.Group)
-                menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.GroupByThisColumn, null, (s, a) => GroupByColumn(col)));
+                menu.Items.Add(new ToolStripMenuItem(text("GroupByThisColumn", RuntimeStrings.ContextMenu.GroupByThisColumn), null, (s, a) => GroupByColumn(col)));
             else
-                menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.UnGroup, null, (s, a) => UngroupColumn(col)));
-            var clear = new ToolStripMenuItem(RuntimeStrings.ContextMenu.ClearGrouping, null, (s, a) => GroupDescriptions = null);
+                menu.Items.Add(new ToolStripMenuItem(text("UnGroup", RuntimeStrings.ContextMenu.UnGroup), null, (s, a) => UngroupColumn(col)));
+            var clear = new ToolStripMenuItem(text("ClearGrouping", RuntimeStrings.ContextMenu.ClearGrouping), null, (s, a) => GroupDescriptions = null);
             clear.Enabled = groupDescriptions != null && groupDescriptions.Count > 0;
             menu.Items.Add(clear);
             menu.Items.Add(new ToolStripSeparator());
 
-            menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.HideThisColumn, null, (s, a) => Cols[col].Visible = false));
-            menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.AutoSize, null, (s, a) => AutoSizeCol(col)));
-            menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.AutoSizeAllColumns, null, (s, a) => AutoSizeCols()));
+            menu.Items.Add(new ToolStripMenuItem(text("HideThisColumn", RuntimeStrings.ContextMenu.HideThisColumn), null, (s, a) => Cols[col].Visible = false));
+            menu.Items.Add(new ToolStripMenuItem(text("AutoSize", RuntimeStrings.ContextMenu.AutoSize), null, (s, a) => AutoSizeCol(col)));
+            menu.Items.Add(new ToolStripMenuItem(text("AutoSizeAllColumns", RuntimeStrings.ContextMenu.AutoSizeAllColumns), null, (s, a) => AutoSizeCols()));
             if (ColumnPickerInfo.ShowColumnMenuItem)
             {
                 menu.Items.Add(new ToolStripSeparator());
-                menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.OpenColumnPicker, null, (s, a) => ShowColumnPicker(null)));
+                menu.Items.Add(new ToolStripMenuItem(text("OpenColumnPicker", RuntimeStrings.ContextMenu.OpenColumnPicker), null, (s, a) => ShowColumnPicker(null)));
             }
         }
 
