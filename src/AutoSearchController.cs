@@ -614,7 +614,8 @@ internal class AutoSearchController : IDisposable
             while (nextr != row || nextc != col)
             {
                 var txt = grid.GetDataDisplay(nextr, nextc);
-                if (grid.FindHighlightRanges(txt, nextr, nextc).Count > 0)
+                // a search limited to visible rows passes the hidden ones by
+                if ((!grid.searchVisibleRowsOnly || grid.Rows[nextr].IsVisible) && grid.FindHighlightRanges(txt, nextr, nextc).Count > 0)
                 {
                     grid.Row = nextr;
                     grid.Col = nextc;

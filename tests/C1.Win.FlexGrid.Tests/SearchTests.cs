@@ -114,6 +114,21 @@ namespace C1.Win.FlexGrid.Tests
             }
         }
 
+        [Theory]
+        [InlineData(true, 1)]    // F3 passes the hidden "red plum red" by and wraps to "red apple"
+        [InlineData(false, 3)]   // the hidden row is searched too
+        public void OnlyVisibleRows_LeavesHiddenRowsOut(bool onlyVisibleRows, int expected)
+        {
+            using (var host = NewHost())
+            {
+                var grid = host.Grid;
+                grid.Rows[3].Visible = false;
+                grid.ApplySearch("red", SearchHighlightMode.Search, false, true, onlyVisibleRows);
+                UserInput.Press(grid, Keys.F3);
+                Assert.Equal(expected, grid.Row);
+            }
+        }
+
         [Fact]
         public void SearchApplying_CanCancel_AndSearchApplied_TellsWhatWasApplied()
         {

@@ -810,6 +810,8 @@ namespace C1.Win.FlexGrid
         // the search that filters the rows, or null
         private SearchHighlight searchFilter;
         private bool searchVisibleColumnsOnly;
+        // whether the search leaves out the hidden rows (F3 passes them by)
+        internal bool searchVisibleRowsOnly;
 
         /// <summary>
         /// Searches the grid for a text: cells holding it (or one of its words) are highlighted as
@@ -834,6 +836,7 @@ namespace C1.Win.FlexGrid
             var hadFilter = searchFilter != null;
             searchFilter = any && filter ? new SearchHighlight(text, highlightMode) : null;
             searchVisibleColumnsOnly = onlyVisibleColumns;
+            searchVisibleRowsOnly = onlyVisibleRows;
             searchDefinition = any ? BuildSearchDefinitionXml(text, highlightMode, filter, onlyVisibleColumns, onlyVisibleRows) : null;
 
             if (searchFilter != null || hadFilter)
