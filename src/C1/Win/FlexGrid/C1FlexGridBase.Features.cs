@@ -340,7 +340,12 @@ namespace C1.Win.FlexGrid
                 props.Add(p);
                 dirs.Add(k.Value.SortDirection ?? ListSortDirection.Ascending);
             }
-            return engine.Binding.ApplySort(props, dirs);
+            if (!engine.Binding.ApplySort(props, dirs))
+                return false;
+            // the columns' former sort is over (as when the rows are sorted themselves), so the
+            // rows that the groups add don't sort the list on it again
+            ShowSortAt(SortFlags.None, -1);
+            return true;
         }
 
         // compares data rows on the values of the grouping and sorting descriptions
@@ -805,6 +810,8 @@ namespace C1.Win.FlexGrid
         // the search that filters the rows, or null
         private SearchHighlight searchFilter;
         private bool searchVisibleColumnsOnly;
+        // whether the search leaves out the hidden rows (F3 passes them by)
+        internal bool searchVisibleRowsOnly;
 
         /// <summary>
         /// Searches the grid for a text: cells holding it (or one of its words) are highlighted as
@@ -829,6 +836,7 @@ namespace C1.Win.FlexGrid
             var hadFilter = searchFilter != null;
             searchFilter = any && filter ? new SearchHighlight(text, highlightMode) : null;
             searchVisibleColumnsOnly = onlyVisibleColumns;
+            searchVisibleRowsOnly = onlyVisibleRows;
             searchDefinition = any ? BuildSearchDefinitionXml(text, highlightMode, filter, onlyVisibleColumns, onlyVisibleRows) : null;
 
             if (searchFilter != null || hadFilter)
@@ -971,9 +979,13 @@ namespace C1.Win.FlexGrid
         {
             Column column = Cols[col];
             bool sortable = allowSorting != AllowSortingEnum.None && column.AllowSorting;
-            var ascending = new ToolStripMenuItem(RuntimeStrings.ContextMenu.SortAscending, null, (s, a) => SortByMenu(col, SortFlags.Ascending));
+            // the texts for the grid's Language, as its dialogs get theirs (those of the UI culture
+            // where the resources hold none for that language)
+            var culture = RuntimeStrings.GetCultureForLanguage(this);
+            Func<string, string, string> text = (name, uiText) => C1.Win.Localization.StringsManager.GetString(typeof(RuntimeStrings), "ContextMenu." + name, uiText, culture);
+            var ascending = new ToolStripMenuItem(text("SortAscending", RuntimeStrings.ContextMenu.SortAscending), null, (s, a) => SortByMenu(col, SortFlags.Ascending));
             ascending.Enabled = sortable;
-            var descending = new ToolStripMenuItem(RuntimeStrings.ContextMenu.SortDescending, null, (s, a) => SortByMenu(col, SortFlags.Descending));
+            var descending = new ToolStripMenuItem(text("SortDescending", RuntimeStrings.ContextMenu.SortDescending), null, (s, a) => SortByMenu(col, SortFlags.Descending));
             descending.Enabled = sortable;
             menu.Items.Add(ascending);
             menu.Items.Add(descending);
@@ -981,21 +993,21 @@ namespace C1.Win.FlexGrid
 
             GroupDescription group = GetColumnGroup(col);
             if (group == null || !group.Group)
-                menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.GroupByThisColumn, null, (s, a) => GroupByColumn(col)));
+                menu.Items.Add(new ToolStripMenuItem(text("GroupByThisColumn", RuntimeStrings.ContextMenu.GroupByThisColumn), null, (s, a) => GroupByColumn(col)));
             else
-                menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.UnGroup, null, (s, a) => UngroupColumn(col)));
-            var clear = new ToolStripMenuItem(RuntimeStrings.ContextMenu.ClearGrouping, null, (s, a) => GroupDescriptions = null);
+                menu.Items.Add(new ToolStripMenuItem(text("UnGroup", RuntimeStrings.ContextMenu.UnGroup), null, (s, a) => UngroupColumn(col)));
+            var clear = new ToolStripMenuItem(text("ClearGrouping", RuntimeStrings.ContextMenu.ClearGrouping), null, (s, a) => GroupDescriptions = null);
             clear.Enabled = groupDescriptions != null && groupDescriptions.Count > 0;
             menu.Items.Add(clear);
             menu.Items.Add(new ToolStripSeparator());
 
-            menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.HideThisColumn, null, (s, a) => Cols[col].Visible = false));
-            menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.AutoSize, null, (s, a) => AutoSizeCol(col)));
-            menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.AutoSizeAllColumns, null, (s, a) => AutoSizeCols()));
+            menu.Items.Add(new ToolStripMenuItem(text("HideThisColumn", RuntimeStrings.ContextMenu.HideThisColumn), null, (s, a) => Cols[col].Visible = false));
+            menu.Items.Add(new ToolStripMenuItem(text("AutoSize", RuntimeStrings.ContextMenu.AutoSize), null, (s, a) => AutoSizeCol(col)));
+            menu.Items.Add(new ToolStripMenuItem(text("AutoSizeAllColumns", RuntimeStrings.ContextMenu.AutoSizeAllColumns), null, (s, a) => AutoSizeCols()));
             if (ColumnPickerInfo.ShowColumnMenuItem)
             {
                 menu.Items.Add(new ToolStripSeparator());
-                menu.Items.Add(new ToolStripMenuItem(RuntimeStrings.ContextMenu.OpenColumnPicker, null, (s, a) => ShowColumnPicker(null)));
+                menu.Items.Add(new ToolStripMenuItem(text("OpenColumnPicker", RuntimeStrings.ContextMenu.OpenColumnPicker), null, (s, a) => ShowColumnPicker(null)));
             }
         }
 
