@@ -55,7 +55,7 @@ internal class CellTooltip : ScrollTipWindow
 		}
 		// Same cell, already visible, and no delay: skip the rebuild so mouse moves inside one
 		// cell don't flicker the tip.
-		if (r == lastCell.Y && c == lastCell.X && Visible && Delay == 0)
+		if (r == lastCell.Y && c == lastCell.X && Visible && Delay <= 0)
 			return;
 		
 		lastCell = new Point(c, r);
@@ -256,8 +256,8 @@ internal class CellTooltip : ScrollTipWindow
 
 	internal void ShowTooltip()
 	{
-		// With zero delay the tip updates right away; otherwise the timer update waits.
-		if (Delay == 0)
+		// With no delay (0 or less) the tip updates right away; otherwise the timer update waits.
+		if (Delay <= 0)
 			UpdateTooltip();
 		else if (timer != null)
 			timer.Start();

@@ -94,6 +94,20 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void CellLabelDelay_Negative_ShowsTheLabelAtOnce()
+        {
+            using (var host = new TestHost())
+            {
+                var g = Grid(host);
+                g.CellLabelDelay = -1;
+                g.ShowCellLabels = true;
+
+                Hover(g, 1, 1);
+                Assert.NotNull(Label(host));
+            }
+        }
+
+        [Fact]
         public void ShowScrollTip_TheTipBesideTheDraggedThumbShowsTheHandlersText_ACancelShowsNone()
         {
             using (var host = new TestHost())
