@@ -30,6 +30,8 @@ namespace C1.Util.Win
         public const int WM_NCPAINT = 0x0085;
         public const int WM_NCMOUSEMOVE = 0x00A0;
         public const int WM_NCLBUTTONDOWN = 0x00A1;
+        public const int WM_NCLBUTTONUP = 0x00A2;
+        public const int WM_NCLBUTTONDBLCLK = 0x00A3;
         public const int WM_NCMOUSEHOVER = 0x02A0;
         public const int WM_NCMOUSELEAVE = 0x02A2;
         public const int WM_IME_STARTCOMPOSITION = 0x010D;

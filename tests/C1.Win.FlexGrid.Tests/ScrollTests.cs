@@ -106,6 +106,21 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void ADoubleClickOnAnArrow_ScrollsTwoSteps_AndTheReleaseEndsThePress()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.ScrollOptions = ScrollFlags.ScrollByRowColumn;
+                int w = SystemInformation.VerticalScrollBarWidth, bottom = grid.BottomRow;
+                UserInput.NcDoubleClick(grid, new Point(grid.ClientSize.Width + w / 2, grid.ClientSize.Height - w / 2));
+                // the first step shows the cut bottom row whole, the second the next row
+                Assert.Equal(bottom + 1, grid.BottomRow);
+                Assert.False(grid.Capture);
+            }
+        }
+
+        [Fact]
         public void AGridThatFits_ShowsNoBars_UnlessAlwaysVisible()
         {
             using (var host = Host(rows: 3, cols: 3))

@@ -16,7 +16,7 @@ namespace C1.Win.FlexGrid.Tests
     {
         const int WM_KEYDOWN = 0x100, WM_KEYUP = 0x101, WM_CHAR = 0x102;
         const int WM_MOUSEMOVE = 0x200, WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_LBUTTONDBLCLK = 0x203, WM_MOUSEWHEEL = 0x20A;
-        const int MK_LBUTTON = 1, WM_NCLBUTTONDOWN = 0xA1;
+        const int MK_LBUTTON = 1, WM_NCLBUTTONDOWN = 0xA1, WM_NCLBUTTONUP = 0xA2, WM_NCLBUTTONDBLCLK = 0xA3;
 
         static readonly Type X11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
         static readonly MethodInfo WndProcMethod = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -190,6 +190,21 @@ namespace C1.Win.FlexGrid.Tests
             SetMouseState(MouseButtons.Left);
             Send(c, WM_NCLBUTTONDOWN, IntPtr.Zero, Point(screen));
             TestHost.Pump();
+        }
+
+        /// <summary>
+        /// Clicks twice quickly on the control's frame, at a point given in client coordinates, as
+        /// Mono's X11 driver sends it: press, release, then the second press as a double click.
+        /// </summary>
+        public static void NcDoubleClick(Control c, Point p)
+        {
+            Point screen = c.PointToScreen(p);
+            foreach (int msg in new[] { WM_NCLBUTTONDOWN, WM_NCLBUTTONUP, WM_NCLBUTTONDBLCLK, WM_NCLBUTTONUP })
+            {
+                SetMouseState(msg == WM_NCLBUTTONUP ? MouseButtons.None : MouseButtons.Left);
+                Send(c, msg, IntPtr.Zero, Point(screen));
+                TestHost.Pump();
+            }
         }
 
         /// <summary>Turns the wheel by whole notches (positive: away from the user, up), Shift/Ctrl held as given.</summary>

@@ -831,6 +831,7 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 					return;
 				// do not use default processing
 				case Win32.WM_NCLBUTTONDOWN:
+				case Win32.WM_NCLBUTTONDBLCLK:
 					if (themeScrollBars != null && this.themeScrollBars.Use)
 					{
 						this.themeScrollBars.NcLButtonDown(ref m);
@@ -838,6 +839,7 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 					}
 					break;
 				case Win32.WM_LBUTTONUP:
+				case Win32.WM_NCLBUTTONUP:
 					base.WndProc(ref m);
 					this.themeScrollBars.LButtonUp(ref m);
 					return;
