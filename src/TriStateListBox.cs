@@ -205,7 +205,7 @@ internal class TriStateListBox : ListBox {
         // Remembers which item was pressed on its check box, so a toggle happens only when press
         // and release fall on the same item's box.
         mouseDownIndex = -1;
-        int selectedIndex = base.SelectedIndex;
+        int selectedIndex = IndexFromPoint(e.X, e.Y);
         if(selectedIndex > -1 && CheckBoxes && e.Button == MouseButtons.Left) {
             Rectangle itemRectangle = base.GetItemRectangle(selectedIndex);
             if(GetCheckBoxRectangle(itemRectangle, withMargin: false, adjustForScroll: true).Contains(e.X, e.Y)) {

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -49,11 +47,7 @@ namespace C1.Win.FlexGrid.Tests
                 if (grid.HitTest(x, y).Type != HitTestTypeEnum.FilterIcon)
                     continue;
                 UserInput.Click(grid, new System.Drawing.Point(x, y));
-                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FilterEditorForm" && f.Visible);
-                // Xvfb without a window manager activates no window: do what the desktop does when the form opens
-                if (form != null)
-                    typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { EventArgs.Empty });
-                return form;
+                return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FilterEditorForm" && f.Visible);
             }
             return null;
         }
@@ -71,8 +65,9 @@ namespace C1.Win.FlexGrid.Tests
 
         static void ClickButton(Form form, string name)
         {
-            Find<ToolStrip>(form).Items[name].PerformClick();
-            TestHost.Pump();
+            var strip = Find<ToolStrip>(form);
+            var r = strip.Items[name].Bounds;
+            UserInput.Click(strip, new System.Drawing.Point(r.X + r.Width / 2, r.Y + r.Height / 2));
         }
 
         [Fact]
@@ -85,12 +80,16 @@ namespace C1.Win.FlexGrid.Tests
 
                 var form = OpenEditorFromIcon(grid, 1);
                 Assert.NotNull(form);
+                // a second click on the icon opens no second editor
+                OpenEditorFromIcon(grid, 1);
+                Assert.Single(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "FilterEditorForm");
                 var editor = Find<ValueFilterEditor>(form);
                 Assert.NotNull(editor);
-                // the list holds the distinct values, all checked: uncheck "apple"
+                // the list holds the distinct values, all checked: one click on the box of "apple" unchecks it
                 var list = Find<ListBox>(editor);
                 Assert.Equal(new object[] { "apple", "fig", "pear", "plum" }, list.Items.Cast<object>().ToArray());
-                list.GetType().GetMethod("SetChecked").Invoke(list, new object[] { 0, false });
+                var item = list.GetItemRectangle(0);
+                UserInput.Click(list, new System.Drawing.Point(item.X + item.Height / 2, item.Y + item.Height / 2));
                 ClickButton(form, "_btnApplyFilter");
                 Assert.Equal("pear,plum,fig", VisibleNames(grid));
                 Assert.Equal(new object[] { "fig", "pear", "plum" }, ((ValueFilter)grid.Cols[1].Filter).ShowValues.OrderBy(x => x).ToArray());

@@ -19,8 +19,8 @@ namespace C1.Win.FlexGrid
 		private bool _closeOnDeactivation = true;
 
 		/// <summary>
-		/// True until the form is first activated and again after it closes. The resolver opens a
-		/// new editor only while this is true.
+		/// True until the form is shown and again after it closes. The resolver opens a new editor
+		/// only while this is true.
 		/// </summary>
 		internal bool IsClosed
 		{
@@ -110,6 +110,7 @@ namespace C1.Win.FlexGrid
 
 			Location = pt;
 			editorControl.Focus();
+			IsClosed = false;
 			base.Show(grid);
 
 			return DialogResult.OK;
@@ -158,7 +159,6 @@ namespace C1.Win.FlexGrid
 		{
 			base.OnActivated(e);
             (_editor as Control).Focus();
-			IsClosed = false;
 		}
 
 		protected override void OnDeactivate(EventArgs e)
@@ -176,7 +176,7 @@ namespace C1.Win.FlexGrid
 			base.OnClosing(e);
 
 			// Filters are applied only after Apply or Clear, which set OK, and only if the form
-			// was activated, so Escape and Cancel apply nothing. The grid is redrawn either way so
+			// was shown, so Escape and Cancel apply nothing. The grid is redrawn either way so
 			// the header glyph updates.
 			if (!e.Cancel && DialogResult == DialogResult.OK && !IsClosed)
 				_owner.ApplyFilters();
