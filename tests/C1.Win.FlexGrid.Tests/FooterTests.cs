@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using Xunit;
 
@@ -93,6 +94,25 @@ namespace C1.Win.FlexGrid.Tests
             grid.Subtotal(AggregateEnum.Sum, -1, 2, "Grand Total");
             Assert.Equal("Total", grid[grid.Rows.Count - 1, 1]);
             Assert.Equal(18, Convert.ToDouble(grid[grid.Rows.Count - 1, 2]));
+        }
+
+        [Fact]
+        public void FixedFooter_PaintsInItsBandAtTheBottom_WhileTheRowsScroll()
+        {
+            var grid = NewGrid();
+            grid.Rows.Count = 40;
+            grid.Footers.Descriptions.Add(Footer("Total", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Sum }));
+            grid.Footers.Fixed = true;
+            grid.Rows[grid.Rows.Count - 1].StyleNew.BackColor = Color.Gold;
+            using (var host = new TestHost(grid))
+            {
+                foreach (int top in new[] { 1, 10, 20 })
+                {
+                    grid.TopRow = top;
+                    using (var shot = host.Snapshot())
+                        Assert.Equal(Color.Gold.ToArgb(), shot.GetPixel(grid.Cols[1].Left + 5, shot.Height - 3).ToArgb());
+                }
+            }
         }
     }
 }

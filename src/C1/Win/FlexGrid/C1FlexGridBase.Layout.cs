@@ -99,7 +99,10 @@ namespace C1.Win.FlexGrid
             RowCol item = coll[index];
             start = item.PositionStart;
             size = item.SizeDisplay;
-            if (index >= coll.Fixed + coll.Frozen)
+            // fixed footer rows stay in their band at the bottom of the client area
+            if (coll == Rows && Footers.Fixed && Rows[index].IsGroupRow)
+                start += Footers.GetDisplayRectangle().Bottom - coll.TotalSize;
+            else if (index >= coll.Fixed + coll.Frozen)
                 start += scroll;
         }
 
@@ -586,7 +589,7 @@ namespace C1.Win.FlexGrid
             else
             {
                 rowArea.Y += frozenEnd;
-                rowArea.Height -= frozenEnd;
+                rowArea.Height -= frozenEnd + Footers.TotalHeight;
             }
             g.IntersectClip(rowArea);
             int top = TopRow, bottom = BottomRow;
@@ -597,6 +600,11 @@ namespace C1.Win.FlexGrid
             }
             g.Clip = clip;
             clip.Dispose();
+
+            // fixed footer rows in their band below the scrolled ones
+            if (Footers.Fixed)
+                foreach (Row row in Footers.FooterRows)
+                    DrawRow(e, row.Index, colorMode);
 
             // frozen and fixed rows over the scrolled ones
             for (int r = nFrozen - 1; r >= 0; r--)
