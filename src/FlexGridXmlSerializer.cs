@@ -63,8 +63,11 @@ internal class FlexGridXmlSerializer {
             rowColExclusions.Add("DataMap");
         }
         System.Collections.Generic.List<string> styleExclusions = new System.Collections.Generic.List<string>(FlexGridXmlSerializer.StyleExclusions);
-        if (!saveImages) {
+        if (!saveMaps || !saveImages) {
             styleExclusions.Add("ImageMap");
+        }
+        if (!saveMaps || !saveData) {
+            styleExclusions.Add("DataMap");
         }
         this._flex.Styles.ClearUnused();
         this._styles = this.CollectStyles();
@@ -883,15 +886,15 @@ internal class FlexGridXmlSerializer {
                 style.ParseString(child.InnerText);
             }
             child = node.SelectSingleNode("BackgroundImage");
-            if (child != null) {
+            if (child != null && images.Count > 0) {
                 style.BackgroundImage = (System.Drawing.Image)images[int.Parse(child.InnerText)];
             }
             child = node.SelectSingleNode("DataMap");
-            if (child != null) {
+            if (child != null && maps.Count > 0) {
                 style.DataMap = (System.Collections.IDictionary)maps[int.Parse(child.InnerText)];
             }
             child = node.SelectSingleNode("ImageMap");
-            if (child != null) {
+            if (child != null && maps.Count > 0) {
                 style.ImageMap = (System.Collections.IDictionary)maps[int.Parse(child.InnerText)];
             }
             return style;

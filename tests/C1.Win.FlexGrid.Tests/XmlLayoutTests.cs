@@ -120,5 +120,27 @@ namespace C1.Win.FlexGrid.Tests
             Assert.Equal("alpha", copy2[1, 1]);
             Assert.NotEqual(123, copy2.Cols[2].Width);
         }
+
+        [Fact]
+        public void LayoutWithoutMaps_ReadsBack()
+        {
+            var grid = MakeGrid();
+            var noMaps = new StringWriter();
+            grid.WriteXml(noMaps, XmlOptions.All & ~XmlOptions.Maps);
+            Assert.DoesNotContain("<DataMap>", noMaps.ToString());
+            var copy = new C1FlexGrid();
+            copy.ReadXml(new StringReader(noMaps.ToString()));
+            Assert.Equal(123, copy.Cols[2].Width);
+            Assert.Equal("42.00", copy.GetDataDisplay(1, 2));
+
+            // a file with maps and images, read without them
+            var all = new StringWriter();
+            grid.WriteXml(all);
+            var copy2 = new C1FlexGrid();
+            copy2.ReadXml(new StringReader(all.ToString()), XmlOptions.Styles | XmlOptions.ColumnInfo | XmlOptions.RowInfo);
+            Assert.Equal(123, copy2.Cols[2].Width);
+            Assert.Equal(40, copy2.Rows[2].Height);
+            Assert.Null(copy2.Cols[2].DataMap);
+        }
     }
 }
