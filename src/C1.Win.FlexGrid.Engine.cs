@@ -297,6 +297,8 @@ internal class CellEditor : IDisposable
                 return false;
             }
         }
+        else
+            grid.validationFailure = EditorValidationFailedReason.None;
         // Commit handlers may already have ended the edit.
         if (activeEditor == null)
             return true;

@@ -57,6 +57,35 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void CancellingARefusedEdit_TakesItsErrorAway_AndOtherErrorsShowAgain()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.ShowErrors = true;
+                grid.Cols[1].DataType = typeof(int);
+                grid.Cols[1].EditorValidation.Add(new RangeRule { Minimum = 1, Maximum = 10 });
+                grid[1, 1] = 5;
+                grid.GetCellErrorInfo += (s, e) => e.ErrorText = e.Row == 2 && e.Col == 1 ? "bad value" : null;
+                grid.Select(1, 1);
+
+                UserInput.Type(grid, "200");
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.NotNull(grid.Editor);
+                UserInput.Press(host.Form, Keys.Escape);
+
+                Assert.Null(grid.Editor);
+                Assert.Equal(5, grid[1, 1]);
+                Rectangle cancelled = grid.GetCellRect(1, 1), other = grid.GetCellRect(2, 1);
+                using (var bmp = host.Snapshot())
+                {
+                    Assert.Equal(0, ShowGridTests.Ink(bmp, new Rectangle(cancelled.X, cancelled.Y, 14, cancelled.Height)));
+                    Assert.True(ShowGridTests.Ink(bmp, other) > 10);
+                }
+            }
+        }
+
+        [Fact]
         public void ShowErrors_DrawsTheGlyphOfACellOrRowError()
         {
             using (var host = new TestHost())
