@@ -274,11 +274,12 @@ internal class NewRowController {
 
         rc.RemoveRowAt( CurrentRow, true, true );
         rc.Update( rc.Count - 1 );
+        UpdateNewRowState();
         if( rc.Count == rcCountBefore ) {
             currentGrid.Select( currentGrid.Row, currentGrid.Col, true );
         }
 
-        JustAdded = false;
+        Pending = JustAdded = false;
         return true;
     }
 

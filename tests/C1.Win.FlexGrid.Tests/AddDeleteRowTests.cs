@@ -67,6 +67,30 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void AfterACancelledAdd_TheNewRowAddsRowsAgain()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowAddNew = true;
+                grid.Select(4, 1);
+                UserInput.Type(host.Form, "x");
+                UserInput.Press(host.Form, Keys.Escape);
+                UserInput.Press(host.Form, Keys.Escape);
+                Assert.Equal(5, grid.Rows.Count);
+
+                var added = new List<int>();
+                grid.AfterAddRow += (s, e) => added.Add(e.Row);
+                grid.Select(4, 1);
+                UserInput.Type(host.Form, "y");
+                UserInput.Press(host.Form, Keys.Down);
+                Assert.Equal(new[] { 4 }, added);
+                Assert.Equal("y", grid[4, 1]);
+                Assert.Equal(6, grid.Rows.Count);
+            }
+        }
+
+        [Fact]
         public void AddingToABoundGrid_AddsARecord_AndBeforeAddRowCanRefuse()
         {
             using (var host = new TestHost())
