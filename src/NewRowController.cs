@@ -100,7 +100,7 @@ internal class NewRowController {
                 currentGrid.BeginUpdate();
                 if( currentGrid.SelectionMode == SelectionModeEnum.ListBox ) {
                     foreach( Row rD in currentGrid.Rows.Selected ) {
-                        if( rD.IsMerged )
+                        if( rD.IsMerged || rD.IsNew )
                             continue;
                         var rdc = new RowColEventArgs( rD.Index, -1 );
                         currentGrid.OnBeforeDeleteRow( rdc );
@@ -115,7 +115,7 @@ internal class NewRowController {
                     RowCollection rows = currentGrid.Rows;
                     if( ( sr.StartRow >= rows.Fixed ) && wholeRows )
                         for( int i = sr.EndRow; i >= sr.StartRow; i-- ) {
-                            if( ( i < rows.Count ) && ( !rows[i].IsMerged ) ) {
+                            if( ( i < rows.Count ) && ( !rows[i].IsMerged ) && ( !rows[i].IsNew ) ) {
                                 var rdc = new RowColEventArgs( i, -1 );
                                 currentGrid.OnBeforeDeleteRow( rdc );
                                 if( ( !rdc.Cancel ) ) {

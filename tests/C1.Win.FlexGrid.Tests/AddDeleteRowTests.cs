@@ -154,6 +154,28 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void DeletingARangeDownToTheNewRow_KeepsTheNewRow()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowAddNew = true;
+                grid.AllowDelete = true;
+                grid.SelectionMode = SelectionModeEnum.RowRange;
+                var deleting = new List<int>();
+                grid.BeforeDeleteRow += (s, e) => deleting.Add(e.Row);
+
+                grid.Select(3, 1);
+                UserInput.Press(host.Form, Keys.Down | Keys.Shift);
+                UserInput.Press(host.Form, Keys.Delete);
+
+                Assert.Equal(new[] { 3 }, deleting);
+                Assert.Equal(4, grid.Rows.Count);
+                Assert.True(grid.Rows[3].IsNew);
+            }
+        }
+
+        [Fact]
         public void DeletingFromABoundGrid_RemovesTheRecord()
         {
             using (var host = new TestHost())
