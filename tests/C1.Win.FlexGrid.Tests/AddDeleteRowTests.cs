@@ -119,6 +119,30 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void ARecordAddedThroughTheNewRow_GetsARowOfItsOwn_AndANewTemplateFollows()
+        {
+            // bound as a program does, before the form shows it
+            var table = Table();
+            var grid = new C1FlexGrid { DataSource = table, AllowAddNew = true };
+            using (var host = new TestHost(grid))
+            {
+                grid.Select(3, 1);
+                UserInput.Type(host.Form, "Mango");
+                UserInput.Press(host.Form, Keys.Enter);
+
+                Assert.Equal(5, grid.Rows.Count);
+                Assert.False(grid.Rows[3].IsNew);
+                Assert.True(grid.Rows[4].IsNew);
+                // typing in that row again edits the same record
+                grid.Select(3, 1);
+                UserInput.Type(host.Form, "kiwi");
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Equal(3, table.Rows.Count);
+                Assert.Equal("kiwi", table.Rows[2]["Name"]);
+            }
+        }
+
+        [Fact]
         public void TheDeleteKey_RemovesTheSelectedRows_WithItsEvents()
         {
             using (var host = Host())

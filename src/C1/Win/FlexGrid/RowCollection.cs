@@ -908,6 +908,7 @@ namespace C1.Win.FlexGrid
 			if (fullichange)
 			{
 				UpdateIndicies();
+				Update();
 			}
 
 			NotifyGridChanged(GridChangedTypeEnum.RowAdded, index, -1);
