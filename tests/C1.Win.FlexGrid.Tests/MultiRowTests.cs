@@ -49,6 +49,33 @@ namespace C1.Win.FlexGrid.Tests
             return Enumerable.Range(1, 2).Select(c => g.GetDataDisplay(row, c)).ToArray();
         }
 
+        // each row as it shows: its texts and how far the first cell spans
+        static string Layout(C1FlexGrid g)
+        {
+            return string.Join(" | ", Enumerable.Range(0, g.Rows.Count).Select(r => string.Join("/", Texts(g, r)) + " " + g.GetMergedRange(r, 1).RightCol));
+        }
+
+        [Fact]
+        public void RecordsAddedToOrDeletedFromTheTable_GetTheRowsABindingGives()
+        {
+            using (var host = new TestHost())
+            using (var view = new TwoRowView())
+            using (var fresh = new TwoRowView())
+            {
+                var g = host.Grid;
+                var t = Table();
+                g.DataSource = t;
+                view.FlexGrid = g;
+                t.Rows.Add("Cy Wu", "Pisa", "333");
+                fresh.FlexGrid = new C1FlexGrid { DataSource = t };
+                Assert.Equal(Layout(fresh.FlexGrid), Layout(g));
+
+                t.Rows[0].Delete();
+                fresh.FlexGrid = new C1FlexGrid { DataSource = t };
+                Assert.Equal(Layout(fresh.FlexGrid), Layout(g));
+            }
+        }
+
         [Fact]
         public void AttachedView_LaysEachRecordOverTwoRows_WithItsHeaders_AndDetachingUndoesIt()
         {

@@ -108,6 +108,29 @@ namespace C1.Win.FlexGrid.Tests
             }
         }
 
+        // each row as it shows: a record's row and its value, or the row whose detail row it is
+        static string Layout(C1FlexGrid g)
+        {
+            return string.Join(" | ", Enumerable.Range(0, g.Rows.Count).Select(r => g.Rows[r] is DetailRow d ? "detail of " + d.Parent.Index : g.Rows[r].GetType().Name + " " + g[r, 1]));
+        }
+
+        [Fact]
+        public void RecordsAddedToOrDeletedFromTheTable_GetTheRowsABindingGives()
+        {
+            using (var host = new TestHost())
+            {
+                var g = host.Grid;
+                g.RowDetailProvider = (grid, row) => new Detail(new List<string>());
+                var t = Table();
+                g.DataSource = t;
+                t.Rows.Add("kiwi", 9);
+                Assert.Equal(Layout(new C1FlexGrid { RowDetailProvider = g.RowDetailProvider, DataSource = t }), Layout(g));
+
+                t.Rows[1].Delete();
+                Assert.Equal(Layout(new C1FlexGrid { RowDetailProvider = g.RowDetailProvider, DataSource = t }), Layout(g));
+            }
+        }
+
         [Fact]
         public void RowDetailsApplying_CancelledForARecord_LeavesItAPlainRow()
         {

@@ -428,6 +428,9 @@ namespace C1.Win.FlexGrid
                                 OnGridChanged(GridChangedTypeEnum.RepaintGrid);
                                 break;
                             }
+                            // several rows per item, or detail rows: the rows are made as binding makes them
+                            if (_itemRowsPer > 1 || _itemRowsDetails)
+                                goto default;
                             int row = GetRowForNewItem(e.NewIndex);
                             Rows.InsertRowWithFlags(row, false, RowFlags.IsNaturalRow, 0);
                             Rows.Update();
@@ -436,7 +439,7 @@ namespace C1.Win.FlexGrid
                     case ListChangedType.ItemDeleted:
                         {
                             int row = GetRowOfItem(e.NewIndex);
-                            if (row >= 0)
+                            if (row >= 0 && _itemRowsPer == 1)
                                 Rows.RemoveRowAt(row, false, false);
                             else
                                 LoadRows();
