@@ -67,6 +67,30 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void AfterACancelledAdd_TheNewRowAddsRowsAgain()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowAddNew = true;
+                grid.Select(4, 1);
+                UserInput.Type(host.Form, "x");
+                UserInput.Press(host.Form, Keys.Escape);
+                UserInput.Press(host.Form, Keys.Escape);
+                Assert.Equal(5, grid.Rows.Count);
+
+                var added = new List<int>();
+                grid.AfterAddRow += (s, e) => added.Add(e.Row);
+                grid.Select(4, 1);
+                UserInput.Type(host.Form, "y");
+                UserInput.Press(host.Form, Keys.Down);
+                Assert.Equal(new[] { 4 }, added);
+                Assert.Equal("y", grid[4, 1]);
+                Assert.Equal(6, grid.Rows.Count);
+            }
+        }
+
+        [Fact]
         public void AddingToABoundGrid_AddsARecord_AndBeforeAddRowCanRefuse()
         {
             using (var host = new TestHost())
@@ -91,6 +115,30 @@ namespace C1.Win.FlexGrid.Tests
                 UserInput.Type(host.Form, "dee");
                 UserInput.Press(host.Form, Keys.Down);
                 Assert.Equal(3, table.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void ARecordAddedThroughTheNewRow_GetsARowOfItsOwn_AndANewTemplateFollows()
+        {
+            // bound as a program does, before the form shows it
+            var table = Table();
+            var grid = new C1FlexGrid { DataSource = table, AllowAddNew = true };
+            using (var host = new TestHost(grid))
+            {
+                grid.Select(3, 1);
+                UserInput.Type(host.Form, "Mango");
+                UserInput.Press(host.Form, Keys.Enter);
+
+                Assert.Equal(5, grid.Rows.Count);
+                Assert.False(grid.Rows[3].IsNew);
+                Assert.True(grid.Rows[4].IsNew);
+                // typing in that row again edits the same record
+                grid.Select(3, 1);
+                UserInput.Type(host.Form, "kiwi");
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Equal(3, table.Rows.Count);
+                Assert.Equal("kiwi", table.Rows[2]["Name"]);
             }
         }
 
@@ -126,6 +174,28 @@ namespace C1.Win.FlexGrid.Tests
                 grid.Select(1, 1);
                 UserInput.Press(host.Form, Keys.Delete);
                 Assert.Equal(2, table.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void DeletingARangeDownToTheNewRow_KeepsTheNewRow()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowAddNew = true;
+                grid.AllowDelete = true;
+                grid.SelectionMode = SelectionModeEnum.RowRange;
+                var deleting = new List<int>();
+                grid.BeforeDeleteRow += (s, e) => deleting.Add(e.Row);
+
+                grid.Select(3, 1);
+                UserInput.Press(host.Form, Keys.Down | Keys.Shift);
+                UserInput.Press(host.Form, Keys.Delete);
+
+                Assert.Equal(new[] { 3 }, deleting);
+                Assert.Equal(4, grid.Rows.Count);
+                Assert.True(grid.Rows[3].IsNew);
             }
         }
 
