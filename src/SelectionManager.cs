@@ -204,10 +204,10 @@ internal class SelectionManager
                 break;
             default:
                 {
-                    CellRange intsc = this.CurrentRange.Intersection(range);
-                    if (intsc.IsValid)
+                    CellRange union = this.CurrentRange.Union(range);
+                    if (union.IsValid)
                     {
-                        old = r1 = intsc;
+                        old = union;
                     }
                     break;
                 }

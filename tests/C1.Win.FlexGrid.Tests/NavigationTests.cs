@@ -195,6 +195,32 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void DraggedSelection_IsHighlightedOnScreen_CursorStaysOnTheAnchor()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                UserInput.Drag(grid, Center(grid, 4, 3), Center(grid, 2, 1));
+                Assert.Equal(new Point(3, 4), new Point(grid.Col, grid.Row));
+
+                // what is really on screen, not a repaint of the whole grid
+                int highlight = grid.Styles.Highlight.BackColor.ToArgb();
+                using (var shot = new Bitmap(grid.ClientSize.Width, grid.ClientSize.Height))
+                {
+                    using (var g = Graphics.FromImage(shot))
+                        g.CopyFromScreen(grid.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+                    for (int r = 2; r <= 4; r++)
+                        for (int c = 1; c <= 3; c++)
+                        {
+                            var rc = grid.GetCellRect(r, c);
+                            if (r != 4 || c != 3)
+                                Assert.True(highlight == shot.GetPixel(rc.X + 3, rc.Y + 3).ToArgb(), "cell " + r + "," + c);
+                        }
+                }
+            }
+        }
+
+        [Fact]
         public void MultiRange_CtrlClickAddsRanges_SelectOfManyNeedsThatMode()
         {
             using (var host = Host())
