@@ -484,8 +484,8 @@ internal class DragStarter
 				rgSelectOut = _owner.Selection;
 			}
 
-			// union the return with prior selection
-			rgSelectSave = rgSelectSave.Union(rgSelectOut);
+			// clear the moved cells, except those dropped onto
+			rgSelectSave.ClearOutside(rgSelectOut);
 		}
 	}
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -61,6 +63,57 @@ namespace C1.Win.FlexGrid.Tests
                 grid.DragMode = DragModeEnum.Manual;
                 UserInput.Click(grid, new Point(rc.X + 1, rc.Y + rc.Height / 2));
                 Assert.Null(dragged);
+            }
+        }
+
+        const int WM_MOUSEMOVE = 0x200, WM_LBUTTONUP = 0x202;
+        static readonly MethodInfo PostMessage = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic,
+            null, new[] { typeof(IntPtr), typeof(Control).Assembly.GetType("System.Windows.Forms.Msg"), typeof(IntPtr), typeof(IntPtr) }, null);
+
+        /// <summary>
+        /// Drags the selection by its edge onto a cell of another grid. Mono's drag loop reads the
+        /// mouse messages of the queue and the pointer: the pointer goes onto the target when the drag
+        /// starts, moves once more when the target answers, and the button is released at its next answer.
+        /// </summary>
+        static void DragOnto(C1FlexGrid source, C1FlexGrid target, int row, int col)
+        {
+            Rectangle from = source.GetCellRect(source.Row, source.Col), rc = target.GetCellRect(row, col);
+            Point to = target.PointToScreen(new Point(rc.X + 5, rc.Y + 5));
+            Action<int> post = msg => PostMessage.Invoke(null, new object[] { source.Handle, Enum.ToObject(PostMessage.GetParameters()[1].ParameterType, msg), IntPtr.Zero, IntPtr.Zero });
+            int answers = 0;
+            DragEventHandler start = (s, e) => { Cursor.Position = to; post(WM_MOUSEMOVE); };
+            DragEventHandler over = (s, e) =>
+            {
+                if (++answers == 1) { Cursor.Position = new Point(to.X + 1, to.Y); post(WM_MOUSEMOVE); }
+                else if (answers == 2) post(WM_LBUTTONUP);
+            };
+            source.StartDrag += start;
+            target.DragOver += over;
+            UserInput.Click(source, new Point(from.X + 1, from.Y + from.Height / 2));
+            source.StartDrag -= start;
+            target.DragOver -= over;
+        }
+
+        [Fact]
+        public void AutomaticMove_ClearsTheDraggedCellsInTheSource_AutomaticCopyKeepsThem()
+        {
+            using (var host = Host())
+            {
+                var source = host.Grid;
+                var target = new C1FlexGrid { Dock = DockStyle.Right, Width = 200, DropMode = DropModeEnum.Automatic };
+                host.Form.Controls.Add(target);
+                TestHost.Pump();
+
+                source.DragMode = DragModeEnum.AutomaticMove;
+                source.Select(1, 1, 2, 2);
+                DragOnto(source, target, 1, 1);
+                Assert.Equal(new object[] { "r1c1", "r2c2" }, new[] { target[1, 1], target[2, 2] });
+                Assert.Equal(new object[] { null, null, null, null, "r1c3", "r3c1" }, new[] { source[1, 1], source[1, 2], source[2, 1], source[2, 2], source[1, 3], source[3, 1] });
+
+                source.DragMode = DragModeEnum.AutomaticCopy;
+                source.Select(3, 1, 3, 2);
+                DragOnto(source, target, 4, 1);
+                Assert.Equal(new object[] { "r3c1", "r3c2" }, new[] { target[4, 1], source[3, 2] });
             }
         }
 
