@@ -189,6 +189,34 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void PinGlyphs_ArePaintedInTheirOwnHeaders_WhereTheClickPins()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowPinning = AllowPinning.SingleColumn;
+                for (int c = 1; c < grid.Cols.Count; c++)
+                {
+                    UserInput.Move(grid, Center(grid, 0, c));
+                    var header = grid.GetCellRect(0, c);
+
+                    // what is on screen: the glyph's dark pixels in the part of the header that pins
+                    using (var shot = new Bitmap(header.Width, header.Height))
+                    {
+                        using (var g = Graphics.FromImage(shot))
+                            g.CopyFromScreen(grid.PointToScreen(header.Location), Point.Empty, shot.Size);
+                        int dark = 0;
+                        for (int x = 0; x < header.Width; x++)
+                            for (int y = 0; y < header.Height; y++)
+                                if (grid.HitTest(header.X + x, header.Y + y).Type == HitTestTypeEnum.PinIcon && shot.GetPixel(x, y).GetBrightness() < 0.3f)
+                                    dark++;
+                        Assert.True(dark > 10, "column " + c + ": " + dark);
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void AutoSize_FitsTheContent()
         {
             using (var host = Host())

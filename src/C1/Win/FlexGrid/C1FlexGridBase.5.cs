@@ -192,10 +192,9 @@ namespace C1.Win.FlexGrid
 						}
 						else
 						{
-							// This centers relative to the cell width only and leaves out
-							// rThorned.X, so for a cell away from the left edge the glyph lands at
-							// a different place than the right-to-left branch.
-							rGlyph.X = (rThorned.Width - glyphBinding.Width) / 2 + sizeBorder;
+							// The pin goes left of the filter (right) glyph and the expression glyph,
+							// where the hit test takes the click that pins.
+							rGlyph.X = rGlyph.Right - (glyphRight != null ? glyphRight.Width : 0) - (glyphPin != null ? glyphPin.Width : 0) - glyphBinding.Width - sizeBorder;
 							rGlyph.Width = glyphBinding.Width;
 							Ccs.DrawImageOnly(g, rGlyph, glyphBinding, drawColorMode, null);
 							rGlyph.X += glyphBinding.Width;
