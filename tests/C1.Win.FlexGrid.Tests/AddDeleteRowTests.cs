@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -139,6 +140,28 @@ namespace C1.Win.FlexGrid.Tests
                 UserInput.Press(host.Form, Keys.Enter);
                 Assert.Equal(3, table.Rows.Count);
                 Assert.Equal("kiwi", table.Rows[2]["Name"]);
+            }
+        }
+
+        [Fact]
+        public void BindingWithAllowAddNewOn_ShowsEveryRecord_AndTheTemplateAddsANewOne()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                var table = Table();
+                grid.AllowAddNew = true;
+                grid.DataSource = table;
+                Assert.Equal(4, grid.Rows.Count);   // header, ann, bob, template
+                Assert.Equal("bob", grid[2, 1]);
+
+                grid.Select(3, 1);
+                UserInput.Type(host.Form, "Mango");
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Equal(new[] { "ann", "bob", "Mango" }, table.Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
+                // a reset of the list (a sort) keeps every record too
+                table.DefaultView.Sort = "Name DESC";
+                Assert.Equal(5, grid.Rows.Count);
             }
         }
 

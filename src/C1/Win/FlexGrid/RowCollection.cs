@@ -736,7 +736,7 @@ namespace C1.Win.FlexGrid
 			return i + 1;
 		}
 
-		private bool AmIGettingANewRow()
+		internal bool AmIGettingANewRow()
 		{
 			return _owner.Grid.AllowAddNew && !_owner.Grid.IsDesignMode() && !_owner.Grid.IsEditing && !_owner.IsVirtual();
 		}
