@@ -166,6 +166,22 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void ARecordCountChangedByAReset_KeepsTheTemplateBelowTheRecords()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                var table = Table();
+                grid.DataSource = table;
+                grid.AllowAddNew = true;
+                table.Clear();
+                table.Rows.Add("x");
+                Assert.Equal(3, grid.Rows.Count);   // header, x, template
+                Assert.True(grid.Rows[2].IsNew);
+            }
+        }
+
+        [Fact]
         public void TheDeleteKey_RemovesTheSelectedRows_WithItsEvents()
         {
             using (var host = Host())

@@ -383,6 +383,8 @@ namespace C1.Win.FlexGrid
             ResizeItemRows(count);
             Rows.UpdateIndicies();
             Rows.Update();
+            // the new-row template, taken off or made a data row by the resize, follows the records again
+            Grid?.NewRowController.UpdateNewRowState();
         }
 
         /// <summary>
