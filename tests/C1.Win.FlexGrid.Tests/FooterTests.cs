@@ -58,11 +58,13 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
-        public void AggregateFoundByName_WithAFormattedCaption()
+        public void AggregateFoundByName_WithAFormattedCaption_InTheFooterStyle()
         {
             var grid = NewGrid();
+            grid.Styles.Footer.BackColor = Color.Gold;
             grid.Footers.Descriptions.Add(Footer("Max", new AggregateDefinition { PropertyName = "Amount", Aggregate = AggregateEnum.Max, Caption = "top {0}" }));
             Assert.Equal("top 6", grid[grid.Rows.Count - 1, 2]);
+            Assert.Equal(Color.Gold, grid.GetCellStyleDisplay(grid.Rows.Count - 1, 2).BackColor);
         }
 
         [Fact]
@@ -110,7 +112,11 @@ namespace C1.Win.FlexGrid.Tests
                 {
                     grid.TopRow = top;
                     using (var shot = host.Snapshot())
+                    {
                         Assert.Equal(Color.Gold.ToArgb(), shot.GetPixel(grid.Cols[1].Left + 5, shot.Height - 3).ToArgb());
+                        // a click in the band finds the footer row, not the scrolled row under it
+                        Assert.Equal(grid.Rows.Count - 1, grid.HitTest(new Point(grid.Cols[1].Left + 5, shot.Height - 3)).Row);
+                    }
                 }
             }
         }

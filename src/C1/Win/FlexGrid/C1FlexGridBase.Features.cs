@@ -588,6 +588,7 @@ namespace C1.Win.FlexGrid
                 {
                     Row row = Rows.InsertRowWithFlags(Rows.Count, false, RowFlags.IsNaturalRow, 0);
                     row.AllowEditing = false;
+                    row.Style = Styles.Footer;
                     // marks the row as a footer (IsMerged): it is not deleted, nor given tree buttons
                     row.SetFlag(RowFlags.Frozen, true);
                     rowsList.Add(row);

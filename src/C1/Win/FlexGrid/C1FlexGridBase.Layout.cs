@@ -224,7 +224,11 @@ namespace C1.Win.FlexGrid
             int frozenEnd = nFrozen > 0 ? coll[nFrozen - 1].PositionEnd : 0;
 
             int index;
-            if (pos < fixedEnd)
+            // fixed footer rows stay in their band at the bottom of the client area
+            int footerTop = coll == Rows && Footers.TotalHeight > 0 ? Footers.GetDisplayRectangle().Top : int.MaxValue;
+            if (pos >= footerTop)
+                index = coll.GetItemAt(pos - footerTop + coll.TotalSize - Footers.TotalHeight);
+            else if (pos < fixedEnd)
                 index = coll.GetItemAt(pos);
             else if (useFrozen && pos < frozenEnd)
                 index = coll.GetItemAt(pos);
