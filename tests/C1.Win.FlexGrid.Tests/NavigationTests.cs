@@ -110,6 +110,23 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void PageKeys_WithHiddenRows_MoveByTheRowsShown()
+        {
+            using (var host = Host(rows: 60))
+            {
+                var grid = host.Grid;
+                int shown = grid.BottomRow - grid.TopRow;
+                for (int r = 1; r < grid.Rows.Count; r++)
+                    grid.Rows[r].Visible = r % 3 == 0;
+                grid.Select(3, 1);
+                Press(host, Keys.PageDown);
+                Assert.Equal(3 + 3 * shown, grid.Row);  // as many rows as shown, not to the last row
+                Press(host, Keys.PageUp);
+                Assert.Equal(3, grid.Row);
+            }
+        }
+
+        [Fact]
         public void ShiftArrows_ExtendTheSelection_OnlyInRangeModes()
         {
             using (var host = Host())

@@ -129,7 +129,12 @@ namespace C1.Win.FlexGrid
         // the row one page (the rows shown) above or below a row
         private int PageRow(int row, int step)
         {
-            int page = Math.Max(1, BottomRow - TopRow);
+            // the visible rows shown below the top row (hidden rows between them take no room)
+            int page = 0;
+            for (int r = TopRow + 1; r <= BottomRow; r++)
+                if (Rows[r].IsVisible)
+                    page++;
+            page = Math.Max(1, page);
             int target = row;
             for (int i = 0; i < page; i++)
             {
