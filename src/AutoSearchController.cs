@@ -282,6 +282,14 @@ internal class AutoSearchController : IDisposable
         if (searchMode == AutoSearchEnum.FromTop && c != '\0')
             start = grid.Rows.Fixed;
         var rw = grid.FindRow(searchText, start, pos.X, false, false, true, false);
+        // hidden rows (filtered out, collapsed) are passed by; back at the first match none is visible
+        var first = rw;
+        while (rw >= 0 && !grid.Rows[rw].IsVisible)
+        {
+            rw = grid.FindRow(searchText, rw + 1, pos.X, false, false, true, false);
+            if (rw == first)
+                rw = -1;
+        }
         if (rw >= 0)
         {
             grid.Select(rw, pos.X, true);

@@ -71,6 +71,18 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void HiddenRows_AreNotSearched()
+        {
+            using (var host = NewHost(AutoSearchEnum.FromTop))
+            {
+                var grid = host.Grid;
+                grid.Rows[2].Visible = false;   // banana
+                UserInput.Type(grid, "b");
+                Assert.Equal(3, grid.Row);      // blueberry
+            }
+        }
+
+        [Fact]
         public void SameLetterAgain_OrDownKey_GoesToTheNextMatch_WrappingToTheTop()
         {
             using (var host = NewHost(AutoSearchEnum.FromCursor))
