@@ -622,8 +622,8 @@ internal class AutoSearchController : IDisposable
             while (nextr != row || nextc != col)
             {
                 var txt = grid.GetDataDisplay(nextr, nextc);
-                // a search limited to visible rows passes the hidden ones by
-                if ((!grid.searchVisibleRowsOnly || grid.Rows[nextr].IsVisible) && grid.FindHighlightRanges(txt, nextr, nextc).Count > 0)
+                // a search limited to visible rows or columns passes the hidden ones by
+                if ((!grid.searchVisibleRowsOnly || grid.Rows[nextr].IsVisible) && (!grid.searchVisibleColumnsOnly || grid.Cols[nextc].IsVisible) && grid.FindHighlightRanges(txt, nextr, nextc).Count > 0)
                 {
                     grid.Row = nextr;
                     grid.Col = nextc;

@@ -130,6 +130,21 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void OnlyVisibleColumns_F3PassesHiddenColumnsBy()
+        {
+            using (var host = NewHost())
+            {
+                var grid = host.Grid;
+                grid.Cols.Count = 4;
+                grid.Cols[3].Visible = false;
+                grid[1, 3] = "red";    // beside the cursor, hidden
+                grid.ApplySearch("red", SearchHighlightMode.Search, false, true, true);
+                UserInput.Press(grid, Keys.F3);
+                Assert.Equal(new Point(1, 3), new Point(grid.Col, grid.Row));   // "red plum red"
+            }
+        }
+
+        [Fact]
         public void SearchApplying_CanCancel_AndSearchApplied_TellsWhatWasApplied()
         {
             using (var host = NewHost())

@@ -810,8 +810,8 @@ namespace C1.Win.FlexGrid
 
         // the search that filters the rows, or null
         private SearchHighlight searchFilter;
-        private bool searchVisibleColumnsOnly;
-        // whether the search leaves out the hidden rows (F3 passes them by)
+        // whether the search leaves out the hidden columns and rows (F3 passes them by)
+        internal bool searchVisibleColumnsOnly;
         internal bool searchVisibleRowsOnly;
 
         /// <summary>
