@@ -149,6 +149,17 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void AddNodeAsLastChild_GoesAfterTheRowsOfTheNodesAbove()
+        {
+            var grid = NewTree();
+            grid.Rows[1].Node.AddNode(NodeTypeEnum.LastChild, "Berries");   // Fruit
+            grid.Rows[6].Node.AddNode(NodeTypeEnum.LastChild, "Roots");     // Veg
+            Assert.Equal("Fruit,apple,Citrus,lemon,Berries,Veg,leek,Roots", Shown(grid));
+            grid.Rows[3].Node.Collapsed = true;
+            Assert.Equal("Fruit,apple,Citrus,Berries,Veg,leek,Roots", Shown(grid));
+        }
+
+        [Fact]
         public void MovingANode_TakesItsRowsAlong()
         {
             var grid = NewTree();

@@ -795,31 +795,11 @@ namespace C1.Win.FlexGrid
 
 			else if(appendAfter)
 			{
-				if(position == NodeTypeEnum.LastChild)
-				{
-					var parent = grid.Rows[row];
-					if (parent.Children.Count == 0)
-					{
-						row++;
-					}
-					else
-					{
-						// The last child goes after the deepest last descendant. Example: parent
-						// at 2, last child at 5 whose last child is at 7 gives row 8.
-						while (parent.Children.Count > 0)
-						{
-							parent = parent.Children.Last();
-							row = parent.Index + 1;
-						}
-					}
-				}
-				else
-				{
-					Point pt = grid.Rows[row].Node.GetSubtreeRange();
-					// Inserting after a node skips its whole subtree; with no subtree it goes
-					// right after the row.
-					row = pt.Y > -1 ? pt.Y+1 : row+1;
-				}
+				Point pt = grid.Rows[row].Node.GetSubtreeRange();
+				// Inserting after a node (for LastChild the last child, or this node when it has
+				// none) skips its whole subtree, data rows included; with no subtree it goes right
+				// after the row.
+				row = pt.Y > -1 ? pt.Y+1 : row+1;
 			}
 
 			// InsertRowCore can adjust row by ref, so the final index is used from here on.
