@@ -1235,6 +1235,8 @@ internal class CellEditor : IDisposable
                 e.Handled = true;
                 keyHandled = true;
             }
+            // A refused key stays out of the editor too (Enter would type a line break).
+            else keyHandled = true;
             finishingEdit = false;
         }
     }
@@ -1316,7 +1318,7 @@ internal class CellEditor : IDisposable
         {
             e.Handled = true;
         }
-        // Consumes, once, the KeyPress of a key that already ended the edit.
+        // Consumes, once, the KeyPress of a key that already ended the edit or was refused.
         if (keyHandled)
         {
             keyHandled = false;

@@ -86,6 +86,27 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void ARefusedEnter_PutsNoLineBreakIntoTheEditor()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Cols[1].EditorValidation.Add(new StringLengthRule { MaximumLength = 2 });
+                grid.Select(1, 1);
+
+                UserInput.Type(grid, "abc");
+                UserInput.Press(host.Form, Keys.Enter);
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Equal("abc", grid.Editor.Text);
+
+                UserInput.Press(host.Form, Keys.Back);
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Null(grid.Editor);
+                Assert.Equal("ab", grid[1, 1]);
+            }
+        }
+
+        [Fact]
         public void ShowErrors_DrawsTheGlyphOfACellOrRowError()
         {
             using (var host = new TestHost())
