@@ -23,7 +23,8 @@ internal class GridEditorTextBox : AlignedTextBox, IEmbeddedEditor, IC1EmbeddedE
 	const int EM_LINEFROMCHAR = 0xC9;
 
 	// Mono's text box ignores the edit control's messages for lines and the formatting rectangle;
-	// they are answered from its own text layout instead.
+	// they are answered from its own text layout instead, whose lines count from 1 (lines are
+	// taken relative to that of the first character).
 	static readonly bool s_onMono = Type.GetType("Mono.Runtime") != null;
 
 	protected C1FlexGridBase _grid;
@@ -137,7 +138,7 @@ internal class GridEditorTextBox : AlignedTextBox, IEmbeddedEditor, IC1EmbeddedE
 			case Keys.PageDown:
 				return true;
 			case Keys.Up:
-				return !tb.Multiline || tb.GetLineFromCharIndex(tb.SelectionStart) == 0;
+				return !tb.Multiline || tb.GetLineFromCharIndex(tb.SelectionStart) == tb.GetLineFromCharIndex(0);
 			case Keys.Down:
 				return !tb.Multiline || tb.GetLineFromCharIndex(tb.SelectionStart) >= tb.GetLineFromCharIndex(tb.TextLength);
 			case Keys.Left:
@@ -181,10 +182,10 @@ internal class GridEditorTextBox : AlignedTextBox, IEmbeddedEditor, IC1EmbeddedE
 			switch (m.Msg)
 			{
 				case EM_GETLINECOUNT:
-					m.Result = (IntPtr)(GetLineFromCharIndex(TextLength) + 1);
+					m.Result = (IntPtr)(GetLineFromCharIndex(TextLength) - GetLineFromCharIndex(0) + 1);
 					return;
 				case EM_LINEFROMCHAR:
-					m.Result = (IntPtr)GetLineFromCharIndex(m.WParam.ToInt32());
+					m.Result = (IntPtr)(GetLineFromCharIndex(m.WParam.ToInt32()) - GetLineFromCharIndex(0));
 					return;
 				case EM_SETRECT:
 					SetFormattingRect((Win32.RECT)Marshal.PtrToStructure(m.LParam, typeof(Win32.RECT)));

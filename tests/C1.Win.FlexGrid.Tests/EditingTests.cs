@@ -70,6 +70,41 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void UpOnTheFirstLine_EndsTheEdit_AndOneLineSitsInTheMiddleOfATallRow()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.Select(2, 1);
+                UserInput.Type(grid, "x");
+                UserInput.Press(host.Form, Keys.Up);
+
+                Assert.Null(grid.Editor);
+                Assert.Equal("x", grid[2, 1]);
+                Assert.Equal(1, grid.Row);
+
+                // the editor's text is centred as the cell's is (MiddleLeft)
+                grid.Rows[1].Height = 100;
+                grid[1, 1] = "Hello";
+                UserInput.Press(host.Form, Keys.F2);
+                var editor = grid.Editor;
+                var ink = new List<int>();
+                using (var bmp = new System.Drawing.Bitmap(editor.Width, editor.Height))
+                {
+                    editor.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height));
+                    for (int y = 0; y < bmp.Height; y++)
+                        for (int x = 0; x < bmp.Width; x++)
+                            if (bmp.GetPixel(x, y).GetBrightness() < 0.5f)
+                            {
+                                ink.Add(y);
+                                break;
+                            }
+                }
+                Assert.InRange((ink.Min() + ink.Max()) / 2, editor.Height / 2 - 3, editor.Height / 2 + 3);
+            }
+        }
+
+        [Fact]
         public void ReadOnlyGridColumnOrCancelledBeforeEdit_RefusesEditing()
         {
             using (var host = Host())
