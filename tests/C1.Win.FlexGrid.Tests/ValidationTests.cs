@@ -107,6 +107,27 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void AClickRefusedByAnInvalidEdit_LeavesTheKeyboardWithTheEditor()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Cols[1].EditorValidation.Add(new StringLengthRule { MaximumLength = 2 });
+                grid.Select(1, 1);
+                UserInput.Type(grid, "abc");
+                UserInput.Press(host.Form, Keys.Enter);
+
+                var rc = grid.GetCellRect(3, 2);
+                UserInput.Click(grid, new Point(rc.X + 5, rc.Y + rc.Height / 2));
+                Assert.Equal(1, grid.Row);
+                Assert.True(grid.Editor.Focused);
+                UserInput.Press(host.Form, Keys.Escape);
+                Assert.Null(grid.Editor);
+                Assert.Null(grid[1, 1]);
+            }
+        }
+
+        [Fact]
         public void ShowErrors_DrawsTheGlyphOfACellOrRowError()
         {
             using (var host = new TestHost())

@@ -1288,8 +1288,8 @@ namespace C1.Win.FlexGrid
             }
             
             // A click is ignored when the current edit cannot be committed, such as a value that
-            // fails validation.
-            if (!FinishEditing()) return;
+            // fails validation; the editor keeps (or takes back) the keyboard.
+            if (!FinishEditing()) { Editor?.Focus(); return; }
 
             if (behavior != null && behavior.HasSearchText())
             {
