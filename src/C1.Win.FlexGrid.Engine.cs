@@ -1236,7 +1236,7 @@ internal class CellEditor : IDisposable
                 keyHandled = true;
             }
             // A refused key stays out of the editor too (Enter would type a line break).
-            else keyHandled = true;
+            else e.SuppressKeyPress = true;
             finishingEdit = false;
         }
     }
@@ -1318,7 +1318,7 @@ internal class CellEditor : IDisposable
         {
             e.Handled = true;
         }
-        // Consumes, once, the KeyPress of a key that already ended the edit or was refused.
+        // Consumes, once, the KeyPress of a key that already ended the edit.
         if (keyHandled)
         {
             keyHandled = false;
