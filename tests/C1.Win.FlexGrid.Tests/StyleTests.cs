@@ -93,5 +93,20 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(s.BuildString(), t.BuildString());
             }
         }
+
+        [Fact]
+        public void Styles_RemoveAStyle()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.Styles.Add("Gone").BackColor = Color.Red;
+                grid.SetCellStyle(3, 2, "Gone");
+                grid.Styles.Remove("Gone");
+                Assert.Null(grid.Styles["Gone"]);
+                using (var bmp = host.Snapshot())
+                    Assert.NotEqual(Color.Red.ToArgb(), Painted(bmp, grid, 3, 2).ToArgb());
+            }
+        }
     }
 }

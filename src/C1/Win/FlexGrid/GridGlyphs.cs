@@ -413,10 +413,16 @@ namespace C1.Win.FlexGrid
 
         /// <summary>
         /// Refreshes only the renderers whose key matches the changed style, across all glyphs and
-        /// icon styles.
+        /// icon styles; a general change (no style) drops them all, to be rebuilt on next use.
         /// </summary>
         private void OnStyleChanged(object sender, global::StyleChangedEventArgs e)
         {
+            if (e.Style == null)
+            {
+                iconRenderers.Clear();
+                return;
+            }
+
             var cs = new CellStyle(e.Style);
             var point = GetRendererKey(cs);
 
