@@ -733,8 +733,12 @@ internal class FlexGridXmlSerializer {
                 System.Type valueType = value.GetType();
                 writer.WriteStartElement("Value");
                 writer.WriteAttributeString("type", valueType.AssemblyQualifiedName);
-                System.Xml.Serialization.XmlSerializer valueSerializer = new System.Xml.Serialization.XmlSerializer(valueType);
-                valueSerializer.Serialize(writer, value);
+                if (value is System.Drawing.Image) {
+                    C1.Win.Util.BinarySerializer.SaveImage(writer, (System.Drawing.Image)value);
+                } else {
+                    System.Xml.Serialization.XmlSerializer valueSerializer = new System.Xml.Serialization.XmlSerializer(valueType);
+                    valueSerializer.Serialize(writer, value);
+                }
                 writer.WriteEndElement();
             }
             writer.WriteEndElement();
@@ -770,6 +774,10 @@ internal class FlexGridXmlSerializer {
                 }
                 System.Type partType = System.Type.GetType(partTypeAttr.Value);
                 if (partType == null || !FlexGridXmlSerializer.IsNonGenericType(partType)) {
+                    continue;
+                }
+                if (part.Name == "Value" && typeof(System.Drawing.Image).IsAssignableFrom(partType)) {
+                    value = C1.Win.Util.BinarySerializer.LoadImage(part);
                     continue;
                 }
                 System.Xml.XmlNode content = part.SelectSingleNode("*");

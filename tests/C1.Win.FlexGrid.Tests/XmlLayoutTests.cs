@@ -142,5 +142,21 @@ namespace C1.Win.FlexGrid.Tests
             Assert.Equal(40, copy2.Rows[2].Height);
             Assert.Null(copy2.Cols[2].DataMap);
         }
+
+        [Fact]
+        public void ImageMap_ReadsBack()
+        {
+            var grid = MakeGrid();
+            var img = new Bitmap(6, 6);
+            using (var g = Graphics.FromImage(img))
+                g.Clear(Color.Blue);
+            grid.Cols[1].ImageMap = new Hashtable { { "alpha", img } };
+            var text = new StringWriter();
+            grid.WriteXml(text);
+            var copy = new C1FlexGrid();
+            copy.ReadXml(new StringReader(text.ToString()));
+            var read = (Bitmap)copy.Cols[1].ImageMap["alpha"];
+            Assert.Equal(Color.Blue.ToArgb(), read.GetPixel(3, 3).ToArgb());
+        }
     }
 }
