@@ -262,11 +262,11 @@ internal class FlexGridXmlSerializer {
             }
             node = root.SelectSingleNode("C1FlexGrid/Styles/FocusRect");
             if (node != null) {
-                this.LoadProperties(node.ChildNodes, this._flex.FocusRect, C1.Win.FlexGrid.XmlOptions.All, null, null);
+                this._flex.FocusRect = (C1.Win.FlexGrid.FocusRectEnum)System.Enum.Parse(typeof(C1.Win.FlexGrid.FocusRectEnum), node.InnerText);
             }
             node = root.SelectSingleNode("C1FlexGrid/Styles/IconsStyle");
             if (node != null) {
-                this.LoadProperties(node.ChildNodes, this._flex.IconsStyle, C1.Win.FlexGrid.XmlOptions.All, null, null);
+                this._flex.IconsStyle = (C1.Win.FlexGrid.IconsStyle)System.Enum.Parse(typeof(C1.Win.FlexGrid.IconsStyle), node.InnerText);
             }
             node = root.SelectSingleNode("C1FlexGrid/Styles/MarqueeStyle");
             if (node != null) {

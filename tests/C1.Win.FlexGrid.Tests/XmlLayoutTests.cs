@@ -158,5 +158,19 @@ namespace C1.Win.FlexGrid.Tests
             var read = (Bitmap)copy.Cols[1].ImageMap["alpha"];
             Assert.Equal(Color.Blue.ToArgb(), read.GetPixel(3, 3).ToArgb());
         }
+
+        [Fact]
+        public void FocusRectAndIconsStyle_ReadBackWithTheStyles()
+        {
+            var grid = MakeGrid();
+            grid.FocusRect = FocusRectEnum.Solid;
+            grid.IconsStyle = IconsStyle.Office365;
+            var text = new StringWriter();
+            grid.WriteXml(text, XmlOptions.Styles);
+            var copy = new C1FlexGrid();
+            copy.ReadXml(new StringReader(text.ToString()), XmlOptions.Styles);
+            Assert.Equal(FocusRectEnum.Solid, copy.FocusRect);
+            Assert.Equal(IconsStyle.Office365, copy.IconsStyle);
+        }
     }
 }
