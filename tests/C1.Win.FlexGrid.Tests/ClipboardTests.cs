@@ -77,5 +77,29 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal("r2c1", grid[2, 1]);
             }
         }
+
+        [Fact]
+        public void PasteAndCut_LeaveReadOnlyCellsAlone()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.Cols[2].AllowEditing = false;
+                grid.Rows[3].AllowEditing = false;
+
+                Clipboard.SetText("Z\tZ\tZ\r\nZ\tZ\tZ");
+                grid.Select(2, 1);
+                UserInput.Press(host.Form, Keys.Control | Keys.V);
+                Assert.Equal("Z", grid[2, 1]);
+                Assert.Equal("Z", grid[2, 3]);
+                Assert.Equal("r2c2", grid[2, 2]);
+                Assert.Equal("r3c1", grid[3, 1]);
+
+                grid.Select(1, 1, 1, 2);
+                UserInput.Press(host.Form, Keys.Control | Keys.X);
+                Assert.True(grid[1, 1] == null || grid[1, 1].ToString() == "");
+                Assert.Equal("r1c2", grid[1, 2]);
+            }
+        }
     }
 }

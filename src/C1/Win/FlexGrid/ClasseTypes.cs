@@ -437,7 +437,7 @@ namespace C1.Win.FlexGrid
             if( fg != null && fg.AllowEditing ) {
                 for( int r = StartRow; r <= EndRow; r++ ) {
                     for( int c = StartCol; c <= EndCol; c++ ) {
-                        if( !rangeToExclude.Contains( r, c ) && fg.CanBeginEdit( r, c ) ) {
+                        if( !rangeToExclude.Contains( r, c ) && !Grid.ShouldCancelEdit( r, c ) && fg.CanBeginEdit( r, c ) ) {
                             var args = new RowColEventArgs( r, c );
                             fg.OnBeforeEdit( args );
                             if( !args.Cancel ) {

@@ -355,7 +355,7 @@ namespace C1.Win.FlexGrid
                     int r = top + rr, c = left + cc;
                     if (grid != null)
                     {
-                        if (grid.CanBeginEdit(r, c))
+                        if (!ShouldCancelEdit(r, c))
                         {
                             var args = new RowColEventArgs(r, c);
                             grid.OnBeforeEdit(args);
