@@ -262,11 +262,11 @@ internal class FlexGridXmlSerializer {
             }
             node = root.SelectSingleNode("C1FlexGrid/Styles/FocusRect");
             if (node != null) {
-                this.LoadProperties(node.ChildNodes, this._flex.FocusRect, C1.Win.FlexGrid.XmlOptions.All, null, null);
+                this._flex.FocusRect = (C1.Win.FlexGrid.FocusRectEnum)System.Enum.Parse(typeof(C1.Win.FlexGrid.FocusRectEnum), node.InnerText);
             }
             node = root.SelectSingleNode("C1FlexGrid/Styles/IconsStyle");
             if (node != null) {
-                this.LoadProperties(node.ChildNodes, this._flex.IconsStyle, C1.Win.FlexGrid.XmlOptions.All, null, null);
+                this._flex.IconsStyle = (C1.Win.FlexGrid.IconsStyle)System.Enum.Parse(typeof(C1.Win.FlexGrid.IconsStyle), node.InnerText);
             }
             node = root.SelectSingleNode("C1FlexGrid/Styles/MarqueeStyle");
             if (node != null) {
@@ -733,8 +733,12 @@ internal class FlexGridXmlSerializer {
                 System.Type valueType = value.GetType();
                 writer.WriteStartElement("Value");
                 writer.WriteAttributeString("type", valueType.AssemblyQualifiedName);
-                System.Xml.Serialization.XmlSerializer valueSerializer = new System.Xml.Serialization.XmlSerializer(valueType);
-                valueSerializer.Serialize(writer, value);
+                if (value is System.Drawing.Image) {
+                    C1.Win.Util.BinarySerializer.SaveImage(writer, (System.Drawing.Image)value);
+                } else {
+                    System.Xml.Serialization.XmlSerializer valueSerializer = new System.Xml.Serialization.XmlSerializer(valueType);
+                    valueSerializer.Serialize(writer, value);
+                }
                 writer.WriteEndElement();
             }
             writer.WriteEndElement();
@@ -770,6 +774,10 @@ internal class FlexGridXmlSerializer {
                 }
                 System.Type partType = System.Type.GetType(partTypeAttr.Value);
                 if (partType == null || !FlexGridXmlSerializer.IsNonGenericType(partType)) {
+                    continue;
+                }
+                if (part.Name == "Value" && typeof(System.Drawing.Image).IsAssignableFrom(partType)) {
+                    value = C1.Win.Util.BinarySerializer.LoadImage(part);
                     continue;
                 }
                 System.Xml.XmlNode content = part.SelectSingleNode("*");

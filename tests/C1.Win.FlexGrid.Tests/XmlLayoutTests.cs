@@ -142,5 +142,35 @@ namespace C1.Win.FlexGrid.Tests
             Assert.Equal(40, copy2.Rows[2].Height);
             Assert.Null(copy2.Cols[2].DataMap);
         }
+
+        [Fact]
+        public void ImageMap_ReadsBack()
+        {
+            var grid = MakeGrid();
+            var img = new Bitmap(6, 6);
+            using (var g = Graphics.FromImage(img))
+                g.Clear(Color.Blue);
+            grid.Cols[1].ImageMap = new Hashtable { { "alpha", img } };
+            var text = new StringWriter();
+            grid.WriteXml(text);
+            var copy = new C1FlexGrid();
+            copy.ReadXml(new StringReader(text.ToString()));
+            var read = (Bitmap)copy.Cols[1].ImageMap["alpha"];
+            Assert.Equal(Color.Blue.ToArgb(), read.GetPixel(3, 3).ToArgb());
+        }
+
+        [Fact]
+        public void FocusRectAndIconsStyle_ReadBackWithTheStyles()
+        {
+            var grid = MakeGrid();
+            grid.FocusRect = FocusRectEnum.Solid;
+            grid.IconsStyle = IconsStyle.Office365;
+            var text = new StringWriter();
+            grid.WriteXml(text, XmlOptions.Styles);
+            var copy = new C1FlexGrid();
+            copy.ReadXml(new StringReader(text.ToString()), XmlOptions.Styles);
+            Assert.Equal(FocusRectEnum.Solid, copy.FocusRect);
+            Assert.Equal(IconsStyle.Office365, copy.IconsStyle);
+        }
     }
 }
