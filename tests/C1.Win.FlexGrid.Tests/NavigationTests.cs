@@ -259,5 +259,33 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(new[] { grid.GetCellRange(2, 1) }, after);
             }
         }
+
+        [Fact]
+        public void RemovedRowsAndColumns_PutTheCursorBackOnALiveCell()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                var table = new System.Data.DataTable();
+                table.Columns.Add("Name");
+                table.Columns.Add("Note");
+                for (int i = 0; i < 7; i++)
+                    table.Rows.Add("item" + i, "note" + i);
+                grid.DataSource = table;
+                grid.Select(7, 2);
+
+                // the last record goes: the cursor moves up to the new last row, and keys work there
+                table.Rows.RemoveAt(6);
+                Assert.Equal(new Point(2, 6), new Point(grid.Col, grid.Row));
+                Press(host, Keys.F2);
+                Assert.NotNull(grid.Editor);
+                grid.FinishEditing(true);
+
+                // the cursor's column goes
+                grid.Cols.Remove(2);
+                Assert.Equal(new Point(1, 6), new Point(grid.Col, grid.Row));
+                Assert.Equal("item5", grid[grid.Row, grid.Col]);
+            }
+        }
     }
 }

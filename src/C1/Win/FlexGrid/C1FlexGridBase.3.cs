@@ -516,6 +516,9 @@ namespace C1.Win.FlexGrid
 					break;
 
 				default:
+					// Rows or columns may have gone: the selection follows its rows and columns
+					// back to live ones.
+					Selection2.ValidateSelection(e.GridChangedType);
 					// Footer recalculation raises its own change notifications; skipping the
 					// relayout while it runs avoids recursion.
 					if (UpdateDepth <= 0 && !footerUpdating)
