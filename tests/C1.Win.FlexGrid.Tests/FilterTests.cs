@@ -179,5 +179,29 @@ namespace C1.Win.FlexGrid.Tests
             Assert.Equal(xml, other.FilterDefinition);
             Assert.Equal("pear,apple,plum", VisibleNames(other));
         }
+
+        [Fact]
+        public void BoundGrid_AfterASortOfItsSource_TheFilterHidesTheRowsThatFail()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Count", typeof(int));
+            for (int i = 0; i < Names.Length; i++)
+                table.Rows.Add(Names[i], Counts[i]);
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.DataSource = table;
+                var cf = ((ColumnFilter)grid.Cols[2].Filter).ConditionFilter;
+                cf.Condition1.Operator = ConditionOperator.GreaterThan;
+                cf.Condition1.Parameter = 6;
+                grid.ApplyFilters();
+
+                var rc = grid.GetCellRect(0, 1);
+                UserInput.Click(grid, new System.Drawing.Point(rc.X + rc.Width / 2, rc.Y + rc.Height / 2));
+                Assert.Equal("apple,apple,fig,pear,plum", string.Join(",", Enumerable.Range(1, Names.Length).Select(r => grid[r, 1])));
+                Assert.Equal("apple,pear,plum", VisibleNames(grid));
+            }
+        }
     }
 }

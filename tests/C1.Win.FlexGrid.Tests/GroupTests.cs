@@ -122,5 +122,16 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal("[0]Region: West e a c [0]Region: East b d", Layout(grid));
             }
         }
+
+        [Fact]
+        public void ARecordMovingToAnotherGroup_KeepsEveryRecord()
+        {
+            var table = Table();
+            var grid = new C1FlexGrid();
+            grid.DataSource = table;
+            grid.GroupDescriptions = new[] { new GroupDescription("Region", ListSortDirection.Ascending) };
+            table.Rows[1]["Region"] = "West";
+            Assert.Equal("[0]Region: East d [0]Region: West a b c e", Layout(grid));
+        }
     }
 }

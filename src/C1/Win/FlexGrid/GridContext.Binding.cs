@@ -457,9 +457,15 @@ namespace C1.Win.FlexGrid
                         OnGridChanged(GridChangedTypeEnum.GridChanged);
                         break;
                     default:
-                        // Reset, ItemMoved: the rows are simply reloaded
-                        LoadRows();
-                        OnGridChanged(GridChangedTypeEnum.GridChanged);
+                        // Reset, ItemMoved: the rows are reloaded; the grid takes its group rows
+                        // out first and builds the groups, filters and footers again
+                        if (Grid != null)
+                            Grid.RefreshDataSource();
+                        else
+                        {
+                            LoadRows();
+                            OnGridChanged(GridChangedTypeEnum.GridChanged);
+                        }
                         break;
                 }
             }
