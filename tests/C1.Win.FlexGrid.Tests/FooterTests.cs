@@ -120,5 +120,22 @@ namespace C1.Win.FlexGrid.Tests
                 }
             }
         }
+
+        [Fact]
+        public void BoundGrid_FooterFollowsAChangeOfARecordInTheSource()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Amount", typeof(int));
+            table.Rows.Add("a", 4);
+            table.Rows.Add("b", 3);
+            var grid = new C1FlexGrid();
+            grid.DataSource = table;
+            grid.Footers.Descriptions.Add(Footer("Total", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Sum }));
+            Assert.Equal(7, Convert.ToDouble(grid[grid.Rows.Count - 1, 2]));
+
+            table.Rows[0]["Amount"] = 100;
+            Assert.Equal(103, Convert.ToDouble(grid[grid.Rows.Count - 1, 2]));
+        }
     }
 }

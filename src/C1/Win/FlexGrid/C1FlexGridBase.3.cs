@@ -546,7 +546,7 @@ namespace C1.Win.FlexGrid
 		/// An item edit rebuilds groups only if the changed property is a grouping one; every other
 		/// list change always rebuilds. Without a rebuild only footers are refreshed.
 		/// </summary>
-		private void RefreshGroupsForListChange(ListChangedEventArgs args)
+		internal void RefreshGroupsForListChange(ListChangedEventArgs args)
 		{
 			bool logBuildRequired = false;
 

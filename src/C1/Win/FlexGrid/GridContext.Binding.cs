@@ -419,6 +419,8 @@ namespace C1.Win.FlexGrid
                             }
                             else
                                 OnGridChanged(GridChangedTypeEnum.RepaintGrid);
+                            // the groups (when a grouping field changed) or the footers follow the record
+                            Grid?.RefreshGroupsForListChange(e);
                         }
                         break;
                     case ListChangedType.ItemAdded:
