@@ -516,6 +516,9 @@ namespace C1.Win.FlexGrid
 					break;
 
 				default:
+					// Rows or columns may have gone: the selection follows its rows and columns
+					// back to live ones.
+					Selection2.ValidateSelection(e.GridChangedType);
 					// Footer recalculation raises its own change notifications; skipping the
 					// relayout while it runs avoids recursion.
 					if (UpdateDepth <= 0 && !footerUpdating)
@@ -543,7 +546,7 @@ namespace C1.Win.FlexGrid
 		/// An item edit rebuilds groups only if the changed property is a grouping one; every other
 		/// list change always rebuilds. Without a rebuild only footers are refreshed.
 		/// </summary>
-		private void RefreshGroupsForListChange(ListChangedEventArgs args)
+		internal void RefreshGroupsForListChange(ListChangedEventArgs args)
 		{
 			bool logBuildRequired = false;
 
