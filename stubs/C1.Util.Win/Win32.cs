@@ -606,16 +606,16 @@ namespace C1.Util.Win
         }
 
         /// <summary>
-        /// Scrolls the contents of the rectangle of the window by dx, dy. Here the rectangle is
-        /// repainted whole rather than shifted on the screen: it is invalidated, so it is painted in
-        /// full in its new place.
+        /// Scrolls the contents of the rectangle of the window by dx, dy. Here nothing is shifted on
+        /// the screen: the whole window is invalidated and repainted, since Mono paints one
+        /// rectangle around all invalid areas, which may take in cells outside the given rectangle.
         /// </summary>
         public static bool ScrollWindow(IntPtr hWnd, ref RECT rect, int dx, int dy)
         {
             Control control = Control.FromHandle(hWnd);
             if (control == null)
                 return false;
-            control.Invalidate((Rectangle)rect);
+            control.Invalidate();
             return true;
         }
 

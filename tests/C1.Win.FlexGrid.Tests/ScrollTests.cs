@@ -161,6 +161,51 @@ namespace C1.Win.FlexGrid.Tests
             return new Point(c.ClientSize.Width / 2, c.ClientSize.Height / 2);
         }
 
+        // what is really on screen in a rectangle of the control
+        static Bitmap OnScreen(Control c, Rectangle rc)
+        {
+            var shot = new Bitmap(rc.Width, rc.Height);
+            using (var g = Graphics.FromImage(shot))
+                g.CopyFromScreen(c.PointToScreen(rc.Location), Point.Empty, rc.Size);
+            return shot;
+        }
+
+        static void AssertSameOnScreen(Bitmap before, Control c, Rectangle rc)
+        {
+            using (var after = OnScreen(c, rc))
+                for (int x = 0; x < rc.Width; x++)
+                    for (int y = 0; y < rc.Height; y++)
+                        Assert.Equal(before.GetPixel(x, y), after.GetPixel(x, y));
+        }
+
+        [Fact]
+        public void AWheelNotchOrAnArrowClick_LeavesTheHeadersAndFrozenRowsOnScreen()
+        {
+            foreach (int frozen in new[] { 0, 2 })
+                using (var host = Host())
+                {
+                    var grid = host.Grid;
+                    grid.Rows.Frozen = grid.Cols.Frozen = frozen;   // the cursor cell lies in the frozen band
+                    TestHost.Pump();
+                    int w = SystemInformation.VerticalScrollBarWidth;
+                    var arrow = new Point(grid.ClientSize.Width + w / 2, grid.ClientSize.Height - w / 2);
+                    var band = new Rectangle(0, 0, grid.ClientSize.Width, grid.Rows[frozen].Bottom);
+                    using (var before = OnScreen(grid, band))
+                    {
+                        UserInput.Wheel(grid, Center(grid), -1);
+                        Assert.True(grid.ScrollPosition.Y < 0);
+                        AssertSameOnScreen(before, grid, band);
+
+                        grid.ScrollPosition = Point.Empty;
+                        TestHost.Pump();
+                        UserInput.NcDown(grid, arrow);
+                        UserInput.Up(grid, arrow);
+                        Assert.True(grid.ScrollPosition.Y < 0);
+                        AssertSameOnScreen(before, grid, band);
+                    }
+                }
+        }
+
         [Fact]
         public void TopRowAndLeftCol_ScrollWithinTheScrollableRange()
         {
