@@ -142,5 +142,21 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(1, grid.GetMergedRange(12, 1, false).TopRow);
             }
         }
+
+        [Fact]
+        public void RangePartlyScrolledOut_PaintsItsTextInThePartInView()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Rows.Count = 40;
+                grid.AllowMerging = AllowMergingEnum.Custom;
+                grid[1, 1] = "Merged";
+                grid.MergedRanges.Add(grid.GetCellRange(1, 1, 10, 1));
+                grid.Select(1, 2);
+                grid.TopRow = 7;
+                Assert.True(Ink(Cut(host, grid.GetCellRect(8, 1))) > 10);
+            }
+        }
     }
 }

@@ -128,7 +128,7 @@ namespace C1.Win.FlexGrid
                 return col;
 
             // A merged range is drawn once, by its first cell in view, with the data and style of
-            // its first cell.
+            // its first cell, into the part of it in view.
             int dataRow = row, dataCol = col;
             var mg = this as C1FlexGrid;
             CellRange all = mg != null ? mg.GetMergedRange(row, col, false) : default(CellRange);
@@ -139,6 +139,7 @@ namespace C1.Win.FlexGrid
                     return col;
                 dataRow = all.TopRow;
                 dataCol = all.LeftCol;
+                rc = Rectangle.Union(GetCellRectDisplay(shown.TopRow, shown.LeftCol, false, false), GetCellRectDisplay(shown.BottomRow, shown.RightCol, false, false));
             }
 
             var img = default(Image);
