@@ -245,5 +245,22 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(wide, grid.Cols[1].WidthDisplay);
             }
         }
+
+        [Fact]
+        public void AutoSizeCol_FitsTheTreeColumnsNodes_WithTheirIndent()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.Tree.Column = 1;
+                grid.Rows.Count = 1;
+                for (int level = 0; level < 4; level++)
+                    grid[grid.Rows.AddNode(level).Row.Index, 1] = "Level " + level + " node";
+                grid.AutoSizeCol(1);
+                var size = TextRenderer.MeasureText(grid[4, 1].ToString(), grid.Font);
+                int needed = grid.Tree.Indent * 4 + size.Width - 4;
+                Assert.True(grid.Cols[1].WidthDisplay >= needed, grid.Cols[1].WidthDisplay + " < " + needed);
+            }
+        }
     }
 }

@@ -693,11 +693,8 @@ namespace C1.Win.FlexGrid
 
             int size = style.MeasureCell(g, self, s, img);
 
-            // Tree indent is added only for non-node rows; node rows lay out their own indent.
-            if (!Rows[row].IsNode)
-            {
-                size += leftIndent;
-            }
+            // Node rows are painted indented by their own level; other rows take the indent given.
+            size += Rows[row].IsNode ? Tree.GetIndentWidth(row, col) : leftIndent;
 
             // The right reserve, such as the drop-down button, applies only to scrollable rows,
             // never to fixed header rows.
