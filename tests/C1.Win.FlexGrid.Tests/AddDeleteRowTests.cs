@@ -144,6 +144,32 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void AddingToASortedSource_StoresTheTypedValueInTheNewRecord()
+        {
+            // a data table whose column allows no nulls, and a binding list; each sorted by its header
+            var table = Table();
+            table.Columns["Name"].AllowDBNull = false;
+            var list = new SortableBindingList<BindingTests.Fruit>();
+            list.Add(new BindingTests.Fruit { Name = "bob" });
+            list.Add(new BindingTests.Fruit { Name = "ann" });
+            foreach (var source in new object[] { table, list })
+                using (var host = new TestHost())
+                {
+                    var grid = host.Grid;
+                    grid.DataSource = source;
+                    grid.AllowAddNew = true;
+                    var header = grid.GetCellRect(0, 1);
+                    UserInput.Click(grid, new Point(header.X + header.Width / 2, header.Y + header.Height / 2));
+
+                    grid.Select(3, 1);
+                    UserInput.Type(host.Form, "c");
+                    UserInput.Press(host.Form, Keys.Enter);
+                    Assert.Equal(new[] { "ann", "bob", "c" }, Enumerable.Range(1, 3).Select(r => grid[r, 1]));
+                    Assert.True(grid.Rows[4].IsNew);
+                }
+        }
+
+        [Fact]
         public void BindingWithAllowAddNewOn_ShowsEveryRecord_AndTheTemplateAddsANewOne()
         {
             using (var host = new TestHost())

@@ -496,9 +496,13 @@ namespace C1.Win.FlexGrid
 				case GridChangedTypeEnum.RowMoved:
 				case GridChangedTypeEnum.RowAdded:
 					// Moved or added rows either re-sort through the engine or clear the sort
-					// glyph, since the old order no longer holds.
+					// glyph, since the old order no longer holds; the record the new-row template is
+					// adding stays on the template's row.
 					if (engine.HasActiveSort())
-						engine.ReapplySort();
+					{
+						if (!NewRowController.Navigating)
+							engine.ReapplySort();
+					}
 					else
 						ShowSortAt(SortFlags.None, -1);
 					filterLogBuildStarter();

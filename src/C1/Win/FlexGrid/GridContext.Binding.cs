@@ -168,10 +168,16 @@ namespace C1.Win.FlexGrid
             if (value == null && item is DataRowView)
                 value = DBNull.Value;
             pd.SetValue(item, value);
-            // a committed edit of a data row shows in the source at once
-            IEditableObject eo = item as IEditableObject;
-            if (eo != null && item is DataRowView && ((DataRowView)item).IsEdit)
-                eo.EndEdit();
+            // a committed edit of a data row, or of the record the new-row template added, shows
+            // in the source at once
+            DataRowView drv = item as DataRowView;
+            if (drv != null)
+            {
+                if (drv.IsEdit || drv.IsNew)
+                    drv.EndEdit();
+            }
+            else if (_bindingList is ICancelAddNew)
+                ((ICancelAddNew)_bindingList).EndNew(index);
         }
 
         /// <summary>
@@ -182,12 +188,8 @@ namespace C1.Win.FlexGrid
         {
             if (_bindingList != null && _bindingList.AllowNew)
             {
-                object item = _bindingList.AddNew();
-                ICancelAddNew can = _bindingList as ICancelAddNew;
-                if (can != null)
-                    can.EndNew(_bindingList.IndexOf(item));
-                IEditableObject eo = item as IEditableObject;
-                if (eo != null) eo.EndEdit();
+                // the record stays new until its first value is stored (see SetValue)
+                _bindingList.AddNew();
                 return;
             }
             if (_list != null && !_list.IsFixedSize && !_list.IsReadOnly)
