@@ -92,6 +92,22 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void SettingTheRowCount_KeepsTheNewRowLast()
+        {
+            using (var host = Host())
+            {
+                var grid = host.Grid;
+                grid.AllowAddNew = true;
+                grid.Rows.Count = 7;
+                Assert.Equal(7, grid.Rows.Count);
+                Assert.True(grid.Rows[6].IsNew);
+                grid.Rows.Count = 3;
+                Assert.Equal(3, grid.Rows.Count);
+                Assert.True(grid.Rows[2].IsNew);
+            }
+        }
+
+        [Fact]
         public void AddingToABoundGrid_AddsARecord_AndBeforeAddRowCanRefuse()
         {
             using (var host = new TestHost())

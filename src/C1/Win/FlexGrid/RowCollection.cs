@@ -518,6 +518,8 @@ namespace C1.Win.FlexGrid
 		internal void SetRowCount(int newrows)
 		{
 			ResizeRows(newrows, true, false);
+			// the count takes the new-row template in (see ResizeRows): it follows the rows again
+			_owner.Grid.NewRowController.UpdateNewRowState();
 		}
 
 		internal void ResizeRows(int newrows, bool announce, bool excludeGroupRows = false)
