@@ -84,6 +84,29 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void AFooterAddedWithAllowAddNewOn_LeavesTheNewRowAddingRecords()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Name", typeof(string));
+            table.Rows.Add("ann");
+            foreach (var grid in new[] { new C1FlexGrid { DataSource = table }, NewGrid() })
+                using (var host = new TestHost(grid))
+                {
+                    grid.AllowAddNew = true;
+                    int template = grid.Rows.Count - 1;
+                    grid.Footers.Descriptions.Add(Footer("Count", new AggregateDefinition { Column = 1, Aggregate = AggregateEnum.Count }));
+                    Assert.True(grid.Rows[template].IsNew);
+
+                    grid.Select(template, 1);
+                    UserInput.Type(host.Form, "Zed");
+                    UserInput.Press(host.Form, System.Windows.Forms.Keys.Enter);
+                    Assert.Equal("Zed", grid[template, 1]);
+                    Assert.True(grid.Rows[template + 1].IsNew);
+                }
+            Assert.Equal("Zed", table.Rows[1]["Name"]);
+        }
+
+        [Fact]
         public void FooterRows_StayLast_AndLeaveSubtotalRowsOut()
         {
             var grid = NewGrid();

@@ -586,12 +586,17 @@ namespace C1.Win.FlexGrid
                 rowsList.RemoveAll(x => x.Index < 0);
                 while (rowsList.Count < descs.Count)
                 {
-                    Row row = Rows.InsertRowWithFlags(Rows.Count, false, RowFlags.IsNaturalRow, 0);
+                    // a footer row before the rows are indexed again, so the new-row template
+                    // stays the last data row
+                    Row row = new Row(Rows);
+                    rowsList.Add(row);
+                    Rows._list.Add(row);
+                    Rows.UpdateIndicies();
                     row.AllowEditing = false;
                     row.Style = Styles.Footer;
                     // marks the row as a footer (IsMerged): it is not deleted, nor given tree buttons
                     row.SetFlag(RowFlags.Frozen, true);
-                    rowsList.Add(row);
+                    Rows.NotifyGridChanged(GridChangedTypeEnum.RowAdded, row.Index, -1);
                 }
 
                 for (int i = 0; i < descs.Count; i++)
