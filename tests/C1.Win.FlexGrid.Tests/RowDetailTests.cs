@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
@@ -128,6 +129,63 @@ namespace C1.Win.FlexGrid.Tests
 
                 t.Rows[1].Delete();
                 Assert.Equal(Layout(new C1FlexGrid { RowDetailProvider = g.RowDetailProvider, DataSource = t }), Layout(g));
+            }
+        }
+
+        // a grid as a program may derive one: an endless chain of layout changes is told and
+        // stopped here (a data view swallows the exception), not left to overflow the stack
+        sealed class ChainGrid : C1FlexGrid
+        {
+            int depth;
+            public bool Endless;
+
+            protected override void OnGridChanged(object sender, GridChangedEventArgs e)
+            {
+                if (++depth > 50)
+                {
+                    Endless = true;
+                    throw new InvalidOperationException("endless grid changes");
+                }
+                try
+                {
+                    base.OnGridChanged(sender, e);
+                }
+                finally
+                {
+                    depth--;
+                }
+            }
+        }
+
+        [Fact]
+        public void SortingAgain_SortsOnTheNewColumns_NotAgainOnTheOldOnes()
+        {
+            var g = new ChainGrid();
+            using (new TestHost(g))
+            {
+                g.RowDetailProvider = (grid, row) => new Detail(new List<string>());
+                var t = Table();
+                t.Rows.Add("apple", 1);
+                g.DataSource = t;
+                Func<string> records = () => string.Join(" ", t.DefaultView.Cast<DataRowView>().Select(v => v[0] + ":" + v[1]));
+                g.Sort(SortFlags.Descending, 2);
+                g.Sort(SortFlags.Ascending, 1);
+                Assert.False(g.Endless);
+                Assert.Equal("apple:3 apple:1 fig:7 pear:5", records());
+                g.Cols[2].Sort = SortFlags.Ascending;
+                g.Sort(SortFlags.UseColSort, 1, 2);
+                // the sort on two columns stays, not turned back to the one before
+                Assert.Equal("apple:1 apple:3 fig:7 pear:5", records());
+
+                // without details, on a column of the grid's own, and again when a record comes
+                g.RowDetailProvider = null;
+                g.Cols.Add();
+                for (int r = 1; r < g.Rows.Count; r++)
+                    g[r, 3] = 10 - r;
+                g.Sort(SortFlags.Ascending, 3);
+                t.Rows.Add("kiwi", 9);
+                Assert.False(g.Endless);
+                Assert.Equal(",6,7,8,9", string.Join(",", Enumerable.Range(1, g.Rows.Count - 1).Select(r => g[r, 3])));
             }
         }
 

@@ -87,6 +87,9 @@ namespace C1.Win.FlexGrid
         #region Grid-wide settings
         CellFocus _cellFocus;
         List<Column> _sortedColumns = new List<Column>();
+        // set while a sort runs: the rows it moves or makes again are not sorted again on the
+        // columns of the sort before
+        bool _sorting;
 
         /// <summary>
         /// The current cell of the grid.
@@ -471,7 +474,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void ReapplySort()
         {
-            if (_sortedColumns.Count == 0)
+            if (_sortedColumns.Count == 0 || _sorting)
                 return;
             List<int> cols = _sortedColumns.Where(c => c.Index >= 0).Select(c => c.Index).ToList();
             if (cols.Count > 0)
@@ -512,29 +515,36 @@ namespace C1.Win.FlexGrid
             if (cols.Count == 0)
                 return;
             CheckBeginEndEditCalled();
-
-            if (IsBound() && Binding.BindingList != null && Binding.BindingList.SupportsSorting)
+            _sorting = true;
+            try
             {
-                List<int> props = new List<int>();
-                List<ListSortDirection> dirs = new List<ListSortDirection>();
-                foreach (int c in cols)
+                if (IsBound() && Binding.BindingList != null && Binding.BindingList.SupportsSorting)
                 {
-                    SortFlags f = (order & SortFlags.UseColSort) != 0 ? Cols[c].Sort : order;
-                    int p = Binding.GetColumnIndex(Cols[c].columnName);
-                    if (p < 0 || (f & (SortFlags.Ascending | SortFlags.Descending)) == 0)
-                        continue;
-                    props.Add(p);
-                    dirs.Add((f & SortFlags.Descending) != 0 ? ListSortDirection.Descending : ListSortDirection.Ascending);
+                    List<int> props = new List<int>();
+                    List<ListSortDirection> dirs = new List<ListSortDirection>();
+                    foreach (int c in cols)
+                    {
+                        SortFlags f = (order & SortFlags.UseColSort) != 0 ? Cols[c].Sort : order;
+                        int p = Binding.GetColumnIndex(Cols[c].columnName);
+                        if (p < 0 || (f & (SortFlags.Ascending | SortFlags.Descending)) == 0)
+                            continue;
+                        props.Add(p);
+                        dirs.Add((f & SortFlags.Descending) != 0 ? ListSortDirection.Descending : ListSortDirection.Ascending);
+                    }
+                    if (props.Count == cols.Count && Binding.ApplySort(props, dirs))
+                        return;
                 }
-                if (props.Count == cols.Count && Binding.ApplySort(props, dirs))
-                    return;
-            }
 
-            int first = Math.Max(Rows.Fixed, Math.Min(r1, r2));
-            int last = Math.Min(Rows.Count - 1, Math.Max(r1, r2));
-            if (last <= first)
-                return;
-            Sort(first, last - first + 1, new RowComparer(this, order, cols));
+                int first = Math.Max(Rows.Fixed, Math.Min(r1, r2));
+                int last = Math.Min(Rows.Count - 1, Math.Max(r1, r2));
+                if (last <= first)
+                    return;
+                Sort(first, last - first + 1, new RowComparer(this, order, cols));
+            }
+            finally
+            {
+                _sorting = false;
+            }
         }
 
         /// <summary>
