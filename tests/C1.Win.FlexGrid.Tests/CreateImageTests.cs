@@ -64,5 +64,29 @@ namespace C1.Win.FlexGrid.Tests
                 }
             }
         }
+
+        [Fact]
+        public void CreateImage_OfAScrolledGrid_PlacesTheCellsAsLaidOut_NotAsScrolled()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Rows.Count = 100;
+                grid.Cols.Count = 20;
+                grid.Styles.Add("Red").BackColor = Color.Red;
+                grid.SetCellStyle(50, 10, "Red");
+                grid.TopRow = 40;
+                grid.LeftCol = 8;
+
+                // the one cell, after the fixed row and column
+                using (var image = grid.CreateImage(50, 10, 50, 10))
+                using (var bmp = ToBitmap(image))
+                    Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(image.Width - 5, image.Height - 5).ToArgb());
+
+                using (var image = grid.CreateImage())
+                using (var bmp = ToBitmap(image))
+                    Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(grid.Cols[10].Left + 5, grid.Rows[50].Top + 5).ToArgb());
+            }
+        }
     }
 }

@@ -1075,7 +1075,7 @@ namespace C1.Win.FlexGrid
 
         protected internal virtual void DrawCellImage(Graphics g, int row, int col, Rectangle rcBounds, DrawColorMode colorMode)
         {
-            Rectangle bounds = GetCellRectDisplay(row, col);
+            Rectangle bounds = GetCellOuter(row, col);
 
             // quick intersect test
             bounds.Intersect(rcBounds);

@@ -57,6 +57,18 @@ namespace C1.Win.FlexGrid
             return clip ? ClipCellRect(rc, row, col) : rc;
         }
 
+        /// <summary>
+        /// Gets the rectangle of a cell, spanning its merged range, where the grid lays it out: not
+        /// scrolled and not mirrored (its place in an image of the cells).
+        /// </summary>
+        internal Rectangle GetCellOuter(int row, int col)
+        {
+            var mg = this as C1FlexGrid;
+            CellRange rg = mg != null ? mg.GetMergedRange(row, col, false) : GetCellRange(row, col);
+            rg.Normalize();
+            return Rectangle.FromLTRB(Cols[rg.LeftCol].Left, Rows[rg.TopRow].Top, Cols[rg.RightCol].Right, Rows[rg.BottomRow].Bottom);
+        }
+
         // the rectangle of a single cell, not merged and not clipped
         private Rectangle GetCellRectCore(int row, int col)
         {
