@@ -132,6 +132,28 @@ namespace C1.Win.FlexGrid.Tests
             }
         }
 
+        [Fact]
+        public void AFilterThatHidesARecord_ClosesItsOpenDetail()
+        {
+            using (var host = new TestHost())
+            {
+                var g = host.Grid;
+                g.RowDetailProvider = (grid, row) => new Detail(new List<string>());
+                g.DataSource = Table();
+                ClickGlyph(g, 1);
+                Assert.NotNull(Shown(g));
+
+                g.Cols[1].AllowFiltering = AllowFiltering.ByCondition;
+                var filter = (ConditionFilter)g.Cols[1].Filter;
+                filter.Condition1.Operator = ConditionOperator.Equals;
+                filter.Condition1.Parameter = "fig";
+                g.ApplyFilters();
+                Assert.False(g.Rows[1].Visible);
+                Assert.True(((RowWithDetails)g.Rows[1]).Collapsed);
+                Assert.Null(Shown(g));
+            }
+        }
+
         // a grid as a program may derive one: an endless chain of layout changes is told and
         // stopped here (a data view swallows the exception), not left to overflow the stack
         sealed class ChainGrid : C1FlexGrid

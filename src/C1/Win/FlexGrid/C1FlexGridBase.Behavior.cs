@@ -385,6 +385,10 @@ namespace C1.Win.FlexGrid
                     {
                         row.Visible = false;
                         filteredRows.Add(row);
+                        // a record hidden here closes its open detail
+                        var details = row as RowWithDetails;
+                        if (details != null && !details.Collapsed)
+                            details.Collapsed = true;
                     }
                     else if (show && filteredRows.Remove(row))
                     {
