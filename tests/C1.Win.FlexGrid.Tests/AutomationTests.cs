@@ -91,6 +91,28 @@ namespace C1.Win.FlexGrid.Tests
             }
         }
 
+        [Fact]
+        public void ListBoxSelection_GivesTheCellsOfEverySelectedRow()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Rows.Count = 10;
+                grid.Cols.Count = 3;
+                grid.SelectionMode = SelectionModeEnum.ListBox;
+                foreach (int row in new[] { 2, 5, 7 })
+                {
+                    var rc = grid.GetCellRect(row, 1);
+                    UserInput.Click(grid, new System.Drawing.Point(rc.X + rc.Width / 2, rc.Y + rc.Height / 2), row == 2 ? Keys.None : Keys.Control);
+                }
+
+                AskForProvider(grid);
+                var selection = Pattern<ISelectionProvider>(ProviderOf(grid), SelectionPatternIdentifiers.Pattern).GetSelection();
+                var cells = selection.Select(p => Pattern<IGridItemProvider>(p, GridItemPatternIdentifiers.Pattern)).Select(i => i.Row + "," + i.Column);
+                Assert.Equal(new[] { "2,1", "2,2", "5,1", "5,2", "7,1", "7,2" }, cells.OrderBy(c => c));
+            }
+        }
+
         // a UI Automation client asks a window for its provider (WM_GETOBJECT, root object id)
         private static void AskForProvider(Control window)
         {

@@ -530,7 +530,7 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>
-        /// Gets the ranges of cells that are selected (several in the MultiRange mode).
+        /// Gets the ranges of cells that are selected (several in the MultiRange and ListBox modes).
         /// </summary>
         internal IList<CellRange> GetCellRanges()
         {
@@ -550,6 +550,12 @@ namespace C1.Win.FlexGrid
                 cur.Normalize();
                 if (!list.Contains(cur))
                     list.Add(cur);
+            }
+            else if (SelectionMode == SelectionModeEnum.ListBox)
+            {
+                // the selected rows, each over the columns after the fixed ones
+                foreach (Row row in Rows.Selected)
+                    list.Add(GetCellRange(row.Index, Cols.Fixed, row.Index, Cols.Count - 1));
             }
             else
             {
