@@ -40,10 +40,10 @@ internal class ColumnPickerController
         _grid = grid;
     }
 
-    internal void Refresh()
+    internal void Refresh(ColumnPickerSearchMode searchMode)
     {
         // With a search mode set, the search panel is added above the list built below.
-        if (_grid.ColumnPickerInfo.SearchMode != ColumnPickerSearchMode.None)
+        if (searchMode != ColumnPickerSearchMode.None)
             _host.AddFilterPanel();
 
         Columns = new List<Column>();

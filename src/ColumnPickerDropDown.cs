@@ -31,6 +31,9 @@ internal class ColumnPickerDropDown : DropDownFormBase
     {
         _view = view;
         Controls.Add((Control)_view);
+        var own = view as ColumnPickerView;
+        if (own != null)
+            own.SearchMode = searchMode;
         _view.Initialize(grid);
         // An empty default size from the view falls back to the form's own size, taken once at
         // show time.

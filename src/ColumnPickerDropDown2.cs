@@ -78,7 +78,8 @@ internal class ColumnPickerDropDown2 : C1.Framework.IDropDownOwner
         _host = grid;
         // Create drop-down form
         this._columnPickerForm = new ColumnPickerDropDown(this);
-        this._columnPickerForm.ShowPickerView(currentView, grid.ColumnPickerInfo.SearchMode, searchMode);
+        // the search mode asked for, or the one set in ColumnPickerInfo; the view takes the grid's theme
+        this._columnPickerForm.ShowPickerView(currentView, (ColumnPickerSearchMode)(searchMode ?? grid.ColumnPickerInfo.SearchMode), grid);
     }
 
     internal void OpenDropDown()

@@ -37,6 +37,11 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
   private bool _focusInitialized;
 
   /// <summary>
+  /// The search mode the view is built with (set before <see cref="Initialize"/>).
+  /// </summary>
+  internal ColumnPickerSearchMode SearchMode;
+
+  /// <summary>
   /// Occurs when view bounds change.
   /// </summary>
   internal delegate void BoundsChangedHandler(object sender, BoundsChangedEventArgs e);
@@ -177,7 +182,7 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
 
     // Refresh builds the filter panel, the item grid and the items, so the theme is applied
     // afterwards and reaches all of them.
-    _core.Refresh();
+    _core.Refresh(SearchMode);
     ApplyTheme(parentControl);
 
     // The provider exists here only if a screen reader has already sent WM_GETOBJECT before

@@ -129,6 +129,20 @@ namespace C1.Win.FlexGrid.Tests
             }
         }
 
+        [Fact]
+        public void ShowColumnPicker_WithASearchMode_OpensWithThatMode_AndTheGridsTheme()
+        {
+            using (var host = new TestHost())
+            {
+                var g = Grid(host);
+                g.Theme = new Dictionary<string, object> { { "WinForms\\Containers\\BackColor", Color.Yellow } };
+                g.ShowColumnPicker(ColumnPickerSearchMode.Highlight);
+                var view = OpenPicker(host).Controls.OfType<XView>().Single();
+                Assert.Single(view.Controls.OfType<TextBox>());
+                Assert.Equal(Color.Yellow, view.Element.Style.BackColor);
+            }
+        }
+
         // a program's own picker view: one item per column whose caption starts with "C"
         sealed class OwnView : Panel, IColumnPickerView
         {
