@@ -57,6 +57,18 @@ namespace C1.Win.FlexGrid
             return clip ? ClipCellRect(rc, row, col) : rc;
         }
 
+        /// <summary>
+        /// Gets the rectangle of a cell, spanning its merged range, where the grid lays it out: not
+        /// scrolled and not mirrored (its place in an image of the cells).
+        /// </summary>
+        internal Rectangle GetCellOuter(int row, int col)
+        {
+            var mg = this as C1FlexGrid;
+            CellRange rg = mg != null ? mg.GetMergedRange(row, col, false) : GetCellRange(row, col);
+            rg.Normalize();
+            return Rectangle.FromLTRB(Cols[rg.LeftCol].Left, Rows[rg.TopRow].Top, Cols[rg.RightCol].Right, Rows[rg.BottomRow].Bottom);
+        }
+
         // the rectangle of a single cell, not merged and not clipped
         private Rectangle GetCellRectCore(int row, int col)
         {
@@ -518,7 +530,7 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>
-        /// Gets the ranges of cells that are selected (several in the MultiRange mode).
+        /// Gets the ranges of cells that are selected (several in the MultiRange and ListBox modes).
         /// </summary>
         internal IList<CellRange> GetCellRanges()
         {
@@ -538,6 +550,12 @@ namespace C1.Win.FlexGrid
                 cur.Normalize();
                 if (!list.Contains(cur))
                     list.Add(cur);
+            }
+            else if (SelectionMode == SelectionModeEnum.ListBox)
+            {
+                // the selected rows, each over the columns after the fixed ones
+                foreach (Row row in Rows.Selected)
+                    list.Add(GetCellRange(row.Index, Cols.Fixed, row.Index, Cols.Count - 1));
             }
             else
             {
