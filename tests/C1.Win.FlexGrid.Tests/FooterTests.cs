@@ -145,6 +145,32 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void FixedFooter_KeysKeepTheCursorInView_OnRowsThatMerge_AndClicksOnTheFooterDoNotScroll()
+        {
+            var grid = NewGrid();
+            grid.Rows.Count = 40;
+            grid.AllowMerging = AllowMergingEnum.Free;
+            for (int r = 0; r < grid.Rows.Count; r++)
+                grid.Rows[r].AllowMerging = true;
+            grid.Footers.Descriptions.Add(Footer("Total", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Sum }));
+            grid.Footers.Fixed = true;
+            using (var host = new TestHost(grid))
+            {
+                grid.Select(1, 2);
+                for (int i = 0; i < 20; i++)
+                    UserInput.Press(host.Form, System.Windows.Forms.Keys.Down);
+                Assert.Equal(21, grid.Row);
+                Assert.True(grid.BottomRow >= 21);
+
+                int top = grid.TopRow;
+                var footer = new Point(grid.Cols[1].Left + 5, grid.ClientSize.Height - 3);
+                UserInput.Click(grid, footer);
+                UserInput.Click(grid, footer);
+                Assert.Equal(top, grid.TopRow);
+            }
+        }
+
+        [Fact]
         public void BoundGrid_FooterFollowsAChangeOfARecordInTheSource()
         {
             var table = new System.Data.DataTable();

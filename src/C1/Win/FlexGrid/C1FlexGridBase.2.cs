@@ -292,9 +292,9 @@ namespace C1.Win.FlexGrid
                 // In right-to-left layout the horizontal offset is reversed, because the scroll
                 // position grows in the opposite direction to screen X.
                 int left = IsRightToLeftLayout ? r.X - rr.X : rr.X - r.X;
-                // With fixed footers, a row that allows merging is not scrolled vertically; only
-                // the horizontal offset is applied.
-                int top = Footers.Fixed && row >= 0 && ((RowCol)Rows[row]).AllowMerging ? 0 : rr.Y - r.Y;
+                // With fixed footers, a footer row is not scrolled vertically; only the horizontal
+                // offset is applied.
+                int top = Footers.Fixed && row >= 0 && Rows[row].IsMerged ? 0 : rr.Y - r.Y;
                 ptScr.Offset(left, top);
 
                 // Only the requested axes change; the other keeps its current scroll position.
