@@ -66,6 +66,34 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void CreateImage_PaintsAMergedRangeOnce_WithItsFirstCell()
+        {
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.Rows.Count = 20;
+                grid.Cols.Count = 6;
+                grid.AllowMerging = AllowMergingEnum.Custom;
+                grid.MergedRanges.Add(10, 3, 14, 5);
+                grid.Styles.Add("Red").BackColor = Color.Red;
+                grid.Styles.Add("Lime").BackColor = Color.Lime;
+                grid.SetCellStyle(10, 3, "Red");
+                grid.SetCellStyle(14, 5, "Lime");
+
+                using (var image = grid.CreateImage())
+                using (var bmp = ToBitmap(image))
+                {
+                    Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(grid.Cols[4].Left + 5, grid.Rows[12].Top + 5).ToArgb());
+                    Assert.False(Shows(bmp, Color.Lime));
+                }
+                // a page that starts inside the range still shows it
+                using (var image = grid.CreateImage(12, 3, 14, 5))
+                using (var bmp = ToBitmap(image))
+                    Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(image.Width - 5, image.Height - 5).ToArgb());
+            }
+        }
+
+        [Fact]
         public void CreateImage_OfAScrolledGrid_PlacesTheCellsAsLaidOut_NotAsScrolled()
         {
             using (var host = new TestHost())

@@ -1075,6 +1075,17 @@ namespace C1.Win.FlexGrid
 
         protected internal virtual void DrawCellImage(Graphics g, int row, int col, Rectangle rcBounds, DrawColorMode colorMode)
         {
+            // A merged range is drawn once, by its first cell shown (the rows above a printed page
+            // are hidden), with the data and style of its first cell.
+            var mg = this as C1FlexGrid;
+            CellRange all = mg != null ? mg.GetMergedRange(row, col, false) : default(CellRange);
+            if (mg != null && !all.IsSingleCell)
+            {
+                if (Rows[row].Top != Rows[all.TopRow].Top || Cols[col].Left != Cols[all.LeftCol].Left)
+                    return;
+                row = all.TopRow;
+                col = all.LeftCol;
+            }
             Rectangle bounds = GetCellOuter(row, col);
 
             // quick intersect test
