@@ -175,5 +175,16 @@ namespace C1.Win.FlexGrid.Tests
 
             Assert.False(grid.Rows[1].Node.Move(NodeMoveEnum.Up));   // already first
         }
+
+        [Fact]
+        public void TheLastNode_LeavesTheFooterRowOut_AndMovesWithoutIt()
+        {
+            var grid = NewTree();
+            grid.Footers.Descriptions.Add(new FooterDescription { Caption = "Total" });
+            Node veg = grid.Rows[5].Node;
+            Assert.Equal(6, veg.GetCellRange().BottomRow);
+            Assert.True(veg.Move(NodeMoveEnum.First, null));
+            Assert.Equal("Veg,leek,Fruit,apple,Citrus,lemon,Total", Shown(grid));
+        }
     }
 }

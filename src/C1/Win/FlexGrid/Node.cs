@@ -1206,7 +1206,9 @@ namespace C1.Win.FlexGrid
             }
             else if (grd._subtotalPosition == 0)
             {
-                if (i >= rows.Count - 1)
+                // The subtree ends before the footer rows.
+                int count = rows.GetDataRowCount();
+                if (i >= count - 1)
                 {
                     return pt;
                 }
@@ -1219,7 +1221,7 @@ namespace C1.Win.FlexGrid
                 }
 
                 pt.X = pt.Y = i + 1;
-                for (int r = pt.X; r < rows.Count; r++)
+                for (int r = pt.X; r < count; r++)
                 {
                     if (rows[r].IsNode == true && rows[r].level <= cLvl)
                     {
