@@ -160,5 +160,26 @@ namespace C1.Win.FlexGrid.Tests
             table.Rows[0]["Amount"] = 100;
             Assert.Equal(103, Convert.ToDouble(grid[grid.Rows.Count - 1, 2]));
         }
+
+        [Fact]
+        public void MoreRows_ComeBeforeTheFooter_AndLeaveTheSourceRecordsAsTheyAre()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Amount", typeof(int));
+            table.Rows.Add("a", 10);
+            table.Rows.Add("b", 7);
+            var view = new System.Data.DataView(table) { RowFilter = "Amount > 8" };
+            var bound = new C1FlexGrid { DataSource = view };
+            bound.Footers.Descriptions.Add(Footer("Total", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Sum }));
+            view.RowFilter = "";
+            Assert.Equal("b", table.Rows[1]["Name"]);
+            Assert.Equal(17, Convert.ToDouble(bound[bound.Rows.Count - 1, 2]));
+
+            var grid = NewGrid();
+            grid.Footers.Descriptions.Add(Footer("Total", new AggregateDefinition { Column = 2, Aggregate = AggregateEnum.Sum }));
+            grid.Rows.Count = 9;
+            Assert.Equal("Total", grid[8, 1]);
+        }
     }
 }

@@ -633,12 +633,6 @@ namespace C1.Win.FlexGrid
 						_list.Add(new Row(this));
 					}
 				}
-				UpdateIndicies();
-
-				if (announce)
-				{
-					NotifyGridChanged(GridChangedTypeEnum.RowAdded);
-				}
 			}
 			// remove rows if need
 			else if (newrows < cnt)
@@ -665,19 +659,26 @@ namespace C1.Win.FlexGrid
 					_owner.Grid.UpdateDepth--;
 				}
 				_list.RemoveRange(i1, removeCount);
+			}
 
+			// the footer rows stay last (rows added go before them), and are back before the
+			// change is announced: the announce updates the footers
+			if (excludeGroupRows || newrows > cnt)
+			{
+				foreach (Row r in Grid.Footers.FooterRows)
+				{
+					_list.Remove(r);
+					_list.Add(r);
+				}
+			}
+			if (newrows != cnt)
+			{
 				UpdateIndicies();
 
 				if (announce)
 				{
-					NotifyGridChanged(GridChangedTypeEnum.RowRemoved);
+					NotifyGridChanged(newrows > cnt ? GridChangedTypeEnum.RowAdded : GridChangedTypeEnum.RowRemoved);
 				}
-			}
-
-			if (excludeGroupRows)
-			{
-				foreach (Row r in Grid.Footers.FooterRows)
-					_list.Add(r);
 			}
 
 			if (AmIGettingANewRow())
