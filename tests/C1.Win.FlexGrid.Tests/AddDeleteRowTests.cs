@@ -298,6 +298,37 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void AfterARecordIsAddedOrDeletedInTheSource_TypingInTheTemplateAddsARecord()
+        {
+            // a record added or deleted in the source, or a record added here that the view's filter takes out
+            foreach (string change in new[] { "add", "delete", "filter" })
+                using (var host = new TestHost())
+                {
+                    var grid = host.Grid;
+                    var table = Table();
+                    grid.DataSource = new DataView(table) { RowFilter = "Name <> 'x'" };
+                    grid.AllowAddNew = true;
+                    Rectangle cell;
+                    if (change == "add")
+                        table.Rows.Add("cid");
+                    else if (change == "delete")
+                        table.Rows[0].Delete();
+                    else
+                    {
+                        cell = grid.GetCellRect(grid.Rows.Count - 1, 1);
+                        UserInput.Click(grid, new Point(cell.X + 5, cell.Y + cell.Height / 2));
+                        UserInput.Type(host.Form, "x");
+                        UserInput.Press(host.Form, Keys.Enter);
+                    }
+                    cell = grid.GetCellRect(grid.Rows.Count - 1, 1);
+                    UserInput.Click(grid, new Point(cell.X + 5, cell.Y + cell.Height / 2));
+                    UserInput.Type(host.Form, "dan");
+                    UserInput.Press(host.Form, Keys.Enter);
+                    Assert.Equal("dan", table.Rows[table.Rows.Count - 1]["Name"]);
+                }
+        }
+
+        [Fact]
         public void TheEmptyNewRow_ShowsTheWatermark()
         {
             using (var host = Host())

@@ -45,6 +45,9 @@ namespace C1.Win.FlexGrid
         /// <param name="e">The event data.</param>
         protected internal virtual void OnStartEdit(RowColEventArgs e)
         {
+            // the template may have come under the cursor by a list change, with no move of the cursor
+            if (AllowAddNew && e.Row >= 0 && Rows[e.Row].IsNew)
+                NewRowController.ResetPending(false);
             // editing the new-row template first makes it a row (and a record when bound), so the
             // value typed goes there; a refused add refuses the edit
             if (AllowAddNew && e.Row >= 0 && !NewRowController.OnCellChanged(e.Row, e.Col))

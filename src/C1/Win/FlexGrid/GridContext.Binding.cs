@@ -440,6 +440,7 @@ namespace C1.Win.FlexGrid
                             int row = GetRowForNewItem(e.NewIndex);
                             Rows.InsertRowWithFlags(row, false, RowFlags.IsNaturalRow, 0);
                             Rows.Update();
+                            Grid?.NewRowController.UpdateNewRowState();
                         }
                         break;
                     case ListChangedType.ItemDeleted:
@@ -450,6 +451,7 @@ namespace C1.Win.FlexGrid
                             else
                                 LoadRows();
                             Rows.Update();
+                            Grid?.NewRowController.UpdateNewRowState();
                         }
                         break;
                     case ListChangedType.PropertyDescriptorAdded:
