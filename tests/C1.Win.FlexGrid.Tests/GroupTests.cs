@@ -133,5 +133,22 @@ namespace C1.Win.FlexGrid.Tests
             table.Rows[1]["Region"] = "West";
             Assert.Equal("[0]Region: East d [0]Region: West a b c e", Layout(grid));
         }
+
+        [Fact]
+        public void TypingInTheTemplate_AddsTheRecord_AndLeavesTheGroupHeaders()
+        {
+            var table = Table();
+            using (var host = new TestHost(new C1FlexGrid { DataSource = table, AllowAddNew = true }))
+            {
+                var grid = host.Grid;
+                grid.GroupDescriptions = new[] { new GroupDescription("Region", ListSortDirection.Ascending) };
+                ClickCell(grid, grid.Rows.Count - 1, grid.Cols["Name"].Index);
+                UserInput.Type(host.Form, "xyz");
+                UserInput.Press(host.Form, System.Windows.Forms.Keys.Enter);
+                Assert.Equal("xyz", table.Rows[5]["Name"]);
+                // the record joins its group (no region); the template stays last
+                Assert.Equal("[0]Region:  xyz [0]Region: East b d [0]Region: West a c e ", Layout(grid));
+            }
+        }
     }
 }

@@ -497,7 +497,7 @@ namespace C1.Win.FlexGrid
 				case GridChangedTypeEnum.RowAdded:
 					// Moved or added rows either re-sort through the engine or clear the sort
 					// glyph, since the old order no longer holds; the record the new-row template is
-					// adding stays on the template's row.
+					// adding stays on the template's row, its groups rebuilt when its edit is stored.
 					if (engine.HasActiveSort())
 					{
 						if (!NewRowController.Navigating)
@@ -505,7 +505,8 @@ namespace C1.Win.FlexGrid
 					}
 					else
 						ShowSortAt(SortFlags.None, -1);
-					filterLogBuildStarter();
+					if (!NewRowController.Navigating)
+						filterLogBuildStarter();
 					goto default;
 
 				case GridChangedTypeEnum.EnsureVisible:
