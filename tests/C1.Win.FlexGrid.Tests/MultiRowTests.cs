@@ -114,5 +114,24 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal("Bo Ma", g.GetDataDisplay(2, g.Cols["Name"].Index));
             }
         }
+
+        [Fact]
+        public void TypingInTheTemplate_StoresEveryCharacterInTheNewRecord()
+        {
+            using (var host = new TestHost())
+            using (var view = new TwoRowView())
+            {
+                var g = host.Grid;
+                var t = Table();
+                g.DataSource = t;
+                g.AllowAddNew = true;
+                view.FlexGrid = g;
+                var cell = g.GetCellRect(g.Rows.Count - 1, 1);
+                UserInput.Click(g, new System.Drawing.Point(cell.X + 5, cell.Y + cell.Height / 2));
+                UserInput.Type(host.Form, "abc");
+                UserInput.Press(host.Form, System.Windows.Forms.Keys.Enter);
+                Assert.Equal("abc", t.Rows[2]["Name"]);
+            }
+        }
     }
 }

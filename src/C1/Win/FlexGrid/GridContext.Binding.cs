@@ -434,9 +434,14 @@ namespace C1.Win.FlexGrid
                                 OnGridChanged(GridChangedTypeEnum.RepaintGrid);
                                 break;
                             }
-                            // several rows per item, or detail rows: the rows are made as binding makes them
+                            // several rows per item, or detail rows: the rows are made as binding makes
+                            // them; the layout stays, as the editor may be opening on the template
                             if (_itemRowsPer > 1 || _itemRowsDetails)
-                                goto default;
+                            {
+                                LoadRows();
+                                OnGridChanged(GridChangedTypeEnum.GridChanged);
+                                break;
+                            }
                             int row = GetRowForNewItem(e.NewIndex);
                             Rows.InsertRowWithFlags(row, false, RowFlags.IsNaturalRow, 0);
                             Rows.Update();
