@@ -186,6 +186,33 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void FillingTheNewRowFieldByField_InASortedGrid_FillsTheNewRecord()
+        {
+            var table = Table();
+            table.Columns.Add("Qty", typeof(int));
+            table.Columns.Add("Region", typeof(string));
+            using (var host = new TestHost())
+            {
+                var grid = host.Grid;
+                grid.DataSource = table;
+                grid.AllowAddNew = true;
+                var header = grid.GetCellRect(0, 1);
+                UserInput.Click(grid, new Point(header.X + header.Width / 2, header.Y + header.Height / 2));
+
+                var cell = grid.GetCellRect(3, 1);
+                UserInput.Click(grid, new Point(cell.X + 5, cell.Y + cell.Height / 2));
+                UserInput.Type(host.Form, "al");
+                UserInput.Press(host.Form, Keys.Right);
+                UserInput.Type(host.Form, "4");
+                UserInput.Press(host.Form, Keys.Right);
+                UserInput.Type(host.Form, "North");
+                UserInput.Press(host.Form, Keys.Enter);
+                Assert.Equal("al,4,North", string.Join(",", table.Rows[2].ItemArray));
+                Assert.Equal("ann,,", string.Join(",", table.Rows[0].ItemArray));
+            }
+        }
+
+        [Fact]
         public void BindingWithAllowAddNewOn_ShowsEveryRecord_AndTheTemplateAddsANewOne()
         {
             using (var host = new TestHost())

@@ -174,7 +174,15 @@ namespace C1.Win.FlexGrid
             if (drv != null)
             {
                 if (drv.IsEdit || drv.IsNew)
+                {
+                    // a sorted view may move the record: the cursor on it follows it
+                    C1FlexGridBase grid = _owner.Grid;
+                    bool current = grid != null && grid.Row == _owner.GetRowOfItem(index);
                     drv.EndEdit();
+                    int row = _owner.GetRowOfItem(_list.IndexOf(item));
+                    if (current && row >= 0 && row != grid.Row)
+                        grid.Select(row, grid.Col);
+                }
             }
             else if (_bindingList is ICancelAddNew)
                 ((ICancelAddNew)_bindingList).EndNew(index);
