@@ -174,7 +174,15 @@ namespace C1.Win.FlexGrid
             if (drv != null)
             {
                 if (drv.IsEdit || drv.IsNew)
+                {
+                    // a sorted view may move the record: the cursor on it follows it
+                    C1FlexGridBase grid = _owner.Grid;
+                    bool current = grid != null && grid.Row == _owner.GetRowOfItem(index);
                     drv.EndEdit();
+                    int row = _owner.GetRowOfItem(_list.IndexOf(item));
+                    if (current && row >= 0 && row != grid.Row)
+                        grid.Select(row, grid.Col);
+                }
             }
             else if (_bindingList is ICancelAddNew)
                 ((ICancelAddNew)_bindingList).EndNew(index);
@@ -434,12 +442,18 @@ namespace C1.Win.FlexGrid
                                 OnGridChanged(GridChangedTypeEnum.RepaintGrid);
                                 break;
                             }
-                            // several rows per item, or detail rows: the rows are made as binding makes them
+                            // several rows per item, or detail rows: the rows are made as binding makes
+                            // them; the layout stays, as the editor may be opening on the template
                             if (_itemRowsPer > 1 || _itemRowsDetails)
-                                goto default;
+                            {
+                                LoadRows();
+                                OnGridChanged(GridChangedTypeEnum.GridChanged);
+                                break;
+                            }
                             int row = GetRowForNewItem(e.NewIndex);
                             Rows.InsertRowWithFlags(row, false, RowFlags.IsNaturalRow, 0);
                             Rows.Update();
+                            Grid?.NewRowController.UpdateNewRowState();
                         }
                         break;
                     case ListChangedType.ItemDeleted:
@@ -450,6 +464,7 @@ namespace C1.Win.FlexGrid
                             else
                                 LoadRows();
                             Rows.Update();
+                            Grid?.NewRowController.UpdateNewRowState();
                         }
                         break;
                     case ListChangedType.PropertyDescriptorAdded:
