@@ -1078,15 +1078,15 @@ namespace C1.Win.FlexGrid
             // A merged range is drawn once, by its first cell shown (the rows above a printed page
             // are hidden), with the data and style of its first cell.
             var mg = this as C1FlexGrid;
-            CellRange all = mg != null ? mg.GetMergedRange(row, col, false) : default(CellRange);
-            if (mg != null && !all.IsSingleCell)
+            CellRange all = mg != null ? mg.GetMergedRange(row, col, false) : GetCellRange(row, col);
+            if (!all.IsSingleCell)
             {
                 if (Rows[row].Top != Rows[all.TopRow].Top || Cols[col].Left != Cols[all.LeftCol].Left)
                     return;
                 row = all.TopRow;
                 col = all.LeftCol;
             }
-            Rectangle bounds = GetCellOuter(row, col);
+            Rectangle bounds = GetCellOuter(all);
 
             // quick intersect test
             bounds.Intersect(rcBounds);

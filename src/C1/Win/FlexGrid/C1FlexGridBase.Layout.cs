@@ -58,13 +58,11 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>
-        /// Gets the rectangle of a cell, spanning its merged range, where the grid lays it out: not
-        /// scrolled and not mirrored (its place in an image of the cells).
+        /// Gets the rectangle of a range of cells (a cell's merged range) where the grid lays it
+        /// out: not scrolled and not mirrored (its place in an image of the cells).
         /// </summary>
-        internal Rectangle GetCellOuter(int row, int col)
+        internal Rectangle GetCellOuter(CellRange rg)
         {
-            var mg = this as C1FlexGrid;
-            CellRange rg = mg != null ? mg.GetMergedRange(row, col, false) : GetCellRange(row, col);
             rg.Normalize();
             return Rectangle.FromLTRB(Cols[rg.LeftCol].Left, Rows[rg.TopRow].Top, Cols[rg.RightCol].Right, Rows[rg.BottomRow].Bottom);
         }
