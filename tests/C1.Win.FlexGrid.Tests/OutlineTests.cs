@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace C1.Win.FlexGrid.Tests
@@ -96,6 +97,28 @@ namespace C1.Win.FlexGrid.Tests
                                 ink++;
                     Assert.True(ink > 10);
                 }
+            }
+        }
+
+        [Fact]
+        public void LeftAndRight_OnANodeInTheTreeColumn_CollapseExpandAndWalkTheTree()
+        {
+            using (var host = new TestHost(NewTree()))
+            {
+                var grid = host.Grid;
+                grid.Select(3, 1);
+                grid.Focus();
+                UserInput.Press(host.Form, Keys.Left);      // collapses Citrus
+                Assert.Equal("Fruit,apple,Citrus,Veg,leek", Shown(grid));
+                UserInput.Press(host.Form, Keys.Left);      // goes to its parent
+                Assert.Equal(new[] { 1, 1 }, new[] { grid.Row, grid.Col });
+                UserInput.Press(host.Form, Keys.Right);     // Fruit is open: its first child node
+                Assert.Equal(new[] { 3, 1 }, new[] { grid.Row, grid.Col });
+                UserInput.Press(host.Form, Keys.Right);     // expands Citrus
+                Assert.Equal("Fruit,apple,Citrus,lemon,Veg,leek", Shown(grid));
+                UserInput.Press(host.Form, Keys.Down);
+                UserInput.Press(host.Form, Keys.Right);     // a data row moves as before
+                Assert.Equal(new[] { 4, 2 }, new[] { grid.Row, grid.Col });
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -83,6 +84,22 @@ namespace C1.Win.FlexGrid.Tests
 
             grid.Rows[3].Node.Collapsed = true;
             Assert.Equal(new[] { false, false, true, true }, new[] { 1, 2, 3, 4 }.Select(r => grid.Rows[r].IsVisible));
+        }
+
+        [Fact]
+        public void ASecondCallOnTheSameGroups_FillsTheirExistingRows()
+        {
+            var grid = NewGrid();
+            grid.Cols.Count = 4;
+            for (int r = 1; r < grid.Rows.Count; r++)
+                grid[r, 3] = 10 * r;
+            grid.Subtotal(AggregateEnum.Sum, 1, 2, "Total {0}");
+            var events = new List<string>();
+            grid.BeforeSubtotal += (s, e) => events.Add(e.IsNewRow + " " + e.NewRowIndex);
+            grid.Subtotal(AggregateEnum.Sum, 1, 3, "Total {0}");
+            Assert.Equal(new[] { "False 1", "False 4" }, events);
+            Assert.Equal("[1]Total East/8 East/3 East/5 [1]Total West/12 West/4 West/6 West/2", Rows(grid));
+            Assert.Equal(new object[] { 30.0, 120.0 }, new[] { 1, 4 }.Select(r => (object)Convert.ToDouble(grid[r, 3])));
         }
 
         [Fact]

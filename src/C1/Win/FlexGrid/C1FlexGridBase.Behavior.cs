@@ -46,10 +46,12 @@ namespace C1.Win.FlexGrid
                     newRow = NextVisible(Rows, row, 1);
                     break;
                 case MoveCursorEnum.CellLeft:
-                    newCol = NextVisible(Cols, col, -1);
-                    break;
                 case MoveCursorEnum.CellRight:
-                    newCol = NextVisible(Cols, col, 1);
+                    // on a node in the tree column the keys collapse, expand and walk the tree
+                    if (!extend && col == Tree.Column && Rows[row].IsNode)
+                        newRow = Tree.NavigateTree(row, move);
+                    else
+                        newCol = NextVisible(Cols, col, move == MoveCursorEnum.CellLeft ? -1 : 1);
                     break;
                 case MoveCursorEnum.CellNext:
                     newCol = NextVisible(Cols, col, 1);

@@ -499,18 +499,25 @@ namespace C1.Win.FlexGrid
                     object groupValue = groupFrom >= 0 ? GetDataDisplay(top, groupFrom) : null;
                     string text = FormatSubtotalCaption(caption, function, groupValue);
                     int index = below ? bottom + 1 : top;
+                    // a group that already has its subtotal row of this level gets that row updated
+                    int existing = below ? bottom + 1 : top - 1;
+                    bool isNew = !(existing >= Rows.Fixed && existing < Rows.Count && Rows[existing].IsNode && !Rows[existing].IsGroupRow && Rows[existing].Node.Level == level);
+                    if (!isNew)
+                        index = existing;
 
-                    var e = new SubtotalEventArgs(function, level, groupFrom, groupTo, totalOn, text, index, true, top, bottom, value, Styles[groupFrom < 0 ? CellStyleEnum.GrandTotal : (CellStyleEnum)((int)CellStyleEnum.Subtotal0 + Math.Min(Math.Max(level, 0), 5))]);
+                    var e = new SubtotalEventArgs(function, level, groupFrom, groupTo, totalOn, text, index, isNew, top, bottom, value, Styles[groupFrom < 0 ? CellStyleEnum.GrandTotal : (CellStyleEnum)((int)CellStyleEnum.Subtotal0 + Math.Min(Math.Max(level, 0), 5))]);
                     OnBeforeSubtotal(e);
                     if (!e.Cancel)
                     {
-                        Node node = Rows.InsertNode(index, level);
-                        int nr = node.Row.Index;
-                        node.Row.Style = e.Style;
+                        Row row = isNew ? Rows.InsertNode(index, level).Row : Rows[index];
+                        int nr = row.Index;
+                        row.Style = e.Style;
                         SetData(nr, captionCol, e.Caption, false);
                         SetData(nr, totalOn, e.AggregateValue, false);
-                        OnAfterSubtotal(new SubtotalEventArgs(function, level, groupFrom, groupTo, totalOn, e.Caption, nr, true, below ? top : top + 1, below ? bottom : bottom + 1, e.AggregateValue, e.Style));
-                        bottom++;
+                        int shift = isNew && !below ? 1 : 0;
+                        OnAfterSubtotal(new SubtotalEventArgs(function, level, groupFrom, groupTo, totalOn, e.Caption, nr, isNew, top + shift, bottom + shift, e.AggregateValue, e.Style));
+                        if (isNew)
+                            bottom++;
                     }
                     r = bottom + 1;
                 }
