@@ -578,8 +578,10 @@ internal class AutoSearchController : IDisposable
     {
         if (key == Keys.F3 && grid._highlightSearch != null)
         {
-            var row = grid.Row;
-            var col = grid.Col;
+            var row = Math.Max(grid.Row, grid.Rows.Fixed);
+            var col = Math.Max(grid.Col, grid.Cols.Fixed);
+            if (row >= grid.Rows.Count || col >= grid.Cols.Count)
+                return;
             var nextr = row;
             var nextc = col;
             // The search moves along rows and wraps from the last cell back to the first non-fixed

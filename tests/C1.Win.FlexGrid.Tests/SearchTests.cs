@@ -179,6 +179,11 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(1, grid.Col);
                 UserInput.Press(grid, Keys.F3);
                 Assert.Equal(1, grid.Row);       // wraps to "red apple"
+
+                // with no cursor, Shift+F3 starts from the first cell and wraps back to the last match
+                grid.Select(-1, -1);
+                UserInput.Press(grid, Keys.Shift | Keys.F3);
+                Assert.Equal(3, grid.Row);
             }
         }
     }
