@@ -560,6 +560,11 @@ namespace C1.Win.FlexGrid
                     int r1 = -1;
                     int c1 = -1;
                     int symbolRight = 0;
+                    if (!sameSize)
+                    {
+                        bestSymbolRight = 0;
+                        bestSymbolRight2 = 0;
+                    }
                     
                     for (int r = row1; r <= row2; r++)
                     {
