@@ -120,6 +120,11 @@ namespace C1.Win.FlexGrid.Tests
                 // another column sorts the rows inside the groups
                 ClickCell(grid, 0, grid.Cols["Amount"].Index);
                 Assert.Equal("[0]Region: West e a c [0]Region: East b d", Layout(grid));
+
+                // a group without a direction turns ascending
+                grid.GroupDescriptions = new[] { new GroupDescription("Region") };
+                ClickCell(grid, 0, grid.Cols["Region"].Index);
+                Assert.Equal(ListSortDirection.Ascending, grid.GroupDescriptions[0].SortDirection);
             }
         }
 

@@ -1763,7 +1763,7 @@ namespace C1.Win.FlexGrid
                         // The column already has a group level, so its direction is flipped in
                         // place: Ascending becomes Descending, and anything else becomes
                         // Ascending.
-                        groupDesc.SortDirection = groupDesc.SortDirection.Value == ListSortDirection.Ascending
+                        groupDesc.SortDirection = groupDesc.SortDirection == ListSortDirection.Ascending
                             ? ListSortDirection.Descending : ListSortDirection.Ascending;
                         break;
                     }
