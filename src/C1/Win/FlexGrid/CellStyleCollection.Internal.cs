@@ -79,7 +79,7 @@ namespace C1.Win.FlexGrid
 			foreach (string name in names)
 			{
 				// An existing built-in Style object is reused, re-parented and cleared rather than
-				// replaced. Only missing ones are created and appended.
+				// replaced. Only missing ones are created and inserted at their built-in position.
 				if (Context.styles.ContainsKey(name))
 				{
 					baseStyle = (Style)Context.styles[name];
@@ -89,7 +89,7 @@ namespace C1.Win.FlexGrid
 				else
 				{
 					baseStyle = Context.CreateStyle(name, normal);
-					Items.Add(baseStyle);
+					Items.Insert(Array.IndexOf(names, name), baseStyle);
 				}
 
 				if (normal == null)
