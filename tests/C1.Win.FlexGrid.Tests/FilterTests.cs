@@ -103,6 +103,19 @@ namespace C1.Win.FlexGrid.Tests
         }
 
         [Fact]
+        public void EditorForm_OfADateColumn_OffersTheConditionEditor()
+        {
+            var grid = NewGrid();
+            grid.Cols[2].DataType = typeof(System.DateTime);
+            using (var host = new TestHost(grid))
+            {
+                var form = OpenEditorFromIcon(grid, 2);
+                Assert.NotNull(Find<ConditionFilterEditor>(form));
+                ClickButton(form, "_btnClearFilter");
+            }
+        }
+
+        [Fact]
         public void ValueFilter_HidesRowsWhoseValueIsNotShown_AndResetShowsThemAgain()
         {
             var grid = NewGrid();

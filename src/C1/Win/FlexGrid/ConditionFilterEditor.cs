@@ -200,7 +200,7 @@ namespace C1.Win.FlexGrid
       }
       else if (type == typeof(DateTime))
       {
-        ret = new ValueEditorHost(new DateTimeValueEditor() { MinDate = DateTime.MinValue, MaxDate = DateTime.MaxValue, Format = DateTimePickerFormat.Short }, type);
+        ret = new ValueEditorHost(new DateTimeValueEditor() { MinDate = DateTimePicker.MinimumDateTime, MaxDate = DateTimePicker.MaximumDateTime, Format = DateTimePickerFormat.Short }, type);
       }
       else
       {
