@@ -233,9 +233,9 @@ namespace C1.Win.FlexGrid
                 rowDetailLocation.X = grid.IsRightToLeftLayout ? frozenColumnRect.X - _detailControl.Width : frozenColumnRect.Right;
             }
 
-            // In right-to-left layout the detail sits at the container origin, so the narrower
+            // In right-to-left layout the detail sits at the container's left edge, so the narrower
             // container trims its right side instead of its left.
-            _detailControl.Location = grid.IsRightToLeftLayout ? new Point(0, 0) : new Point(-rowDetailOffsets.Width, -rowDetailOffsets.Height);
+            _detailControl.Location = grid.IsRightToLeftLayout ? new Point(0, -rowDetailOffsets.Height) : new Point(-rowDetailOffsets.Width, -rowDetailOffsets.Height);
 
             int frozenColumnsWidth = 0;
             if (gridFrozenCols > 0 && grid.Cols.Count > 0)
