@@ -90,6 +90,8 @@ namespace C1.Win.FlexGrid.Tests
                     Assert.False(CellShows(bmp, grid, 2, 2, Color.Magenta));
                 }
                 Assert.Equal(CheckEnum.Checked, grid.GetCellCheck(1, 2));
+                // once painted, the glyph's image is also had without a style
+                Assert.NotNull(grid.Glyphs.GetIconImage(GlyphEnum.Checked, null));
             }
         }
     }

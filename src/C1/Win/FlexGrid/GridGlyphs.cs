@@ -274,9 +274,12 @@ namespace C1.Win.FlexGrid
             }
 
             // The cached renderers for this glyph still hold the old icon, so they are dropped and
-            // rebuilt on next use. Only the given style's entry is removed, although the user icon
+            // rebuilt on next use. The entries of every style are removed, since the user icon
             // applies to every style.
-            iconRenderers.Remove(Tuple.Create(iconsStyle, glyph));
+            foreach (IconsStyle style in Enum.GetValues(typeof(IconsStyle)))
+            {
+                iconRenderers.Remove(Tuple.Create(style, glyph));
+            }
             gridContext?.OnGridChanged(GridChangedTypeEnum.GridChanged);
         }
 
@@ -451,9 +454,8 @@ namespace C1.Win.FlexGrid
 
             if (iconRenderers.TryGetValue(key, out dict))
             {
-                // When an entry exists and cs is null, GetRendererKey reads cs.Style and fails;
-                // only the else branch checks for null.
-                pointKey = GetRendererKey(cs);
+                // When an entry exists and cs is null, the empty key is used and no style is applied.
+                pointKey = cs != null ? GetRendererKey(cs) : Point.Empty;
 
                 if (dict.TryGetValue(pointKey, out renderer))
                 {
