@@ -758,7 +758,7 @@ namespace C1.Win.FlexGrid
             Rectangle rcs = GetSymbolRect(rc, level, ((ScrollableControl)g).IsRightToLeftLayout);
 
             // with HandleInvisibleChildren set, nodes without visible children get no branch and no symbol
-            bool drawBranch = !_handleInvisibleChildren || node.HasVisibleChildren;
+            bool drawBranch = !_handleInvisibleChildren || node == null || node.HasVisibleChildren;
 
             if (HasStyle(TreeStyleFlags.Lines))
             {
