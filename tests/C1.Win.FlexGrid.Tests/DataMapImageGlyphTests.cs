@@ -69,6 +69,9 @@ namespace C1.Win.FlexGrid.Tests
                 grid.Cols[3].DataMap = new MultiColumnDictionary("Ann\tSmith|Bob\tJones", 1, true);
                 grid[3, 3] = 1;
                 Assert.Equal("Jones", grid.GetDataDisplay(3, 3));
+                // an entry written again shows its new text
+                ((MultiColumnDictionary)grid.Cols[3].DataMap)[1] = "Bob\tBrown";
+                Assert.Equal("Brown", grid.GetDataDisplay(3, 3));
             }
         }
 

@@ -153,6 +153,7 @@ namespace C1.Win.FlexGrid
             {
                 base.Add(key, value);
             }
+            _dsolve?.Remove(key);
         }
 
         /// <summary>
@@ -183,6 +184,7 @@ namespace C1.Win.FlexGrid
 				{
 					base[i] = null;
 				}
+				_dsolve?.Remove(i);
 			}
 		}
 
@@ -190,8 +192,8 @@ namespace C1.Win.FlexGrid
 
         string IC1MultiColumnDictionary.GetDisplayValue(object key)
         {
-            // Display texts are cached per key on first use. Only Clear empties the cache, and
-            // Populate calls Clear, so a list rebuild refreshes it.
+            // Display texts are cached per key on first use. Clear empties the cache, Add and the
+            // indexer drop the written key, and Populate calls Clear, so a list rebuild refreshes it.
             if (_dsolve != null)
             {
                 var resolved = (string)_dsolve[key];
