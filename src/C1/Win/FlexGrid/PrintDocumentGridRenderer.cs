@@ -105,6 +105,7 @@ namespace C1.Win.FlexGrid
             {
                 // The image is drawn at its size divided by the zoom, shrinking the grid to fit
                 // the page.
+                _currentPage = pageIndex;
                 Rectangle r = GetZoomedRect(e, img);
                 e.Graphics.DrawImage(img, r);
                 img.Dispose();
@@ -325,7 +326,10 @@ namespace C1.Win.FlexGrid
             }
 
             // add first page if needed
-            if (_currentPage % _rowBreaks.Count == 0 && _firstPageY > 0)
+            bool firstRowStrip = PageOrder == PageOrder.DownThenOver
+                ? _currentPage % _rowBreaks.Count == 0
+                : _currentPage < _colBreaks.Count;
+            if (firstRowStrip && _firstPageY > 0)
             {
                 rPage.Y = _firstPageY;
             }
