@@ -187,7 +187,8 @@ namespace C1.Win.FlexGrid.Tests
             Assert.Equal(EditorValidationFailedReason.Required, new RequiredRule().Validate(null));
             Assert.Equal(EditorValidationFailedReason.Required, new RequiredRule().Validate(""));
             Assert.Equal(EditorValidationFailedReason.None, new RequiredRule().Validate(0));
-            Assert.Equal(EditorValidationFailedReason.None, new RequiredRule { AllowEmptyStrings = true }.Validate(null));
+            Assert.Equal(EditorValidationFailedReason.None, new RequiredRule { AllowEmptyStrings = true }.Validate(""));
+            Assert.Equal(EditorValidationFailedReason.Required, new RequiredRule { AllowEmptyStrings = true }.Validate(null));
         }
 
         [Fact]

@@ -22,9 +22,9 @@ namespace C1.Win.FlexGrid
 		/// <returns>Returns an <see cref="C1.Win.FlexGrid.EditorValidationFailedReason"/>.</returns>
 		public override EditorValidationFailedReason Validate(object value)
 		{
-			// When empty strings are allowed, even a null value passes. Otherwise a value fails if
+			// When empty strings are allowed, any non-null value passes. Otherwise a value fails if
 			// its text is null or empty.
-			if (AllowEmptyStrings) return EditorValidationFailedReason.None;
+			if (AllowEmptyStrings && value != null) return EditorValidationFailedReason.None;
 			if (!string.IsNullOrEmpty(value?.ToString())) return EditorValidationFailedReason.None;
 			return EditorValidationFailedReason.Required;
 		}
