@@ -1210,16 +1210,16 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 
 						// This reduces the window to the strip uncovered by the shift. For
 						// example, dy = 20 gives a strip of the top 20 px, while dy = -20 gives
-						// the bottom 20 px, with top = height - 20.
+						// the bottom 20 px, with top = bottom - 20.
 						if (dx > 0)
 							scrollWindow.right = scrollWindow.left + dx;
 						if (dy > 0)
 							scrollWindow.bottom = scrollWindow.top + dy;
 
 						if (dx < 0)
-							scrollWindow.left = scrollWindow.Width + dx;
+							scrollWindow.left = scrollWindow.right + dx;
 						if (dy < 0)
-							scrollWindow.top = scrollWindow.Height + dy;
+							scrollWindow.top = scrollWindow.bottom + dy;
 
 						OnInvalidated(new InvalidateEventArgs((Rectangle)scrollWindow));
 					}
