@@ -167,7 +167,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 			// that way, it can be used for creating anonymous styles...
 		    var style = new Style(Context_, _parent, null);
 		    // copy all the attributes
-			style.CopyAttributesFrom(this, notify);
+			style.CopyAttributesFrom(this, notify, true);
 
 			return style;
 		}
