@@ -559,6 +559,8 @@ namespace C1.Win.FlexGrid.Util.Styles
 				// add both image and string heights
 				if (imgHeight > 0 && strHeight > 0)
 					deltaHeight += imgHeight + spacing + strHeight;
+				else
+					deltaHeight += System.Math.Max(imgHeight, strHeight);
 			}
 			else
 			{
