@@ -11,12 +11,6 @@ using System.Windows.Forms;
 /// </summary>
 internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawElementProviderSimple, IToggleProvider, IScrollItemProvider
 {
-    /// <summary>
-    /// Tracks the last reported enabled state by flipping it on each change event instead of
-    /// reading the item, and starts as false.
-    /// </summary>
-    private bool _currentIsEnabled;
-
     private AccessibilityProvider _colListProvider;
     private ColumnPickerItem _customCb;
     private int _idNumber;
@@ -60,15 +54,16 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
     {
         UiAutomationExt.RaiseUiaEvent(this,
              new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsEnabledProperty,
-             _currentIsEnabled,
-             !_currentIsEnabled));
-        // Flipping keeps old and new values paired for the next event, which only holds while
-        // events arrive once per real change.
-        _currentIsEnabled = !_currentIsEnabled;
+             !_customCb.Enabled,
+             _customCb.Enabled));
     }
 
     private void _customCheckBox_GotFocus(object sender, EventArgs e)
     {
+        if (!HasFocus)
+        {
+            return;
+        }
         UiAutomationExt.RaiseUiaEvent(this,
                                         AutomationElementIdentifiers.AutomationFocusChangedEvent,
                                         null);
