@@ -29,7 +29,7 @@ internal class ColumnPropertyConverter : TypeConverter
 			// The counter advances only for unnamed columns, so the first two unnamed columns
 			// become "col0" and "col1" wherever they sit.
 			string propName = string.IsNullOrEmpty(col.Name) ? "col" + count++ : col.Name;
-			PropertyDescriptor prop = new ColumnPropertyDescriptor(gridBase, propName, col.DataType, null); 
+			PropertyDescriptor prop = new ColumnPropertyDescriptor(gridBase, propName, col.DataType, null, col); 
 			_props.Add(prop);
 		}
 	}
@@ -42,10 +42,16 @@ internal class ColumnPropertyConverter : TypeConverter
 	private class ColumnPropertyDescriptor : SimplePropertyDescriptor
 	{
 		private C1FlexGridBase _gridBase;
+		private Column _column;
 
 		public ColumnPropertyDescriptor(C1FlexGridBase gridBase, string propName, Type propType, Attribute[] attributes) : base(typeof(Row), propName, propType, attributes)
 		{
 			_gridBase = gridBase;
+		}
+
+		public ColumnPropertyDescriptor(C1FlexGridBase gridBase, string propName, Type propType, Attribute[] attributes, Column column) : this(gridBase, propName, propType, attributes)
+		{
+			_column = column;
 		}
 
 		public override object GetValue(object a)
@@ -57,6 +63,8 @@ internal class ColumnPropertyConverter : TypeConverter
 				// Both indexes are looked up on every read, so the value follows column and row
 				// moves.
 				int colIndex = _gridBase.Cols.IndexOf(Name);
+				if (colIndex < 0 && _column != null)
+					colIndex = _column.Index;
 				int rowIndex = _gridBase.Rows._list.IndexOf(row);
 				return _gridBase.GetData(rowIndex, colIndex);
 			}
