@@ -163,6 +163,7 @@ internal class ControlEditorAdapter : IEmbeddedEditor
         if (_embeddedEditor is not null)
         {
             _embeddedEditor.UpdateBounds(rect);
+            return;
         }
 
         if (_editorUpdateBoundsMethod is not null)
@@ -246,7 +247,7 @@ internal class ControlEditorAdapter : IEmbeddedEditor
             {
             }
         }
-        return value.ToString();
+        return value is null ? string.Empty : value.ToString();
     }
 
     #region Implementation of IEmbeddedEditor
