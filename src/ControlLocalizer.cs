@@ -87,7 +87,7 @@ internal class ControlLocalizer
                     culture = "zh";
                     break;
                 case Language.ChineseTraditional:
-                    culture = "zh-CN";
+                    culture = "zh-TW";
                     break;
                 case Language.Turkish:
                     culture = "tr";
