@@ -521,14 +521,18 @@ internal static class ImagePainter
 
                     // An oversized metafile is rasterised first, so the pixel source crop below
                     // cuts it at its natural size instead of scaling it.
+                    System.Drawing.Bitmap rasterised = null;
                     if (image is System.Drawing.Imaging.Metafile && (image.Width > rect.Width || image.Height > rect.Height))
                     {
-                        image = new System.Drawing.Bitmap(image);
+                        image = rasterised = new System.Drawing.Bitmap(image);
                     }
 
                     // Draws the top-left part of the image at 1:1 scale, cut to the placed rect.
                     var rc2 = new System.Drawing.Rectangle(0, 0, rect.Width, rect.Height);
-                    graphics.DrawImage(image, rect, rc2, System.Drawing.GraphicsUnit.Pixel);
+                    using (rasterised)
+                    {
+                        graphics.DrawImage(image, rect, rc2, System.Drawing.GraphicsUnit.Pixel);
+                    }
                 }
 
                 break;
