@@ -94,7 +94,7 @@ internal class BorderPainter : IDisposable
 
     internal Rectangle GetInnerRect(Rectangle r, bool rtl)
     {
-        return StyleContext.InnerRect(r, Padding, rtl);
+        return StyleContext.InnerRect(r, GetMargins(), rtl);
     }
 
     public virtual Margins GetMargins()
