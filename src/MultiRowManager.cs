@@ -96,8 +96,10 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
     private void UpdateMultiRow()
     {
+        _containsMergedHeaderField = false;
         if (_dataFieldInfos.Count == 0)
         {
+            _dataHeaderInfos.Clear();
             UpdateFieldBounds();
             return;
         }
@@ -107,8 +109,8 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
         foreach (KeyValuePair<string, IMultiRowFieldInfo> item in _dataFieldInfos)
         {
             var headerInfo = item.Value;
-            // The flag is only ever set, never reset, so once a merged field has been seen
-            // IsMultiRow stays true.
+            // The flag is recomputed on each rebuild, so IsMultiRow reflects only the current
+            // fields.
             _containsMergedHeaderField |= (headerInfo.FirstCol != headerInfo.LastCol);
             // Only the last field's end column is kept. Rows are padded to that width, not to the
             // widest field.
@@ -418,7 +420,7 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
         // row.
         if (row < _headerRowCount || (_fieldRowCount <= 1 && _headers.Count > 0))
         {
-            IList<IMultiRowFieldInfo> dataFieldRow = _headers[0];
+            IList<IMultiRowFieldInfo> dataFieldRow = row < _headerRowCount ? _headers[row] : _headers[0];
             return (dataFieldRow.Count > col && dataFieldRow[col] != null);
         }
 
