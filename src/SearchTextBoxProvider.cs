@@ -14,7 +14,6 @@ internal class SearchTextBoxProvider : IRawElementProviderFragment, IRawElementP
 {
     private SearchTextBox _element;
     private AccessibilityProvider _columnPicker;
-    private bool _wasEnabled = false;
     internal bool HasFocus => _element.Focused;
 
     public Rect BoundingRectangle
@@ -74,8 +73,7 @@ internal class SearchTextBoxProvider : IRawElementProviderFragment, IRawElementP
 
     private void search_EnabledChanged(object sender, EventArgs e)
     {
-        this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsEnabledProperty, _wasEnabled, !_wasEnabled));
-        _wasEnabled = !_wasEnabled;
+        this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsEnabledProperty, !_element.Enabled, _element.Enabled));
     }
 
     private void search_BoundsChanged(object sender, C1.Win.Util.BoundsChangedEventArgs e)
