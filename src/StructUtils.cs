@@ -76,6 +76,7 @@ internal class GradientBrushCache : IDisposable
 		}
 
 		// A null style caches a null brush, so callers must handle GetBrush returning null.
+		Destruct();
 		if (_style == null)
 		{
 			_brush = null;
