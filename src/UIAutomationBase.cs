@@ -725,7 +725,7 @@ internal class TreeCellProvider : IRawElementProviderFragment, IInvokeProvider
         _colnum = colnum;
     }
 
-    object IRawElementProviderSimple.GetPatternProvider(int patternId) => null;
+    object IRawElementProviderSimple.GetPatternProvider(int patternId) => patternId == InvokePatternIdentifiers.Pattern.Id ? this : null;
 
     object IRawElementProviderSimple.GetPropertyValue(int propertyId)
     {

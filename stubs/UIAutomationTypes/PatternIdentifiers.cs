@@ -3,6 +3,13 @@
 // Automation's numeric ids.
 namespace System.Windows.Automation
 {
+    /// <summary>Identifiers of the Invoke pattern.</summary>
+    public static class InvokePatternIdentifiers
+    {
+        /// <summary>Identifies the pattern.</summary>
+        public static readonly AutomationPattern Pattern = new AutomationPattern(10000);
+    }
+
     /// <summary>Identifiers of the Selection pattern.</summary>
     public static class SelectionPatternIdentifiers
     {
