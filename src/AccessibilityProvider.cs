@@ -18,7 +18,6 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
     private SearchTextBoxProvider _scopeFix;
     private ColumnPickerView _owner;
     private IRawElementProviderFragment _parent;
-    private bool _wasEnabled;
     private List<IRawElementProviderFragment> _fragments;
     private List<ColumnPickerItemProvider> _items;
 
@@ -128,10 +127,7 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
 
     private void Columns_EnabledChanged(object sender, EventArgs e)
     {
-        // Old and new values come from a flag that starts false and flips on every change, not
-        // from _owner.Enabled.
-        this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsEnabledProperty, _wasEnabled, !_wasEnabled));
-        _wasEnabled = !_wasEnabled;
+        this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsEnabledProperty, !_owner.Enabled, _owner.Enabled));
     }
 
     private void Columns_BoundsChanged(object sender, C1.Win.Util.BoundsChangedEventArgs e)
