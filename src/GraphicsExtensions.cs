@@ -32,10 +32,10 @@ internal class BorderPainter : IDisposable
         // 2.
         MaxMargin = Math.Max(Padding.Right, Padding.Bottom);
     }
-    internal BorderPainter(Brush background, int left, int top, int right, int bottom)
+    internal BorderPainter(Brush background, int left, int right, int top, int bottom)
     {
         Brush = background;
-        Padding = new Margins(left, top, right, bottom);
+        Padding = new Margins(left, right, top, bottom);
         MaxMargin = Math.Max(Padding.Right, Padding.Bottom);
     }
     internal BorderPainter(Color color, int width)
@@ -47,11 +47,11 @@ internal class BorderPainter : IDisposable
         Padding = new Margins(width, width, width, width);
         MaxMargin = Math.Max(Padding.Right, Padding.Bottom);
     }
-    internal BorderPainter(Color color, int left, int top, int right, int bottom)
+    internal BorderPainter(Color color, int left, int right, int top, int bottom)
     {
         Brush = new SolidBrush(color);
         _ownBrushes = true;
-        Padding = new Margins(left, top, right, bottom);
+        Padding = new Margins(left, right, top, bottom);
         MaxMargin = Math.Max(Padding.Right, Padding.Bottom);
     }
     internal BorderPainter(Color color, Color cornerLight, Color cornerDark, int width, int cornerWidth) : this(color, width)
@@ -61,7 +61,7 @@ internal class BorderPainter : IDisposable
         // With corner colors, MaxMargin is the given corner width rather than a band size.
         MaxMargin = cornerWidth;
     }
-    internal BorderPainter(Color color, Color cornerLight, Color cornerDark, int left, int top, int right, int bottom, int cornerWidth) : this(color, left, top, right, bottom)
+    internal BorderPainter(Color color, Color cornerLight, Color cornerDark, int left, int right, int top, int bottom, int cornerWidth) : this(color, left, right, top, bottom)
     {
         LightBrush = new SolidBrush(cornerLight);
         DarkBrush = new SolidBrush(cornerDark);
@@ -196,9 +196,9 @@ internal class SpacerBorder : BorderPainter
     {
         Padding = new Margins(width, width, width, width);
     }
-    internal SpacerBorder(int left, int top, int right, int bottom)
+    internal SpacerBorder(int left, int right, int top, int bottom)
     {
-        Padding = new Margins(left, top, right, bottom);
+        Padding = new Margins(left, right, top, bottom);
     }
 }
 /// <summary>
