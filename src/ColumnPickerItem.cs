@@ -12,15 +12,15 @@ internal class ColumnPickerItem : CheckBoxButtonElement
   /// </summary>
   internal event EventHandler FocusStateChanged;
 
-  private bool _retainUI = false;
+  private bool _releaseUIOnFinalize = false;
 
   /// <summary>
   /// Gets or sets a value indicating whether this item releases its UI resources when finalized.
   /// </summary>
-  internal bool RetainUI
+  internal bool ReleaseUIOnFinalize
   {
-    get { return _retainUI; }
-    set { _retainUI = value; }
+    get { return _releaseUIOnFinalize; }
+    set { _releaseUIOnFinalize = value; }
   }
 
   /// <summary>
@@ -47,7 +47,7 @@ internal class ColumnPickerItem : CheckBoxButtonElement
   protected override void FinalizeUI()
   {
     // Skip releasing resources while the item is temporarily detached from its panel.
-    if (RetainUI)
+    if (ReleaseUIOnFinalize)
     {
       base.FinalizeUI();
     }

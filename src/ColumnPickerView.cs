@@ -624,16 +624,16 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
   {
     // Clear all items in panel for deciding new layout.
     List<ColumnPickerItem> allItems = ItemsByColumn.Values.ToList();
-    // RetainUI is cleared while the items are detached from their rows, then set again before they
-    // are reattached.
-    allItems.ForEach(x => x.RetainUI = false);
+    // ReleaseUIOnFinalize is cleared while the items are detached from their rows, then set again
+    // before they are reattached.
+    allItems.ForEach(x => x.ReleaseUIOnFinalize = false);
 
     foreach (Element row in GridPanel.Children)
     {
       row.Children.Clear();
     }
 
-    allItems.ForEach(x => x.RetainUI = true);
+    allItems.ForEach(x => x.ReleaseUIOnFinalize = true);
 
     var visibleColumns = ItemsByColumn.Values.Where(x => x.Visible);
 
