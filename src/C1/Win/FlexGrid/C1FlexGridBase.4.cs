@@ -338,13 +338,13 @@ namespace C1.Win.FlexGrid
                 // The left background line is drawn only when the cell lies on the selection's
                 // left edge. In right-to-left layout it uses the right padding, because sides are
                 // mirrored.
-                if (EditFlagExtensions.HasFirstFlag(selBorder))
+                if (BorderStateExtensions.HasLeft(selBorder))
                     g.DrawLine(bgPen, lft + half, tp, lft + half, btm);
 
-                // When only the seventh flag is set, the cell is a corner cell with no left or
+                // When only the bottom-left corner flag is set, the cell is a corner cell with no left or
                 // bottom edge of its own. Short pieces carry the padding out to the cell edge so
                 // neighbouring lines join.
-                if (EditFlagExtensions.IsSeventhOnly(selBorder))
+                if (BorderStateExtensions.IsBottomLeftOnly(selBorder))
                 {
                     otherPadding = ms.BackgroundPadding.Bottom;
                     g.DrawLine(bgPen, bgLft + half, bgBtm - otherPadding, bgLft + half, r.Bottom);
@@ -353,16 +353,16 @@ namespace C1.Win.FlexGrid
                 // top line
                 bgPen.Width = ms.BackgroundPadding.Top;
                 half = bgPen.Width / 2f;
-                if (EditFlagExtensions.HasSecondFlag(selBorder))
+                if (BorderStateExtensions.HasTop(selBorder))
                     g.DrawLine(bgPen, lft, tp + half, rgt, tp + half);
 
-                if (EditFlagExtensions.IsSixthOnly(selBorder))
+                if (BorderStateExtensions.IsTopRightOnly(selBorder))
                 {
                     otherPadding = (rtl ? ms.BackgroundPadding.Left : ms.BackgroundPadding.Right);
                     g.DrawLine(bgPen, bgRgt - otherPadding, bgTop + half, r.Right, bgTop + half);
                 }
 
-                if (EditFlagExtensions.IsFifthOnly(selBorder))
+                if (BorderStateExtensions.IsTopLeftOnly(selBorder))
                 {
                     otherPadding = (rtl ? ms.BackgroundPadding.Right : ms.BackgroundPadding.Left);
                     g.DrawLine(bgPen, r.Left, bgTop + half, bgLft + otherPadding, bgTop + half);
@@ -371,10 +371,10 @@ namespace C1.Win.FlexGrid
                 // Right vertical
                 bgPen.Width = (rtl ? ms.BackgroundPadding.Left : ms.BackgroundPadding.Right);
                 half = bgPen.Width / 2f;
-                if (EditFlagExtensions.HasThirdFlag(selBorder))
+                if (BorderStateExtensions.HasRight(selBorder))
                     g.DrawLine(bgPen, rgt - half, tp, rgt - half, btm);
 
-                if (EditFlagExtensions.IsEighthOnly(selBorder))
+                if (BorderStateExtensions.IsBottomRightOnly(selBorder))
                 {
                     otherPadding = ms.BackgroundPadding.Bottom;
                     g.DrawLine(bgPen, bgRgt - half, bgBtm - otherPadding, bgRgt - half, r.Bottom);
@@ -383,16 +383,16 @@ namespace C1.Win.FlexGrid
                 // bottom line
                 bgPen.Width = ms.BackgroundPadding.Bottom;
                 half = bgPen.Width / 2f;
-                if (EditFlagExtensions.HasFourthFlag(selBorder))
+                if (BorderStateExtensions.HasBottom(selBorder))
                     g.DrawLine(bgPen, lft, btm - half, rgt, btm - half);
 
-                if (EditFlagExtensions.IsSeventhOnly(selBorder))
+                if (BorderStateExtensions.IsBottomLeftOnly(selBorder))
                 {
                     otherPadding = (rtl ? ms.BackgroundPadding.Right : ms.BackgroundPadding.Left);
                     g.DrawLine(bgPen, r.Left, bgBtm - half, bgLft + otherPadding, bgBtm - half);
                 }
 
-                if (EditFlagExtensions.IsEighthOnly(selBorder))
+                if (BorderStateExtensions.IsBottomRightOnly(selBorder))
                 {
                     otherPadding = (rtl ? ms.BackgroundPadding.Left : ms.BackgroundPadding.Right);
                     g.DrawLine(bgPen, bgRgt - otherPadding, bgBtm - half, r.Right, bgBtm - half);
@@ -419,25 +419,25 @@ namespace C1.Win.FlexGrid
 
                     half = borderPen.Width / 2f;
 
-                    if (!rtl && EditFlagExtensions.HasThirdFlag(selBorder))
+                    if (!rtl && BorderStateExtensions.HasRight(selBorder))
                         g.DrawLine(borderPen, right - half, top, right - half, bottom);
 
-                    if (rtl && EditFlagExtensions.HasFirstFlag(selBorder))
+                    if (rtl && BorderStateExtensions.HasLeft(selBorder))
                         g.DrawLine(borderPen, left + half, bottom, left + half, top);
 
                     if (ms.BorderAlign == BorderAlign.Center) { borderPen.Width = dv; half = borderPen.Width / 2f; }
-                    if (!rtl && EditFlagExtensions.HasFirstFlag(selBorder))
+                    if (!rtl && BorderStateExtensions.HasLeft(selBorder))
                         g.DrawLine(borderPen, left + half, top, left + half, bottom);
 
-                    if (rtl && EditFlagExtensions.HasThirdFlag(selBorder))
+                    if (rtl && BorderStateExtensions.HasRight(selBorder))
                         g.DrawLine(borderPen, right - half, top, right - half, bottom);
 
                     if (ms.BorderAlign == BorderAlign.Center) { borderPen.Width = dh; half = borderPen.Width / 2f; }
-                    if (EditFlagExtensions.HasSecondFlag(selBorder))
+                    if (BorderStateExtensions.HasTop(selBorder))
                         g.DrawLine(borderPen, left, top + half, right, top + half);
 
                     if (ms.BorderAlign == BorderAlign.Center) { borderPen.Width = bDh; half = borderPen.Width / 2f; }
-                    if (EditFlagExtensions.HasFourthFlag(selBorder))
+                    if (BorderStateExtensions.HasBottom(selBorder))
                         g.DrawLine(borderPen, left, bottom - half, right, bottom - half);
                 }
             }
@@ -494,21 +494,21 @@ namespace C1.Win.FlexGrid
             }
             half = borderPen.Width / 2f;
 
-            if (EditFlagExtensions.HasSecondFlag(border))
+            if (BorderStateExtensions.HasTop(border))
                 g.DrawLine(borderPen, left, top + half, right, top + half);
 
             // The corner pieces go past the cell by leftVer/rightVer/topVer/bottomVer, so the
             // marquee closes around selection corners that touch this cell only diagonally.
-            if (rtl && EditFlagExtensions.IsFifthOnly(border))
+            if (rtl && BorderStateExtensions.IsTopLeftOnly(border))
                 g.DrawLine(borderPen, rect.Left - leftVer, bgTop + half, bgLft, bgTop + half);
 
-            if (!rtl && EditFlagExtensions.IsFifthOnly(border))
+            if (!rtl && BorderStateExtensions.IsTopLeftOnly(border))
                 g.DrawLine(borderPen, bgLft - leftVer, bgTop + half, rect.Left, bgTop + half);
 
-            if (rtl && EditFlagExtensions.IsSixthOnly(border))
+            if (rtl && BorderStateExtensions.IsTopRightOnly(border))
                 g.DrawLine(borderPen, rect.Right, bgTop + half, bgRgt + rightVer, bgTop + half);
 
-            if (!rtl && EditFlagExtensions.IsSixthOnly(border))
+            if (!rtl && BorderStateExtensions.IsTopRightOnly(border))
                 g.DrawLine(borderPen, bgRgt - rightVer, bgTop + half, rect.Right, bgTop + half);
 
             if (ms.BorderAlign == BorderAlign.Center)
@@ -517,19 +517,19 @@ namespace C1.Win.FlexGrid
                 half = borderPen.Width / 2f;
             }
 
-            if (EditFlagExtensions.HasFourthFlag(border))
+            if (BorderStateExtensions.HasBottom(border))
                 g.DrawLine(borderPen, left, bottom - half, right, bottom - half);
 
-            if (rtl && EditFlagExtensions.IsSeventhOnly(border))
+            if (rtl && BorderStateExtensions.IsBottomLeftOnly(border))
                 g.DrawLine(borderPen, rect.Left - leftVer, bgBtm - half, bgLft, bgBtm - half);
 
-            if (!rtl && EditFlagExtensions.IsSeventhOnly(border))
+            if (!rtl && BorderStateExtensions.IsBottomLeftOnly(border))
                 g.DrawLine(borderPen, bgLft - leftVer, bgBtm - half, rect.Left, bgBtm - half);
 
-            if (rtl && EditFlagExtensions.IsEighthOnly(border))
+            if (rtl && BorderStateExtensions.IsBottomRightOnly(border))
                 g.DrawLine(borderPen, rect.Right, bgBtm - half, bgRgt + rightVer, bgBtm - half);
 
-            if (!rtl && EditFlagExtensions.IsEighthOnly(border))
+            if (!rtl && BorderStateExtensions.IsBottomRightOnly(border))
                 g.DrawLine(borderPen, bgRgt - rightVer, bgBtm - half, rect.Right, bgBtm - half);
 
             if (ms.BorderAlign == BorderAlign.Center)
@@ -538,22 +538,22 @@ namespace C1.Win.FlexGrid
                 half = borderPen.Width / 2f;
             }
 
-            if (rtl && EditFlagExtensions.HasThirdFlag(border))
+            if (rtl && BorderStateExtensions.HasRight(border))
                 g.DrawLine(borderPen, right - half, top, right - half, bottom);
 
-            if (!rtl && EditFlagExtensions.HasFirstFlag(border))
+            if (!rtl && BorderStateExtensions.HasLeft(border))
                 g.DrawLine(borderPen, left + half, top, left + half, bottom);
 
-            if (rtl && EditFlagExtensions.IsEighthOnly(border))
+            if (rtl && BorderStateExtensions.IsBottomRightOnly(border))
                 g.DrawLine(borderPen, bgRgt - half, bgBtm - bottomVer, bgRgt - half, rect.Bottom);
 
-            if (rtl && EditFlagExtensions.IsSixthOnly(border))
+            if (rtl && BorderStateExtensions.IsTopRightOnly(border))
                 g.DrawLine(borderPen, bgRgt - half, rect.Top - topVer, bgRgt - half, bgTop);
 
-            if (!rtl && EditFlagExtensions.IsSeventhOnly(border))
+            if (!rtl && BorderStateExtensions.IsBottomLeftOnly(border))
                 g.DrawLine(borderPen, bgLft + half, bgBtm - bottomVer, bgLft + half, rect.Bottom);
 
-            if (!rtl && EditFlagExtensions.IsFifthOnly(border))
+            if (!rtl && BorderStateExtensions.IsTopLeftOnly(border))
                 g.DrawLine(borderPen, rect.Left + half, rect.Top - topVer, rect.Left + half, bgTop);
 
             if (ms.BorderAlign == BorderAlign.Center)
@@ -562,22 +562,22 @@ namespace C1.Win.FlexGrid
                 half = borderPen.Width / 2f;
             }
 
-            if (rtl && EditFlagExtensions.HasFirstFlag(border))
+            if (rtl && BorderStateExtensions.HasLeft(border))
                 g.DrawLine(borderPen, left + half, top, left + half, bottom);
 
-            if (!rtl && EditFlagExtensions.HasThirdFlag(border))
+            if (!rtl && BorderStateExtensions.HasRight(border))
                 g.DrawLine(borderPen, right - half, top, right - half, bottom);
 
-            if (rtl && EditFlagExtensions.IsSeventhOnly(border))
+            if (rtl && BorderStateExtensions.IsBottomLeftOnly(border))
                 g.DrawLine(borderPen, bgLft + half, bgBtm - bottomVer, bgLft + half, rect.Bottom);
 
-            if (rtl && EditFlagExtensions.IsFifthOnly(border))
+            if (rtl && BorderStateExtensions.IsTopLeftOnly(border))
                 g.DrawLine(borderPen, bgLft + half, rect.Top - topVer, bgLft + half, bgTop);
 
-            if (!rtl && EditFlagExtensions.IsEighthOnly(border))
+            if (!rtl && BorderStateExtensions.IsBottomRightOnly(border))
                 g.DrawLine(borderPen, bgRgt - half, bgBtm - bottomVer, bgRgt - half, rect.Bottom);
 
-            if (!rtl && EditFlagExtensions.IsSixthOnly(border))
+            if (!rtl && BorderStateExtensions.IsTopRightOnly(border))
                 g.DrawLine(borderPen, bgRgt - half, rect.Top - topVer, bgRgt - half, bgTop);
         }
 
@@ -588,19 +588,19 @@ namespace C1.Win.FlexGrid
 
             // Edge flags move the matching side by the given amount. For background rectangles the
             // combined corner flags do the same, so padding reaches into corner cells.
-            if (EditFlagExtensions.HasFirstFlag(drawType) || (onBackground && EditFlagExtensions.HasSeventhOrNinth(drawType)))
+            if (BorderStateExtensions.HasLeft(drawType) || (onBackground && BorderStateExtensions.HasLeftCorner(drawType)))
             {
                 rcResult.X += left;
                 leftChanged = true;
             }
 
-            if (EditFlagExtensions.HasSecondFlag(drawType) || (onBackground && EditFlagExtensions.HasSeventhOrThird(drawType)))
+            if (BorderStateExtensions.HasTop(drawType) || (onBackground && BorderStateExtensions.HasTopCorner(drawType)))
             {
                 rcResult.Y += top;
                 topChanged = true;
             }
 
-            if (EditFlagExtensions.HasThirdFlag(drawType) || (onBackground && EditFlagExtensions.HasThirdOrFifth(drawType)))
+            if (BorderStateExtensions.HasRight(drawType) || (onBackground && BorderStateExtensions.HasRightCorner(drawType)))
             {
                 // When the left side has already moved, its offset is also taken off the width, so
                 // the right edge moves by right alone. For example, X=10, Width=50, left=1,
@@ -608,7 +608,7 @@ namespace C1.Win.FlexGrid
                 rcResult.Width -= right + (leftChanged ? left : 0);
             }
 
-            if (EditFlagExtensions.HasFourthFlag(drawType) || (onBackground && EditFlagExtensions.HasNinthOrFifth(drawType)))
+            if (BorderStateExtensions.HasBottom(drawType) || (onBackground && BorderStateExtensions.HasBottomCorner(drawType)))
             {
                 rcResult.Height -= bottom + (topChanged ? top : 0);
             }
