@@ -481,7 +481,7 @@ internal class CellEditor : IDisposable
         {
             // With a backing data column, its AllowDBNull decides whether null is allowed.
             // Otherwise a Nullable type decides. Numeric accepts null and NumericEdit does not.
-            DataColumn dtcol = grid.Cols[col].IsDetailFocused();
+            DataColumn dtcol = grid.Cols[col].GetDataColumn();
             if (dtcol != null)
             {
                 if (!dtcol.AllowDBNull)
@@ -501,7 +501,7 @@ internal class CellEditor : IDisposable
             if (t == typeof(DateTime))
             {
                 C1.Win.FlexGrid.Column gridCol = grid.Cols[col];
-                var dtColumn = gridCol.IsDetailFocused();
+                var dtColumn = gridCol.GetDataColumn();
                 // DateTimeEdit, with no null checkbox, applies only while editing or when the
                 // column disallows null. A backing data column must disallow null too.
                 if (grid.Engine.IsEditingNow() || !gridCol.AllowNull)

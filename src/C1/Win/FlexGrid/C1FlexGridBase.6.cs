@@ -934,7 +934,7 @@ namespace C1.Win.FlexGrid
             // the row's layout width is used instead.
             int leftIdent = Rows[row].IsNode ? 0 : Tree.GetTreeWidth(col);
             int width = (Transposed ? Rows[row].LayoutWidth : Cols[col].WidthDisplay) - leftIdent;
-            return style.HitTest(g, width, s, img, measureSymbol, out symbolRight);
+            return style.MeasureHeightWithLimit(g, width, s, img, measureSymbol, out symbolRight);
         }
 
         #endregion

@@ -145,13 +145,13 @@ namespace C1.Win.FlexGrid
 		[DefaultValue(-1)]
 		public int Width
 		{
-			// The pixel width is kept in StoredIndex.
-			get { return StoredIndex; }
+			// The pixel width is kept in StoredSize.
+			get { return StoredSize; }
 			set 
 			{
 				// A pixel width replaces any star width set earlier.
 				_colWidth = null;
-				StoredIndex = value; 
+				StoredSize = value; 
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace C1.Win.FlexGrid
 					if (_colWidth != value)
 					{
 						_colWidth = value;
-						base.IsDetailFocused();
+						base.InvalidateCollection();
 						NotifyGridChangedType(GridChangedTypeEnum.GridChanged);
 					}
 				}
@@ -200,7 +200,7 @@ namespace C1.Win.FlexGrid
 				if (value != _minWidth)
 				{
 					_minWidth = value;
-					base.IsDetailFocused();
+					base.InvalidateCollection();
 					NotifyGridChangedType(GridChangedTypeEnum.GridChanged);
 				}
 			}
@@ -221,7 +221,7 @@ namespace C1.Win.FlexGrid
 				if (value != _maxWidth)
 				{
 					_maxWidth = value;
-					base.IsDetailFocused();
+					base.InvalidateCollection();
 					NotifyGridChangedType(GridChangedTypeEnum.GridChanged);
 				}
 			}
@@ -362,7 +362,7 @@ namespace C1.Win.FlexGrid
                 Type type = DataType;
                 if (!_allowNull)
                 {
-                    if (CreateDetailControl() || type == typeof(string))
+                    if (IsValueDataType() || type == typeof(string))
                     {
                         C1FlexGridBase cgrid = grid.Grid;
                         RowCollection rows = cgrid.Rows;
@@ -867,7 +867,7 @@ namespace C1.Win.FlexGrid
 		/// Returns the DataColumn with this column's name when the data source is a DataView,
 		/// otherwise null.
 		/// </summary>
-		internal DataColumn IsDetailFocused()
+		internal DataColumn GetDataColumn()
 		{
 			DataView view = Owner?.Binding?.DataSource as DataView;
 			if (view != null)

@@ -545,7 +545,7 @@ namespace C1.Win.FlexGrid
             }
             else
             {
-                row.CreateDetailControl();
+                row.RemoveAllChildren();
                 row.RemoveFromParent();
                 // The node flag is cleared only after the detail control is created and the row is
                 // removed from its parent.

@@ -91,7 +91,7 @@ namespace C1.Win.FlexGrid
             }
         }
 
-        internal new void CreateDetailControl()
+        internal void RemoveAllChildren()
         {
             // A copy is iterated because RemoveChild changes _children during the loop.
             foreach (Row row in _children.ToList())
@@ -237,8 +237,8 @@ namespace C1.Win.FlexGrid
         [DefaultValue(-1)]
         public int Height
         {
-            get { return base.StoredIndex; }
-            set { base.StoredIndex = value; }
+            get { return base.StoredSize; }
+            set { base.StoredSize = value; }
         }
 
         /// <summary>

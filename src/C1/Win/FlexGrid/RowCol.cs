@@ -23,16 +23,16 @@ namespace C1.Win.FlexGrid
         {
             // A negative stored size means the collection's default size is used (see
             // SizeDisplay), so a new row or column starts at the default.
-            indexCache = -1;
+            storedSize = -1;
         }
         #endregion
 
         #region Private members
         /// <summary>
-        /// Despite its name, this holds the explicitly set size exposed through StoredIndex and
-        /// Height, not a position; a value below zero means "use default".
+        /// The explicitly set size exposed through StoredSize and Height; a value below zero means
+        /// "use default".
         /// </summary>
-        internal int indexCache;
+        internal int storedSize;
         /// <summary>
         /// Start offset filled in by the collection's Update; read only through PositionStart,
         /// which refreshes it when positions are dirty.
@@ -72,7 +72,7 @@ namespace C1.Win.FlexGrid
                 // causes no layout refresh.
                 if (SetFlag(RowFlags.Visible, !value))
                 {
-                    IsDetailFocused();
+                    InvalidateCollection();
                     NotifyGridChangedType(GridChangedTypeEnum.GridChanged);
                 }
             }
@@ -211,7 +211,7 @@ namespace C1.Win.FlexGrid
         /// <summary>
         /// This is true only for value types; a null DataType yields false.
         /// </summary>
-        internal bool CreateDetailControl()
+        internal bool IsValueDataType()
         {
             Type t = DataType;
             if (t == null) return false;
@@ -589,10 +589,10 @@ namespace C1.Win.FlexGrid
             if ((clearFlags & ClearFlags.Style) != 0)
             {
                 // Only the NewRow bit survives, so visibility, selection, editing and node bits
-                // return to their defaults. Resetting indexCache to -1 restores the default size.
+                // return to their defaults. Resetting storedSize to -1 restores the default size.
                 flags &= RowFlags.NewRow;
-                indexCache = -1;
-                IsDetailFocused();
+                storedSize = -1;
+                InvalidateCollection();
                 NotifyGridChangedType(GridChangedTypeEnum.GridChanged);
             }
             Invalidate();
@@ -640,14 +640,14 @@ namespace C1.Win.FlexGrid
         /// The size of a row or column. A negative size (or no size) means
         /// use the default.
         /// </summary>
-        internal int StoredIndex
+        internal int StoredSize
         {
-            get { return indexCache; }
+            get { return storedSize; }
             set
             {
-                if (indexCache == value) return;
-                indexCache = value;
-                IsDetailFocused();
+                if (storedSize == value) return;
+                storedSize = value;
+                InvalidateCollection();
                 NotifyGridChangedType(GridChangedTypeEnum.GridChanged);
             }
         }
@@ -668,12 +668,12 @@ namespace C1.Win.FlexGrid
 				if (!vis || IsCollapsed) return 0;
                 // With no collection there is no default size, so an unset (negative) size yields
                 // 0.
-                if (parentCollection == null) return Math.Max(0, indexCache);
-                int size = indexCache < 0 ? parentCollection.DefaultSizeDisplay : indexCache;
+                if (parentCollection == null) return Math.Max(0, storedSize);
+                int size = storedSize < 0 ? parentCollection.DefaultSizeDisplay : storedSize;
                 // The first column, when it is fixed and has no explicit width, gets a third of
                 // the default width unless uniform column resizing is on. Example: a default of 75
                 // gives 25.
-                if (indexCache < 0 && parentCollection.Fixed > 0 && this is Column && parentCollection[0] == this)
+                if (storedSize < 0 && parentCollection.Fixed > 0 && this is Column && parentCollection[0] == this)
                 {
                     AllowResizingEnum ar = Grid.AllowResizing;
                     if (ar != AllowResizingEnum.BothUniform && ar != AllowResizingEnum.ColumnsUniform)
@@ -690,7 +690,7 @@ namespace C1.Win.FlexGrid
                 // Setting a display size also makes the row or column visible. A collapsed node
                 // still reports 0.
                 Visible = true;
-                StoredIndex = value;
+                StoredSize = value;
             }
         }
 
@@ -733,7 +733,7 @@ namespace C1.Win.FlexGrid
         /// <summary>
         /// Performs additional actions after changing anything.
         /// </summary>
-        internal void IsDetailFocused()
+        internal void InvalidateCollection()
         {
             // Invalidating the collection marks its layout for recalculation; this does nothing
             // when detached.

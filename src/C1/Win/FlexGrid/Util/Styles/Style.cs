@@ -487,10 +487,10 @@ namespace C1.Win.FlexGrid.Util.Styles
         }
 		
 		/// <summary>
-		/// Despite the name, this measures a height for the given width. The lines argument
-		/// receives the wrapped line count.
+		/// Measures a height for the given width. The lines argument receives the wrapped line
+		/// count.
 		/// </summary>
-		internal int HitTest(Graphics g, int width, string text, Image image, bool useCache, out int lines)
+		internal int MeasureHeightWithLimit(Graphics g, int width, string text, Image image, bool useCache, out int lines)
 		{
 		    return Context_.MeasureHeightWithLimit(this, g, width, text, image, useCache, out lines);
 		}
