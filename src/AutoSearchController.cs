@@ -182,9 +182,9 @@ internal class AutoSearchController : IDisposable
         {
             ResetSearch();
             // extend selection with shift arrow keys
-            var extend = shift && grid.Selection2.SupportsRangeSelection() && e.KeyCode != Keys.Tab;
+            var extend = shift && grid.SelectionManager.SupportsRangeSelection() && e.KeyCode != Keys.Tab;
             if (grid.SelectionMode == SelectionModeEnum.MultiRange && !extend && !ctrl)
-                grid.Selection2.ClearMultiRanges();
+                grid.SelectionManager.ClearMultiRanges();
             grid.MoveSelection(act, extend);
 
             // With PreserveEditMode on and an editor open, the editor is reopened on the new cell.
@@ -246,7 +246,7 @@ internal class AutoSearchController : IDisposable
     /// </summary>
     internal bool ProcessSearchChar(char c)
     {
-        var pos = grid.Selection2.GetFocusPoint();
+        var pos = grid.SelectionManager.GetFocusPoint();
 
         if (searchMode == AutoSearchEnum.None || (c > (char)0 && c < ' '))
         {
@@ -314,10 +314,10 @@ internal class AutoSearchController : IDisposable
     {
         if (searchTimer.Enabled)
             searchTimer.Enabled = false;
-        if (HasSearchText() && grid.Selection2 != null)
+        if (HasSearchText() && grid.SelectionManager != null)
         {
             searchText = string.Empty;
-            grid.InvalidatePoint(grid.Selection2.GetFocusPoint());
+            grid.InvalidatePoint(grid.SelectionManager.GetFocusPoint());
         }
     }
 
@@ -361,7 +361,7 @@ internal class AutoSearchController : IDisposable
         // (re)start editing with this character
         if (!grid.AllowEditing || !grid.IsKeyboardEnabled())
             return false;
-        var sel = grid.Selection2.GetFocusPoint();
+        var sel = grid.SelectionManager.GetFocusPoint();
         if (sel.X < 0 || sel.Y < 0)
             return false;
 

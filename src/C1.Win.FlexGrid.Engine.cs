@@ -388,7 +388,7 @@ internal class CellEditor : IDisposable
         if (grid.HasEditOption(EditFlags.EditOnRequest))
             return false;
 
-        switch (grid.ViewPort)
+        switch (grid.Activity)
         {
             case GridActivity.Idle:
             case GridActivity.Selecting:

@@ -658,7 +658,7 @@ internal class GridControlState : IDisposable
 			return true;
 
 		// This counts as handled only if the active selection did not change during the click.
-		return HandleCellSelection(e) && !_g.Selection2.IsLocked;
+		return HandleCellSelection(e) && !_g.SelectionManager.IsLocked;
 	}
 
 	internal bool TryBeginResize(MouseEventArgs e)
@@ -986,9 +986,9 @@ internal class GridControlState : IDisposable
 				if (fixedCol)
 					rgnMouse.StartCol = rgnMouse.EndCol = _g.Col;
 				if (shiftDown)
-					_g.Selection2.ReplaceLastRange(rgnMouse);
+					_g.SelectionManager.ReplaceLastRange(rgnMouse);
 				else if (!ctrlDown)
-					_g.Selection2.ClearMultiRanges();
+					_g.SelectionManager.ClearMultiRanges();
 				break;
 			case SelectionModeEnum.Row:
 			case SelectionModeEnum.RowRange:
@@ -1023,7 +1023,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// list box toggling with Ctrl
-		if (ctrlDown && _g.SelectionMode == SelectionModeEnum.ListBox && !_g.Selection2.IsLocked)
+		if (ctrlDown && _g.SelectionMode == SelectionModeEnum.ListBox && !_g.SelectionManager.IsLocked)
 		{
 			_state = VisibilityMode.ListBox;
 			_rowColl_DS = _g.Rows.Selected;
@@ -1048,7 +1048,7 @@ internal class GridControlState : IDisposable
 		if (_g.Cols.Count == _g.Cols.Fixed)
 			rgnMouse.StartCol = rgnMouse.EndCol = -1;
 
-		if (shiftDown && _g.Selection2.SupportsRangeSelection())
+		if (shiftDown && _g.SelectionManager.SupportsRangeSelection())
 		{
 			UpdateDragTarget(e);
 		}
@@ -1058,7 +1058,7 @@ internal class GridControlState : IDisposable
 
 			// The retry is skipped while any change notification is in progress, so it cannot
 			// re-enter those handlers.
-			if (!object.Equals(_g.Selection, rgnMouse) && rgnMouse.IsValid && !_g.Selection2.IsLocked
+			if (!object.Equals(_g.Selection, rgnMouse) && rgnMouse.IsValid && !_g.SelectionManager.IsLocked
 				&& !_g.inRowChange && !_g.inColChange && !_g.inSelChange && !_g.inScrollChange && !_g.inRangeChange)
 			{
 				_g.Select(rgnMouse, false);
@@ -1191,7 +1191,7 @@ internal class GridControlState : IDisposable
 				cell.X++;
 		}
 
-		bool extending = _g.Selection2.SupportsRangeSelection();
+		bool extending = _g.SelectionManager.SupportsRangeSelection();
 		switch (_state)
 		{
 			case VisibilityMode.Selecting:
@@ -1199,9 +1199,9 @@ internal class GridControlState : IDisposable
 				if (_g.SelectionMode == SelectionModeEnum.MultiRange)
 				{
 					if ((Control.ModifierKeys & Keys.Shift) != 0)
-						_g.Selection2.ExtendMultiRange(cell.Y, cell.X);
+						_g.SelectionManager.ExtendMultiRange(cell.Y, cell.X);
 					else if ((Control.ModifierKeys & Keys.Control) == 0)
-						_g.Selection2.ClearMultiRanges();
+						_g.SelectionManager.ClearMultiRanges();
 				}
 				if (extending)
 					_g.ExtendSelectionTo(cell, true);
@@ -1382,7 +1382,7 @@ internal class GridControlState : IDisposable
 						return true;
 					if (_g.Engine.IsFixed(row, col))
 					{
-						_g.SortColumn2(col, Control.ModifierKeys == Keys.Control);
+						_g.SortColumnFromHeader(col, Control.ModifierKeys == Keys.Control);
 						EndInteraction();
 						return true;
 					}
@@ -1393,14 +1393,14 @@ internal class GridControlState : IDisposable
 		// finish selecting
 		if (_state == VisibilityMode.Selecting || _state == VisibilityMode.SelectingMoved)
 		{
-			if (!_g.Selection2.IsLocked)
+			if (!_g.SelectionManager.IsLocked)
 			{
-				CellRange rg = _g.Selection2.GetCurrentRange();
+				CellRange rg = _g.SelectionManager.GetCurrentRange();
 				_g.ShowCell(rg.EndRow, rg.EndCol);
 			}
 			// A MultiRange selection is committed on release unless Shift keeps it open.
-			if (_g.Selection2.SelectionMode == SelectionModeEnum.MultiRange && (Control.ModifierKeys & Keys.Shift) == 0)
-				_g.Selection2.CommitCurrentRange();
+			if (_g.SelectionManager.SelectionMode == SelectionModeEnum.MultiRange && (Control.ModifierKeys & Keys.Shift) == 0)
+				_g.SelectionManager.CommitCurrentRange();
 			EndInteraction();
 			return true;
 		}

@@ -224,15 +224,15 @@ internal class NewRowController {
             curRow.SetFlag( RowFlags.NewRow, false );
             rc.UpdateIndicies();
             rc.Update( rc.Count - 1 );
-            grid.Selection2.ClearRowAnchors();
+            grid.SelectionManager.ClearRowAnchors();
             if( curRow != null )
                 curRow.Invalidate();
         }
         else {
-            grid.Selection2.ClearRowAnchors();
+            grid.SelectionManager.ClearRowAnchors();
             Row tad = Owner.Rows.Add();
             if( tad != null ) {
-                grid.Selection2.MoveListBoxHighlight( tad.Index, grid.Row );
+                grid.SelectionManager.MoveListBoxHighlight( tad.Index, grid.Row );
             }
         }
         if( Owner.IsBound() && rc.Count == totalCount ) {

@@ -152,7 +152,7 @@ internal class SelectionManager
             {
                 // determine new selection state
                 bool selected = range.ContainsRow(row);
-                if (context.Grid.ViewPort == GridActivity.Navigating || context.Grid.ViewPort == GridActivity.ExtendingSelection || context.Grid.ViewPort == GridActivity.AutoSearching)
+                if (context.Grid.Activity == GridActivity.Navigating || context.Grid.Activity == GridActivity.ExtendingSelection || context.Grid.Activity == GridActivity.AutoSearching)
                     selected = selected && context.Rows[row].IsVisible;
                 // update selection of row
                 if (rows[row].SetFlag(RowFlags.Selected, selected))

@@ -188,9 +188,9 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                if (Selection2 != null)
+                if (SelectionManager != null)
                 {
-                    CellRange cr = Selection2.GetCurrentRange();
+                    CellRange cr = SelectionManager.GetCurrentRange();
                     cr.Normalize();
                     return cr;
                 }
@@ -204,7 +204,7 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                CellRange cr = Selection2.GetCurrentRange();
+                CellRange cr = SelectionManager.GetCurrentRange();
                 cr.EndRow = cr.StartRow;
                 cr.EndCol = cr.StartCol;
                 return cr;
@@ -758,11 +758,11 @@ namespace C1.Win.FlexGrid
                 // the cell selection.
                 return SelectionMode == SelectionModeEnum.ListBox
                     ? engine.BuildListBoxClipString(ClipboardCopyMode, false)
-                    : engine.BuildClipString(Selection2.GetFullSelectionRange(), ClipboardCopyMode, false, true);
+                    : engine.BuildClipString(SelectionManager.GetFullSelectionRange(), ClipboardCopyMode, false, true);
             }
             set
             {
-                PasteText(Selection2.GetFullSelectionRange(), value, false, true, true, true);
+                PasteText(SelectionManager.GetFullSelectionRange(), value, false, true, true, true);
             }
         }
 

@@ -488,7 +488,7 @@ namespace C1.Win.FlexGrid
 				case GridChangedTypeEnum.ColAdded:
 				case GridChangedTypeEnum.ColRemoved:
 					if (UpdateDepth <= 0)
-						filterLogBuildStarter();
+						RebuildRowDependents();
 					// Structure changes rebuild filtering and grouping, then share the layout
 					// refresh in the default case.
 					goto default;
@@ -506,7 +506,7 @@ namespace C1.Win.FlexGrid
 					else
 						ShowSortAt(SortFlags.None, -1);
 					if (!NewRowController.Navigating)
-						filterLogBuildStarter();
+						RebuildRowDependents();
 					goto default;
 
 				case GridChangedTypeEnum.EnsureVisible:
@@ -523,12 +523,12 @@ namespace C1.Win.FlexGrid
 				default:
 					// Rows or columns may have gone: the selection follows its rows and columns
 					// back to live ones.
-					Selection2.ValidateSelection(e.GridChangedType);
+					SelectionManager.ValidateSelection(e.GridChangedType);
 					// Footer recalculation raises its own change notifications; skipping the
 					// relayout while it runs avoids recursion.
 					if (UpdateDepth <= 0 && !footerUpdating)
 					{
-						cellLayoutLogBuildStarter();
+						RefreshLayoutDependents();
 						if (this.IsHandleCreated && this.Visible)
 						{
 							// The render cache is cleared only when a handle exists and the
@@ -567,7 +567,7 @@ namespace C1.Win.FlexGrid
 
 			if (logBuildRequired)
 			{
-				this.filterLogBuildStarter();
+				this.RebuildRowDependents();
 				return;
 			}
 
@@ -592,7 +592,7 @@ namespace C1.Win.FlexGrid
 
 			if (logBuildRequired)
 			{
-				this.filterLogBuildStarter();
+				this.RebuildRowDependents();
 				return;
 			}
 

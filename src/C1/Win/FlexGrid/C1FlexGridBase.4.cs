@@ -818,7 +818,7 @@ namespace C1.Win.FlexGrid
                 s = e.StyleDisplay;
             }
 
-            DrawCell2(g, row, col, s, rc, str, mbList, img, DrawCellFlags.All, spk, colorMode, checkImg);
+            DrawCellCore(g, row, col, s, rc, str, mbList, img, DrawCellFlags.All, spk, colorMode, checkImg);
         }
 
         internal void RaiseOwnerDrawCell(OwnerDrawCellEventArgs e)
@@ -876,7 +876,7 @@ namespace C1.Win.FlexGrid
         protected internal void DrawCellBase(Graphics g, int row, int col, Style s, Rectangle rc,
             string str, Image img, DrawCellFlags flags, DrawColorMode colorMode = DrawColorMode.Color)
         {
-            DrawCell2(g, row, col, s, rc, str, null, img, flags, null, colorMode, null);
+            DrawCellCore(g, row, col, s, rc, str, null, img, flags, null, colorMode, null);
         }
 
         #endregion

@@ -27,9 +27,9 @@ namespace C1.Win.FlexGrid
 		/// Paints one cell, adding outline buttons, tree indent or header glyphs first; when a
 		/// sparkline is given, all of that is skipped and the cell is painted directly.
 		/// </summary>
-		internal void DrawCell2(Graphics g, int r, int c, Util.Styles.Style cs, Rectangle rThorned, string text, IList<CharacterRange> matchRanges, Image img, DrawCellFlags flags, Sparkline Spk, DrawColorMode drawColorMode = DrawColorMode.Color, Image defaultimg = null)
+		internal void DrawCellCore(Graphics g, int r, int c, Util.Styles.Style cs, Rectangle cellRect, string text, IList<CharacterRange> matchRanges, Image img, DrawCellFlags flags, Sparkline sparkline, DrawColorMode drawColorMode = DrawColorMode.Color, Image defaultimg = null)
 		{
-			if (Spk == null)
+			if (sparkline == null)
 			{
 				// The cell under the active editor keeps its background and border, but its
 				// content is dropped so the editor is not drawn over stale text.
@@ -43,13 +43,13 @@ namespace C1.Win.FlexGrid
 				if (r == 0 && Rows.Fixed > 0 && level > 0 &&
 					(engine.Tree.HasStyle(TreeStyleFlags.ButtonBar) || engine.Tree.HasStyle(TreeStyleFlags.Columns)))
 				{
-					rThorned = DrawOutlineButtons(g, r, c, cs, flags, rThorned, text, img, drawColorMode, engine.Tree.HasStyle(TreeStyleFlags.Columns));
+					cellRect = DrawOutlineButtons(g, r, c, cs, flags, cellRect, text, img, drawColorMode, engine.Tree.HasStyle(TreeStyleFlags.Columns));
 					// The buttons and the remaining header content are already drawn, so every
 					// flag is cleared and the final PaintCell below has nothing left to draw.
 					flags &= ~DrawCellFlags.All;
 				}
 				else
-					if (level > 0 && rThorned.Width > 12 && (r >= Rows.Fixed || SubtotalPosition == SubtotalPositionEnum.AboveData) && Rows[r].Node != null)
+					if (level > 0 && cellRect.Width > 12 && (r >= Rows.Fixed || SubtotalPosition == SubtotalPositionEnum.AboveData) && Rows[r].Node != null)
 					{
 						var node = Rows[r].Node;
 						if (node.Level >= 0)
@@ -63,12 +63,12 @@ namespace C1.Win.FlexGrid
 							// cells that share the style.
 							var margins = (Margins)cs.GetAttribute("Padding");
 							margins.Left += indentSize;
-							PaintCell(g, r, c, cs, rThorned, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
+							PaintCell(g, r, c, cs, cellRect, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
 							margins.Left -= indentSize;
 
 							// The owner-draw tree lines are drawn after the content and use the
 							// full cell rectangle, not the indented one.
-							engine.Tree.DrawTree(this, g, rThorned, node, r, drawColorMode);
+							engine.Tree.DrawTree(this, g, cellRect, node, r, drawColorMode);
 							return;
 						}
 					}
@@ -89,7 +89,7 @@ namespace C1.Win.FlexGrid
 				Image glyphBinding = null;
 				Image glyphDailog = null;
 				if (GetCellGlyphs(
-						r, c, rThorned,
+						r, c, cellRect,
 						out glyphLeft, out glyphRight, out glyphFilter,
 						out glyphPin, out glyphBinding, out glyphDailog
 				))
@@ -119,7 +119,7 @@ namespace C1.Win.FlexGrid
 					if (glyphDailog != null && !(IsRightToLeftLayout))
 						margins.Right += glyphDailog.Width;
 
-					PaintCell(g, r, c, cs, rThorned, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
+					PaintCell(g, r, c, cs, cellRect, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
 					margins.Left = newmargins.Left;
 					margins.Right = newmargins.Right;
 
@@ -133,7 +133,7 @@ namespace C1.Win.FlexGrid
 
 					if (glyphLeft != null)
 					{
-						Rectangle rGlyph = rThorned;
+						Rectangle rGlyph = cellRect;
 						rGlyph.Width = glyphLeft.Width;
 						rGlyph.X += sizeBorder;
 						Ccs.DrawImageOnly(g, rGlyph, glyphLeft, drawColorMode, null);
@@ -142,7 +142,7 @@ namespace C1.Win.FlexGrid
 
 					if (glyphRight != null)
 					{
-						Rectangle rGlyph = rThorned;
+						Rectangle rGlyph = cellRect;
 						rGlyph.X = rGlyph.Right - glyphRight.Width - sizeBorder;
 						rGlyph.Width = glyphRight.Width;
 						Ccs.DrawImageOnly(g, rGlyph, glyphRight, drawColorMode, null);
@@ -151,7 +151,7 @@ namespace C1.Win.FlexGrid
 
 					if (glyphPin != null)
 					{
-						Rectangle rGlyph = rThorned;
+						Rectangle rGlyph = cellRect;
 						// In right-to-left layout the pin is placed after the left glyph, or after
 						// a 4 pixel gap when there is none; in left-to-right layout it is placed
 						// before the right glyph.
@@ -166,7 +166,7 @@ namespace C1.Win.FlexGrid
 
 					if (glyphDailog != null)
 					{
-						Rectangle rGlyph = rThorned;
+						Rectangle rGlyph = cellRect;
 						// The dialog glyph stacks next to the pin on the same side, so the pin
 						// width is added to its offset as well.
 						if (IsRightToLeftLayout)
@@ -180,7 +180,7 @@ namespace C1.Win.FlexGrid
 
 					if (glyphBinding != null)
 					{
-						Rectangle rGlyph = rThorned;
+						Rectangle rGlyph = cellRect;
 						if (IsRightToLeftLayout)
 						{
 							// The binding glyph is centered horizontally: the free width is halved
@@ -203,7 +203,7 @@ namespace C1.Win.FlexGrid
 
 					if (glyphFilter != null)
 					{
-						Rectangle rFilter = rThorned;
+						Rectangle rFilter = cellRect;
 						string textRect = null;
 						Util.Styles.Style CssP = null;
 						System.Drawing.Rectangle rectText = Rectangle.Empty;
@@ -324,18 +324,18 @@ namespace C1.Win.FlexGrid
 					// GetHeaderThemeState compares the other way round.
 					if (HoverCell.X == r && HoverCell.Y == c)
 					{
-						Rectangle rbuttonTool = rThorned;
+						Rectangle rbuttonTool = cellRect;
 						rbuttonTool.Width = ColumnPickerIcon.Width;
 
 						// In left-to-right layout the tool button is placed by cell width alone,
 						// which matches the right edge only when the cell starts at 0.
 						if (!IsRightToLeftLayout)
-							rbuttonTool.X = rThorned.Width - ColumnPickerIcon.Width;
+							rbuttonTool.X = cellRect.Width - ColumnPickerIcon.Width;
 
 						Margins margins = (Margins)cs.GetAttribute("Padding");
 						int newrmargin = margins.Right;
 						margins.Right = margins.Right + rbuttonTool.Width;
-						PaintCell(g, r, c, cs, rThorned, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
+						PaintCell(g, r, c, cs, cellRect, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
 						margins.Right = newrmargin;
 						GridContext.DefaultStyle.DrawImageOnly(g, rbuttonTool, ColumnPickerIcon, drawColorMode, null);
 						return;
@@ -343,12 +343,12 @@ namespace C1.Win.FlexGrid
 				}
 				else if (r == 0 && c == 0 && ColumnPickerInfo.ShowToolButton && text.Length == 0)
 				{
-					PaintCell(g, r, c, cs, rThorned, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
-					GridContext.DefaultStyle.DrawImageOnly(g, rThorned, ColumnPickerIcon, drawColorMode, null);
+					PaintCell(g, r, c, cs, cellRect, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
+					GridContext.DefaultStyle.DrawImageOnly(g, cellRect, ColumnPickerIcon, drawColorMode, null);
 					return;
 				}
 			}
-			PaintCell(g, r, c, cs, rThorned, text, matchRanges, img, flags, Spk, drawColorMode, defaultimg);
+			PaintCell(g, r, c, cs, cellRect, text, matchRanges, img, flags, sparkline, drawColorMode, defaultimg);
 		}
 
 		/// <summary>
@@ -356,7 +356,7 @@ namespace C1.Win.FlexGrid
 		/// of the cell in the remaining space and returns that space.
 		/// </summary>
 		internal Rectangle DrawOutlineButtons(Graphics g, int r, int c, Util.Styles.Style cs,
-			DrawCellFlags flags, Rectangle rThorned, string text, Image img, DrawColorMode drawColorMode = DrawColorMode.Color, bool columns = false)
+			DrawCellFlags flags, Rectangle cellRect, string text, Image img, DrawColorMode drawColorMode = DrawColorMode.Color, bool columns = false)
 		{
 			Util.Styles.Style newcs = cs.DeepClone(false);
 
@@ -374,7 +374,7 @@ namespace C1.Win.FlexGrid
 			{
 				if (GetRenderer() == null
 				&& (flags & DrawCellFlags.Background) != 0)
-					PaintCell(g, r, c, cs, rThorned, null, null, null, DrawCellFlags.Background, null, drawColorMode);
+					PaintCell(g, r, c, cs, cellRect, null, null, null, DrawCellFlags.Background, null, drawColorMode);
 				// The background is already painted once for the whole cell, so the segments must
 				// not paint it again.
 				flags &= ~DrawCellFlags.Background;
@@ -383,7 +383,7 @@ namespace C1.Win.FlexGrid
 			for (int i = 0; i <= numberOfOutlineElements; i++)
 			{
 				newcs.SetAttribute("AlignHorz", CellHorzAlignment.Center, false);
-				rTemp = Tree.GetLevelRect(rThorned, i, IsRightToLeftLayout);
+				rTemp = Tree.GetLevelRect(cellRect, i, IsRightToLeftLayout);
 				textTemp = i != numberOfOutlineElements ? (i + 1).ToString() : "*";
 
 				imgTemp = null;
@@ -417,8 +417,8 @@ namespace C1.Win.FlexGrid
 			// skip drawed rectangle
 			int wPart = rTemp.Width * numberOfNotEmptyElementForBar;
 			if (!IsRightToLeftLayout)
-				rThorned.X += wPart;
-			rThorned.Width -= wPart;
+				cellRect.X += wPart;
+			cellRect.Width -= wPart;
 
 			// draw other cell content
 			if (drawColumnHeadersThemed)
@@ -426,41 +426,41 @@ namespace C1.Win.FlexGrid
 				if ((flags & DrawCellFlags.Background) != 0)
 				{
 					int eState = GetHeaderThemeState(r, c);
-					DrawSunkenBorder(g, rThorned, eState, false);
+					DrawSunkenBorder(g, cellRect, eState, false);
 				}
 				if ((flags & DrawCellFlags.Content) != 0)
-					cs.DrawWithStyle(g, rThorned, text, img, BorderDefaults.Content, drawColorMode, null);
+					cs.DrawWithStyle(g, cellRect, text, img, BorderDefaults.Content, drawColorMode, null);
 			}
 			else
 			{
 				// DrawCellFlags values are cast directly to BorderDefaults, so the two enums must
 				// keep matching bit values.
 				BorderDefaults sfFlags = (BorderDefaults)flags;
-				cs.DrawWithStyle(g, rThorned, text, img, sfFlags, drawColorMode, null);
+				cs.DrawWithStyle(g, cellRect, text, img, sfFlags, drawColorMode, null);
 			}
 
-			return rThorned;
+			return cellRect;
 		}
 
 		internal void DrawCellSegment(Graphics g, int r, int c, Util.Styles.Style cs,
-			Rectangle rThorned, string text, Image img, DrawCellFlags flags, DrawColorMode drawColorMode = DrawColorMode.Color)
+			Rectangle cellRect, string text, Image img, DrawCellFlags flags, DrawColorMode drawColorMode = DrawColorMode.Color)
 		{
 			if (drawColumnHeadersThemed)
 			{
 				if ((flags & DrawCellFlags.Background) != 0)
-					DrawSunkenBorder(g, rThorned, GetHeaderThemeState(r, c), false);
+					DrawSunkenBorder(g, cellRect, GetHeaderThemeState(r, c), false);
 				if ((flags & DrawCellFlags.Content) != 0)
-					cs.DrawWithStyle(g, rThorned, text, img, BorderDefaults.Content, drawColorMode, null);
+					cs.DrawWithStyle(g, cellRect, text, img, BorderDefaults.Content, drawColorMode, null);
 			}
 			else
 			{
-				cs.DrawWithStyle(g, rThorned, text, img, (BorderDefaults)flags, drawColorMode, null);
+				cs.DrawWithStyle(g, cellRect, text, img, (BorderDefaults)flags, drawColorMode, null);
 			}
 		}
 
 		internal void PaintCell(Graphics g, int r, int c, Util.Styles.Style cs,
-					 Rectangle rThorned, string text, IList<CharacterRange> matchRanges, Image img, DrawCellFlags flags,
-					 Sparkline Spk, DrawColorMode drawColorMode = DrawColorMode.Color, Image defaultimg = null)
+					 Rectangle cellRect, string text, IList<CharacterRange> matchRanges, Image img, DrawCellFlags flags,
+					 Sparkline sparkline, DrawColorMode drawColorMode = DrawColorMode.Color, Image defaultimg = null)
 		{
 
 			// Themed header cells get a sunken border in place of the styled background and
@@ -470,7 +470,7 @@ namespace C1.Win.FlexGrid
 				{
 					if ((flags & (DrawCellFlags.Background | DrawCellFlags.Border)) != 0)
 					{
-						DrawSunkenBorder(g, rThorned, GetHeaderThemeState(r, c), false);
+						DrawSunkenBorder(g, cellRect, GetHeaderThemeState(r, c), false);
 						flags &= ~(DrawCellFlags.Background | DrawCellFlags.Border);
 					}
 				}
@@ -478,9 +478,9 @@ namespace C1.Win.FlexGrid
 			// Only the first footer row counts as a footer; this is the row's index within the
 			// footer list.
 			bool isFooter = (Footers.FooterRows.IndexOf(Rows[r]) == 0);
-			cs.DrawContent(g, rThorned,
+			cs.DrawContent(g, cellRect,
 				text, matchRanges, img, (BorderDefaults)flags,
-				Spk, isFooter, drawColorMode, defaultimg);
+				sparkline, isFooter, drawColorMode, defaultimg);
 		}
 
 

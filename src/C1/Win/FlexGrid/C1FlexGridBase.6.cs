@@ -1008,7 +1008,7 @@ namespace C1.Win.FlexGrid
             }
             else if (!IsScrollWindowing)
             {
-                InvalidatePoint(Selection2.GetFocusPoint());
+                InvalidatePoint(SelectionManager.GetFocusPoint());
             }            
             base.OnGotFocus(e);
         }
@@ -1046,7 +1046,7 @@ namespace C1.Win.FlexGrid
             }
             else if (!IsScrollWindowing)
             {
-                InvalidatePoint(Selection2.GetFocusPoint());
+                InvalidatePoint(SelectionManager.GetFocusPoint());
             }
             // Losing focus ends any incremental search, so typing later starts a fresh one.
             if (behavior.HasSearchText())
@@ -1142,8 +1142,8 @@ namespace C1.Win.FlexGrid
                 UpdateHoverState();
                 if (hoverCell.X > -1 && hoverCell.Y > -1)
                 {
-                    if (columnPicker != null)
-                        columnPicker.HideTooltip();
+                    if (cellLabel != null)
+                        cellLabel.HideTooltip();
 
                     OnMouseLeaveCell(new RowColEventArgs(hoverCell.Y, hoverCell.X));
                 }
@@ -1154,11 +1154,11 @@ namespace C1.Win.FlexGrid
                 }
                 hoverCell = value;
                 UpdateHoverState();
-                if (columnPicker != null)
+                if (cellLabel != null)
                 {
                     if (hoverCell.X > -1 && hoverCell.Y > -1)
                     {
-                        columnPicker.ShowTooltip();
+                        cellLabel.ShowTooltip();
                     }
                 }
             }
@@ -1228,11 +1228,11 @@ namespace C1.Win.FlexGrid
                 return;
             }
             HoverCell = new Point(-1, -1);
-            if (columnPicker != null)
+            if (cellLabel != null)
             {
-                if (columnPicker.Visible)
+                if (cellLabel.Visible)
                 {
-                    columnPicker.HideTooltip();
+                    cellLabel.HideTooltip();
                 }
             }
             lastMouseArgs = null;
@@ -1284,9 +1284,9 @@ namespace C1.Win.FlexGrid
                 return;
             }
 
-            if (columnPicker != null)
+            if (cellLabel != null)
             {
-                columnPicker.HideTooltip();
+                cellLabel.HideTooltip();
             }
             
             // A click is ignored when the current edit cannot be committed, such as a value that
@@ -1401,7 +1401,7 @@ namespace C1.Win.FlexGrid
             // editor outline must be repainted by hand.
             if (UseScrollWindow)
             {
-                Point curCell = Selection2.GetFocusPoint();
+                Point curCell = SelectionManager.GetFocusPoint();
                 if (Editor == null)
                 {
                     InvalidatePoint(curCell);

@@ -26,7 +26,7 @@ namespace C1.Win.FlexGrid
             if (engine == null || Rows.Count <= Rows.Fixed || Cols.Count <= Cols.Fixed)
                 return;
 
-            CellRange sel = Selection2.GetCurrentRange();
+            CellRange sel = SelectionManager.GetCurrentRange();
             int row = extend ? sel.EndRow : sel.StartRow;
             int col = extend ? sel.EndCol : sel.StartCol;
             if (row < Rows.Fixed || row >= Rows.Count)
@@ -102,8 +102,8 @@ namespace C1.Win.FlexGrid
             if (newRow < Rows.Fixed || newCol < Cols.Fixed)
                 return;
 
-            GridActivity saved = ViewPort;
-            ViewPort = extend ? GridActivity.ExtendingSelection : GridActivity.Navigating;
+            GridActivity saved = Activity;
+            Activity = extend ? GridActivity.ExtendingSelection : GridActivity.Navigating;
             try
             {
                 if (extend)
@@ -113,7 +113,7 @@ namespace C1.Win.FlexGrid
             }
             finally
             {
-                ViewPort = saved;
+                Activity = saved;
             }
         }
 
@@ -158,7 +158,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void RaiseBeforeSelChange()
         {
-            var sel = Selection2;
+            var sel = SelectionManager;
             if (sel == null)
                 return;
             var e = new RangeEventArgs(sel.OldRange, sel.NewRange);
@@ -194,7 +194,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void RaiseAfterSelChange()
         {
-            var sel = Selection2;
+            var sel = SelectionManager;
             if (sel == null)
                 return;
             CellRange oldRange = sel.OldRange;
@@ -250,7 +250,7 @@ namespace C1.Win.FlexGrid
         {
             if (hitTester != null)
                 hitTester.EndInteraction();
-            ViewPort = GridActivity.Idle;
+            Activity = GridActivity.Idle;
         }
 
         #endregion
@@ -304,7 +304,7 @@ namespace C1.Win.FlexGrid
         /// as the next key; otherwise it becomes the only one. Raises <see cref="BeforeSort"/> and
         /// <see cref="AfterSort"/>.
         /// </summary>
-        internal void SortColumn2(int col, bool addToSort)
+        internal void SortColumnFromHeader(int col, bool addToSort)
         {
             if (col < 0 || col >= Cols.Count || !FinishEditing())
                 return;

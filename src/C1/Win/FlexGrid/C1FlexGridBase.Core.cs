@@ -29,7 +29,7 @@ namespace C1.Win.FlexGrid
         // the cell editor
         internal CellEditor cellEditor;
         // the label shown over cells whose content is cut (ShowCellLabels); null while off
-        internal CellTooltip columnPicker;
+        internal CellTooltip cellLabel;
         // header glyphs and column filters
         internal GlyphResolver columnHeaderInfo;
         // tinted copies of glyph images
@@ -38,7 +38,7 @@ namespace C1.Win.FlexGrid
         internal DragStarter dragSettings;
         // accepts drop operations (DropMode)
         internal AutoScrollDropHandler dropHandler;
-        // the selection (see Selection2)
+        // the selection (see SelectionManager)
         private SelectionManager selection;
         // the footer rows
         private Footers footers;
@@ -186,10 +186,10 @@ namespace C1.Win.FlexGrid
         {
             if (disposing)
             {
-                if (columnPicker != null)
+                if (cellLabel != null)
                 {
-                    columnPicker.Dispose();
-                    columnPicker = null;
+                    cellLabel.Dispose();
+                    cellLabel = null;
                 }
                 if (cellEditor != null)
                     cellEditor.Dispose();
@@ -230,7 +230,7 @@ namespace C1.Win.FlexGrid
         /// another model (through <see cref="DataSource"/>), a new selection is made for it and
         /// keeps the selection mode.
         /// </summary>
-        internal SelectionManager Selection2
+        internal SelectionManager SelectionManager
         {
             get
             {
@@ -280,7 +280,7 @@ namespace C1.Win.FlexGrid
         /// Gets what the user is doing with the grid: moving the cursor with the keys, selecting,
         /// resizing or moving rows and columns with the mouse, or nothing.
         /// </summary>
-        internal GridActivity ViewPort { get; set; } = GridActivity.Idle;
+        internal GridActivity Activity { get; set; } = GridActivity.Idle;
 
         /// <summary>
         /// Gets the view settings of the grid.

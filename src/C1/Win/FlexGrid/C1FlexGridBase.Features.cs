@@ -38,7 +38,7 @@ namespace C1.Win.FlexGrid
                 filteredRows.Clear();
                 engine.SetDataBinding(dataSource, dataMember, autoGenerateColumns);
                 NewRowController.Reset();
-                filterLogBuildStarter();
+                RebuildRowDependents();
             }
             finally
             {
@@ -63,7 +63,7 @@ namespace C1.Win.FlexGrid
                 RemoveGroupRows();
                 if (engine.IsBound())
                     engine.UpdateGridRows(this, true);
-                filterLogBuildStarter();
+                RebuildRowDependents();
             }
             finally
             {
@@ -76,7 +76,7 @@ namespace C1.Win.FlexGrid
         /// Builds again what depends on the data rows: the groups, the filters and the footers.
         /// Runs only when one of them is in use.
         /// </summary>
-        internal void filterLogBuildStarter()
+        internal void RebuildRowDependents()
         {
             if (engine == null || rebuildingRows)
                 return;
@@ -101,7 +101,7 @@ namespace C1.Win.FlexGrid
         /// Builds again what depends on the layout of the cells: the footer values and the detail
         /// controls of the rows shown.
         /// </summary>
-        internal void cellLayoutLogBuildStarter()
+        internal void RefreshLayoutDependents()
         {
             if (engine == null || rebuildingRows)
                 return;

@@ -396,7 +396,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal bool IsCellCursor(int row, int col)
         {
-            var sel = Selection2;
+            var sel = SelectionManager;
             return sel != null && sel.IsFocusCell(row, col);
         }
 
@@ -405,7 +405,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal bool IsCellSelected(int row, int col)
         {
-            var sel = Selection2;
+            var sel = SelectionManager;
             return sel != null && sel.IsCellSelected(row, col);
         }
 
@@ -533,7 +533,7 @@ namespace C1.Win.FlexGrid
         internal IList<CellRange> GetCellRanges()
         {
             var list = new List<CellRange>();
-            var sel = Selection2;
+            var sel = SelectionManager;
             if (sel == null)
                 return list;
             if (SelectionMode == SelectionModeEnum.MultiRange)

@@ -588,7 +588,7 @@ namespace C1.Win.FlexGrid
                 FocusRectStyle = value;
                 // Only the current cell is repainted, because the focus rectangle is drawn there
                 // alone.
-                InvalidatePoint(Selection2.GetFocusPoint());
+                InvalidatePoint(SelectionManager.GetFocusPoint());
             }
         }
 
@@ -772,10 +772,10 @@ namespace C1.Win.FlexGrid
         DefaultValue(false), C1Category("Behavior")]
         public bool ShowCellLabels
         {
-            // Labels count as on exactly while a CellTooltip instance exists in columnPicker.
+            // Labels count as on exactly while a CellTooltip instance exists in cellLabel.
             get
             {
-                return columnPicker != null;
+                return cellLabel != null;
             }
             // Creating or disposing the label window can move activation, so the form's focus
             // state is captured first and restored afterwards.
@@ -789,18 +789,18 @@ namespace C1.Win.FlexGrid
                 var ctl = form != null ? form.ActiveControl : null;
 
                 // first, then last
-                if (value && columnPicker == null)
+                if (value && cellLabel == null)
                 {
-                    columnPicker = new CellTooltip(this);
+                    cellLabel = new CellTooltip(this);
                     // The delay is copied when the tooltip is created. Later changes reach it
                     // through CellLabelDelay.
-                    columnPicker.Delay = this.CellLabelDelay;
+                    cellLabel.Delay = this.CellLabelDelay;
                 }
-                if (!value && columnPicker != null)
+                if (!value && cellLabel != null)
                 {
-                    columnPicker.Visible = false;
-                    columnPicker.Dispose();
-                    columnPicker = null;
+                    cellLabel.Visible = false;
+                    cellLabel.Dispose();
+                    cellLabel = null;
                 }
                 if (focused && form != null)
                 {
@@ -812,9 +812,9 @@ namespace C1.Win.FlexGrid
                         ctl.Focus();
                 }
                 // The label is shown only after focus has been restored.
-                if (value && columnPicker != null)
+                if (value && cellLabel != null)
                 {
-                    columnPicker.ShowTooltip();
+                    cellLabel.ShowTooltip();
                 }
             }
         }
@@ -839,11 +839,11 @@ namespace C1.Win.FlexGrid
                     cellLabelDelay = value;
                     if (ShowCellLabels)
                     {
-                        if (columnPicker == null)
+                        if (cellLabel == null)
                         {
-                            columnPicker = new CellTooltip(this);
+                            cellLabel = new CellTooltip(this);
                         }
-                        columnPicker.Delay = cellLabelDelay;
+                        cellLabel.Delay = cellLabelDelay;
                     }
                 }
             }
@@ -894,8 +894,8 @@ namespace C1.Win.FlexGrid
             get
             {
                 // Returns -1 before the selection object exists.
-                if (Selection2 != null)
-                    return Selection2.CurrentRange.StartRow;
+                if (SelectionManager != null)
+                    return SelectionManager.CurrentRange.StartRow;
                 return -1;
             }
             set
@@ -915,8 +915,8 @@ namespace C1.Win.FlexGrid
         {
             get
             {
-                if (Selection2 != null)
-                    return Selection2.CurrentRange.StartCol;
+                if (SelectionManager != null)
+                    return SelectionManager.CurrentRange.StartCol;
                 return -1;
             }
             set
@@ -932,11 +932,11 @@ namespace C1.Win.FlexGrid
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int RowSel
         {
-            get { return Selection2.CurrentRange.EndRow; }
+            get { return SelectionManager.CurrentRange.EndRow; }
             set
             {
                 // Moves only the selection end and keeps the anchor cell. It does not scroll.
-                Selection2.ExtendMultiRange(value, this.ColSel);
+                SelectionManager.ExtendMultiRange(value, this.ColSel);
                 this.ExtendSelection(value, this.ColSel, false);
             }
         }
@@ -947,10 +947,10 @@ namespace C1.Win.FlexGrid
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int ColSel
         {
-            get { return Selection2.CurrentRange.EndCol; }
+            get { return SelectionManager.CurrentRange.EndCol; }
             set
             {
-                Selection2.ExtendMultiRange(this.RowSel, value);
+                SelectionManager.ExtendMultiRange(this.RowSel, value);
                 this.ExtendSelection(this.RowSel, value, false);
             }
         }
@@ -1502,7 +1502,7 @@ namespace C1.Win.FlexGrid
         C1Category("Behavior")]
         public SelectionModeEnum SelectionMode
         {
-            get { return Selection2.SelectionMode; }
+            get { return SelectionManager.SelectionMode; }
             set
             {
                 // Reassigning the same mode does nothing. A new mode reapplies the current
@@ -1514,7 +1514,7 @@ namespace C1.Win.FlexGrid
                     changingSelectionMode = true;
                     try
                     {
-                        Selection2.SelectionMode = value;
+                        SelectionManager.SelectionMode = value;
                         this.Select(this.Row, this.Col, this.RowSel, this.ColSel, false);
                     }
                     finally
@@ -1538,7 +1538,7 @@ namespace C1.Win.FlexGrid
         /// </remarks>
         public void Select(CellRange rg, bool show)
         {
-            Selection2.SelectRange(this, rg, show, false);
+            SelectionManager.SelectRange(this, rg, show, false);
         }
 
         /// <summary>
@@ -1559,7 +1559,7 @@ namespace C1.Win.FlexGrid
                 throw new InvalidOperationException(RuntimeStrings.Errors.SelectionModeIsNotMultiRange);
             }
 
-            Selection2.SelectRanges(this, ranges, show, false);
+            SelectionManager.SelectRanges(this, ranges, show, false);
         }
 
         /// <summary>
@@ -1644,7 +1644,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal void ExtendSelection(int rowSel, int colSel, bool show)
         {
-            CellRange ss = Selection2.GetCurrentRange();
+            CellRange ss = SelectionManager.GetCurrentRange();
             if (ss.EndRow != rowSel || ss.EndCol != colSel)
             {
                 Select(ss.StartRow, ss.StartCol, rowSel, colSel, show);
@@ -1658,7 +1658,7 @@ namespace C1.Win.FlexGrid
 
         internal void ApplyTreeSelection(int r0, int r1, bool show, RowCollection dataSource)
         {
-            Selection2.SelectRow(this, r0, r1, show, dataSource);
+            SelectionManager.SelectRow(this, r0, r1, show, dataSource);
         }
 
         internal bool HasPendingSelection()

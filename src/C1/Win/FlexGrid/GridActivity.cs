@@ -1,7 +1,7 @@
 namespace C1.Win.FlexGrid
 {
     /// <summary>
-    /// What the user is doing with the grid (the grid's ViewPort). Editing never starts by itself
+    /// What the user is doing with the grid (the grid's Activity). Editing never starts by itself
     /// while the grid is idle or the mouse selects, resizes or moves rows and columns; when the
     /// cursor moves by keyboard, list-box selection skips hidden rows.
     /// </summary>

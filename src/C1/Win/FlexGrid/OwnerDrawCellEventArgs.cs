@@ -173,7 +173,7 @@ namespace C1.Win.FlexGrid
 			// Nothing is drawn while measuring or with zero width or height, and Handled stays as
 			// it was.
 			if (Measuring || Bounds.Width == 0 || Bounds.Height == 0) return;
-			_view.DrawCell2(_graphics, Row, Col, StyleDisplay, Bounds, Text, CharRanges, Image, flags, SparklineValue, ColorMode, DrawImage);
+			_view.DrawCellCore(_graphics, Row, Col, StyleDisplay, Bounds, Text, CharRanges, Image, flags, SparklineValue, ColorMode, DrawImage);
 			// Handled is set only after the default drawing has run.
 			Handled = true;
 		}
