@@ -30,7 +30,7 @@ internal class GridControlState : IDisposable
 	private bool _isDisposed;
 
 	private C1FlexGridBase _g;
-	private VisibilityMode _state;
+	private MouseOperation _state;
 	private HitTestInfo _eDown;
 	private Point _p;
 	private Rectangle _sRgn;
@@ -326,7 +326,7 @@ internal class GridControlState : IDisposable
 
 	#region --- properties ---
 
-	internal VisibilityMode DragState
+	internal MouseOperation DragState
 	{
 		get
 		{
@@ -373,7 +373,7 @@ internal class GridControlState : IDisposable
 
 	internal void OnAutoScrollTick(object sender, EventArgs e)
 	{
-		if (_state == VisibilityMode.None || !_g.Focused || !_g.Capture)
+		if (_state == MouseOperation.None || !_g.Focused || !_g.Capture)
 		{
 			_timer.Enabled = false;
 			return;
@@ -419,16 +419,16 @@ internal class GridControlState : IDisposable
 		HitTestInfo ht = HitTest(e.X, e.Y, HitTestOptions.Standard);
 		bool left = (e.Button & MouseButtons.Left) != 0;
 
-		if (left && _state == VisibilityMode.Dragging)
+		if (left && _state == MouseOperation.Dragging)
 		{
 			_g.HoverCell = new Point(ht.Column, ht.Row);
 		}
-		if (left && _state == VisibilityMode.Selecting)
+		if (left && _state == MouseOperation.Selecting)
 		{
-			_state = VisibilityMode.SelectingMoved;
+			_state = MouseOperation.SelectingMoved;
 			_g.ClearHoverRanges();
 		}
-		else if (left && _state != VisibilityMode.None)
+		else if (left && _state != MouseOperation.None)
 		{
 			_g.ClearHoverRanges();
 		}
@@ -446,7 +446,7 @@ internal class GridControlState : IDisposable
 			return false;
 
 		// finish pending operations
-		if (_state != VisibilityMode.None)
+		if (_state != MouseOperation.None)
 		{
 			_overlay.Clear();
 			_timer.Enabled = false;
@@ -461,30 +461,30 @@ internal class GridControlState : IDisposable
 		{
 			case HitTestTypeEnum.ColumnResize:
 				_p.X = ht.Column;
-				_state = VisibilityMode.ResizePending;
+				_state = MouseOperation.ResizePending;
 				_g.SetCursor(_g.Transposed ? InteractionCursor.RowResize : InteractionCursor.ColResize);
 				return true;
 			case HitTestTypeEnum.RowResize:
 				_p.Y = ht.Row;
-				_state = VisibilityMode.ResizePending;
+				_state = MouseOperation.ResizePending;
 				_g.SetCursor(_g.Transposed ? InteractionCursor.ColResize : InteractionCursor.RowResize);
 				return true;
 			case HitTestTypeEnum.ColumnFreeze:
 				_p.X = ht.Column;
-				_state = VisibilityMode.FreezePending;
+				_state = MouseOperation.FreezePending;
 				_g.SetCursor(InteractionCursor.ColFreeze);
 				return true;
 			case HitTestTypeEnum.RowFreeze:
 				_p.Y = ht.Row;
-				_state = VisibilityMode.FreezePending;
+				_state = MouseOperation.FreezePending;
 				_g.SetCursor(InteractionCursor.RowFreeze);
 				return true;
 			default:
-				_state = VisibilityMode.None;
+				_state = MouseOperation.None;
 				_g.SetCursor(InteractionCursor.Default);
 				if (_g.dragSettings.CanStartDrag(e))
 				{
-					_state = VisibilityMode.DragDrop;
+					_state = MouseOperation.DragDrop;
 					_g.SetCursor(InteractionCursor.Grab);
 					return true;
 				}
@@ -630,7 +630,7 @@ internal class GridControlState : IDisposable
 		if (e.Clicks != 1)
 			return false;
 
-		if (_state == VisibilityMode.DragDrop)
+		if (_state == MouseOperation.DragDrop)
 		{
 			EndInteraction();
 			_g.dragSettings.StartDrag(e);
@@ -639,9 +639,9 @@ internal class GridControlState : IDisposable
 
 		_eDown = HitTest(e.X, e.Y, HitTestOptions.Full);
 
-		if (_state == VisibilityMode.ResizePending)
+		if (_state == MouseOperation.ResizePending)
 			return TryBeginResize(e);
-		if (_state == VisibilityMode.FreezePending)
+		if (_state == MouseOperation.FreezePending)
 			return TryBeginFreeze(e);
 
 		// Editing is tried only when no header or border press is pending.
@@ -669,7 +669,7 @@ internal class GridControlState : IDisposable
 			_g.OnBeforeResizeColumn(ev);
 			if (!ev.Cancel)
 			{
-				_state = VisibilityMode.Resizing;
+				_state = MouseOperation.Resizing;
 				_MouseResizeColumn(e, true);
 				return true;
 			}
@@ -680,7 +680,7 @@ internal class GridControlState : IDisposable
 			_g.OnBeforeResizeRow(ev);
 			if (!ev.Cancel)
 			{
-				_state = VisibilityMode.Resizing;
+				_state = MouseOperation.Resizing;
 				_MouseResizeRow(e, true);
 				return true;
 			}
@@ -696,7 +696,7 @@ internal class GridControlState : IDisposable
 			_g.OnBeforeFreezeColumn(ev);
 			if (!ev.Cancel)
 			{
-				_state = VisibilityMode.Freezing;
+				_state = MouseOperation.Freezing;
 				_GroupMouseFreezeColumn(e, true);
 				return true;
 			}
@@ -707,7 +707,7 @@ internal class GridControlState : IDisposable
 			_g.OnBeforeFreezeRow(ev);
 			if (!ev.Cancel)
 			{
-				_state = VisibilityMode.Freezing;
+				_state = MouseOperation.Freezing;
 				_GroupMouseFreezeRow(e, true);
 				return true;
 			}
@@ -777,7 +777,7 @@ internal class GridControlState : IDisposable
 					// multi-column sort.
 					if (Control.ModifierKeys == Keys.None || Control.ModifierKeys == Keys.Control)
 					{
-						_state = VisibilityMode.HeaderDown;
+						_state = MouseOperation.HeaderDown;
 						_p = new Point(_eDown.Column, -1);
 						_g.ShowCell(-1, _p.X);
 						return true;
@@ -787,7 +787,7 @@ internal class GridControlState : IDisposable
 			case HitTestTypeEnum.RowHeader:
 				if (_RowAllowDragging(_eDown.Row) && Control.ModifierKeys == Keys.None)
 				{
-					_state = VisibilityMode.HeaderDown;
+					_state = MouseOperation.HeaderDown;
 					_p = new Point(-1, _eDown.Row);
 					_g.ShowCell(_p.Y, -1);
 					return true;
@@ -1025,7 +1025,7 @@ internal class GridControlState : IDisposable
 		// list box toggling with Ctrl
 		if (ctrlDown && _g.SelectionMode == SelectionModeEnum.ListBox && !_g.SelectionManager.IsLocked)
 		{
-			_state = VisibilityMode.ListBox;
+			_state = MouseOperation.ListBox;
 			_rowColl_DS = _g.Rows.Selected;
 			// Ctrl-drag applies the opposite of the pressed row's state to every row it crosses.
 			// The selection snapshot is taken at this press.
@@ -1034,13 +1034,13 @@ internal class GridControlState : IDisposable
 			return true;
 		}
 
-		_state = VisibilityMode.Selecting;
-		if (fixedRow) _state = VisibilityMode.SelectingColumns;
-		if (fixedCol) _state = VisibilityMode.SelectingRows;
+		_state = MouseOperation.Selecting;
+		if (fixedRow) _state = MouseOperation.SelectingColumns;
+		if (fixedCol) _state = MouseOperation.SelectingRows;
 		// A corner click clears the state. Column headers win over row headers when only one is
 		// fixed.
 		if (fixedRow && fixedCol)
-			_state = VisibilityMode.None;
+			_state = MouseOperation.None;
 
 		// cheap check
 		if (_g.Rows.Count == _g.Rows.Fixed)
@@ -1076,7 +1076,7 @@ internal class GridControlState : IDisposable
 			return false;
 
 		// check for resizing
-		if (_state == VisibilityMode.Resizing)
+		if (_state == MouseOperation.Resizing)
 		{
 			if (_p.X > -1)
 				_MouseResizeColumn(e, false);
@@ -1086,7 +1086,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// check for freezing
-		if (_state == VisibilityMode.Freezing)
+		if (_state == MouseOperation.Freezing)
 		{
 			if (_p.X > -1)
 				_GroupMouseFreezeColumn(e, false);
@@ -1096,7 +1096,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// dragging a column: scroll near the edges
-		if (_state == VisibilityMode.Dragging && _p.X >= 0)
+		if (_state == MouseOperation.Dragging && _p.X >= 0)
 		{
 			int dir = 0;
 			if (_sRgn.Right - e.X < EdgeTolerance)
@@ -1113,7 +1113,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// dragging a row: scroll near the edges
-		if (_state == VisibilityMode.Dragging && _p.Y >= 0)
+		if (_state == MouseOperation.Dragging && _p.Y >= 0)
 		{
 			int dir = 0;
 			if (_sRgn.Bottom - e.Y < EdgeTolerance)
@@ -1127,7 +1127,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// start dragging a header once the mouse moved far enough
-		if (_state == VisibilityMode.HeaderDown)
+		if (_state == MouseOperation.HeaderDown)
 		{
 			// A header drag starts only after more than DragStartDistance px along its axis.
 			// Smaller moves keep the press a click.
@@ -1194,8 +1194,8 @@ internal class GridControlState : IDisposable
 		bool extending = _g.SelectionManager.SupportsRangeSelection();
 		switch (_state)
 		{
-			case VisibilityMode.Selecting:
-			case VisibilityMode.SelectingMoved:
+			case MouseOperation.Selecting:
+			case MouseOperation.SelectingMoved:
 				if (_g.SelectionMode == SelectionModeEnum.MultiRange)
 				{
 					if ((Control.ModifierKeys & Keys.Shift) != 0)
@@ -1208,17 +1208,17 @@ internal class GridControlState : IDisposable
 				else
 					_g.SelectPoint(cell, true);
 				return true;
-			case VisibilityMode.ListBox:
+			case MouseOperation.ListBox:
 				_g.ApplyTreeSelection(cell.Y, cell.X, _bset_LBR, _rowColl_DS);
 				return true;
-			case VisibilityMode.SelectingRows:
+			case MouseOperation.SelectingRows:
 				if (extending)
 					_g.ExtendSelection(cell.Y, _g.ColSel, false);
 				else
 					_g.Select(cell.Y, _g.Col, true);
 				_g.ShowCell(_g.RowSel, -1);
 				return true;
-			case VisibilityMode.SelectingColumns:
+			case MouseOperation.SelectingColumns:
 				if (extending)
 					_g.ExtendSelection(_g.RowSel, cell.X, false);
 				else
@@ -1236,7 +1236,7 @@ internal class GridControlState : IDisposable
 			return false;
 
 		// finish column resizing
-		if (_state == VisibilityMode.Resizing && _p.X > -1 && e.X != _eDown.X)
+		if (_state == MouseOperation.Resizing && _p.X > -1 && e.X != _eDown.X)
 		{
 			RowColEventArgs ev = new RowColEventArgs(-1, _p.X);
 			int delta;
@@ -1264,7 +1264,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// finish row resizing
-		if (_state == VisibilityMode.Resizing && _p.Y > -1 && e.Y != _eDown.Y)
+		if (_state == MouseOperation.Resizing && _p.Y > -1 && e.Y != _eDown.Y)
 		{
 			RowColEventArgs ev = new RowColEventArgs(_p.Y, -1);
 			int delta;
@@ -1288,7 +1288,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// finish freezing
-		if (_state == VisibilityMode.Freezing && _p.X > -1)
+		if (_state == MouseOperation.Freezing && _p.X > -1)
 		{
 			// The freeze gap index becomes a frozen count: with Fixed = 1 and gap 4, Frozen = 3.
 			_g.Cols.Frozen = _indRes - _g.Cols.Fixed;
@@ -1298,7 +1298,7 @@ internal class GridControlState : IDisposable
 			return true;
 		}
 
-		if (_state == VisibilityMode.Freezing && _p.Y > -1)
+		if (_state == MouseOperation.Freezing && _p.Y > -1)
 		{
 			_g.Rows.Frozen = _indRes - _g.Rows.Fixed;
 			RowColEventArgs ev = new RowColEventArgs(_g.Rows.Frozen, -1);
@@ -1308,7 +1308,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// finish column dragging
-		if (_state == VisibilityMode.Dragging && _p.X > -1)
+		if (_state == MouseOperation.Dragging && _p.X > -1)
 		{
 			int old = _p.X;
 			int target = _indRes;
@@ -1341,7 +1341,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// finish row dragging
-		if (_state == VisibilityMode.Dragging && _p.Y > -1)
+		if (_state == MouseOperation.Dragging && _p.Y > -1)
 		{
 			int old = _p.Y;
 			int target = _indRes;
@@ -1366,7 +1366,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// sort on header click
-		if (_state == VisibilityMode.HeaderDown && !_g.IsDesignMode())
+		if (_state == MouseOperation.HeaderDown && !_g.IsDesignMode())
 		{
 			Point cell = _g.GetCellAt(e.X, e.Y);
 			int row = cell.Y;
@@ -1391,7 +1391,7 @@ internal class GridControlState : IDisposable
 		}
 
 		// finish selecting
-		if (_state == VisibilityMode.Selecting || _state == VisibilityMode.SelectingMoved)
+		if (_state == MouseOperation.Selecting || _state == MouseOperation.SelectingMoved)
 		{
 			if (!_g.SelectionManager.IsLocked)
 			{
@@ -1405,7 +1405,7 @@ internal class GridControlState : IDisposable
 			return true;
 		}
 
-		if (_state == VisibilityMode.HeaderDown)
+		if (_state == MouseOperation.HeaderDown)
 		{
 			HandleCellSelection(e);
 			EndInteraction();
@@ -1610,7 +1610,7 @@ internal class GridControlState : IDisposable
 	{
 		_overlay.Clear();
 		_g.SetCursor(InteractionCursor.Default);
-		_state = VisibilityMode.None;
+		_state = MouseOperation.None;
 		_timer.Enabled = false;
 		_p.X = _p.Y = -1;
 		_rowColl_DS = null;
@@ -1623,10 +1623,10 @@ internal class GridControlState : IDisposable
 		// Selection states survive a cancel; only resize, freeze, header press and drag end.
 		switch (_state)
 		{
-			case VisibilityMode.Resizing:
-			case VisibilityMode.Freezing:
-			case VisibilityMode.HeaderDown:
-			case VisibilityMode.Dragging:
+			case MouseOperation.Resizing:
+			case MouseOperation.Freezing:
+			case MouseOperation.HeaderDown:
+			case MouseOperation.Dragging:
 				EndInteraction();
 				return;
 		}
@@ -1987,7 +1987,7 @@ internal class GridControlState : IDisposable
 			while (_secR < _g.Cols.Count - 1 && _ColumnAllowDragging(_secR + 1)) { _secR++; }
 			if (_secR == _firstR) return;
 
-			_state = VisibilityMode.Dragging;
+			_state = MouseOperation.Dragging;
 			_g.SetCursor(InteractionCursor.DragColumn);
 			rgn = _g.GetCellRectDisplay(_p.Y, _p.X);
 			rgn.Intersect(_g.ClientRectangle);
@@ -2022,7 +2022,7 @@ internal class GridControlState : IDisposable
 		DragRowColEventArgs ev;
 		if (cursorOnly)
 		{
-			_state = VisibilityMode.Dragging;
+			_state = MouseOperation.Dragging;
 			_g.SetCursor(InteractionCursor.DragRow);
 			_firstR = _secR = _p.Y;
 			while (_firstR > _g.Rows.Fixed && _RowAllowDragging(_firstR - 1)) { _firstR--; }
@@ -2234,7 +2234,7 @@ internal class GridControlState : IDisposable
 			return false;
 		// A successful scroll re-arms HeaderDown so the next move rebuilds the drag marker. The
 		// result is false only when nothing moved.
-		_state = VisibilityMode.HeaderDown;
+		_state = MouseOperation.HeaderDown;
 		return true;
 	}
 

@@ -455,7 +455,7 @@ namespace C1.Win.FlexGrid
 					RowColEventArgs ca = new RowColEventArgs(e.StartRow, engine.Tree.Column);
 					this.OnBeforeCollapse(ca);
 					// The handler's cancel choice is handed back so the collapse can be stopped.
-					engine.Tree.isSuspended = ca.Cancel;
+					engine.Tree.collapseCancelled = ca.Cancel;
 					break;
 
 				case GridChangedTypeEnum.AfterCollapse:

@@ -23,7 +23,7 @@ namespace C1.Win.FlexGrid
         private bool _disposed;
         internal GridContext grid;
 
-        internal bool isSuspended;
+        internal bool collapseCancelled;
 
         private const int c_defaultIndent = 13;
         private int _indent = c_defaultIndent;
@@ -347,7 +347,7 @@ namespace C1.Win.FlexGrid
             // The flag is read after the BeforeCollapse notification, so anything that sets it
             // while that notification runs cancels the whole call, and AfterCollapse is then not
             // raised.
-            if (grid.Tree.isSuspended)
+            if (grid.Tree.collapseCancelled)
                 return;
 
             try

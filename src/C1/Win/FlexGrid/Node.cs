@@ -212,7 +212,7 @@ namespace C1.Win.FlexGrid
                 grid.OnGridChanged(GridChangedTypeEnum.BeforeCollapse, oldRow, -1);
 
                 // check if operation was cancelled
-                if (grid.Tree.isSuspended)
+                if (grid.Tree.collapseCancelled)
 					return;
 
                 var range = GetSubtreeRange();

@@ -304,8 +304,8 @@ namespace C1.Win.FlexGrid.Util.Styles
 
 		internal bool Transposed
 		{
-			get { return _emphasized; }
-			set { _emphasized = value; }
+			get { return _transposed; }
+			set { _transposed = value; }
 		}
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 			BorderPainter border = (BorderPainter)s.GetAttribute("Border");
 			if ((what & BorderDefaults.Border) != 0)
 			{
-				border.DrawBorder(gr, r, _RTL, _emphasized, inClipboard, colorMode);
+				border.DrawBorder(gr, r, _RTL, _transposed, inClipboard, colorMode);
 			}
 
 			r = border.GetInnerRect(r, _RTL);
@@ -1245,7 +1245,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 		
 		internal bool useGdi;
 		internal Brush fillBrush;
-		private bool _emphasized;
+		private bool _transposed;
 		private Dictionary<Image, Bitmap> _images;
 		private static Random _random = new Random();
 		#endregion

@@ -4,7 +4,7 @@ namespace C1.Win.FlexGrid
     /// The mouse operation in progress on the grid (GridControlState.DragState): what a press of the
     /// left button started and what the following mouse moves and the release do.
     /// </summary>
-    internal enum VisibilityMode
+    internal enum MouseOperation
     {
         /// <summary>
         /// No mouse operation is in progress.
