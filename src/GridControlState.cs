@@ -46,7 +46,7 @@ internal class GridControlState : IDisposable
 	private ToolTip _toolTip;
 	private Component _errorProvider;
 	private bool _isDownFooter;
-	private bool _isDragging;
+	private bool _isMouseOver;
 	private int _minX;
 	private int _maxX;
 
@@ -386,27 +386,27 @@ internal class GridControlState : IDisposable
 			return;
 		}
 
-		// This replays the pointer as a mouse-down at its current spot, so selection keeps
+		// This replays the pointer as a mouse move at its current spot, so selection keeps
 		// extending while the pointer rests outside the scrollable area. It stops once the state
 		// is None, focus or capture is lost, or the pointer is back inside.
-		HandleMouseDown(new MouseEventArgs(Control.MouseButtons, 0, pt.X, pt.Y, 0));
+		HandleMouseMove(new MouseEventArgs(Control.MouseButtons, 0, pt.X, pt.Y, 0));
 	}
 
-	internal bool IsDragging
+	internal bool IsMouseOver
 	{
-		get { return _isDragging; }
-		private set { _isDragging = value; }
+		get { return _isMouseOver; }
+		private set { _isMouseOver = value; }
 	}
 
-	internal void BeginDrag(EventArgs e)
+	internal void HandleMouseEnter(EventArgs e)
 	{
-		IsDragging = true;
+		IsMouseOver = true;
 		_g.ClearHoverRanges();
 	}
 
-	internal void EndDrag(EventArgs e)
+	internal void HandleMouseLeave(EventArgs e)
 	{
-		IsDragging = false;
+		IsMouseOver = false;
 		_g.ClearHoverRanges();
 	}
 
@@ -414,7 +414,7 @@ internal class GridControlState : IDisposable
 
 	#region --- mouse handling ---
 
-	internal bool HandleMouseDown(MouseEventArgs e)
+	internal bool HandleMouseMove(MouseEventArgs e)
 	{
 		HitTestInfo ht = HitTest(e.X, e.Y, HitTestOptions.Standard);
 		bool left = (e.Button & MouseButtons.Left) != 0;
@@ -437,7 +437,7 @@ internal class GridControlState : IDisposable
 			_g.UpdateHover(ht.Row, ht.Column);
 		}
 
-		if (left && !HandleMouseMove(e))
+		if (left && !HandleLeftButtonDrag(e))
 			return false;
 
 		// With any button reported the method ends here, so the pending resize, freeze and drag
@@ -618,7 +618,7 @@ internal class GridControlState : IDisposable
 
 	#region --- clicks ---
 
-	internal bool HandleMouseUp(MouseEventArgs e)
+	internal bool HandleMouseDown(MouseEventArgs e)
 	{
 		if ((e.Button & MouseButtons.Left) == 0)
 		{
@@ -1067,7 +1067,7 @@ internal class GridControlState : IDisposable
 		return true;
 	}
 
-	internal bool HandleMouseMove(MouseEventArgs e)
+	internal bool HandleLeftButtonDrag(MouseEventArgs e)
 	{
 		// The auto-scroll timer stays on only when this move extended a selection.
 		_timer.Enabled = false;
@@ -1107,7 +1107,7 @@ internal class GridControlState : IDisposable
 			// The recursive call therefore goes through the HeaderDown branch and restarts the
 			// marker against the scrolled layout, instead of recursing here again.
 			if (dir != 0 && _ScrollByWidthHeight(dir, 0))
-				return HandleMouseMove(e);
+				return HandleLeftButtonDrag(e);
 			DragColumnMarker(e, false);
 			return true;
 		}
@@ -1121,7 +1121,7 @@ internal class GridControlState : IDisposable
 			if (e.Y - _sRgn.Top < EdgeTolerance)
 				dir = -1;
 			if (dir != 0 && _ScrollByWidthHeight(0, dir))
-				return HandleMouseMove(e);
+				return HandleLeftButtonDrag(e);
 			DragRowMarker(e, false);
 			return true;
 		}
@@ -1230,7 +1230,7 @@ internal class GridControlState : IDisposable
 		}
 	}
 
-	internal bool HandleMouseRelease(MouseEventArgs e)
+	internal bool HandleMouseUp(MouseEventArgs e)
 	{
 		if ((e.Button & MouseButtons.Left) == 0)
 			return false;

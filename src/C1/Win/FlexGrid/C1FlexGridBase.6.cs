@@ -1210,7 +1210,7 @@ namespace C1.Win.FlexGrid
         /// <param name="e">An <see cref="EventArgs"/> that contains the event data.</param>
         protected override void OnMouseEnter(EventArgs e)
         {
-            hitTester.BeginDrag(e);
+            hitTester.HandleMouseEnter(e);
             base.OnMouseEnter(e);
         }
 
@@ -1236,7 +1236,7 @@ namespace C1.Win.FlexGrid
                 }
             }
             lastMouseArgs = null;
-            hitTester.EndDrag(e);
+            hitTester.HandleMouseLeave(e);
             base.OnMouseLeave(e);
         }
 
@@ -1260,7 +1260,7 @@ namespace C1.Win.FlexGrid
             {
                 if (b || lastMouseArgs.Button != MouseButtons.None)
                 {
-                    hitTester.HandleMouseDown(e);
+                    hitTester.HandleMouseMove(e);
                 }
                 base.OnMouseMove(e);
                 lastMouseArgs = e;
@@ -1305,7 +1305,7 @@ namespace C1.Win.FlexGrid
                 if (!Focused) return;
             }
             if (hitTester != null)
-                hitTester.HandleMouseUp(e);
+                hitTester.HandleMouseDown(e);
             base.OnMouseDown(e);
         }
 
@@ -1317,7 +1317,7 @@ namespace C1.Win.FlexGrid
         {
             if (cellEditor != null) IsCellPressed = false;
             if (hitTester != null)
-                hitTester.HandleMouseRelease(e);
+                hitTester.HandleMouseUp(e);
             base.OnMouseUp(e);
         }
 
