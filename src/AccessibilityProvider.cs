@@ -15,7 +15,7 @@ using System.Windows.Forms;
 /// </summary>
 internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElementProviderFragment, IRawElementProviderSimple, IScrollProvider
 {
-    private SearchTextBoxProvider _scopeFix;
+    private SearchTextBoxProvider _searchBoxProvider;
     private ColumnPickerView _owner;
     private IRawElementProviderFragment _parent;
     private List<IRawElementProviderFragment> _fragments;
@@ -89,14 +89,14 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
         if (_owner.FilterPanel != null)
         {
             SearchTextBox searchTextBox = _owner.FilterPanel.SearchBox;
-            _scopeFix = searchTextBox.provider;
-            if (_scopeFix != null)
+            _searchBoxProvider = searchTextBox.provider;
+            if (_searchBoxProvider != null)
             {
-                BindScopeFix(_scopeFix);
+                BindSearchBoxProvider(_searchBoxProvider);
             }
             else
             {
-                searchTextBox.UiaProviderCreated += ScopeFixChanged;
+                searchTextBox.UiaProviderCreated += SearchBox_UiaProviderCreated;
             }
         }
         // Target indices start at 1 and follow ItemsByColumn order.
@@ -135,13 +135,13 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
         this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.BoundingRectangleProperty, e.OldValue.ToDouble(), _owner.RectangleToScreen(_owner.Bounds).ToDouble()));
     }
 
-    private void ScopeFixChanged(object sender, EventArgs e)
+    private void SearchBox_UiaProviderCreated(object sender, EventArgs e)
     {
         SearchTextBox searchTextBox = (SearchTextBox)sender;
         // Unsubscribed first so the search box is bound only once, even if it creates another
         // provider.
-        searchTextBox.UiaProviderCreated -= ScopeFixChanged;
-        BindScopeFix(searchTextBox.provider);
+        searchTextBox.UiaProviderCreated -= SearchBox_UiaProviderCreated;
+        BindSearchBoxProvider(searchTextBox.provider);
     }
 
     /// <summary>
@@ -149,12 +149,12 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
     /// Its parent is set last, so it has no bounds or siblings until the structure event has been
     /// raised.
     /// </summary>
-    private void BindScopeFix(SearchTextBoxProvider scopeFix)
+    private void BindSearchBoxProvider(SearchTextBoxProvider searchBoxProvider)
     {
-        _scopeFix = scopeFix;
-        _fragments.Insert(0, _scopeFix);
-        this.RaiseUiaEvent(new StructureChangedEventArgs(StructureChangeType.ChildAdded, _scopeFix.GetRuntimeId()));
-        _scopeFix.SetParent(this);
+        _searchBoxProvider = searchBoxProvider;
+        _fragments.Insert(0, _searchBoxProvider);
+        this.RaiseUiaEvent(new StructureChangedEventArgs(StructureChangeType.ChildAdded, _searchBoxProvider.GetRuntimeId()));
+        _searchBoxProvider.SetParent(this);
     }
 
     /// <summary>
@@ -198,12 +198,12 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
         return _owner.RectangleToScreen(rectangle);
     }
 
-    internal bool TryEnsureVisible(Element element)
+    internal bool IsItemVisible(Element element)
     {
         return _owner.IsItemVisible(element, true);
     }
 
-    internal void ToggleColumn(CheckBoxButtonElement element)
+    internal void ScrollItemIntoView(CheckBoxButtonElement element)
     {
         _owner.ScrollItemIntoView(element);
     }
@@ -245,9 +245,9 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
     public IRawElementProviderFragment GetFocus()
     {
         // The search box takes precedence over column entries. Null when nothing inside has focus.
-        if (_scopeFix != null && _scopeFix.HasFocus)
+        if (_searchBoxProvider != null && _searchBoxProvider.HasFocus)
         {
-            return _scopeFix;
+            return _searchBoxProvider;
         }
         return _items.FirstOrDefault(x => x.HasFocus);
     }

@@ -81,7 +81,7 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
 
     internal void UpdateOffscreenState()
     {
-        bool isOffscreen = !_colListProvider.TryEnsureVisible(_customCb);
+        bool isOffscreen = !_colListProvider.IsItemVisible(_customCb);
         // Only an actual change is reported, so calling this after every scroll does not flood
         // clients.
         if (isOffscreen != _currentIsOffscreen)
@@ -165,6 +165,6 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
 
     public void ScrollIntoView()
     {
-        _colListProvider.ToggleColumn(_customCb);
+        _colListProvider.ScrollItemIntoView(_customCb);
     }
 }

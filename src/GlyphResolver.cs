@@ -16,8 +16,8 @@ using C1.Win.FlexGrid;
 internal class GlyphResolver
 {
 	internal C1FlexGridBase Grid;
-	private bool _showFilterRow = false;
-	private bool _showFilterIcon = false;
+	private bool _columnFiltersEnabled = false;
+	private bool _rowFiltersEnabled = false;
 	private FilterEditorForm _filterForm;
 
 	internal GlyphResolver(C1FlexGridBase flex)
@@ -27,12 +27,12 @@ internal class GlyphResolver
 
 	internal bool ColumnFiltersEnabled
 	{
-		get { return _showFilterRow; }
+		get { return _columnFiltersEnabled; }
 		set
 		{
-			if (value != _showFilterRow)
+			if (value != _columnFiltersEnabled)
 			{
-				_showFilterRow = value;
+				_columnFiltersEnabled = value;
 				Grid.ApplyFilters();
 			}
 		}
@@ -40,12 +40,12 @@ internal class GlyphResolver
 
 	internal bool RowFiltersEnabled
 	{
-		get { return _showFilterIcon; }
+		get { return _rowFiltersEnabled; }
 		set
 		{
-			if (value != _showFilterIcon)
+			if (value != _rowFiltersEnabled)
 			{
-				_showFilterIcon = value;
+				_rowFiltersEnabled = value;
 				Grid.ApplyFilters();
 			}
 		}
@@ -81,7 +81,7 @@ internal class GlyphResolver
 	internal IC1ColumnFilter GetColumnFilter(int col)
 	{
 		// Fixed columns never have a filter, and null is also returned while filtering is off.
-		if (_showFilterRow && col >= Grid.Cols.Fixed && col < Grid.Cols.Count)
+		if (_columnFiltersEnabled && col >= Grid.Cols.Fixed && col < Grid.Cols.Count)
 			return Grid.Cols[col].Filter;
 		return null;
 	}

@@ -50,8 +50,8 @@ internal class SearchTextBoxProvider : IRawElementProviderFragment, IRawElementP
     internal SearchTextBoxProvider(SearchTextBox element)
     {
         _element = element;
-        _element.TextSelectionChanged += caret_changed;
-        _element.SearchTextChanged += path_changed;
+        _element.TextSelectionChanged += search_TextSelectionChanged;
+        _element.SearchTextChanged += search_TextChanged;
         _element.BoundsChanged += search_BoundsChanged;
         _element.EnabledChanged += search_EnabledChanged;
         _element.GotFocus += search_GotFocus;
@@ -82,20 +82,20 @@ internal class SearchTextBoxProvider : IRawElementProviderFragment, IRawElementP
         this.RaiseUiaEvent(new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.BoundingRectangleProperty, e.OldValue.ToDouble(), _columnPicker.ToScreenRectangle(e.NewValue).ToDouble()));
     }
 
-    private void path_changed(object sender, EventArgs e)
+    private void search_TextChanged(object sender, EventArgs e)
     {
         this.RaiseUiaEvent(System.Windows.Automation.TextPatternIdentifiers.TextChangedEvent);
     }
 
-    private void caret_changed(object sender, EventArgs e)
+    private void search_TextSelectionChanged(object sender, EventArgs e)
     {
         this.RaiseUiaEvent(System.Windows.Automation.TextPatternIdentifiers.TextSelectionChangedEvent);
     }
 
     internal void Detach()
     {
-        _element.TextSelectionChanged -= caret_changed;
-        _element.SearchTextChanged -= path_changed;
+        _element.TextSelectionChanged -= search_TextSelectionChanged;
+        _element.SearchTextChanged -= search_TextChanged;
         _element.BoundsChanged -= search_BoundsChanged;
         _element.EnabledChanged -= search_EnabledChanged;
         _element.GotFocus -= search_GotFocus;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 /// <summary>
 /// List box that can draw a check box on each item, bold the checked ones, select items as the user
-/// types and raise ItemCheck2 when a check state changes.
+/// types and raise ItemCheckStateChanged when a check state changes.
 /// </summary>
 internal class TriStateListBox : ListBox {
     private const int SearchResetDelay = 400;
@@ -90,7 +90,7 @@ internal class TriStateListBox : ListBox {
     }
 
     /// <summary>
-    /// Raises ItemCheck2 and repaints the row only when the state really changes; setting the same
+    /// Raises ItemCheckStateChanged and repaints the row only when the state really changes; setting the same
     /// state again does nothing.
     /// </summary>
     public void SetCheckState(int index, CheckState state) {
@@ -120,7 +120,7 @@ internal class TriStateListBox : ListBox {
         }
     }
 
-    public event CheckStateChangedEventHandler ItemCheck2;
+    public event CheckStateChangedEventHandler ItemCheckStateChanged;
 
     protected virtual string GetItemText(object item) {
         return item.ToString();
@@ -151,8 +151,8 @@ internal class TriStateListBox : ListBox {
     }
 
     protected virtual void OnItemCheck(CheckStateChangedEventArgs e) {
-        if(this.ItemCheck2 != null) {
-            this.ItemCheck2(this, e);
+        if(this.ItemCheckStateChanged != null) {
+            this.ItemCheckStateChanged(this, e);
         }
     }
 
@@ -233,7 +233,7 @@ internal class TriStateListBox : ListBox {
         base.OnKeyPress(e);
         // A pause of more than 400 ms or a control character starts a new search string; the
         // timestamp is updated even when a handler already handled the key.
-        if((DateTime.Now.Subtract(lastKeyPressTime).TotalMilliseconds > 400.0) || (e.KeyChar < ' ')) {
+        if((DateTime.Now.Subtract(lastKeyPressTime).TotalMilliseconds > SearchResetDelay) || (e.KeyChar < ' ')) {
             searchText = string.Empty;
         }
         lastKeyPressTime = DateTime.Now;
@@ -308,18 +308,18 @@ internal class TriStateListBox : ListBox {
     /// </summary>
     internal Rectangle GetCheckBoxRectangle(Rectangle bounds, bool withMargin, bool adjustForScroll = false) {
         Rectangle result = new Rectangle(System.Drawing.Point.Empty, GetCheckBoxSize());
-        result.Inflate(3, 3);
+        result.Inflate(CheckBoxMargin, CheckBoxMargin);
         result.X = bounds.X;
         if(adjustForScroll && IsHandleCreated) {
             var scrollInfo = C1.Util.Win.Win32.GetScrollPositionMinimumMaximum(Handle, 0);
-            double scrollbarWidth = Convert.ToDouble(bounds.Width);
+            double itemWidth = Convert.ToDouble(bounds.Width);
             double scrollPosition = Convert.ToDouble(scrollInfo.nPos);
             double minScrollPos = Convert.ToDouble(scrollInfo.nMin);
             double maxScrollPos = Convert.ToDouble(scrollInfo.nMax);
             // Shifts the box left by the horizontal scroll offset scaled to the item width. For
             // example, width 200, range 0..400 and position 100 give 200 / 400 * 100 = 50 pixels.
             // A zero range gives NaN or infinity; only NaN is skipped.
-            double num = scrollbarWidth / (maxScrollPos - minScrollPos) * scrollPosition;
+            double num = itemWidth / (maxScrollPos - minScrollPos) * scrollPosition;
             if(!double.IsNaN(num)) {
                 result.X -= Convert.ToInt32(num);
             }
@@ -329,7 +329,7 @@ internal class TriStateListBox : ListBox {
         }
         result.Y = bounds.Y + (bounds.Height - result.Height) / 2;
         if(!withMargin) {
-            result.Inflate(-3, -3);
+            result.Inflate(-CheckBoxMargin, -CheckBoxMargin);
         }
         return result;
     }
@@ -337,7 +337,7 @@ internal class TriStateListBox : ListBox {
     private void UpdateItemHeight() {
         // With check boxes the row is at least the glyph height plus 6, which matches the 3-pixel
         // margin above and below it.
-        base.ItemHeight = (CheckBoxes ? Math.Max(Font.Height, GetCheckBoxSize().Height + 6) : (Font.Height + 2));
+        base.ItemHeight = (CheckBoxes ? Math.Max(Font.Height, GetCheckBoxSize().Height + 2 * CheckBoxMargin) : (Font.Height + 2));
     }
 
     private static Size GetCheckBoxSize() {

@@ -125,7 +125,7 @@ namespace C1.Win.FlexGrid
                 count == _list.Items.Count ? CheckState.Checked : CheckState.Indeterminate;
         }
 
-        void _list_ItemCheck2(object sender, CheckStateChangedEventArgs e)
+        void _list_ItemCheckStateChanged(object sender, CheckStateChangedEventArgs e)
         {
             if (_updating)
                 return;
@@ -192,7 +192,7 @@ namespace C1.Win.FlexGrid
             this._list.SelectionMode = System.Windows.Forms.SelectionMode.MultiExtended;
             this._list.Size = new System.Drawing.Size(296, 146);
             this._list.TabIndex = 1;
-            this._list.ItemCheck2 += new CheckStateChangedEventHandler(this._list_ItemCheck2);
+            this._list.ItemCheckStateChanged += new CheckStateChangedEventHandler(this._list_ItemCheckStateChanged);
             // 
             // ValueFilterEditor
             // 
