@@ -33,7 +33,7 @@ namespace C1.Win.FlexGrid
         ObservableCollection<AggregateDefinition> _aggregateDefinitions;
 
         string _caption = "";
-        int _height = -1;
+        int _index = -1;
         /// <summary>
         /// Initializes new instance of <see cref="FooterDescription"/> class.
         /// </summary>
@@ -101,17 +101,17 @@ namespace C1.Win.FlexGrid
         }
 
         /// <summary>
-        /// Index is stored in the field named _height; it starts at -1 until a value is assigned.
+        /// Index starts at -1 until a value is assigned.
         /// </summary>
         internal int Index 
         {
             get
             {
-                return _height;
+                return _index;
             }
             set 
             {
-                _height = value;
+                _index = value;
             }
         }
     }

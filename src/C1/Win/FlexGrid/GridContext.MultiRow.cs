@@ -31,7 +31,7 @@ namespace C1.Win.FlexGrid
             bool details = Grid != null && Grid.RowDetailProvider != null;
             int per = details ? 1 : RowsPerItem;
             // with AllowAddNew, ResizeRows counts the new-row template as one of the rows
-            int template = Rows.AmIGettingANewRow() ? 1 : 0;
+            int template = Rows.HasNewRowTemplate() ? 1 : 0;
             // detail rows are added in pairs but removed one by one, so they are always made anew
             if (details || _itemRowsDetails || per != _itemRowsPer)
                 Rows.ResizeRows(Rows.Fixed + template, false, true);

@@ -20,7 +20,7 @@ namespace C1.Win.FlexGrid
         private int _displayColumn;
         private string _keyColumn;
         private string[] _names;
-        private Hashtable _dsolve;
+        private Hashtable _displayValueCache;
 
         /// <summary>
         /// Initializes the new instance of the <see cref="MultiColumnDictionary"/> class. 
@@ -129,9 +129,9 @@ namespace C1.Win.FlexGrid
         /// </summary>
         public new void Clear()
         {
-            if (_dsolve != null)
+            if (_displayValueCache != null)
             {
-                _dsolve.Clear();
+                _displayValueCache.Clear();
             }
             base.Clear();
         }
@@ -153,7 +153,7 @@ namespace C1.Win.FlexGrid
             {
                 base.Add(key, value);
             }
-            _dsolve?.Remove(key);
+            _displayValueCache?.Remove(key);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace C1.Win.FlexGrid
 				{
 					base[i] = null;
 				}
-				_dsolve?.Remove(i);
+				_displayValueCache?.Remove(i);
 			}
 		}
 
@@ -194,9 +194,9 @@ namespace C1.Win.FlexGrid
         {
             // Display texts are cached per key on first use. Clear empties the cache, Add and the
             // indexer drop the written key, and Populate calls Clear, so a list rebuild refreshes it.
-            if (_dsolve != null)
+            if (_displayValueCache != null)
             {
-                var resolved = (string)_dsolve[key];
+                var resolved = (string)_displayValueCache[key];
                 if (resolved != null)
                 {
                     return resolved;
@@ -211,11 +211,11 @@ namespace C1.Win.FlexGrid
             if (_displayColumn < values.Length)
             {
                 var resolved = values[_displayColumn];
-                if (_dsolve == null)
+                if (_displayValueCache == null)
                 {
-                    _dsolve = new Hashtable();
+                    _displayValueCache = new Hashtable();
                 }
-                _dsolve[key] = resolved;
+                _displayValueCache[key] = resolved;
                 return resolved;
             }
             return string.Empty;
@@ -262,25 +262,25 @@ namespace C1.Win.FlexGrid
             // The key property and value columns are found by name. With no names given, every
             // item property becomes a column in descriptor order.
             PropertyDescriptor idProp = props[_keyColumn];
-            List<PropertyDescriptor> vpss = [];
+            List<PropertyDescriptor> valueProps = [];
             if (_names != null)
             {
                 foreach (var name in _names)
                 {
-                    vpss.Add(props[name]);
+                    valueProps.Add(props[name]);
                 }
             }
             else
             {
                 foreach (PropertyDescriptor pd in props)
                 {
-                    vpss.Add(pd);
+                    valueProps.Add(pd);
                 }
             }
             foreach (var item in (IList)list)
             {
                 StringBuilder value = new();
-                for (int i = 0; i < vpss.Count; i++)
+                for (int i = 0; i < valueProps.Count; i++)
                 {
                     if (i > 0)
                     {
@@ -288,7 +288,7 @@ namespace C1.Win.FlexGrid
                     }
                     // A null property value formats as an empty string, so the column count stays
                     // the same for every row.
-                    value.AppendFormat("{0}", vpss[i].GetValue(item));
+                    value.AppendFormat("{0}", valueProps[i].GetValue(item));
                 }
                 object key = idProp.GetValue(item);
                 // Writes bypass the tab conversion. A repeated key value keeps the last row.

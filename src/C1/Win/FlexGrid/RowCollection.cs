@@ -12,7 +12,7 @@ namespace C1.Win.FlexGrid
 	{
 		internal int MaxLevel;
 		internal int MinLevel;
-		private int _glyphCol = -1;
+		private int _glyphRow = -1;
 		private bool _glyphVisible = true;
 
 		#region Ctor
@@ -135,11 +135,11 @@ namespace C1.Win.FlexGrid
 		{
 			get 
 			{ 
-				return _glyphCol;
+				return _glyphRow;
 			}
 			set 
 			{ 
-				_glyphCol = value;
+				_glyphRow = value;
 				NotifyGridChanged(GridChangedTypeEnum.RepaintGrid);
 			}
 		}
@@ -149,10 +149,10 @@ namespace C1.Win.FlexGrid
 		/// </summary>
 		internal int GetGlyphRowIndex()
 		{
-			if (_glyphCol >= 0)
+			if (_glyphRow >= 0)
 			{
 				// user sets a value already, return it
-				return _glyphCol;
+				return _glyphRow;
 			}
 			else
 			{
@@ -533,7 +533,7 @@ namespace C1.Win.FlexGrid
 			}
 			// With AllowAddNew active the placeholder row is part of the count, so one fewer data
 			// row is created, and a count of 0 is rejected.
-			if (AmIGettingANewRow())
+			if (HasNewRowTemplate())
 			{
 				count--;
 				if (newrows == 0)
@@ -681,7 +681,7 @@ namespace C1.Win.FlexGrid
 				}
 			}
 
-			if (AmIGettingANewRow())
+			if (HasNewRowTemplate())
 			{
 				_owner.Grid.RenderCache.Reset();
 			}
@@ -739,28 +739,28 @@ namespace C1.Win.FlexGrid
 			return i + 1;
 		}
 
-		internal bool AmIGettingANewRow()
+		internal bool HasNewRowTemplate()
 		{
 			return _owner.Grid.AllowAddNew && !_owner.Grid.IsDesignMode() && !_owner.Grid.IsEditing && !_owner.IsVirtual();
 		}
 
-		internal Row InsertRowAt(int index, bool recalcSizes)
+		internal Row InsertRowAt(int index, bool viaDataSource)
 		{
-			return InsertRowWithFlags(index, recalcSizes, RowFlags.None, 0);
+			return InsertRowWithFlags(index, viaDataSource, RowFlags.None, 0);
 		}
 
-		internal Row InsertRowWithFlags(int index, bool recalcSizes, RowFlags naturalRowFlags, int level)
+		internal Row InsertRowWithFlags(int index, bool viaDataSource, RowFlags rowFlags, int level)
 		{
-			return InsertRowCore(ref index, recalcSizes, naturalRowFlags, level);
+			return InsertRowCore(ref index, viaDataSource, rowFlags, level);
 		}
 
 		// index is passed by reference
-		internal Row InsertRowCore(ref int index, bool recalcSizes, RowFlags naturalRowFlags, int level)
+		internal Row InsertRowCore(ref int index, bool viaDataSource, RowFlags rowFlags, int level)
 		{
-			// In virtual mode with recalcSizes the data source performs the insert and the
+			// In virtual mode with viaDataSource the data source performs the insert and the
 			// returned row is whatever now sits at the index. An insert at the end returns null.
 			// (a bound grid adds and removes its records through the data source)
-			if (recalcSizes && _owner.IsBound())
+			if (viaDataSource && _owner.IsBound())
 			{
 				_owner.Binding.InvokeInsertedRow(index - _fixed);
 				if (index >= _list.Count)
@@ -779,7 +779,7 @@ namespace C1.Win.FlexGrid
 			// placeholder, so the placeholder stays last. Rows flagged IsNaturalRow skip this and
 			// land exactly at the given index.
 			if (index == _list.Count &&
-				(naturalRowFlags & RowFlags.IsNaturalRow) != RowFlags.IsNaturalRow)
+				(rowFlags & RowFlags.IsNaturalRow) != RowFlags.IsNaturalRow)
 			{
 				while (index > 0 && ((Row)_list[index - 1]).IsGroupRow)
 				{
@@ -788,7 +788,7 @@ namespace C1.Win.FlexGrid
 				}
 			}
 			if (index == rows && index > 0 && ((Row)_list[index - 1]).IsNew &&
-				(naturalRowFlags & RowFlags.IsNaturalRow) != RowFlags.IsNaturalRow)
+				(rowFlags & RowFlags.IsNaturalRow) != RowFlags.IsNaturalRow)
 			{
 				index--;
 			}
@@ -801,9 +801,9 @@ namespace C1.Win.FlexGrid
 			// Outline nodes, natural rows and new-row placeholders never get a detail row,
 			// whatever the detail provider says.
 			if (fg != null && fg.RowDetailProvider != null &&
-				((naturalRowFlags & RowFlags.IsNaturalRow) != RowFlags.IsNaturalRow) &&
-				((naturalRowFlags & RowFlags.Node) != RowFlags.Node) &&
-				((naturalRowFlags & RowFlags.NewRow) != RowFlags.NewRow)
+				((rowFlags & RowFlags.IsNaturalRow) != RowFlags.IsNaturalRow) &&
+				((rowFlags & RowFlags.Node) != RowFlags.Node) &&
+				((rowFlags & RowFlags.NewRow) != RowFlags.NewRow)
 				)
 			{
 				IList list = GridDataList;
@@ -875,10 +875,10 @@ namespace C1.Win.FlexGrid
 				if (!flatChanged) Update(index);
 
 			bool fullichange = false;
-			if (naturalRowFlags != 0)
+			if (rowFlags != 0)
 			{
 				row.level = (short)level;
-				row.flags |= naturalRowFlags;
+				row.flags |= rowFlags;
 				fullichange = true;
 			}
 
@@ -924,16 +924,16 @@ namespace C1.Win.FlexGrid
 			return row;
 		}
 
-		internal Row RemoveRowItem(Row row, bool recalcSizes, bool clear = false)
+		internal Row RemoveRowItem(Row row, bool viaDataSource, bool clear = false)
 		{
 			int index = _list.IndexOf (row);
 			if (index == -1) {
 				return null;
 			}
-			return RemoveRowAt(index, recalcSizes, clear);
+			return RemoveRowAt(index, viaDataSource, clear);
 		}
 
-		internal Row RemoveRowAt(int index, bool recalcSizes, bool clear = false)
+		internal Row RemoveRowAt(int index, bool viaDataSource, bool clear = false)
 		{
 			Row row = this[index];
 
@@ -949,7 +949,7 @@ namespace C1.Win.FlexGrid
 			// In virtual mode a bound row is removed through the data source and returned without
 			// touching the list here. Only unbound rows go on to shift the fixed and offset
 			// counts.
-			if (recalcSizes && _owner.IsBound())
+			if (viaDataSource && _owner.IsBound())
 			{
 				if (row.DataIndex > -1)
 				{
@@ -1002,12 +1002,12 @@ namespace C1.Win.FlexGrid
 			return row;
 		}
 
-		internal void MoveRowAt(int indexOld, int indexNew, bool regularNonBindedMove)
+		internal void MoveRowAt(int indexOld, int indexNew, bool viaDataSource)
 		{
 			// In virtual mode two bound rows are moved by the data source. Moving a bound row
 			// against an unbound one throws, and two unbound rows fall through to a plain list
 			// move.
-			if (regularNonBindedMove && _owner.IsVirtual())
+			if (viaDataSource && _owner.IsVirtual())
 			{
                 int dataIndexOld = this[indexOld].DataIndex;
                 int dataIndexNew = this[indexNew].DataIndex;
