@@ -8,10 +8,10 @@ using C1.Win.Themes;
 internal class ColumnPickerDropDown : DropDownFormBase
 {
     private IColumnPickerView _view;
-    private ColumnPickerDropDown2 _owner;
+    private ColumnPickerDropDownOwner _owner;
     private Size _viewSize;
 
-    internal ColumnPickerDropDown(ColumnPickerDropDown2 owner):base(owner)
+    internal ColumnPickerDropDown(ColumnPickerDropDownOwner owner):base(owner)
     {
         SuspendLayout();
 

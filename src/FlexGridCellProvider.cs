@@ -9,17 +9,17 @@ using C1.Win.FlexGrid;
 
 /// <summary>
 /// UIA element for one grid cell, identified only by its row and column index. It is the child of
-/// the row's <see cref="GridProvider"/> and exposes the Value, GridItem, TableItem, SelectionItem
+/// the row's <see cref="RowProvider"/> and exposes the Value, GridItem, TableItem, SelectionItem
 /// and ScrollItem patterns. A tree cell that shows an outline button has that button
 /// (<see cref="TreeCellProvider"/>) as its only child.
 /// </summary>
 internal class FlexGridCellProvider : IRawElementProviderFragmentRoot, IValueProvider, ITableItemProvider, ISelectionItemProvider, IScrollItemProvider
 {
-    private GridProvider _rowProvider;
+    private RowProvider _rowProvider;
     private int _row;
     private int _col;
 
-    internal FlexGridCellProvider(GridProvider rowProvider, int row, int col)
+    internal FlexGridCellProvider(RowProvider rowProvider, int row, int col)
     {
         _rowProvider = rowProvider;
         _row = row;

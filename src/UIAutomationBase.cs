@@ -224,9 +224,9 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
     }
 
     /// <summary>
-    /// Returns the fixed columns of every row in row-major order, at index row * rf + col. With 3
-    /// rows and 2 fixed columns that gives 6 entries, and row 1, column 0 sits at index 2. Null,
-    /// not an empty array, is returned when there are no rows or no fixed columns.
+    /// Returns the fixed columns of every row in row-major order, at index row * fixedCols + col.
+    /// With 3 rows and 2 fixed columns that gives 6 entries, and row 1, column 0 sits at index 2.
+    /// Null, not an empty array, is returned when there are no rows or no fixed columns.
     /// </summary>
     IRawElementProviderSimple[] ITableProvider.GetRowHeaders()
     {
@@ -238,21 +238,21 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
         if (cols == null)
             return null;
 
-        int rf = cols.Fixed;
-        if (rf == 0)
+        int fixedCols = cols.Fixed;
+        if (fixedCols == 0)
             return null;
 
-        var ret = new IRawElementProviderSimple[rowCount * rf];
+        var ret = new IRawElementProviderSimple[rowCount * fixedCols];
         for (int row = 0; row < rowCount; row++)
         {
-            for (int col = 0; col < rf; col++)
-                ret[row * rf + col] = GetCellProvider(row, col);
+            for (int col = 0; col < fixedCols; col++)
+                ret[row * fixedCols + col] = GetCellProvider(row, col);
         }
         return ret;
     }
 
     /// <summary>
-    /// Grouped by column, at index col * cf + row. With 4 columns and 1 fixed row that gives 4
+    /// Grouped by column, at index col * fixedRows + row. With 4 columns and 1 fixed row that gives 4
     /// entries. Null is returned when there are no columns or no fixed rows.
     /// </summary>
     IRawElementProviderSimple[] ITableProvider.GetColumnHeaders()
@@ -265,15 +265,15 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
         if (rows == null)
             return null;
 
-        int cf = rows.Fixed;
-        if (cf == 0)
+        int fixedRows = rows.Fixed;
+        if (fixedRows == 0)
             return null;
 
-        var ret = new IRawElementProviderSimple[colCount * cf];
+        var ret = new IRawElementProviderSimple[colCount * fixedRows];
         for (int col = 0; col < colCount; col++)
         {
-            for (int row = 0; row < cf; row++)
-                ret[col * cf + row] = GetCellProvider(row, col);
+            for (int row = 0; row < fixedRows; row++)
+                ret[col * fixedRows + row] = GetCellProvider(row, col);
         }
         return ret;
     }
@@ -326,7 +326,7 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
     /// Out-of-range indexes return null, so sibling navigation stops at row 0 and at the last row.
     /// With zero rows, RowLast asks for index -1 and also gets null.
     /// </summary>
-    internal GridProvider GetRowProvider(int row)
+    internal RowProvider GetRowProvider(int row)
     {
         var rows = _fg?.Rows;
         if (rows == null)
@@ -335,11 +335,11 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
         if (row < 0 || rows.Count <= row)
             return null;
 
-        return new GridProvider(this, row);
+        return new RowProvider(this, row);
     }
 
-    private GridProvider Row0 { get { return GetRowProvider(0); } }
-    private GridProvider RowLast { get { return GetRowProvider(GetRowCount() - 1); } }
+    private RowProvider Row0 { get { return GetRowProvider(0); } }
+    private RowProvider RowLast { get { return GetRowProvider(GetRowCount() - 1); } }
 
     internal FlexGridCellProvider GetCellProvider(int row, int col)
     {
@@ -469,12 +469,12 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
 /// UIA element for one grid row, identified only by its index. If rows are inserted or removed, the
 /// same instance then describes whatever row now sits at that index.
 /// </summary>
-internal class GridProvider : IRawElementProviderFragmentRoot
+internal class RowProvider : IRawElementProviderFragmentRoot
 {
     private CellProviderSource _root;
     private int _row;
 
-    internal GridProvider(CellProviderSource root, int row)
+    internal RowProvider(CellProviderSource root, int row)
     {
         _root = root;
         _row = row;
@@ -645,12 +645,12 @@ internal class GridProvider : IRawElementProviderFragmentRoot
         }
     }
 
-    private GridProvider PreviousSibling
+    private RowProvider PreviousSibling
     {
         get { return _root?.GetRowProvider(_row - 1); }
     }
 
-    private GridProvider NextSibling
+    private RowProvider NextSibling
     {
         get { return _root?.GetRowProvider(_row + 1); }
     }

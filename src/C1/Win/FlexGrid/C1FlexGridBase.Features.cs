@@ -914,7 +914,7 @@ namespace C1.Win.FlexGrid
                 view = own;
             }
             // the view builds its items when the drop-down initializes it
-            var dropDown = new ColumnPickerDropDown2();
+            var dropDown = new ColumnPickerDropDownOwner();
             dropDown.Initialize(this, view, searchMode);
             var showing = new ColumnPickerShowingArgs(view.ColumnItems);
             ColumnPickerShowing?.Invoke(this, showing);

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 /// <summary>
 /// Class for the column picker browser element host.
 /// </summary>
-internal class ColumnPickerDropDown2 : C1.Framework.IDropDownOwner
+internal class ColumnPickerDropDownOwner : C1.Framework.IDropDownOwner
 {
     public void OnPostChanges(C1.Framework.Element e)
     {
@@ -63,9 +63,9 @@ internal class ColumnPickerDropDown2 : C1.Framework.IDropDownOwner
 
     #region ** methods
     /// <summary>
-    /// Initializes a new instance of the <see cref="ColumnPickerDropDown2"/> class.
+    /// Initializes a new instance of the <see cref="ColumnPickerDropDownOwner"/> class.
     /// </summary>
-    internal ColumnPickerDropDown2() 
+    internal ColumnPickerDropDownOwner() 
     {
     }     
 
