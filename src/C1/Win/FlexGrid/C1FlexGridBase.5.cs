@@ -426,7 +426,7 @@ namespace C1.Win.FlexGrid
 				if ((flags & DrawCellFlags.Background) != 0)
 				{
 					int eState = GetHeaderThemeState(r, c);
-					DrawSunkenBorder(g, cellRect, eState, false);
+					DrawHeaderItem(g, cellRect, eState, false);
 				}
 				if ((flags & DrawCellFlags.Content) != 0)
 					cs.DrawWithStyle(g, cellRect, text, img, BorderDefaults.Content, drawColorMode, null);
@@ -448,7 +448,7 @@ namespace C1.Win.FlexGrid
 			if (drawColumnHeadersThemed)
 			{
 				if ((flags & DrawCellFlags.Background) != 0)
-					DrawSunkenBorder(g, cellRect, GetHeaderThemeState(r, c), false);
+					DrawHeaderItem(g, cellRect, GetHeaderThemeState(r, c), false);
 				if ((flags & DrawCellFlags.Content) != 0)
 					cs.DrawWithStyle(g, cellRect, text, img, BorderDefaults.Content, drawColorMode, null);
 			}
@@ -470,7 +470,7 @@ namespace C1.Win.FlexGrid
 				{
 					if ((flags & (DrawCellFlags.Background | DrawCellFlags.Border)) != 0)
 					{
-						DrawSunkenBorder(g, cellRect, GetHeaderThemeState(r, c), false);
+						DrawHeaderItem(g, cellRect, GetHeaderThemeState(r, c), false);
 						flags &= ~(DrawCellFlags.Background | DrawCellFlags.Border);
 					}
 				}

@@ -354,12 +354,12 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 		#region ** [obsolete] scrollbar related
 		internal bool ThemeScrollActive
 		{
-			get { return scrollableControl_v20; }
+			get { return themeScrollActive; }
 			set
 			{
-				if (value != scrollableControl_v20)
+				if (value != themeScrollActive)
 				{
-					scrollableControl_v20 = value;
+					themeScrollActive = value;
 					if (value)
 					{
 						if (this.themeScrollBars != null)
@@ -417,20 +417,20 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 							return;
 
 						// Updating the bars changes the client size, which re-enters this setter
-						// through OnSizeChanged; the ienter flag cuts that loop.
-						if (ienter)
+						// through OnSizeChanged; the inScrollSizeUpdate flag cuts that loop.
+						if (inScrollSizeUpdate)
 						{
 							return;
 						}
-						ienter = true;
+						inScrollSizeUpdate = true;
 						//one last thing to check: does the mouse remain pressed over the scroll thumb ?
 						//in that case, don't change it or the thumb will swap to another position on the scrollbar
 						//even though it is still below the mouse cursor.
 						if (!scrollingByUser || !Capture || Control.MouseButtons == MouseButtons.None)
 						{
-							if (!scrollBarExtendedEntry)
+							if (!vertThumbTracking)
 								UpdateScrollSize(true, 0, 0);
-							if (!scrollBarEntry)
+							if (!horzThumbTracking)
 								UpdateScrollSize(false, 0, 0);
 						}
 						// adjust scrollbar size until the client size settles
@@ -447,11 +447,11 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 								break;
 							sizeBefore = ClientSize;
 						}
-						if (scrollBarExtendedEntry)
+						if (vertThumbTracking)
 						{
 							Win32.RedrawWindowNonClientArea(Handle);
 						}
-						if (scrollBarEntry)
+						if (horzThumbTracking)
 						{
 							Win32.RedrawWindowNonClientArea(Handle);
 						}
@@ -461,13 +461,13 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 						{
 							this.scrollClientSize = ClientSize;
 							// base is called directly because this class's own OnClientSizeChanged
-							// suppresses the event while ienter is set.
+							// suppresses the event while inScrollSizeUpdate is set.
 							base.OnClientSizeChanged(EventArgs.Empty);
 						}
 
 						UpdateScrollPosition();
 						Win32.FrameChanged(Handle);
-						ienter = false;
+						inScrollSizeUpdate = false;
 					}
 					else
 					{
@@ -554,12 +554,12 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 			RenderHelper.DrawPushButton(g, r, rawState);
 		}
 
-		internal void DrawSunkenBorder(Graphics g, Rectangle r,
-			int borderWidth, bool skipTopLeftBorder = false)
+		internal void DrawHeaderItem(Graphics g, Rectangle r,
+			int state, bool intersectRootPanel = false)
 		{
 			RenderHelper.DrawHeaderItem(g, r, SystemBrushes.Control,
-				Border3DStyle.Flat, borderWidth,
-				IsRightToLeftLayout, skipTopLeftBorder);
+				Border3DStyle.Flat, state,
+				IsRightToLeftLayout, intersectRootPanel);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -616,7 +616,7 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 
 		protected override void OnSizeChanged(EventArgs e)
 		{
-			if (!ienter)
+			if (!inScrollSizeUpdate)
 			{
 				ScrollSize = this.scrollSize;
 				base.OnSizeChanged(e);
@@ -689,7 +689,7 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 
 		protected override void OnClientSizeChanged(EventArgs e)
 		{
-			if (!ienter)
+			if (!inScrollSizeUpdate)
 			{
 				base.OnClientSizeChanged(e);
 			}
@@ -973,31 +973,31 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 						scrollTip.Visible = false;
 					break;
 				case SB_THUMBTRACK:
-					// While the thumb is dragged, the entry flags stop ScrollSize from resetting
+					// While the thumb is dragged, the tracking flags stop ScrollSize from resetting
 					// that bar, so the thumb stays under the cursor; SB_THUMBPOSITION clears them.
 					if (sbidx == SB_VERT)
 					{
-						this.scrollBarExtendedEntry = true;
+						this.vertThumbTracking = true;
 						if (ScrollTipsEnabled)
 							ShowScrollTip(trackpos);
 					}
 					else if (sbidx == SB_HORZ)
-						this.scrollBarEntry = true;
+						this.horzThumbTracking = true;
 					else if (sbidx == SB_BOTH)
 					{
-						this.scrollBarExtendedEntry = true;
-						this.scrollBarEntry = true;
+						this.vertThumbTracking = true;
+						this.horzThumbTracking = true;
 					}
 					break;
 				case SB_THUMBPOSITION:
 					if (sbidx == SB_VERT)
-						this.scrollBarExtendedEntry = false;
+						this.vertThumbTracking = false;
 					else if (sbidx == SB_HORZ)
-						this.scrollBarEntry = false;
+						this.horzThumbTracking = false;
 					else if (sbidx == SB_BOTH)
 					{
-						this.scrollBarExtendedEntry = false;
-						this.scrollBarEntry = false;
+						this.vertThumbTracking = false;
+						this.horzThumbTracking = false;
 					}
 					break;
 			}
@@ -1103,27 +1103,26 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 				SetScrollBarPos(SB_VERT, -pos.Y);
 
 				// These read back the positions the bars actually accepted, so a value past the
-				// range comes back clamped. The local names are crossed: vscroll holds the
-				// horizontal position and hscroll the vertical one.
-				int vscroll = GetScrollBarPos(SB_HORZ);
-				int hscroll = GetScrollBarPos(SB_VERT);
+				// range comes back clamped.
+				int horzPos = GetScrollBarPos(SB_HORZ);
+				int vertPos = GetScrollBarPos(SB_VERT);
 
 				// With no bar on an axis, the offset is clamped by hand to 0..(extent - client);
 				// for example, extent 500 and client 400 allow 0..100.
 				if (!bHorz)
 				{
-					vscroll = Math.Min(-pos.X, this.scrollSize.Width - ClientSize.Width);
-					if (vscroll < 0)
-						vscroll = 0;
+					horzPos = Math.Min(-pos.X, this.scrollSize.Width - ClientSize.Width);
+					if (horzPos < 0)
+						horzPos = 0;
 				}
 				if (!bVert)
 				{
 
-					hscroll = Math.Min(-pos.Y, this.scrollSize.Height - ClientSize.Height);
-					if (hscroll < 0)
-						hscroll = 0;
+					vertPos = Math.Min(-pos.Y, this.scrollSize.Height - ClientSize.Height);
+					if (vertPos < 0)
+						vertPos = 0;
 				}
-				Point newPos = new Point(-vscroll, -hscroll);
+				Point newPos = new Point(-horzPos, -vertPos);
 
 				if (newPos == this.scrollPoint)
 				{
@@ -1389,7 +1388,7 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 
 		private int UpdateScrollSize(bool verticalBar, int value, int csize)
 		{
-			bool scrollable = scrollableControl_v20;
+			bool scrollable = themeScrollActive;
 			if ((!bHorz && !verticalBar) || (!bVert && verticalBar))
 			{
 				value = 0;
@@ -1494,17 +1493,17 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 		string scrollTipText;
 		private Point ptPopupPos;
 		private Rectangle? scrollWindowRect;
-		private bool ienter;
+		private bool inScrollSizeUpdate;
 		private int beginUpdateCount;
-		private bool scrollBarEntry;
-		private bool scrollBarExtendedEntry;
+		private bool horzThumbTracking;
+		private bool vertThumbTracking;
 		private Point posAfterScroll;
 		private bool sizeChangeWaiting, positionChangeWaiting;
 		private ScrollTipWindow scrollTip;
 		private ThemeScrollBars themeScrollBars;
 		private bool bVert;
 		private bool bHorz;
-		private bool scrollableControl_v20;
+		private bool themeScrollActive;
 		private Point scrollPositionAfterScroll;
 		#endregion
 
