@@ -52,7 +52,7 @@ internal class AutoScrollDropHandler
 		}
 		// Start from None so a data object with no text and no file names is refused.
 		e.Effect = System.Windows.Forms.DragDropEffects.None;
-		if (HasData(e.Data).Length > 0)
+		if (GetDropText(e.Data).Length > 0)
 		{
 			e.Effect = FigureDragEffect(e);
 		}
@@ -108,7 +108,7 @@ internal class AutoScrollDropHandler
 			rg.StartCol = _owner.Cols.Fixed;
 		}
 
-		string szText = HasData(e.Data);
+		string szText = GetDropText(e.Data);
 		int nTextLen = szText.Length;
 
 		// empty clipboard
@@ -289,7 +289,7 @@ internal class AutoScrollDropHandler
 	/// Returns the dropped text, or the file names joined one per line, or an empty string when
 	/// neither format is present.
 	/// </summary>
-	private string HasData(System.Windows.Forms.IDataObject o)
+	private string GetDropText(System.Windows.Forms.IDataObject o)
 	{
 		// return the text
 		if (o.GetDataPresent(System.Windows.Forms.DataFormats.Text))
@@ -322,7 +322,7 @@ internal class AutoScrollDropHandler
 internal class DragStarter
 {
 	// pixels to check for on a mouse click
-	internal const int AllEffects = 3;
+	internal const int DragMargin = 3;
 
 	/// <summary>
 	/// Data formats used to tell whether the source and the target of a drag are the same grid
@@ -411,7 +411,7 @@ internal class DragStarter
 		}
 
 		// shrink by dragmargins
-		rgSel.Inflate(-AllEffects, -AllEffects);
+		rgSel.Inflate(-DragMargin, -DragMargin);
 
 		if (rgSel.Contains(e.X, e.Y))
 		{

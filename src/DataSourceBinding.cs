@@ -216,8 +216,8 @@ internal abstract class DataSourceBinding : IDisposable
 		return t;
 	}
 
-	// GetProperty2
-	protected object GetProperty2(string name)
+	// GetProperty
+	protected object GetProperty(string name)
 	{
 		return IsBound ? GetPropInfo(name)?.GetValue(Target, null) : null;
 	}

@@ -1644,7 +1644,7 @@ internal class GridControlState : IDisposable
 			CellRange merged = gg.GetMergedRange(r, c);
 			r = merged.StartRow;
 			// A merged range anchored Far is edited through its last column.
-			c = merged.DefaultSettings == DataRangeDependencies.Far ? merged.EndCol : merged.StartCol;
+			c = merged.Anchor == MergedRangeAnchor.Far ? merged.EndCol : merged.StartCol;
 		}
 
 		if (_g.IsEditingCell(r, c) || !_g.CanBeginEdit(r, c))

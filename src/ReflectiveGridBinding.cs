@@ -54,7 +54,7 @@ internal abstract class ReflectiveGridBinding : DataSourceBinding
 		return !string.IsNullOrEmpty(name);
 	}
 
-	public object GetValue2(int gridRowIndex, string columnName)
+	public object GetCellValue(int gridRowIndex, string columnName)
 	{
 		if (IsBound && !DataAccessor.IsUnbound && IsNonEmpty(columnName))
 		{
@@ -78,7 +78,7 @@ internal abstract class ReflectiveGridBinding : DataSourceBinding
 			return;
 		}
 		
-		var lc = GetProperty2("Columns") as List<string>;
+		var lc = GetProperty("Columns") as List<string>;
 		if (lc != null)
 		{
 			foreach (var col in lc)
@@ -139,7 +139,7 @@ internal abstract class ReflectiveGridBinding : DataSourceBinding
 			// An empty expression for a name the collection does not list is ignored.
 			if (string.IsNullOrEmpty(expr))
 			{
-				var lc = GetProperty2("Columns") as List<string>;
+				var lc = GetProperty("Columns") as List<string>;
 				if (lc != null && !lc.Contains(name))
 				{
 					return;

@@ -12,8 +12,8 @@ internal static class RenderHelper
 	/// A width of -1 marks the cached sizes as not yet measured; they are measured once and then
 	/// reused, even after a theme change.
 	/// </summary>
-	private static Size _glyphSize = new Size(-1, -1);
-	private static Size _glyphSize2 = new Size(-1, -1);
+	private static Size _checkBoxGlyphSize = new Size(-1, -1);
+	private static Size _treeGlyphSize = new Size(-1, -1);
 
 	public static bool UseVisualStyles
 	{
@@ -29,25 +29,25 @@ internal static class RenderHelper
 		{
 			// Get the size of a checkbox glyph defined in the current theme
 			//   Note: The size could be 0 depending on the settings of the system.
-			if (_glyphSize.Width < 0)
+			if (_checkBoxGlyphSize.Width < 0)
 			{
 				// 13 by 13 is the default used before the theme is measured; the themed size then
 				// replaces it.
-				_glyphSize = new Size(13, 13);
+				_checkBoxGlyphSize = new Size(13, 13);
 				if (UseVisualStyles)
 				{
 					using (Bitmap bmp = new Bitmap(1, 1))
 					{
 						using (Graphics g = Graphics.FromImage(bmp))
 						{
-							_glyphSize = CheckBoxRenderer.GetGlyphSize(g, CheckBoxState.CheckedNormal);
+							_checkBoxGlyphSize = CheckBoxRenderer.GetGlyphSize(g, CheckBoxState.CheckedNormal);
 						}
 					}
 				}
 			}
 			// The Bitmap constructor throws when the theme reports a zero width or height, as the
 			// note above allows.
-			Bitmap result = new Bitmap(_glyphSize.Width, _glyphSize.Height);
+			Bitmap result = new Bitmap(_checkBoxGlyphSize.Width, _checkBoxGlyphSize.Height);
 			using (Graphics gr = Graphics.FromImage(result))
 			{
 				// Any other glyph value returns a blank bitmap of the glyph size.
@@ -87,23 +87,23 @@ internal static class RenderHelper
 
 				// One size is cached for both the opened and the closed glyph; it is measured from
 				// whichever is drawn first.
-				if (_glyphSize2.Width < 0)
+				if (_treeGlyphSize.Width < 0)
 				{
 					using (Bitmap bmp = new Bitmap(1, 1))
 					{
 						using (Graphics graphics = Graphics.FromImage(bmp))
 						{
 							Size t = vr.GetPartSize(graphics, ThemeSizeType.True);
-							_glyphSize2 = new Size(t.Width, t.Height);
+							_treeGlyphSize = new Size(t.Width, t.Height);
 						}
 					}
 				}
 
-				result = new Bitmap(_glyphSize2.Width, _glyphSize2.Height);
+				result = new Bitmap(_treeGlyphSize.Width, _treeGlyphSize.Height);
 
 				using (Graphics gr = Graphics.FromImage(result))
 				{
-					Rectangle r = new Rectangle(Point.Empty, _glyphSize2);
+					Rectangle r = new Rectangle(Point.Empty, _treeGlyphSize);
 					vr.DrawBackground(gr, r, r);
 				}
 				return result;

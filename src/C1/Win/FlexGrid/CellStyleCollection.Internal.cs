@@ -242,7 +242,7 @@ namespace C1.Win.FlexGrid
 		internal static bool IsValidStyleName(string name)
 		{
 			// Empty names are invalid too.
-			return name.Length > 0 && name.IndexOfAny(__charsSBracket) < 0;
+			return name.Length > 0 && name.IndexOfAny(StyleNameBraces) < 0;
 		}
 
 		internal void SetBaseFont(Font font)

@@ -8,6 +8,6 @@ namespace C1.Win.FlexGrid
 		/// These are the delimiters of serialized style entries. IsValidStyleName rejects names
 		/// that contain them.
 		/// </summary>
-		static readonly char[] __charsSBracket = new char[] { '{', '}' };
+		static readonly char[] StyleNameBraces = new char[] { '{', '}' };
 	}
 }

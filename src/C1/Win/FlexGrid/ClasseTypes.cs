@@ -15,12 +15,12 @@ namespace C1.Win.FlexGrid
     public struct CellRange
     {
         internal GridContext Grid;
-        internal DataRangeDependencies DefaultSettings;
+        internal MergedRangeAnchor Anchor;
         internal CellRange( GridContext fg, int r, int c ) {
             Grid = fg;
             StartRow = EndRow = r;
             StartCol = EndCol = c;
-            DefaultSettings = DataRangeDependencies.None;
+            Anchor = MergedRangeAnchor.None;
         }
         internal CellRange( GridContext fg, int row1, int col1, int row2, int col2 ) {
             Grid = fg;
@@ -28,7 +28,7 @@ namespace C1.Win.FlexGrid
             this.StartCol = col1;
             this.EndRow = row2 >= 0 ? row2 : row1;
             this.EndCol = col2 >= 0 ? col2 : col1;
-            DefaultSettings = DataRangeDependencies.None;
+            Anchor = MergedRangeAnchor.None;
         }
 
         /// <summary>
@@ -554,10 +554,10 @@ namespace C1.Win.FlexGrid
     /// </summary>
     public class CellRangeCollection : System.Collections.IEnumerable
     {
-        ArrayList rangeSW;
+        ArrayList ranges;
         C1FlexGrid grid;
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
-            return rangeSW.GetEnumerator();
+            return ranges.GetEnumerator();
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace C1.Win.FlexGrid
         /// <param name="flexGrid">The RangeCollection to represent.</param>
         public CellRangeCollection( C1FlexGrid flexGrid ) {
             grid = flexGrid;
-            rangeSW = new ArrayList();
+            ranges = new ArrayList();
         }
 
         /// <summary>
@@ -577,7 +577,7 @@ namespace C1.Win.FlexGrid
         public CellRange this[int index]
         {
             get {
-                return (CellRange) rangeSW[index];
+                return (CellRange) ranges[index];
             }
         }
 
@@ -587,7 +587,7 @@ namespace C1.Win.FlexGrid
         public int Count
         {
             get {
-                return rangeSW.Count;
+                return ranges.Count;
             }
         }
 
@@ -643,8 +643,8 @@ namespace C1.Win.FlexGrid
                     }
                 }
             }
-            int i = rangeSW.Add( value );
-            checkElementCount();
+            int i = ranges.Add( value );
+            RefreshCustomMerging();
             return i;
         }
 
@@ -652,8 +652,8 @@ namespace C1.Win.FlexGrid
         /// Removes all elements from the collection.
         /// </summary>
         public void Clear() {
-            rangeSW.Clear();
-            checkElementCount();
+            ranges.Clear();
+            RefreshCustomMerging();
         }
 
         /// <summary>
@@ -662,7 +662,7 @@ namespace C1.Win.FlexGrid
         /// <param name="item">The CellRange to locate in the collection</param>
         /// <returns>True if the item is found in the collection, false otherwise.</returns>
         public bool Contains( CellRange item ) {
-            return rangeSW.Contains( item );
+            return ranges.Contains( item );
         }
 
         /// <summary>
@@ -673,7 +673,7 @@ namespace C1.Win.FlexGrid
         /// of the item. If the item is not found in the collection, the value is
         /// -1.</returns>
         public int IndexOf( CellRange item ) {
-            return rangeSW.IndexOf( item );
+            return ranges.IndexOf( item );
         }
 
         /// <summary>
@@ -698,8 +698,8 @@ namespace C1.Win.FlexGrid
         /// <param name="index">The zero-based index at which value should be inserted.</param>
         /// <param name="value">The CellRange to insert into the collection.</param>
         public void Insert( int index, CellRange value ) {
-            rangeSW.Insert( index, value );
-            checkElementCount();
+            ranges.Insert( index, value );
+            RefreshCustomMerging();
         }
 
         /// <summary>
@@ -707,8 +707,8 @@ namespace C1.Win.FlexGrid
         /// </summary>
         /// <param name="obj">The CellRange to remove from the collection.</param>
         public void Remove( CellRange obj ) {
-            rangeSW.Remove( obj );
-            checkElementCount();
+            ranges.Remove( obj );
+            RefreshCustomMerging();
         }
 
         /// <summary>
@@ -716,11 +716,11 @@ namespace C1.Win.FlexGrid
         /// </summary>
         /// <param name="index">The zero-based index of the element to remove.</param>
         public void RemoveAt( int index ) {
-            rangeSW.RemoveAt( index );
-            checkElementCount();
+            ranges.RemoveAt( index );
+            RefreshCustomMerging();
         }
 
-        void checkElementCount() {
+        void RefreshCustomMerging() {
             if( grid.AllowMerging == AllowMergingEnum.Custom ) {
                 grid.AllowMerging = AllowMergingEnum.None;
                 grid.AllowMerging = AllowMergingEnum.Custom;

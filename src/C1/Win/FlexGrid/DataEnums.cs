@@ -244,7 +244,7 @@ namespace C1.Win.FlexGrid
 	/// <summary>
 	/// The anchor of a merged cell range: which cell of the range is edited.
 	/// </summary>
-	internal enum DataRangeDependencies
+	internal enum MergedRangeAnchor
 	{
 		/// <summary>The first cell.</summary>
 		None = 0,

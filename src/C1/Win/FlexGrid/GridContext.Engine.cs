@@ -493,7 +493,7 @@ namespace C1.Win.FlexGrid
                 rowCount--;
             if (comparer == null || rowCount <= 1)
                 return;
-            CheckBeginEndEditCalled();
+            FinishPendingEdit();
             // keep the row order as the tie-break (see RowComparer)
             Rows.Update();
             ArrayList range = new ArrayList(Rows._list.GetRange(rowStart, rowCount));
@@ -514,7 +514,7 @@ namespace C1.Win.FlexGrid
             List<int> cols = columns.Where(c => !IsInvalidCol(c)).ToList();
             if (cols.Count == 0)
                 return;
-            CheckBeginEndEditCalled();
+            FinishPendingEdit();
             _sorting = true;
             try
             {

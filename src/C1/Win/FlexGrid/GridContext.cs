@@ -331,7 +331,7 @@ namespace C1.Win.FlexGrid
         /// <summary>
         /// Finishes a pending edit before the outline structure changes.
         /// </summary>
-        internal void CheckBeginEndEditCalled()
+        internal void FinishPendingEdit()
         {
             if (Grid != null && Grid.IsEditing)
                 Grid.FinishEditing();
@@ -361,10 +361,10 @@ namespace C1.Win.FlexGrid
                         parent = parents[l];
                     if (parent != null)
                     {
-                        if (row.Parent2 != parent)
+                        if (row.ParentRow != parent)
                             row.MoveUnder(parent);
                     }
-                    else if (row.Parent2 != null)
+                    else if (row.ParentRow != null)
                         row.RemoveFromParent();
                     parents[level] = row;
                     for (int l = level + 1; l < parents.Length; l++)

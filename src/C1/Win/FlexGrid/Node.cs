@@ -100,11 +100,11 @@ namespace C1.Win.FlexGrid
                             first.Node.RefreshParent();
 
                             // move children
-                            if (first.Parent2 != null)
+                            if (first.ParentRow != null)
                             {
                                 // move all children together to the same place
                                 foreach (Row child in Row.Children.ToList())
-                                    child.MoveUnder(first.Parent2);
+                                    child.MoveUnder(first.ParentRow);
                             }
                             else
                             {
@@ -166,14 +166,14 @@ namespace C1.Win.FlexGrid
             Row row;
             if (prev.level > level)
             {
-                if (prev.Parent2 == null)
+                if (prev.ParentRow == null)
                     return null;
 
-                row = GetRowForAdd(prev.Parent2, level);
+                row = GetRowForAdd(prev.ParentRow, level);
             }
             else if (prev.level == level)
             {
-                row = prev.Parent2;
+                row = prev.ParentRow;
             }
             else
             {
@@ -828,7 +828,7 @@ namespace C1.Win.FlexGrid
                 case NodeTypeEnum.PreviousVisibleSibling:
                     // Sibling positions attach to this node's parent; for a root node no parent
                     // link is added.
-                    Row parent = _row.Parent2;
+                    Row parent = _row.ParentRow;
                     if (parent != null)
                     {
                         parent.AddChild(node);
@@ -978,7 +978,7 @@ namespace C1.Win.FlexGrid
 						rangecount = pt.Y - pt.X + 1;
 						rows.MoveRange(pt.X, rangecount, nodeIndex);
                         if(Row.Grid.UpdateDepth == 0)
-						    Row.Parent2?.EnsureVisibleParent();
+						    Row.ParentRow?.EnsureVisibleParent();
                     }
 					break;
 
@@ -1007,7 +1007,7 @@ namespace C1.Win.FlexGrid
                         nodeIndex -= rangecount;
 						rows.MoveRange(pt.X, rangecount, nodeIndex);
                         if (Row.Grid.UpdateDepth == 0)
-                            Row.Parent2?.EnsureVisibleParent();
+                            Row.ParentRow?.EnsureVisibleParent();
                     }
 					break;
 
@@ -1498,10 +1498,10 @@ namespace C1.Win.FlexGrid
         internal static void SortSiblingRows(Node root, IComparer c)
 		{
 			var g = root.Row.Owner;
-			g.CheckBeginEndEditCalled();
+			g.FinishPendingEdit();
 
 			// Sort nodes at this level
-            Row parent = root._row.Parent2;
+            Row parent = root._row.ParentRow;
             // The parent's stored child list is sorted with the same comparer so it matches the
             // new row order.
             parent?.SortChildren(c);
@@ -1561,7 +1561,7 @@ namespace C1.Win.FlexGrid
         internal static void SortSiblingRange(Node root, SortFlags order, int start, int end)
         {
             var g = root.Row.Owner;
-            g.CheckBeginEndEditCalled();
+            g.FinishPendingEdit();
 
             // Build index array from start-end range
             var z = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Range(start, end-start+1));

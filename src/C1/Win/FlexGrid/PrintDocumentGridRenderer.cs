@@ -429,7 +429,7 @@ namespace C1.Win.FlexGrid
 					// image creation throws.
 					_grid.BeginUpdate();
 					_grid.Cols[cr.EndCol].Width = cw;
-					image = GetImage2(cr, mode);
+					image = GetRangeImage(cr, mode);
 				}
 				finally
 				{
@@ -440,10 +440,10 @@ namespace C1.Win.FlexGrid
 			}
 
 			// no special treatment, just return the image
-			return GetImage2(cr, mode);
+			return GetRangeImage(cr, mode);
 		}
 
-		private Image GetImage2(CellRange cr, DrawColorMode mode)
+		private Image GetRangeImage(CellRange cr, DrawColorMode mode)
 		{
 			HighLightEnum hl = _grid.HighLight;
 			// Highlighting is suppressed during capture unless ShowHighlight is set, then restored

@@ -97,7 +97,7 @@ namespace C1.Win.FlexGrid
         {
             if (!IsNode)
                 return;
-            Row parent = Parent2;
+            Row parent = ParentRow;
             foreach (Row child in Children.ToArray())
             {
                 if (parent != null)

@@ -39,7 +39,7 @@ namespace C1.Win.FlexGrid
 
         #region Node fields
 
-        internal Row _node;
+        internal Row _parentRow;
         bool _dirty;
         /// <summary>
         /// The child list mirrors the outline structure, and _dirty marks that its order may no
@@ -56,24 +56,24 @@ namespace C1.Win.FlexGrid
             get { return _dirty; }
         }
 
-        internal Row Parent2
+        internal Row ParentRow
         {
             get
             {
                 // Only rows flagged as nodes carry tree links; any other row throws.
                 if (IsNode == false)
                     throw new Exception("This row is not node!");
-                return _node;
+                return _parentRow;
             }
             set
             {
                 // The equality check runs before the node check, so assigning the current parent
                 // never throws.
-                if (_node == value)
+                if (_parentRow == value)
                     return;
                 if (IsNode == false)
                     throw new Exception("This row is not node!");
-                _node = value;
+                _parentRow = value;
             }
         }
 
@@ -102,13 +102,13 @@ namespace C1.Win.FlexGrid
 
         internal void RemoveFromParent()
         {
-            var node = Parent2;
+            var node = ParentRow;
             if (node != null) node.RemoveChild(this);
         }
 
         internal void RemoveChild(Row row)
         {
-            row.Parent2 = null;
+            row.ParentRow = null;
             // The list is flagged for re-sort only if the row was actually a child.
             if (_children.Remove(row))
                 _dirty = true;
@@ -121,7 +121,7 @@ namespace C1.Win.FlexGrid
 
         internal void InsertChild(Row row, int index)
         {
-            row.Parent2 = this;
+            row.ParentRow = this;
             // Appending may break grid order, so the list is flagged for re-sort. An explicit
             // index is trusted to be in order already.
             if (index < 0)
@@ -404,7 +404,7 @@ namespace C1.Win.FlexGrid
 
                 GridContext grid = this.Owner;
                 // The edit-state check runs before the node change.
-                grid.CheckBeginEndEditCalled();
+                grid.FinishPendingEdit();
                 // A node is expanded before it is demoted, so the rows it hid do not stay
                 // collapsed. A new node always starts expanded.
                 if (value == false)

@@ -479,7 +479,7 @@ namespace C1.Win.FlexGrid
 				DisposeDetailAt(index);
 				// The node link is cleared before removal so the outline no longer points at the
 				// removed row.
-				this[index]._node = null;
+				this[index]._parentRow = null;
 				_list.RemoveAt(index);
 			}
 
@@ -700,7 +700,7 @@ namespace C1.Win.FlexGrid
 					DisposeDetailAt(removeIndex);
 
 					_list.RemoveAt(removeIndex);
-					detail._node = null;
+					detail._parentRow = null;
 				}
 			}
 		}
@@ -904,7 +904,7 @@ namespace C1.Win.FlexGrid
 
 			if (_owner._eventsBlocked <= 0)
 			{
-				row._node?.EnsureChildrenSorted();
+				row._parentRow?.EnsureChildrenSorted();
 			}
 			// Flags or collapse state changed after the first index pass, so indices are rebuilt
 			// before listeners are told.
@@ -954,7 +954,7 @@ namespace C1.Win.FlexGrid
 				if (row.DataIndex > -1)
 				{
 					_owner.Binding.InvokeRemovedRow(row.DataIndex, clear);
-					row._node = null;
+					row._parentRow = null;
 					return row;
 				}
 
@@ -993,7 +993,7 @@ namespace C1.Win.FlexGrid
 			}
 
 			_list.RemoveAt(index);
-			row._node = null;
+			row._parentRow = null;
 
 			UpdateIndicies();
 
