@@ -32,14 +32,14 @@ internal class GridControlState : IDisposable
 	private C1FlexGridBase _g;
 	private MouseOperation _state;
 	private HitTestInfo _eDown;
-	private Point _p;
-	private Rectangle _sRgn;
-	private int _indRes;
-	private int _firstR;
-	private int _secR;
+	private Point _pressedCell;
+	private Rectangle _scrollableRect;
+	private int _dropIndex;
+	private int _dropMin;
+	private int _dropMax;
 	private System.Windows.Forms.Timer _timer;
-	private RowCollection _rowColl_DS;
-	private bool _bset_LBR;
+	private RowCollection _selectedRowsAtPress;
+	private bool _listBoxSelectValue;
 	private HatchOverlay _overlay;
 	private bool _selectFrozenRows;
 	private bool _selectFrozenCols;
@@ -59,7 +59,7 @@ internal class GridControlState : IDisposable
 		_g = grid;
 
 		_timer = new System.Windows.Forms.Timer();
-		_timer.Interval = 100;
+		_timer.Interval = AutoScrollIntervalMs;
 		_timer.Tick += new EventHandler(OnAutoScrollTick);
 
 		_overlay = new HatchOverlay(grid);
@@ -341,7 +341,7 @@ internal class GridControlState : IDisposable
 		}
 	}
 
-	internal Component ToolTipProvider
+	internal Component ErrorProvider
 	{
 		get { return _errorProvider; }
 		set { _SetErrorProvider(value); }
@@ -450,32 +450,32 @@ internal class GridControlState : IDisposable
 		{
 			_overlay.Clear();
 			_timer.Enabled = false;
-			_rowColl_DS = null;
+			_selectedRowsAtPress = null;
 		}
 
 		// clear data
-		_p = new Point(-1, -1);
+		_pressedCell = new Point(-1, -1);
 		_isDownFooter = ht.IsFooter;
 		_g.HoverCell = new Point(ht.Column, ht.Row);
 		switch (ht.Type)
 		{
 			case HitTestTypeEnum.ColumnResize:
-				_p.X = ht.Column;
+				_pressedCell.X = ht.Column;
 				_state = MouseOperation.ResizePending;
 				_g.SetCursor(_g.Transposed ? InteractionCursor.RowResize : InteractionCursor.ColResize);
 				return true;
 			case HitTestTypeEnum.RowResize:
-				_p.Y = ht.Row;
+				_pressedCell.Y = ht.Row;
 				_state = MouseOperation.ResizePending;
 				_g.SetCursor(_g.Transposed ? InteractionCursor.ColResize : InteractionCursor.RowResize);
 				return true;
 			case HitTestTypeEnum.ColumnFreeze:
-				_p.X = ht.Column;
+				_pressedCell.X = ht.Column;
 				_state = MouseOperation.FreezePending;
 				_g.SetCursor(InteractionCursor.ColFreeze);
 				return true;
 			case HitTestTypeEnum.RowFreeze:
-				_p.Y = ht.Row;
+				_pressedCell.Y = ht.Row;
 				_state = MouseOperation.FreezePending;
 				_g.SetCursor(InteractionCursor.RowFreeze);
 				return true;
@@ -645,7 +645,7 @@ internal class GridControlState : IDisposable
 			return TryBeginFreeze(e);
 
 		// Editing is tried only when no header or border press is pending.
-		if (_p.X < 0 && _p.Y < 0 && TryStartEditing(false))
+		if (_pressedCell.X < 0 && _pressedCell.Y < 0 && TryStartEditing(false))
 			return true;
 
 		if (HandleOutlineClick(e))
@@ -663,9 +663,9 @@ internal class GridControlState : IDisposable
 
 	internal bool TryBeginResize(MouseEventArgs e)
 	{
-		if (_p.X > -1)
+		if (_pressedCell.X > -1)
 		{
-			RowColEventArgs ev = new RowColEventArgs(-1, _p.X);
+			RowColEventArgs ev = new RowColEventArgs(-1, _pressedCell.X);
 			_g.OnBeforeResizeColumn(ev);
 			if (!ev.Cancel)
 			{
@@ -674,9 +674,9 @@ internal class GridControlState : IDisposable
 				return true;
 			}
 		}
-		if (_p.Y > -1)
+		if (_pressedCell.Y > -1)
 		{
-			RowColEventArgs ev = new RowColEventArgs(_p.Y, -1);
+			RowColEventArgs ev = new RowColEventArgs(_pressedCell.Y, -1);
 			_g.OnBeforeResizeRow(ev);
 			if (!ev.Cancel)
 			{
@@ -690,25 +690,25 @@ internal class GridControlState : IDisposable
 
 	internal bool TryBeginFreeze(MouseEventArgs e)
 	{
-		if (_p.X > -1)
+		if (_pressedCell.X > -1)
 		{
 			RowColEventArgs ev = new RowColEventArgs(-1, _g.Cols.Frozen);
 			_g.OnBeforeFreezeColumn(ev);
 			if (!ev.Cancel)
 			{
 				_state = MouseOperation.Freezing;
-				_GroupMouseFreezeColumn(e, true);
+				_MouseFreezeColumn(e, true);
 				return true;
 			}
 		}
-		if (_p.Y > -1)
+		if (_pressedCell.Y > -1)
 		{
 			RowColEventArgs ev = new RowColEventArgs(_g.Rows.Frozen, -1);
 			_g.OnBeforeFreezeRow(ev);
 			if (!ev.Cancel)
 			{
 				_state = MouseOperation.Freezing;
-				_GroupMouseFreezeRow(e, true);
+				_MouseFreezeRow(e, true);
 				return true;
 			}
 		}
@@ -778,8 +778,8 @@ internal class GridControlState : IDisposable
 					if (Control.ModifierKeys == Keys.None || Control.ModifierKeys == Keys.Control)
 					{
 						_state = MouseOperation.HeaderDown;
-						_p = new Point(_eDown.Column, -1);
-						_g.ShowCell(-1, _p.X);
+						_pressedCell = new Point(_eDown.Column, -1);
+						_g.ShowCell(-1, _pressedCell.X);
 						return true;
 					}
 				}
@@ -788,8 +788,8 @@ internal class GridControlState : IDisposable
 				if (_RowAllowDragging(_eDown.Row) && Control.ModifierKeys == Keys.None)
 				{
 					_state = MouseOperation.HeaderDown;
-					_p = new Point(-1, _eDown.Row);
-					_g.ShowCell(_p.Y, -1);
+					_pressedCell = new Point(-1, _eDown.Row);
+					_g.ShowCell(_pressedCell.Y, -1);
 					return true;
 				}
 				break;
@@ -1026,11 +1026,11 @@ internal class GridControlState : IDisposable
 		if (ctrlDown && _g.SelectionMode == SelectionModeEnum.ListBox && !_g.SelectionManager.IsLocked)
 		{
 			_state = MouseOperation.ListBox;
-			_rowColl_DS = _g.Rows.Selected;
+			_selectedRowsAtPress = _g.Rows.Selected;
 			// Ctrl-drag applies the opposite of the pressed row's state to every row it crosses.
 			// The selection snapshot is taken at this press.
-			_bset_LBR = !_g.Rows[_eDown.Row].Selected;
-			_g.ApplyTreeSelection(_eDown.Row, _g.Col, _bset_LBR, null);
+			_listBoxSelectValue = !_g.Rows[_eDown.Row].Selected;
+			_g.ApplyTreeSelection(_eDown.Row, _g.Col, _listBoxSelectValue, null);
 			return true;
 		}
 
@@ -1078,9 +1078,9 @@ internal class GridControlState : IDisposable
 		// check for resizing
 		if (_state == MouseOperation.Resizing)
 		{
-			if (_p.X > -1)
+			if (_pressedCell.X > -1)
 				_MouseResizeColumn(e, false);
-			if (_p.Y > -1)
+			if (_pressedCell.Y > -1)
 				_MouseResizeRow(e, false);
 			return true;
 		}
@@ -1088,20 +1088,20 @@ internal class GridControlState : IDisposable
 		// check for freezing
 		if (_state == MouseOperation.Freezing)
 		{
-			if (_p.X > -1)
-				_GroupMouseFreezeColumn(e, false);
-			if (_p.Y > -1)
-				_GroupMouseFreezeRow(e, false);
+			if (_pressedCell.X > -1)
+				_MouseFreezeColumn(e, false);
+			if (_pressedCell.Y > -1)
+				_MouseFreezeRow(e, false);
 			return true;
 		}
 
 		// dragging a column: scroll near the edges
-		if (_state == MouseOperation.Dragging && _p.X >= 0)
+		if (_state == MouseOperation.Dragging && _pressedCell.X >= 0)
 		{
 			int dir = 0;
-			if (_sRgn.Right - e.X < EdgeTolerance)
+			if (_scrollableRect.Right - e.X < EdgeTolerance)
 				dir = 1;
-			if (e.X - _sRgn.Left < EdgeTolerance)
+			if (e.X - _scrollableRect.Left < EdgeTolerance)
 				dir = -1;
 			// When a scroll happened, _ScrollByWidthHeight has set the state back to HeaderDown.
 			// The recursive call therefore goes through the HeaderDown branch and restarts the
@@ -1113,12 +1113,12 @@ internal class GridControlState : IDisposable
 		}
 
 		// dragging a row: scroll near the edges
-		if (_state == MouseOperation.Dragging && _p.Y >= 0)
+		if (_state == MouseOperation.Dragging && _pressedCell.Y >= 0)
 		{
 			int dir = 0;
-			if (_sRgn.Bottom - e.Y < EdgeTolerance)
+			if (_scrollableRect.Bottom - e.Y < EdgeTolerance)
 				dir = 1;
-			if (e.Y - _sRgn.Top < EdgeTolerance)
+			if (e.Y - _scrollableRect.Top < EdgeTolerance)
 				dir = -1;
 			if (dir != 0 && _ScrollByWidthHeight(0, dir))
 				return HandleLeftButtonDrag(e);
@@ -1131,15 +1131,15 @@ internal class GridControlState : IDisposable
 		{
 			// A header drag starts only after more than DragStartDistance px along its axis.
 			// Smaller moves keep the press a click.
-			if (_p.X >= _g.Cols.Fixed && _ColumnAllowDragging(_p.X) && Math.Abs(e.X - _eDown.X) > DragStartDistance)
+			if (_pressedCell.X >= _g.Cols.Fixed && _ColumnAllowDragging(_pressedCell.X) && Math.Abs(e.X - _eDown.X) > DragStartDistance)
 			{
-				_sRgn = _g.GetScrollableRectangle(false);
+				_scrollableRect = _g.GetScrollableRectangle(false);
 				DragColumnMarker(e, true);
 				return true;
 			}
-			if (_p.Y >= _g.Rows.Fixed && _RowAllowDragging(_p.Y) && Math.Abs(e.Y - _eDown.Y) > DragStartDistance)
+			if (_pressedCell.Y >= _g.Rows.Fixed && _RowAllowDragging(_pressedCell.Y) && Math.Abs(e.Y - _eDown.Y) > DragStartDistance)
 			{
-				_sRgn = _g.GetScrollableRectangle(false);
+				_scrollableRect = _g.GetScrollableRectangle(false);
 				DragRowMarker(e, true);
 				return true;
 			}
@@ -1209,7 +1209,7 @@ internal class GridControlState : IDisposable
 					_g.SelectPoint(cell, true);
 				return true;
 			case MouseOperation.ListBox:
-				_g.ApplyTreeSelection(cell.Y, cell.X, _bset_LBR, _rowColl_DS);
+				_g.ApplyTreeSelection(cell.Y, cell.X, _listBoxSelectValue, _selectedRowsAtPress);
 				return true;
 			case MouseOperation.SelectingRows:
 				if (extending)
@@ -1236,9 +1236,9 @@ internal class GridControlState : IDisposable
 			return false;
 
 		// finish column resizing
-		if (_state == MouseOperation.Resizing && _p.X > -1 && e.X != _eDown.X)
+		if (_state == MouseOperation.Resizing && _pressedCell.X > -1 && e.X != _eDown.X)
 		{
-			RowColEventArgs ev = new RowColEventArgs(-1, _p.X);
+			RowColEventArgs ev = new RowColEventArgs(-1, _pressedCell.X);
 			int delta;
 			if (_g.Transposed)
 				delta = e.Y - _eDown.Y;
@@ -1246,61 +1246,61 @@ internal class GridControlState : IDisposable
 				delta = _g.IsRightToLeftLayout ? _eDown.X - e.X : e.X - _eDown.X;
 			// Right-to-left mirrors the drag direction and transposed grids measure along Y. The
 			// result never goes below 1 px.
-			int newWidth = _g.Cols[_p.X].WidthDisplay + delta;
+			int newWidth = _g.Cols[_pressedCell.X].WidthDisplay + delta;
 			if (newWidth < 1)
 				newWidth = 1;
 			// In uniform modes the new size becomes DefaultSize and the column, or the fully
 			// selected columns, gets -1 instead of an explicit width.
-			if (_EqualAllowResizing(_g.AllowResizing))
+			if (_IsUniformResizing(_g.AllowResizing))
 			{
 				_g.Cols.DefaultSize = newWidth;
-				SetColumnWidthInternal(_p.X, -1);
+				SetColumnWidthInternal(_pressedCell.X, -1);
 			}
 			else
-				SetColumnWidthInternal(_p.X, newWidth);
+				SetColumnWidthInternal(_pressedCell.X, newWidth);
 			ResetInteraction(true);
 			_g.OnAfterResizeColumn(ev);
 			return true;
 		}
 
 		// finish row resizing
-		if (_state == MouseOperation.Resizing && _p.Y > -1 && e.Y != _eDown.Y)
+		if (_state == MouseOperation.Resizing && _pressedCell.Y > -1 && e.Y != _eDown.Y)
 		{
-			RowColEventArgs ev = new RowColEventArgs(_p.Y, -1);
+			RowColEventArgs ev = new RowColEventArgs(_pressedCell.Y, -1);
 			int delta;
 			if (_g.Transposed)
 				delta = _g.IsRightToLeftLayout ? _eDown.X - e.X : e.X - _eDown.X;
 			else
 				delta = _isDownFooter ? _eDown.Y - e.Y : e.Y - _eDown.Y;
-			int newHeight = _g.Rows[_p.Y].HeightDisplay + delta;
+			int newHeight = _g.Rows[_pressedCell.Y].HeightDisplay + delta;
 			if (newHeight < 1)
 				newHeight = 1;
-			if (_EqualAllowResizing(_g.AllowResizing))
+			if (_IsUniformResizing(_g.AllowResizing))
 			{
 				_g.Rows.DefaultSize = newHeight;
-				SetRowHeightInternal(_p.Y, -1);
+				SetRowHeightInternal(_pressedCell.Y, -1);
 			}
 			else
-				SetRowHeightInternal(_p.Y, newHeight);
+				SetRowHeightInternal(_pressedCell.Y, newHeight);
 			ResetInteraction(true);
 			_g.OnAfterResizeRow(ev);
 			return true;
 		}
 
 		// finish freezing
-		if (_state == MouseOperation.Freezing && _p.X > -1)
+		if (_state == MouseOperation.Freezing && _pressedCell.X > -1)
 		{
 			// The freeze gap index becomes a frozen count: with Fixed = 1 and gap 4, Frozen = 3.
-			_g.Cols.Frozen = _indRes - _g.Cols.Fixed;
+			_g.Cols.Frozen = _dropIndex - _g.Cols.Fixed;
 			RowColEventArgs ev = new RowColEventArgs(-1, _g.Cols.Frozen);
 			ResetInteraction(true);
 			_g.OnAfterFreezeColumn(ev);
 			return true;
 		}
 
-		if (_state == MouseOperation.Freezing && _p.Y > -1)
+		if (_state == MouseOperation.Freezing && _pressedCell.Y > -1)
 		{
-			_g.Rows.Frozen = _indRes - _g.Rows.Fixed;
+			_g.Rows.Frozen = _dropIndex - _g.Rows.Fixed;
 			RowColEventArgs ev = new RowColEventArgs(_g.Rows.Frozen, -1);
 			ResetInteraction(true);
 			_g.OnAfterFreezeRow(ev);
@@ -1308,10 +1308,10 @@ internal class GridControlState : IDisposable
 		}
 
 		// finish column dragging
-		if (_state == MouseOperation.Dragging && _p.X > -1)
+		if (_state == MouseOperation.Dragging && _pressedCell.X > -1)
 		{
-			int old = _p.X;
-			int target = _indRes;
+			int old = _pressedCell.X;
+			int target = _dropIndex;
 			// Drop positions are gap indexes, so gaps old and old + 1 sit either side of the
 			// dragged column and mean no move. A drop further right is one too high once the
 			// column is removed, so it is decremented: old = 3 dropped at gap 6 lands at position
@@ -1341,10 +1341,10 @@ internal class GridControlState : IDisposable
 		}
 
 		// finish row dragging
-		if (_state == MouseOperation.Dragging && _p.Y > -1)
+		if (_state == MouseOperation.Dragging && _pressedCell.Y > -1)
 		{
-			int old = _p.Y;
-			int target = _indRes;
+			int old = _pressedCell.Y;
+			int target = _dropIndex;
 			if (target != old && target != old + 1)
 			{
 				// fix drag position when we move it down
@@ -1373,7 +1373,7 @@ internal class GridControlState : IDisposable
 			int col = cell.X;
 			// The sort needs the release over the same column as the press. Header rows used by
 			// row/column dragging swallow the click.
-			if (_p.X == col)
+			if (_pressedCell.X == col)
 			{
 				col = _g.gridLayout.GetFieldColumnIndex(row, col);
 				if (_ColumnAllowSorting(col))
@@ -1565,7 +1565,7 @@ internal class GridControlState : IDisposable
 				// do column autosize
 				_g.AutoSizeCol(cc);
 				// In uniform modes the autosized width becomes the default for all columns.
-				if (_EqualAllowResizing(_g.AllowResizing))
+				if (_IsUniformResizing(_g.AllowResizing))
 				{
 					// set grid default to the new width
 					_g.Cols.DefaultSize = _g.Cols[cc].WidthDisplay;
@@ -1586,7 +1586,7 @@ internal class GridControlState : IDisposable
 			{
 				// do row autosize
 				_g.AutoSizeRow(rr);
-				if (_EqualAllowResizing(_g.AllowResizing))
+				if (_IsUniformResizing(_g.AllowResizing))
 				{
 					// set grid default to the new height
 					_g.Rows.DefaultSize = _g.Rows[rr].HeightDisplay;
@@ -1612,8 +1612,8 @@ internal class GridControlState : IDisposable
 		_g.SetCursor(InteractionCursor.Default);
 		_state = MouseOperation.None;
 		_timer.Enabled = false;
-		_p.X = _p.Y = -1;
-		_rowColl_DS = null;
+		_pressedCell.X = _pressedCell.Y = -1;
+		_selectedRowsAtPress = null;
 		if (refresh)
 			_g.Invalidate();
 	}
@@ -1674,7 +1674,7 @@ internal class GridControlState : IDisposable
 		return true;
 	}
 
-	private bool EqualScrollableControl(AllowResizingEnum alw, bool bRow)
+	private bool AllowsResizing(AllowResizingEnum alw, bool bRow)
 	{
 		switch (alw)
 		{
@@ -1692,7 +1692,7 @@ internal class GridControlState : IDisposable
 		}
 	}
 
-	private bool _EqualAllowResizing(AllowResizingEnum alw)
+	private bool _IsUniformResizing(AllowResizingEnum alw)
 	{
 		switch (alw)
 		{
@@ -1723,7 +1723,7 @@ internal class GridControlState : IDisposable
 	private int GetColumnBorderToResize(int xActual, int yActual)
 	{
 		AllowResizingEnum alw = _g.AllowResizing;
-		if (!EqualScrollableControl(alw, false))
+		if (!AllowsResizing(alw, false))
 			return -1;
 
 		Point g2 = _g.GetCellAt(xActual, yActual);
@@ -1769,7 +1769,7 @@ internal class GridControlState : IDisposable
 	private int GetRowBorderToResize(int xActual, int yActual)
 	{
 		AllowResizingEnum alw = _g.AllowResizing;
-		if (!EqualScrollableControl(alw, true))
+		if (!AllowsResizing(alw, true))
 			return -1;
 
 		Point g2 = _g.GetCellAt(xActual, yActual);
@@ -1889,7 +1889,7 @@ internal class GridControlState : IDisposable
 		Rectangle rAux;
 		if (cursorOnly)
 		{
-			rAux = _g.GetCellRectDisplay(_g.Transposed ? _p.X : 0, _g.Transposed ? 0 : _p.X);
+			rAux = _g.GetCellRectDisplay(_g.Transposed ? _pressedCell.X : 0, _g.Transposed ? 0 : _pressedCell.X);
 			rAux.Y = 0;
 			rAux.Height = _g.Transposed ? _g.Cols[_g.Cols.Fixed - 1].Right : _g.Rows[_g.Rows.Fixed - 1].Bottom;
 			if (_g.IsRightToLeftLayout)
@@ -1935,7 +1935,7 @@ internal class GridControlState : IDisposable
 		Rectangle rAux;
 		if (cursorOnly && _g.Rows.Fixed > 0)
 		{
-			rAux = _g.GetCellRectDisplay(_g.Transposed ? _p.X : _p.Y, 0);
+			rAux = _g.GetCellRectDisplay(_g.Transposed ? _pressedCell.X : _pressedCell.Y, 0);
 			rAux.X = 0;
 			rAux.Width = _g.Transposed ? _g.Rows[_g.Rows.Fixed - 1].Bottom : _g.Cols[_g.Cols.Fixed - 1].Right;
 			if (_isDownFooter)
@@ -1979,17 +1979,17 @@ internal class GridControlState : IDisposable
 		DragRowColEventArgs ev;
 		if (cursorOnly && _g.Rows.Fixed > 0)
 		{
-			_firstR = _secR = _p.X;
+			_dropMin = _dropMax = _pressedCell.X;
 
 			// The drag may only move within the contiguous run of draggable columns around the
 			// pressed one. A run of one column starts no drag, and the state stays HeaderDown.
-			while (_firstR > _g.Cols.Fixed && _ColumnAllowDragging(_firstR - 1)) { _firstR--; }
-			while (_secR < _g.Cols.Count - 1 && _ColumnAllowDragging(_secR + 1)) { _secR++; }
-			if (_secR == _firstR) return;
+			while (_dropMin > _g.Cols.Fixed && _ColumnAllowDragging(_dropMin - 1)) { _dropMin--; }
+			while (_dropMax < _g.Cols.Count - 1 && _ColumnAllowDragging(_dropMax + 1)) { _dropMax++; }
+			if (_dropMax == _dropMin) return;
 
 			_state = MouseOperation.Dragging;
 			_g.SetCursor(InteractionCursor.DragColumn);
-			rgn = _g.GetCellRectDisplay(_p.Y, _p.X);
+			rgn = _g.GetCellRectDisplay(_pressedCell.Y, _pressedCell.X);
 			rgn.Intersect(_g.ClientRectangle);
 			rgn = _g.RectangleToScreen(rgn);
 			Control sourceControl = _FindTopLevelControl(_g);
@@ -1999,16 +1999,16 @@ internal class GridControlState : IDisposable
 			ControlPaint.FillReversibleRectangle(rgn, SystemColors.ControlLightLight);
 		}
 
-		_indRes = GetColumnDropIndex(e, true);
+		_dropIndex = GetColumnDropIndex(e, true);
 		rgn = _g.ClientRectangle;
 		rgn.Width = LineThickness;
-		if (_indRes > 0)
+		if (_dropIndex > 0)
 		{
-			Rectangle rr = _g.GetCellRectDisplay(-1, _indRes - 1);
+			Rectangle rr = _g.GetCellRectDisplay(-1, _dropIndex - 1);
 			rgn.X = _g.IsRightToLeftLayout ? rr.X - 1 : rr.Right - 1;
 		}
 		_overlay.Update(rgn);
-		ev = new DragRowColEventArgs(-1, _p.X, _indRes);
+		ev = new DragRowColEventArgs(-1, _pressedCell.X, _dropIndex);
 		_g.OnDraggingColumn(ev);
 
 		// cancel dragging
@@ -2024,19 +2024,19 @@ internal class GridControlState : IDisposable
 		{
 			_state = MouseOperation.Dragging;
 			_g.SetCursor(InteractionCursor.DragRow);
-			_firstR = _secR = _p.Y;
-			while (_firstR > _g.Rows.Fixed && _RowAllowDragging(_firstR - 1)) { _firstR--; }
-			while (_secR < _g.Rows.Count - 1 && _RowAllowDragging(_secR + 1)) { _secR++; }
+			_dropMin = _dropMax = _pressedCell.Y;
+			while (_dropMin > _g.Rows.Fixed && _RowAllowDragging(_dropMin - 1)) { _dropMin--; }
+			while (_dropMax < _g.Rows.Count - 1 && _RowAllowDragging(_dropMax + 1)) { _dropMax++; }
 
 			// the new-row placeholder can't be a drop target
-			if (_g.Rows[_secR].IsNew)
+			if (_g.Rows[_dropMax].IsNew)
 			{
-				_secR--;
+				_dropMax--;
 			}
 
-			if (_secR <= _firstR) return;
+			if (_dropMax <= _dropMin) return;
 
-			rgn = _g.GetCellRectDisplay(_p.Y, 0);
+			rgn = _g.GetCellRectDisplay(_pressedCell.Y, 0);
 			rgn.Width = _g.Cols[_g.Cols.Fixed - 1].Right;
 			rgn.Intersect(_g.ClientRectangle);
 			rgn = _g.RectangleToScreen(rgn);
@@ -2044,13 +2044,13 @@ internal class GridControlState : IDisposable
 			rgn = Win32.GetDPIDependentRectangle(rgn, sourceControl);
 			ControlPaint.FillReversibleRectangle(rgn, SystemColors.Window);
 		}
-		_indRes = GetRowDropIndex(e, true);
+		_dropIndex = GetRowDropIndex(e, true);
 		rgn = _g.ClientRectangle;
 		rgn.Height = LineThickness;
-		if (_indRes > 0)
-			rgn.Y = _g.GetCellRectDisplay(_indRes - 1, -1).Bottom - 1;
+		if (_dropIndex > 0)
+			rgn.Y = _g.GetCellRectDisplay(_dropIndex - 1, -1).Bottom - 1;
 		_overlay.Update(rgn);
-		ev = new DragRowColEventArgs(_p.Y, -1, _indRes);
+		ev = new DragRowColEventArgs(_pressedCell.Y, -1, _dropIndex);
 		_g.OnDraggingRow(ev);
 
 		// cancel dragging
@@ -2088,40 +2088,40 @@ internal class GridControlState : IDisposable
 		return topLevelControl;
 	}
 
-	private void _GroupMouseFreezeColumn(MouseEventArgs e, bool cursorOnly)
+	private void _MouseFreezeColumn(MouseEventArgs e, bool cursorOnly)
 	{
 		if (cursorOnly)
 		{
-			_firstR = _g.Cols.Fixed;
-			_secR = _g.Cols.Count - 1;
+			_dropMin = _g.Cols.Fixed;
+			_dropMax = _g.Cols.Count - 1;
 			// Scrolling back to the first column lets the freeze line be placed against the
 			// unscrolled layout. Freezing may span every scrollable column.
 			_g.LeftCol = 0;
 		}
-		_indRes = GetColumnDropIndex(e, false);
+		_dropIndex = GetColumnDropIndex(e, false);
 		Rectangle rgn = _g.ClientRectangle;
 		rgn.Width = LineThickness;
-		if (_indRes > 0)
+		if (_dropIndex > 0)
 		{
-			Rectangle rr = _g.GetCellRectDisplay(-1, _indRes - 1);
+			Rectangle rr = _g.GetCellRectDisplay(-1, _dropIndex - 1);
 			rgn.X = (_g.IsRightToLeftLayout ? rr.X : rr.Right) - 1;
 		}
 		_overlay.Update(rgn);
 	}
 
-	private void _GroupMouseFreezeRow(MouseEventArgs e, bool cursorOnly)
+	private void _MouseFreezeRow(MouseEventArgs e, bool cursorOnly)
 	{
 		if (cursorOnly)
 		{
-			_firstR = _g.Rows.Fixed;
-			_secR = _g.Rows.Count - 1;
+			_dropMin = _g.Rows.Fixed;
+			_dropMax = _g.Rows.Count - 1;
 			_g.TopRow = 0;
 		}
-		_indRes = GetRowDropIndex(e, false);
+		_dropIndex = GetRowDropIndex(e, false);
 		Rectangle rgn = _g.ClientRectangle;
 		rgn.Height = LineThickness;
-		if (_indRes > 0)
-			rgn.Y = _g.GetCellRectDisplay(_indRes - 1, -1).Bottom - 1;
+		if (_dropIndex > 0)
+			rgn.Y = _g.GetCellRectDisplay(_dropIndex - 1, -1).Bottom - 1;
 		_overlay.Update(rgn);
 	}
 
@@ -2150,8 +2150,8 @@ internal class GridControlState : IDisposable
 		}
 
 		// limit to the allowed range
-		if (index > _secR) index = _secR + 1;
-		if (index < _firstR) index = _firstR;
+		if (index > _dropMax) index = _dropMax + 1;
+		if (index < _dropMin) index = _dropMin;
 
 		return index;
 	}
@@ -2172,8 +2172,8 @@ internal class GridControlState : IDisposable
 		}
 
 		// limit to the allowed range
-		if (index > _secR) index = _secR + 1;
-		if (index < _firstR) index = _firstR;
+		if (index > _dropMax) index = _dropMax + 1;
+		if (index < _dropMin) index = _dropMin;
 
 		return index;
 	}

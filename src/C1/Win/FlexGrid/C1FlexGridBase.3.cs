@@ -86,11 +86,11 @@ namespace C1.Win.FlexGrid
 		{
 			get
 			{
-				return hitTester.ToolTipProvider;
+				return hitTester.ErrorProvider;
 			}
 			set
 			{
-				hitTester.ToolTipProvider = value;
+				hitTester.ErrorProvider = value;
 			}
 		}
 
