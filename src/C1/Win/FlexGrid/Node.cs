@@ -85,7 +85,7 @@ namespace C1.Win.FlexGrid
                     {
                         // The row is collapsed first so child rows are not left hidden or shown
                         // inconsistently while parents are rewired.
-                        Row.Collapsing();
+                        Row.ClearCollapsed();
                         bool incdec = _row.level < value;
                         _row.level = (short)value;
 
@@ -157,7 +157,7 @@ namespace C1.Win.FlexGrid
                 // Parent visibility is only enforced outside a batch update, to avoid repeated
                 // work while rows are in flux.
                 if(this.Row.Grid.UpdateDepth == 0)
-                    parent.Row.EnsureVisibleParent();
+                    parent.Row.SyncChildVisibility();
             }
         }
         // Find row to add
@@ -833,7 +833,7 @@ namespace C1.Win.FlexGrid
                     {
                         parent.AddChild(node);
                         if(grid._eventsBlocked == 0)
-                            parent.EnsureVisibleParent();
+                            parent.SyncChildVisibility();
                     }
                     break;
             }
@@ -890,7 +890,7 @@ namespace C1.Win.FlexGrid
                     grid.Rows.RemoveRowAt(start, false, false);
 
                 // The collapse reset runs on the detached row after its rows are gone.
-                Row.Collapsing();
+                Row.ClearCollapsed();
             }
             finally
             {
@@ -978,7 +978,7 @@ namespace C1.Win.FlexGrid
 						rangecount = pt.Y - pt.X + 1;
 						rows.MoveRange(pt.X, rangecount, nodeIndex);
                         if(Row.Grid.UpdateDepth == 0)
-						    Row.ParentRow?.EnsureVisibleParent();
+						    Row.ParentRow?.SyncChildVisibility();
                     }
 					break;
 
@@ -1007,7 +1007,7 @@ namespace C1.Win.FlexGrid
                         nodeIndex -= rangecount;
 						rows.MoveRange(pt.X, rangecount, nodeIndex);
                         if (Row.Grid.UpdateDepth == 0)
-                            Row.ParentRow?.EnsureVisibleParent();
+                            Row.ParentRow?.SyncChildVisibility();
                     }
 					break;
 
@@ -1041,7 +1041,7 @@ namespace C1.Win.FlexGrid
 
 					_row.MoveUnder(targetNode.Row);
                     if (Row.Grid.UpdateDepth == 0)
-                        targetNode.Row.EnsureVisibleParent();
+                        targetNode.Row.SyncChildVisibility();
 
 					// Every node row in the block shifts by the same amount so the node sits one
 					// level below the target and relative depths are kept.

@@ -57,7 +57,7 @@ namespace C1.Win.FlexGrid
         /// Expands this node row, so no row stays hidden by it while the outline is rewired; a
         /// row that has left the grid only loses its collapsed state.
         /// </summary>
-        internal void Collapsing()
+        internal void ClearCollapsed()
         {
             if ((flags & RowFlags.Collapsed) == 0)
                 return;
@@ -72,7 +72,7 @@ namespace C1.Win.FlexGrid
         /// Makes the visibility of the children of this node follow its collapsed state (after
         /// children were added or moved under it).
         /// </summary>
-        internal void EnsureVisibleParent()
+        internal void SyncChildVisibility()
         {
             if (!IsNode)
                 return;
@@ -83,7 +83,7 @@ namespace C1.Win.FlexGrid
                 if (child.SetFlag(RowFlags.HiddenByParent, hide))
                     changed = true;
                 if (child.IsNode)
-                    child.EnsureVisibleParent();
+                    child.SyncChildVisibility();
             }
             if (changed && parentCollection != null)
                 parentCollection.Invalidate();
@@ -93,7 +93,7 @@ namespace C1.Win.FlexGrid
         /// Before this node row is removed: its child nodes move up to its parent node (or
         /// become roots), so the outline below it stays linked.
         /// </summary>
-        internal void _UpdateDownPathToRow()
+        internal void MoveChildrenToParent()
         {
             if (!IsNode)
                 return;
@@ -110,7 +110,7 @@ namespace C1.Win.FlexGrid
         /// <summary>
         /// Before this node row is removed: it leaves the child list of its parent node.
         /// </summary>
-        internal void _UpdateLinks()
+        internal void DetachFromParent()
         {
             if (IsNode)
                 RemoveFromParent();

@@ -942,8 +942,8 @@ namespace C1.Win.FlexGrid
 			if (row.IsNode)
 			{
 				row.Node.Collapsed = false;
-				row._UpdateDownPathToRow();
-				row._UpdateLinks();
+				row.MoveChildrenToParent();
+				row.DetachFromParent();
 			}
 
 			// In virtual mode a bound row is removed through the data source and returned without
