@@ -325,8 +325,8 @@ namespace C1.Win.FlexGrid
         {
             private bool m_disposed;
             internal Color PrimaryColor, HorizontalEdgeColor, VerticalEdgeColor;
-            // the pen of the horizontal edges (it hides the base flag of the same name)
-            internal new Pen AlternateColors;
+            // the pen of the horizontal edges
+            internal Pen HorizontalEdgePen;
 
             /// <summary>
             /// Only the outline pen is built here, so this overload suits painters drawn in one
@@ -345,9 +345,7 @@ namespace C1.Win.FlexGrid
                 PrimaryColor = color;
                 OutlinePen = new Pen(color) { DashStyle = DashStyle.Dot };
                 HorizontalEdgeColor = horizontal;
-                // In this class AlternateColors names the horizontal-edge pen. The base bool flag
-                // of the same name is reached through a BorderPainter cast in DrawBorder.
-                AlternateColors = new Pen(horizontal, OutlinePen.Width) { DashStyle = DashStyle.Dot };
+                HorizontalEdgePen = new Pen(horizontal, OutlinePen.Width) { DashStyle = DashStyle.Dot };
                 VerticalEdgeColor = vertical;
                 DarkPen = new Pen(vertical, OutlinePen.Width) { DashStyle = DashStyle.Dot };
                 Padding = new Margins(0, vert, 0, horz);
@@ -377,8 +375,7 @@ namespace C1.Win.FlexGrid
                     vert = true;
                 }
 
-                // The cast reads the base bool flag, which the AlternateColors pen member hides.
-                if (((BorderPainter)this).AlternateColors == false)
+                if (AlternateColors == false)
                 {
                     if (drawColorMode == DrawColorMode.Grayscale)
                     {
@@ -398,7 +395,7 @@ namespace C1.Win.FlexGrid
 
                 if (drawColorMode == DrawColorMode.Grayscale)
                 {
-                    using (Pen penH = ImagePainter.ToGrayscalePen(AlternateColors), penV = ImagePainter.ToGrayscalePen(DarkPen))
+                    using (Pen penH = ImagePainter.ToGrayscalePen(HorizontalEdgePen), penV = ImagePainter.ToGrayscalePen(DarkPen))
                     {
                         // applyEnding swaps the edge pens: the vertical segment takes the
                         // horizontal-edge pen and the horizontal segment takes the vertical-edge
@@ -422,16 +419,16 @@ namespace C1.Win.FlexGrid
 
                 if (horiz && vert)
                 {
-                    g.DrawLine(applyEnding ? AlternateColors : DarkPen, p[1], p[2]);
-                    g.DrawLine(applyEnding ? DarkPen : AlternateColors, p[0], p[1]);
+                    g.DrawLine(applyEnding ? HorizontalEdgePen : DarkPen, p[1], p[2]);
+                    g.DrawLine(applyEnding ? DarkPen : HorizontalEdgePen, p[0], p[1]);
                 }
                 else if (vert)
                 {
-                    g.DrawLine(applyEnding ? AlternateColors : DarkPen, p[0], p[1]);
+                    g.DrawLine(applyEnding ? HorizontalEdgePen : DarkPen, p[0], p[1]);
                 }
                 else if (horiz)
                 {
-                    g.DrawLine(applyEnding ? DarkPen : AlternateColors, p[0], p[1]);
+                    g.DrawLine(applyEnding ? DarkPen : HorizontalEdgePen, p[0], p[1]);
                 }
             }
 
