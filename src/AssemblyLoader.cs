@@ -11,7 +11,7 @@ using C1.Reflection;
 /// <seealso cref="TypeIndex"/>.
 internal class AssemblyLoader
 {
-    private Assembly _asb;
+    private Assembly _assembly;
     private System.Collections.Generic.Dictionary<string, Type> _types;
 
     /// <summary>
@@ -20,7 +20,7 @@ internal class AssemblyLoader
     public AssemblyLoader()
     {
         // Creates a new AssemblyLoader instance.
-        _asb = null;
+        _assembly = null;
         _types = new System.Collections.Generic.Dictionary<string, Type>();
     }
 
@@ -71,7 +71,7 @@ internal class AssemblyLoader
     {
         get
         {
-            return (_asb == null ? null : _asb.FullName);
+            return (_assembly == null ? null : _assembly.FullName);
         }
     }
 
@@ -93,7 +93,7 @@ internal class AssemblyLoader
     {
         get
         {
-            return _asb != null;
+            return _assembly != null;
         }
     }
 
@@ -169,20 +169,20 @@ internal class AssemblyLoader
     public bool LoadAssembly(
       string fileName)
     {
-        if (_asb != null)
+        if (_assembly != null)
         {
-            _asb = null;
+            _assembly = null;
             _types.Clear();
         }
         try
         {
-            _asb = Assembly.Load(fileName);
+            _assembly = Assembly.Load(fileName);
         }
         catch (Exception e)
         {
             throw new AssemblyLoadingException(string.Format("Unable to load assembly: {0}", fileName), this, e);
         }
-        return _asb != null;
+        return _assembly != null;
     }
 
     /// <summary>
@@ -192,7 +192,7 @@ internal class AssemblyLoader
     public bool RegisterType(
       string typeName)
     {
-        if (_asb != null)
+        if (_assembly != null)
         {
             if (string.IsNullOrEmpty(typeName))
             {
@@ -205,7 +205,7 @@ internal class AssemblyLoader
                 Type type = null;
                 try
                 {
-                    type = _asb.GetType(typeName);
+                    type = _assembly.GetType(typeName);
                 }
                 catch (Exception e)
                 {

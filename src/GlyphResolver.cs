@@ -385,7 +385,7 @@ internal class GlyphResolver
 		for (int i = 0; i < gridValues.Length; i++)
 		{
 			int row = Grid.Rows.Fixed;
-			bool found_filterValue_Dictionary = false;
+			bool foundInDataMap = false;
 
 			// Is showValue same with column`s value
 			for (; row < Grid.Rows.Count; row++)
@@ -409,14 +409,14 @@ internal class GlyphResolver
 						gridValues[i] != null && o != null &&
 						gridValues[i].ToString() == o.ToString())
 					{
-						found_filterValue_Dictionary = true;
+						foundInDataMap = true;
 						break;
 					}
 				}
 			}
 
 			// row reaches Rows.Count only when the row scan found no match.
-			if (row == Grid.Rows.Count && !found_filterValue_Dictionary)
+			if (row == Grid.Rows.Count && !foundInDataMap)
 				return false;
 		}
 		return true;

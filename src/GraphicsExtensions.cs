@@ -516,13 +516,13 @@ internal class PenBorder : BorderPainter
         {
             if (drawColorMode == DrawColorMode.Grayscale)
             {
-                using (Pen nWidthMediumBorderColorBrushPen = ImagePainter.ToGrayscalePen(_darkcornerPencil))
-                using (Pen nWidthMediumBorderColorBrushPen1 = ImagePainter.ToGrayscalePen(_lightcornerPencil)) 
+                using (Pen grayDarkPen = ImagePainter.ToGrayscalePen(_darkcornerPencil))
+                using (Pen grayLightPen = ImagePainter.ToGrayscalePen(_lightcornerPencil)) 
                 {
-                    g.DrawLine(flipSides ? nWidthMediumBorderColorBrushPen1 : nWidthMediumBorderColorBrushPen, new Point(rect.Left, rect.Top), new Point(rect.Left, rect.Bottom));
-                    g.DrawLine(flipSides ? nWidthMediumBorderColorBrushPen1 : nWidthMediumBorderColorBrushPen, new Point(rect.Right, rect.Top), new Point(rect.Right, rect.Bottom));
-                    g.DrawLine(flipSides ? nWidthMediumBorderColorBrushPen : nWidthMediumBorderColorBrushPen1, new Point(rect.Left, rect.Top), new Point(rect.Right, rect.Top));
-                    g.DrawLine(flipSides ? nWidthMediumBorderColorBrushPen : nWidthMediumBorderColorBrushPen1, new Point(rect.Left, rect.Bottom), new Point(rect.Right, rect.Bottom));
+                    g.DrawLine(flipSides ? grayLightPen : grayDarkPen, new Point(rect.Left, rect.Top), new Point(rect.Left, rect.Bottom));
+                    g.DrawLine(flipSides ? grayLightPen : grayDarkPen, new Point(rect.Right, rect.Top), new Point(rect.Right, rect.Bottom));
+                    g.DrawLine(flipSides ? grayDarkPen : grayLightPen, new Point(rect.Left, rect.Top), new Point(rect.Right, rect.Top));
+                    g.DrawLine(flipSides ? grayDarkPen : grayLightPen, new Point(rect.Left, rect.Bottom), new Point(rect.Right, rect.Bottom));
                 }
             }
             else

@@ -697,14 +697,14 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
     {
         private MultiRowManager _multiRow;
         private int _counter;
-        private bool _multiRowChanged;
-        private int _ret;
+        private bool _multiRowActive;
+        private int _position;
 
         public RowCursor(MultiRowManager multiRow, int rangeRow, int rowIndex)
         {
             _multiRow = multiRow;
-            _multiRowChanged = _multiRow._ext.IsBound() && _multiRow.Enabled;
-            if (_multiRowChanged)
+            _multiRowActive = _multiRow._ext.IsBound() && _multiRow.Enabled;
+            if (_multiRowActive)
             {
                 if (rowIndex < 0)
                 {
@@ -722,25 +722,25 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
         public int Position
         {
-            get { return this._ret; }
-            private set { this._ret = value; }
+            get { return this._position; }
+            private set { this._position = value; }
         }
 
         public void Advance()
         {
-            if (_multiRowChanged)
+            if (_multiRowActive)
             {
                 _counter++;
                 // Example: with three field rows and a starting counter of 0, positions go 0, 0,
                 // 1, 1, 1 as the counter wraps.
                 if (_counter >= _multiRow._fieldRowCount)
                 {
-                    _ret++;
+                    _position++;
                     _counter = 0;
                 }
             }
             else
-                _ret++;
+                _position++;
         }
     }
 

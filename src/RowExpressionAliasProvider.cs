@@ -10,7 +10,7 @@ using C1.Win.FlexGrid;
 internal class ColumnAliasExpression : ReflectiveGridBinding
 {
     private GridContext _accessor;
-    private bool _usedAlias;
+    private bool _aliasesEnabled;
     private List<string> _aliases;
 
     public ColumnAliasExpression(GridContext accessor)
@@ -37,12 +37,12 @@ internal class ColumnAliasExpression : ReflectiveGridBinding
 
     public bool AliasesEnabled
     {
-        get { return _usedAlias; }
+        get { return _aliasesEnabled; }
         set
         {
-            if (_usedAlias != value)
+            if (_aliasesEnabled != value)
             {
-                _usedAlias = value;
+                _aliasesEnabled = value;
                 // Toggling registers aliases for every column; turning it off leaves already
                 // registered aliases in place.
                 AddAliasesForAllColumns();

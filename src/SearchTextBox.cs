@@ -13,18 +13,18 @@ internal class SearchTextBox : TextBoxElement
     {
         private const int WM_GETOBJECT = 0x003D;
 
-        SearchTextBox _searchTextBoxTextBox;
+        SearchTextBox _owner;
 
-        internal UiaTextBox(SearchTextBox searchTextBoxTextBox)
+        internal UiaTextBox(SearchTextBox owner)
         {
-            _searchTextBoxTextBox = searchTextBoxTextBox;
+            _owner = owner;
         }
 
         protected override void Select(bool directed, bool forward)
         {
             base.Select(directed, forward);
             // Raised after the base select so listeners see the new selection state.
-            _searchTextBoxTextBox.TextSelectionChanged?.Invoke(_searchTextBoxTextBox, EventArgs.Empty);
+            _owner.TextSelectionChanged?.Invoke(_owner, EventArgs.Empty);
         }
 
         #region ** Native apis
@@ -42,12 +42,12 @@ internal class SearchTextBox : TextBoxElement
             {
                 // The provider is made lazily on the first request and then reused, so
                 // UiaProviderCreated fires at most once per outer element.
-                if (_searchTextBoxTextBox.provider == null)
+                if (_owner.provider == null)
                 {
-                    _searchTextBoxTextBox.provider = new SearchTextBoxProvider(_searchTextBoxTextBox);
-                    _searchTextBoxTextBox.UiaProviderCreated?.Invoke(_searchTextBoxTextBox, EventArgs.Empty);
+                    _owner.provider = new SearchTextBoxProvider(_owner);
+                    _owner.UiaProviderCreated?.Invoke(_owner, EventArgs.Empty);
                 }
-                m.Result = AutomationInteropProvider.ReturnRawElementProvider(Handle, m.WParam, m.LParam, _searchTextBoxTextBox.provider);
+                m.Result = AutomationInteropProvider.ReturnRawElementProvider(Handle, m.WParam, m.LParam, _owner.provider);
             }
             else
             {

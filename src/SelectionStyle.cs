@@ -12,7 +12,7 @@ internal class SelectionStyle : Style
     private System.Drawing.Color _cachedForeColor;
     private System.Drawing.Color _backColor = System.Drawing.SystemColors.Highlight;
     private System.Drawing.Color _foreColor = System.Drawing.SystemColors.HighlightText;
-    private bool _changedStyle;
+    private bool _applyingColors;
     private bool _intitialized;
 
 
@@ -60,7 +60,7 @@ internal class SelectionStyle : Style
         // Colours are cached only for outside style changes; while ApplyColors runs the cache is
         // left alone, otherwise the selection colours would overwrite the restore values. Until
         // the constructor body runs nothing is cached.
-        if (!_changedStyle & _intitialized)
+        if (!_applyingColors & _intitialized)
         {
             _cachedBackColor = BackColor;
             _cachedForeColor = ForeColor;
@@ -72,10 +72,10 @@ internal class SelectionStyle : Style
     /// True sets the selection colours, false restores the last cached colours. If no style change
     /// happened since construction, false restores default Color values.
     /// </summary>
-    internal void ApplyColors(bool flag)
+    internal void ApplyColors(bool selected)
     {
-        _changedStyle = true;
-        if (flag)
+        _applyingColors = true;
+        if (selected)
         {
             BackColor = this.SelectionBackColor;
             ForeColor = this.SelectionForeColor;
@@ -85,6 +85,6 @@ internal class SelectionStyle : Style
             BackColor = _cachedBackColor;
             ForeColor = _cachedForeColor;
         }
-        _changedStyle = false;
+        _applyingColors = false;
     }
 }

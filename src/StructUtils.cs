@@ -44,12 +44,12 @@ internal class GradientBrushCache : IDisposable
 		{
 			// A brush set through ForeignBrush belongs to someone else and is only dropped, never
 			// disposed here.
-			if (!_isAliasedToCellStyle)
+			if (!_isForeignBrush)
 			{
 				_brush.Dispose();
 			}
 			else
-				_isAliasedToCellStyle = false;
+				_isForeignBrush = false;
 			_brush = null;
 		}
 	}
@@ -116,7 +116,7 @@ internal class GradientBrushCache : IDisposable
 			_style = value;
 			// With no style there is nothing to build, so the null brush counts as already cached.
 			_cached = _style == null;
-			_isAliasedToCellStyle = false;
+			_isForeignBrush = false;
 		}
 	}
 
@@ -126,7 +126,7 @@ internal class GradientBrushCache : IDisposable
 	{
 		get
 		{
-			if (_isAliasedToCellStyle)
+			if (_isForeignBrush)
 			{
 				return _brush;
 			}
@@ -143,7 +143,7 @@ internal class GradientBrushCache : IDisposable
 			// setting Fill afterwards drops the alias again.
 			Fill = null;
 			_brush = value;
-			_isAliasedToCellStyle = true;
+			_isForeignBrush = true;
 			_cached = true;
 		}
 	}
@@ -342,7 +342,7 @@ internal class GradientBrushCache : IDisposable
 	private Rectangle _last;
 	private Brush _brush;
 	private bool _cached;
-	private bool _isAliasedToCellStyle;
+	private bool _isForeignBrush;
 }
 
 //--------------------------------------------------------------

@@ -12,23 +12,23 @@ using System.Dynamic;
 /// </summary>
 internal abstract class UnboundDataSource : IDisposable
 {
-    DataTable _calcColumns;
+    DataTable _calcTable;
     public abstract int RowCount { get; }
-    public bool IsUnbound { get { return _calcColumns == null; } }
+    public bool IsUnbound { get { return _calcTable == null; } }
 
     public void InsertRow(int index)
     {
-        if (_calcColumns != null)
+        if (_calcTable != null)
         {
             // Does nothing until the table exists. The index must be between 0 and the current row
             // count, or InsertAt throws.
-            _calcColumns.Rows.InsertAt(_calcColumns.NewRow(), index);
+            _calcTable.Rows.InsertAt(_calcTable.NewRow(), index);
         }
     }
 
     public bool HasColumn(string name)
     {
-        return _calcColumns == null ? false : _calcColumns.Columns.Contains(name);
+        return _calcTable == null ? false : _calcTable.Columns.Contains(name);
     }
 
     /// <summary>
@@ -37,8 +37,8 @@ internal abstract class UnboundDataSource : IDisposable
     /// </summary>
     public object this[int row, string col]
     {
-        get { return _calcColumns.Rows[row][col]; }
-        set { _calcColumns.Rows[row][col] = value; }
+        get { return _calcTable.Rows[row][col]; }
+        set { _calcTable.Rows[row][col] = value; }
     }
 
     /// <summary>
@@ -47,26 +47,26 @@ internal abstract class UnboundDataSource : IDisposable
     /// </summary>
     public void Rename(string oldName, string newName)
     {
-        if (_calcColumns != null && _calcColumns.Columns.Contains(oldName))
+        if (_calcTable != null && _calcTable.Columns.Contains(oldName))
         {
-            _calcColumns.Columns.Remove(oldName);
+            _calcTable.Columns.Remove(oldName);
             Update(newName);
         }
     }
 
     public void Remove(string name)
     {
-        if (_calcColumns != null && _calcColumns.Columns.Contains(name))
+        if (_calcTable != null && _calcTable.Columns.Contains(name))
         {
-            _calcColumns.Columns.Remove(name);
+            _calcTable.Columns.Remove(name);
         }
     }
 
     public void ClearRows()
     {
-        if (_calcColumns != null)
+        if (_calcTable != null)
         {
-            _calcColumns.Rows.Clear();
+            _calcTable.Rows.Clear();
         }
         // Runs even when no table exists, so the first call creates an empty table instead of
         // resizing.
@@ -79,29 +79,29 @@ internal abstract class UnboundDataSource : IDisposable
     /// </summary>
     public void Update()
     {
-        if (_calcColumns == null)
+        if (_calcTable == null)
         {
-            _calcColumns = new DataTable("UnboundCalcData");
+            _calcTable = new DataTable("UnboundCalcData");
             return;
         }
-        if (_calcColumns.Columns.Count > 0)
+        if (_calcTable.Columns.Count > 0)
         {
             int newRows = RowCount;
-            if (newRows > _calcColumns.Rows.Count)
+            if (newRows > _calcTable.Rows.Count)
             {
                 // Appends blank rows. For example, with 3 rows and RowCount 5, rows 3 and 4 are
                 // added.
-                for (int i = _calcColumns.Rows.Count; i < newRows; i++)
+                for (int i = _calcTable.Rows.Count; i < newRows; i++)
                 {
-                    _calcColumns.Rows.Add(_calcColumns.NewRow());
+                    _calcTable.Rows.Add(_calcTable.NewRow());
                 }
             }
-            else if (newRows < _calcColumns.Rows.Count)
+            else if (newRows < _calcTable.Rows.Count)
             {
                 // Removes rows from the end so the indexes still to be removed stay valid.
-                for (int i = _calcColumns.Rows.Count - 1; i >= newRows; i--)
+                for (int i = _calcTable.Rows.Count - 1; i >= newRows; i--)
                 {
-                    _calcColumns.Rows.RemoveAt(i);
+                    _calcTable.Rows.RemoveAt(i);
                 }
             }
         }
@@ -110,7 +110,7 @@ internal abstract class UnboundDataSource : IDisposable
     public void Update(System.ComponentModel.ListChangedEventArgs e)
     {
         // With no table yet, this only creates it and ignores the change.
-        if (_calcColumns == null) { Update(); return; }
+        if (_calcTable == null) { Update(); return; }
         switch (e.ListChangedType)
         {
             case ListChangedType.ItemAdded:
@@ -127,22 +127,22 @@ internal abstract class UnboundDataSource : IDisposable
 
     public void Update(string columnName, bool clear = false)
     {
-        if (_calcColumns == null)
+        if (_calcTable == null)
         {
-            _calcColumns = new DataTable("UnboundCalcData");
+            _calcTable = new DataTable("UnboundCalcData");
         }
         // New columns are typed as object, so any value can be stored. Update is called so the new
         // column gets rows up to RowCount.
-        if (!_calcColumns.Columns.Contains(columnName))
+        if (!_calcTable.Columns.Contains(columnName))
         {
-            _calcColumns.Columns.Add(columnName, typeof(object));
+            _calcTable.Columns.Add(columnName, typeof(object));
             Update();
         }
         else if (clear)
         {
             // With clear set, an existing column is reset to null in every row; its column type is
             // left unchanged.
-            foreach (DataRow row in _calcColumns.Rows)
+            foreach (DataRow row in _calcTable.Rows)
             {
                 row[columnName] = null;
             }
@@ -155,8 +155,8 @@ internal abstract class UnboundDataSource : IDisposable
         {
             // After disposal the table is null, so IsUnbound is true again and the next Update
             // starts over.
-            _calcColumns?.Dispose();
-            _calcColumns = null;
+            _calcTable?.Dispose();
+            _calcTable = null;
         }
     }
 

@@ -55,7 +55,7 @@ namespace C1.Win.FlexGrid
 		private bool _showSparkline = false;
 		private object _theme;
 		private RightToLeft _rtl;
-		private string _colWidth;
+		private string _starWidth;
 		private ValidationRuleCollection _validRules;
 
 		#endregion
@@ -150,7 +150,7 @@ namespace C1.Win.FlexGrid
 			set 
 			{
 				// A pixel width replaces any star width set earlier.
-				_colWidth = null;
+				_starWidth = null;
 				StoredSize = value; 
 			}
 		}
@@ -163,7 +163,7 @@ namespace C1.Win.FlexGrid
 		[DefaultValue(null)]
 		public string StarWidth
 		{
-			get { return _colWidth; }
+			get { return _starWidth; }
 			set
 			{
 				// Null or empty clears the star width.
@@ -175,9 +175,9 @@ namespace C1.Win.FlexGrid
 				if (value == null || Regex.Match(value, "[0-9]*\\.?[0-9]*\\*").Length > 0)
 				{
 					// Notifies only on a real change.
-					if (_colWidth != value)
+					if (_starWidth != value)
 					{
-						_colWidth = value;
+						_starWidth = value;
 						base.InvalidateCollection();
 						NotifyGridChangedType(GridChangedTypeEnum.GridChanged);
 					}

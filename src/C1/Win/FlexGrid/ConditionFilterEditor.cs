@@ -21,8 +21,8 @@ namespace C1.Win.FlexGrid
 		RadioButton _btnOr;
 		RadioButton _btnAnd;
 		ComboBox _cmbOp2;
-    ValueEditorHost _filter1;
-    ValueEditorHost _filter2;
+    ValueEditorHost _valueEditor1;
+    ValueEditorHost _valueEditor2;
     Label _label;
     ErrorProvider _error;
     TableLayoutPanel tableLayoutPanel1;
@@ -73,24 +73,24 @@ namespace C1.Win.FlexGrid
       // or if the column's data type is DateTime (use our own DateTimePicker control)
       var ca = new CustomizeFilterEditorEventArgs(grid.Cols[columnIndex], _type);
       grid.OnCustomizeFilterEditor(ca);
-      _filter1 = InitFilterValue(ca.Control, grid.Cols[columnIndex], _type, 1);
+      _valueEditor1 = CreateValueEditor(ca.Control, grid.Cols[columnIndex], _type, 1);
 
       // The event is raised once per condition so each condition gets its own editor control; one
       // control cannot sit in two table cells.
       ca = new CustomizeFilterEditorEventArgs(grid.Cols[columnIndex], _type);
       grid.OnCustomizeFilterEditor(ca);
-      _filter2 = InitFilterValue(ca.Control, grid.Cols[columnIndex], _type, 2);
+      _valueEditor2 = CreateValueEditor(ca.Control, grid.Cols[columnIndex], _type, 2);
 
-      tableLayoutPanel1.Controls.Add(_filter1.EditorControl, 2, 1);
-      tableLayoutPanel1.Controls.Add(_filter2.EditorControl, 2, 3);
+      tableLayoutPanel1.Controls.Add(_valueEditor1.EditorControl, 2, 1);
+      tableLayoutPanel1.Controls.Add(_valueEditor2.EditorControl, 2, 3);
 
       // Copied after localization so both combos hold the same items, and before
       // InitializeCondition, whose SelectedIndex needs them.
       foreach (object op in _cmbOp1.Items)
         _cmbOp2.Items.Add(op);
 
-      InitializeCondition(_filter.Condition1, _cmbOp1, _filter1);
-      InitializeCondition(_filter.Condition2, _cmbOp2, _filter2);
+      InitializeCondition(_filter.Condition1, _cmbOp1, _valueEditor1);
+      InitializeCondition(_filter.Condition2, _cmbOp2, _valueEditor2);
 
       _btnAnd.Checked = _filter.AndConditions;
       // Checking a radio button clears its siblings, but clearing one does not check the other, so
@@ -100,8 +100,8 @@ namespace C1.Win.FlexGrid
 
     void IC1ColumnFilterEditor.ApplyChanges()
     {
-      ApplyCondition(_filter.Condition1, _cmbOp1, _filter1);
-      ApplyCondition(_filter.Condition2, _cmbOp2, _filter2);
+      ApplyCondition(_filter.Condition1, _cmbOp1, _valueEditor1);
+      ApplyCondition(_filter.Condition2, _cmbOp2, _valueEditor2);
       _filter.AndConditions = _btnAnd.Checked;
     }
 
@@ -109,7 +109,7 @@ namespace C1.Win.FlexGrid
     {
       get 
       {
-        return (_filter1.IsDroppedDown || _filter2.IsDroppedDown);
+        return (_valueEditor1.IsDroppedDown || _valueEditor2.IsDroppedDown);
       }
     }
     #endregion
@@ -121,7 +121,7 @@ namespace C1.Win.FlexGrid
       if (_cmbOp1.SelectedIndex == 0)
         _cmbOp1.Focus();
       else
-        _filter1.EditorControl.Focus();
+        _valueEditor1.EditorControl.Focus();
     }
 
     /// <summary>
@@ -132,7 +132,7 @@ namespace C1.Win.FlexGrid
     {
       ComboBox cmb = (ComboBox)sender;
       ConditionOperator op = (ConditionOperator)cmb.SelectedIndex;
-      Control txt = cmb == _cmbOp1 ? _filter1.EditorControl : _filter2.EditorControl;
+      Control txt = cmb == _cmbOp1 ? _valueEditor1.EditorControl : _valueEditor2.EditorControl;
       if (op == ConditionOperator.None)
       {
         txt.Enabled = false;
@@ -148,9 +148,9 @@ namespace C1.Win.FlexGrid
     {
       Control ctl = (sender as Control);
       // highlight errors: try converting the entered value to the right data type
-      var box = _filter1;
+      var box = _valueEditor1;
       if (box.EditorControl != ctl)
-        box = _filter2;
+        box = _valueEditor2;
       string value = ctl.Text;
       if (ctl is IConditionValueEditor)
         value = box.GetValue()?.ToString();
@@ -189,7 +189,7 @@ namespace C1.Win.FlexGrid
         valueControl.SetValue(cond.Parameter);
     }
 
-    ValueEditorHost InitFilterValue(Control control, Column column, Type type, int index)
+    ValueEditorHost CreateValueEditor(Control control, Column column, Type type, int index)
     {
       ValueEditorHost ret = null;
       // use custom control for the filter edit field if the user has provided it,

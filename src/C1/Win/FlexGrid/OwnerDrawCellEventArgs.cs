@@ -12,7 +12,7 @@ namespace C1.Win.FlexGrid
 		private CellStyle _style;
 		private System.Drawing.Rectangle _bounds;
 		private string _text;
-		private System.Collections.Generic.IList<System.Drawing.CharacterRange> _lrRange;
+		private System.Collections.Generic.IList<System.Drawing.CharacterRange> _charRanges;
 		private System.Drawing.Image _img;
 		private bool _measuring;
 		private Sparkline _sparkline;
@@ -63,7 +63,7 @@ namespace C1.Win.FlexGrid
 			_style = style;
 			_bounds = bounds;
 			_text = text;
-			_lrRange = range;
+			_charRanges = range;
 			_img = img;
 			_measuring = bounds.Equals(System.Drawing.Rectangle.Empty);
 			_sparkline = sparkline;
@@ -122,7 +122,7 @@ namespace C1.Win.FlexGrid
 			}
 		}
 
-		internal System.Collections.Generic.IList<System.Drawing.CharacterRange> CharRanges { get { return _lrRange; } }
+		internal System.Collections.Generic.IList<System.Drawing.CharacterRange> CharRanges { get { return _charRanges; } }
 
 		internal Sparkline SparklineValue { get { return _sparkline; } }
 
@@ -198,12 +198,12 @@ namespace C1.Win.FlexGrid
 				if (_style == null)
 					throw new System.NullReferenceException(RuntimeStrings.Errors.NullStyleInOwnerDraw);
 				var ownStyle = _style._style;
-				var bracketsStyle = ownStyle.GetParent();
+				var parentStyle = ownStyle.GetParent();
 				var cellStyle = _view.ResolveCellStyle(Row, Col);
 				// Hash codes compare the styles; the cell's own style is made the parent only when
 				// it is neither the own style nor its current parent, so the chain gains no repeat
 				// or loop.
-				if(cellStyle?.GetHashCode() != ownStyle?.GetHashCode() && cellStyle?.GetHashCode() != bracketsStyle?.GetHashCode())
+				if(cellStyle?.GetHashCode() != ownStyle?.GetHashCode() && cellStyle?.GetHashCode() != parentStyle?.GetHashCode())
 					return ownStyle.SetParent(cellStyle, false);
 				return ownStyle;
 			}

@@ -29,9 +29,9 @@ namespace C1.Win.FlexGrid.Util.Styles
             _color = Color.Black;
             _width = 1;
             _penMarquee = new Pen(_color);
-            _brushMarquee = ImagePainter.ToGrayscalePen(_penMarquee);
+            _grayPenMarquee = ImagePainter.ToGrayscalePen(_penMarquee);
             _penBackgroundPadding = new Pen(_backgroundPaddingColor);
-            _brushBackgroundPadding = ImagePainter.ToGrayscalePen(_penBackgroundPadding);
+            _grayPenBackgroundPadding = ImagePainter.ToGrayscalePen(_penBackgroundPadding);
         }
 
         #region IDisposable
@@ -54,9 +54,9 @@ namespace C1.Win.FlexGrid.Util.Styles
             if (disposing)
             {
                 if (_penMarquee != null) _penMarquee.Dispose();
-                if (_brushMarquee != null) _brushMarquee.Dispose();
+                if (_grayPenMarquee != null) _grayPenMarquee.Dispose();
                 if (_penBackgroundPadding != null) _penBackgroundPadding.Dispose();
-                if (_brushBackgroundPadding != null) _brushBackgroundPadding.Dispose();
+                if (_grayPenBackgroundPadding != null) _grayPenBackgroundPadding.Dispose();
             }
             _disposed = true;
         }
@@ -255,9 +255,9 @@ namespace C1.Win.FlexGrid.Util.Styles
         private bool _disposed = false;
 
         private Pen _penMarquee;
-        private Pen _brushMarquee;
+        private Pen _grayPenMarquee;
         private Pen _penBackgroundPadding;
-        private Pen _brushBackgroundPadding;
+        private Pen _grayPenBackgroundPadding;
 
         #endregion private fields
 
@@ -270,8 +270,8 @@ namespace C1.Win.FlexGrid.Util.Styles
         }
         internal Pen GrayColorPen
         {
-            get { return _brushMarquee; }
-            set { _brushMarquee = value; }
+            get { return _grayPenMarquee; }
+            set { _grayPenMarquee = value; }
         }
         internal Pen BackgroundPaddingPen
         {
@@ -280,8 +280,8 @@ namespace C1.Win.FlexGrid.Util.Styles
         }
         internal Pen GrayBackgroundPaddingPen
         {
-            get { return _brushBackgroundPadding; }
-            set { _brushBackgroundPadding = value; }
+            get { return _grayPenBackgroundPadding; }
+            set { _grayPenBackgroundPadding = value; }
         }
 
         #endregion
