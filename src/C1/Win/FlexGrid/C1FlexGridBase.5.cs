@@ -84,14 +84,14 @@ namespace C1.Win.FlexGrid
 
 				Image glyphLeft = null;
 				Image glyphRight = null;
-				Image glyphFilter = null;
+				Image glyphSort = null;
+				Image glyphExpression = null;
 				Image glyphPin = null;
-				Image glyphBinding = null;
-				Image glyphDailog = null;
+				Image glyphDetail = null;
 				if (GetCellGlyphs(
 						r, c, cellRect,
-						out glyphLeft, out glyphRight, out glyphFilter,
-						out glyphPin, out glyphBinding, out glyphDailog
+						out glyphLeft, out glyphRight, out glyphSort,
+						out glyphExpression, out glyphPin, out glyphDetail
 				))
 				{
 					int col = gridLayout.GetFieldColumnIndex(r, c);
@@ -99,7 +99,7 @@ namespace C1.Win.FlexGrid
 					// from the clone once the cell is painted; the glyphs are drawn afterwards on
 					// top of the painted cell.
 					Margins margins = (Margins)cs.GetAttribute("Padding");
-					Margins newmargins = (Margins)margins.Clone();
+					Margins savedMargins = (Margins)margins.Clone();
 					if (glyphLeft != null)
 					{
 						if (IsRightToLeftLayout) margins.Right += glyphLeft.Width;
@@ -112,18 +112,18 @@ namespace C1.Win.FlexGrid
 						else margins.Right += glyphRight.Width;
 					}
 
-					if (glyphFilter != null && !alwaysShowGlyphs)
-						margins.Right += glyphFilter.Width;
-					if (glyphPin != null && !(IsRightToLeftLayout))
-						margins.Right += glyphPin.Width;
-					if (glyphDailog != null && !(IsRightToLeftLayout))
-						margins.Right += glyphDailog.Width;
+					if (glyphSort != null && !alwaysShowGlyphs)
+						margins.Right += glyphSort.Width;
+					if (glyphExpression != null && !(IsRightToLeftLayout))
+						margins.Right += glyphExpression.Width;
+					if (glyphDetail != null && !(IsRightToLeftLayout))
+						margins.Right += glyphDetail.Width;
 
 					PaintCell(g, r, c, cs, cellRect, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
-					margins.Left = newmargins.Left;
-					margins.Right = newmargins.Right;
+					margins.Left = savedMargins.Left;
+					margins.Right = savedMargins.Right;
 
-					var Ccs = GridContext.DefaultStyle;
+					var defaultStyle = GridContext.DefaultStyle;
 					CellBorder border = new CellBorder(cs);
 					// Glyphs are inset by the border width so they do not cover the border; with
 					// different borders per side, the vertical width is used.
@@ -136,7 +136,7 @@ namespace C1.Win.FlexGrid
 						Rectangle rGlyph = cellRect;
 						rGlyph.Width = glyphLeft.Width;
 						rGlyph.X += sizeBorder;
-						Ccs.DrawImageOnly(g, rGlyph, glyphLeft, drawColorMode, null);
+						defaultStyle.DrawImageOnly(g, rGlyph, glyphLeft, drawColorMode, null);
 						rGlyph.X += glyphLeft.Width;
 					}
 
@@ -145,11 +145,11 @@ namespace C1.Win.FlexGrid
 						Rectangle rGlyph = cellRect;
 						rGlyph.X = rGlyph.Right - glyphRight.Width - sizeBorder;
 						rGlyph.Width = glyphRight.Width;
-						Ccs.DrawImageOnly(g, rGlyph, glyphRight, drawColorMode, null);
+						defaultStyle.DrawImageOnly(g, rGlyph, glyphRight, drawColorMode, null);
 						rGlyph.Width = 0;
 					}
 
-					if (glyphPin != null)
+					if (glyphExpression != null)
 					{
 						Rectangle rGlyph = cellRect;
 						// In right-to-left layout the pin is placed after the left glyph, or after
@@ -158,54 +158,54 @@ namespace C1.Win.FlexGrid
 						if (IsRightToLeftLayout)
 							rGlyph.X = rGlyph.X + (glyphLeft != null ? glyphLeft.Width : 4) + sizeBorder;
 						else
-							rGlyph.X = rGlyph.Right - (glyphRight != null ? glyphRight.Width : 0) - glyphPin.Width - sizeBorder;
-						rGlyph.Width = glyphPin.Width;
-						Ccs.DrawImageOnly(g, rGlyph, glyphPin, drawColorMode, null);
+							rGlyph.X = rGlyph.Right - (glyphRight != null ? glyphRight.Width : 0) - glyphExpression.Width - sizeBorder;
+						rGlyph.Width = glyphExpression.Width;
+						defaultStyle.DrawImageOnly(g, rGlyph, glyphExpression, drawColorMode, null);
 						rGlyph.Width = 0;
 					}
 
-					if (glyphDailog != null)
+					if (glyphDetail != null)
 					{
 						Rectangle rGlyph = cellRect;
 						// The dialog glyph stacks next to the pin on the same side, so the pin
 						// width is added to its offset as well.
 						if (IsRightToLeftLayout)
-							rGlyph.X = rGlyph.X + (glyphLeft != null ? glyphLeft.Width : 4) + (glyphPin != null ? glyphPin.Width : 0) + sizeBorder;
+							rGlyph.X = rGlyph.X + (glyphLeft != null ? glyphLeft.Width : 4) + (glyphExpression != null ? glyphExpression.Width : 0) + sizeBorder;
 						else
-							rGlyph.X = rGlyph.Right - (glyphRight != null ? glyphRight.Width : 0) - (glyphPin != null ? glyphPin.Width : 0) - glyphDailog.Width - sizeBorder;
-						rGlyph.Width = glyphDailog.Width;
-						Ccs.DrawImageOnly(g, rGlyph, glyphDailog, drawColorMode, null);
+							rGlyph.X = rGlyph.Right - (glyphRight != null ? glyphRight.Width : 0) - (glyphExpression != null ? glyphExpression.Width : 0) - glyphDetail.Width - sizeBorder;
+						rGlyph.Width = glyphDetail.Width;
+						defaultStyle.DrawImageOnly(g, rGlyph, glyphDetail, drawColorMode, null);
 						rGlyph.Width = 0;
 					}
 
-					if (glyphBinding != null)
+					if (glyphPin != null)
 					{
 						Rectangle rGlyph = cellRect;
 						if (IsRightToLeftLayout)
 						{
 							// The binding glyph is centered horizontally: the free width is halved
 							// and measured back from the right edge.
-							rGlyph.X = rGlyph.Right - glyphBinding.Width - (rGlyph.Width - glyphBinding.Width) / 2 - sizeBorder;
-							rGlyph.Width = glyphBinding.Width;
-							Ccs.DrawImageOnly(g, rGlyph, glyphBinding, drawColorMode, null);
+							rGlyph.X = rGlyph.Right - glyphPin.Width - (rGlyph.Width - glyphPin.Width) / 2 - sizeBorder;
+							rGlyph.Width = glyphPin.Width;
+							defaultStyle.DrawImageOnly(g, rGlyph, glyphPin, drawColorMode, null);
 							rGlyph.Width = 0;
 						}
 						else
 						{
 							// The pin goes left of the filter (right) glyph and the expression glyph,
 							// where the hit test takes the click that pins.
-							rGlyph.X = rGlyph.Right - (glyphRight != null ? glyphRight.Width : 0) - (glyphPin != null ? glyphPin.Width : 0) - glyphBinding.Width - sizeBorder;
-							rGlyph.Width = glyphBinding.Width;
-							Ccs.DrawImageOnly(g, rGlyph, glyphBinding, drawColorMode, null);
-							rGlyph.X += glyphBinding.Width;
+							rGlyph.X = rGlyph.Right - (glyphRight != null ? glyphRight.Width : 0) - (glyphExpression != null ? glyphExpression.Width : 0) - glyphPin.Width - sizeBorder;
+							rGlyph.Width = glyphPin.Width;
+							defaultStyle.DrawImageOnly(g, rGlyph, glyphPin, drawColorMode, null);
+							rGlyph.X += glyphPin.Width;
 						}
 					}
 
-					if (glyphFilter != null)
+					if (glyphSort != null)
 					{
 						Rectangle rFilter = cellRect;
-						string textRect = null;
-						Util.Styles.Style CssP = null;
+						string sortPositionText = null;
+						Util.Styles.Style sortPositionStyle = null;
 						System.Drawing.Rectangle rectText = Rectangle.Empty;
 						int widthTextRect = -1;
 						int heightTextRect = -1;
@@ -215,20 +215,20 @@ namespace C1.Win.FlexGrid
 						// list gets position 0 and no number.
 						if (columnList != null && columnList.Count > 1)
 						{
-							var errorIndex = columnList.GetPosition(Cols[col]) + 1;
-							if (errorIndex > 0)
+							var sortPosition = columnList.GetPosition(Cols[col]) + 1;
+							if (sortPosition > 0)
 							{
-								textRect = errorIndex.ToString();
-								CssP = cs.DeepClone(false);
+								sortPositionText = sortPosition.ToString();
+								sortPositionStyle = cs.DeepClone(false);
 								Font fontGlyph = cs.GetAttribute("Font") as Font;
-								CssP.SetAttribute("AlignHorz", CellHorzAlignment.Center, false);
-								CssP.SetAttribute("AlignVert", CellVertAlignment.Middle, false);
+								sortPositionStyle.SetAttribute("AlignHorz", CellHorzAlignment.Center, false);
+								sortPositionStyle.SetAttribute("AlignVert", CellVertAlignment.Middle, false);
 								if (fontGlyph != null)
 								{
 									// The number's font is sized in pixels from the glyph height,
 									// e.g. a 16 pixel glyph gives a 19 pixel font.
-									fontGlyph = new Font(fontGlyph.FontFamily, glyphFilter.Height + 3, fontGlyph.Style, GraphicsUnit.Pixel, fontGlyph.GdiCharSet, fontGlyph.GdiVerticalFont);
-									CssP.SetAttribute("Font", fontGlyph, false);
+									fontGlyph = new Font(fontGlyph.FontFamily, glyphSort.Height + 3, fontGlyph.Style, GraphicsUnit.Pixel, fontGlyph.GdiCharSet, fontGlyph.GdiVerticalFont);
+									sortPositionStyle.SetAttribute("Font", fontGlyph, false);
 								}
 							}
 						}
@@ -237,10 +237,10 @@ namespace C1.Win.FlexGrid
 						widthTextRect = -1;
 						heightTextRect = -1;
 
-						if (!string.IsNullOrEmpty(textRect))
+						if (!string.IsNullOrEmpty(sortPositionText))
 						{
-							widthTextRect = CssP.MeasureText(g, textRect);
-							heightTextRect = CssP.MeasureRowText(g, widthTextRect, textRect);
+							widthTextRect = sortPositionStyle.MeasureText(g, sortPositionText);
+							heightTextRect = sortPositionStyle.MeasureRowText(g, widthTextRect, sortPositionText);
 							rectText = rFilter;
 						}
 
@@ -252,16 +252,16 @@ namespace C1.Win.FlexGrid
 								{
 									// The glyph moves half its width and the number goes on the
 									// far side of it, so both fit where the glyph alone would be.
-									rFilter.X += glyphFilter.Width / 2;
-									rectText.X = rFilter.X - glyphFilter.Width;
+									rFilter.X += glyphSort.Width / 2;
+									rectText.X = rFilter.X - glyphSort.Width;
 								}
 							}
 							else  // not IsMirrored
 							{
 								if (!rectText.IsEmpty)
 								{
-									rFilter.X -= glyphFilter.Width / 2;
-									rectText.X = rFilter.X + glyphFilter.Width;
+									rFilter.X -= glyphSort.Width / 2;
+									rectText.X = rFilter.X + glyphSort.Width;
 								}
 							}
 
@@ -272,7 +272,7 @@ namespace C1.Win.FlexGrid
 								rectText.Y = rFilter.Y - heightTextRect / 4;
 								rectText.Height = heightTextRect;
 							}
-							rFilter.Height = glyphFilter.Height;
+							rFilter.Height = glyphSort.Height;
 						}
 						else
 						{
@@ -281,19 +281,19 @@ namespace C1.Win.FlexGrid
 								rFilter.X = rFilter.X + (glyphLeft != null ? glyphLeft.Width : 4) + sizeBorder;
 								if (!rectText.IsEmpty)
 								{
-									rFilter.X += glyphFilter.Width / 2;
-									rectText.X = rFilter.X - glyphFilter.Width / 3 * 2;
+									rFilter.X += glyphSort.Width / 2;
+									rectText.X = rFilter.X - glyphSort.Width / 3 * 2;
 								}
 							}
 							else  // not IsMirrored
 							{
 								// The filter glyph goes left of the right glyph (or a 4 pixel gap
 								// when there is none) and left of the pin.
-								rFilter.X = rFilter.Right - glyphFilter.Width - (glyphRight != null ? glyphRight.Width : 4) - (glyphPin != null ? glyphPin.Width : 0) - sizeBorder;
+								rFilter.X = rFilter.Right - glyphSort.Width - (glyphRight != null ? glyphRight.Width : 4) - (glyphExpression != null ? glyphExpression.Width : 0) - sizeBorder;
 								if (!rectText.IsEmpty)
 								{
-									rFilter.X -= glyphFilter.Width / 2;
-									rectText.X = rFilter.X + glyphFilter.Width / 3 * 2;
+									rFilter.X -= glyphSort.Width / 2;
+									rectText.X = rFilter.X + glyphSort.Width / 3 * 2;
 								}
 							}
 
@@ -305,16 +305,16 @@ namespace C1.Win.FlexGrid
 								rectText.Width = widthTextRect;
 							}
 
-							rFilter.Width = glyphFilter.Width;
+							rFilter.Width = glyphSort.Width;
 						}
 
-						if (!string.IsNullOrEmpty(textRect))
+						if (!string.IsNullOrEmpty(sortPositionText))
 						{
 							// The number is drawn before the glyph, so the glyph is painted over
 							// any overlap.
-							CssP.DrawWithStyle(g, rectText, textRect, null, BorderDefaults.Content, drawColorMode, null);
+							sortPositionStyle.DrawWithStyle(g, rectText, sortPositionText, null, BorderDefaults.Content, drawColorMode, null);
 						}
-						Ccs.DrawImageOnly(g, rFilter, glyphFilter, drawColorMode, null);
+						defaultStyle.DrawImageOnly(g, rFilter, glyphSort, drawColorMode, null);
 					}
 					return;
 				}
@@ -333,10 +333,10 @@ namespace C1.Win.FlexGrid
 							rbuttonTool.X = cellRect.Width - ColumnPickerIcon.Width;
 
 						Margins margins = (Margins)cs.GetAttribute("Padding");
-						int newrmargin = margins.Right;
+						int savedRightMargin = margins.Right;
 						margins.Right = margins.Right + rbuttonTool.Width;
 						PaintCell(g, r, c, cs, cellRect, text, matchRanges, img, flags, null, drawColorMode, defaultimg);
-						margins.Right = newrmargin;
+						margins.Right = savedRightMargin;
 						GridContext.DefaultStyle.DrawImageOnly(g, rbuttonTool, ColumnPickerIcon, drawColorMode, null);
 						return;
 					}
@@ -561,8 +561,8 @@ namespace C1.Win.FlexGrid
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected internal virtual bool GetCellGlyphs(int row, int col, Rectangle rc, out Image glyphLeft, out Image glyphRight, out Image glyphSort)
 		{
-			Image glyphPin, glyphBinding, glyphDailog;
-			return GetCellGlyphs(row, col, rc, out glyphLeft, out glyphRight, out glyphSort, out glyphPin, out glyphBinding, out glyphDailog);
+			Image glyphExpression, glyphPin, glyphDetail;
+			return GetCellGlyphs(row, col, rc, out glyphLeft, out glyphRight, out glyphSort, out glyphExpression, out glyphPin, out glyphDetail);
 		}
 
 		/// <overloads>
@@ -579,18 +579,18 @@ namespace C1.Win.FlexGrid
 		/// <param name="glyphLeft">Left glyph, usually reserved for a representation of the current cell.</param>
 		/// <param name="glyphRight">Right glyph, usually reserved for a representation of the error state.</param>
 		/// <param name="glyphSort">Glyph used to represent sort of the header cells.</param>
-		/// <param name="glyphPin">Glyph used to open the expression editor of the header cells.</param>
-		/// <param name="glyphBinding">Glyph used to represent pinning of the header cells.</param>
-		/// <param name="glyphDailog">Glyph used to represent the details of a row.</param>
+		/// <param name="glyphExpression">Glyph used to open the expression editor of the header cells.</param>
+		/// <param name="glyphPin">Glyph used to represent pinning of the header cells.</param>
+		/// <param name="glyphDetail">Glyph used to represent the details of a row.</param>
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
-		internal virtual bool GetCellGlyphs(int row, int col, Rectangle rc, out Image glyphLeft, out Image glyphRight, out Image glyphSort, out Image glyphPin, out Image glyphBinding, out Image glyphDailog)
+		internal virtual bool GetCellGlyphs(int row, int col, Rectangle rc, out Image glyphLeft, out Image glyphRight, out Image glyphSort, out Image glyphExpression, out Image glyphPin, out Image glyphDetail)
 		{
 
 			Image defInvalid = null;
-			glyphDailog = null;
+			glyphDetail = null;
 			// Every out value is null before the early return, so callers never see an unset
 			// glyph.
-			glyphSort = glyphLeft = glyphRight = glyphPin = glyphBinding = defInvalid;
+			glyphSort = glyphLeft = glyphRight = glyphExpression = glyphPin = defInvalid;
 			// Cells 10 pixels tall or less show no glyphs at all.
 			if (rc.Height <= 10)
 				return false;
@@ -600,10 +600,10 @@ namespace C1.Win.FlexGrid
 			// decides which glyph is dropped first when space runs out.
 			glyphLeft = GetErrorGlyph(row, col, ref rc);
 			glyphRight = GetCellGlyph(row, fcol, ref rc);
-			glyphBinding = GetPinGlyph(row, col, ref rc);
-			glyphPin = GetExpressionGlyph(row, fcol, ref rc);
+			glyphPin = GetPinGlyph(row, col, ref rc);
+			glyphExpression = GetExpressionGlyph(row, fcol, ref rc);
 			glyphSort = GetSortGlyph(row, fcol);
-			glyphDailog = GetDetailGlyph(row, col, ref rc);
+			glyphDetail = GetDetailGlyph(row, col, ref rc);
 
 			// The add and cursor glyphs only fill the left slot when no error glyph is there; the
 			// error glyph wins, then add, then cursor.
@@ -611,7 +611,7 @@ namespace C1.Win.FlexGrid
 			glyphLeft = GetDbCursorGlyph(row, col, ref rc, glyphLeft);
 
 			var draw = glyphLeft != null || glyphRight != null || glyphSort != null
-				|| glyphPin != null || glyphBinding != null || glyphDailog != null;
+				|| glyphExpression != null || glyphPin != null || glyphDetail != null;
 
 			// In right-to-left layout the left and right glyphs trade places, so later placement
 			// code works in mirrored terms.
@@ -732,13 +732,13 @@ namespace C1.Win.FlexGrid
 
 		private Image GetExpressionGlyph(int row, int col, ref Rectangle rc)
 		{
-			Image glyphDailog = null;
+			Image glyphExpression = null;
 			if (row == Rows.GetGlyphRowIndex() && Rows.GlyphVisible && engine.ExpressionColumns.Contains(col))
 			{
-				glyphDailog = GetGlyphImage(row, col, ref rc, GlyphEnum.ExpressionEditor);
+				glyphExpression = GetGlyphImage(row, col, ref rc, GlyphEnum.ExpressionEditor);
 			}
 
-			return glyphDailog;
+			return glyphExpression;
 		}
 
 		private Image GetAddGlyph(int row, int col, ref Rectangle rc, Image glyphLeft)
