@@ -67,8 +67,8 @@ namespace C1.Win.FlexGrid
             // The double-buffer brush is cleared while the fixed and frozen cells and the
             // watermark are drawn, and restored at the end of the method, so it only applies to
             // the scrollable cells.
-            Brush hdr = DoubleBufferBrush;
-            if (hdr != null)
+            Brush savedBrush = DoubleBufferBrush;
+            if (savedBrush != null)
             {
                 DoubleBufferBrush = null;
             }
@@ -95,7 +95,7 @@ namespace C1.Win.FlexGrid
                 }
             }
 
-            DoubleBufferBrush = hdr;
+            DoubleBufferBrush = savedBrush;
         }
 
         /// <summary>
@@ -253,14 +253,14 @@ namespace C1.Win.FlexGrid
             var r = rect;
             // With BothDifferent borders the vertical and horizontal grid-line widths differ;
             // otherwise one width serves both sides.
-            var bWidth = cs.Border.Direction != BorderDirEnum.BothDifferent ? cs.Border.Width : cs.Border.VerticalWidth;
+            var vWidth = cs.Border.Direction != BorderDirEnum.BothDifferent ? cs.Border.Width : cs.Border.VerticalWidth;
             var hWidth = cs.Border.Direction != BorderDirEnum.BothDifferent ? cs.Border.Width : cs.Border.HorizontalWidth;
             // Center alignment splits the marquee across the grid line. dv/dh is the part inside
             // the cell and bDv/bDh the part over the line, rounded up. For example, marquee width
             // 3 and line width 1 give dv = (3-1+1)/2 = 1 and bDv = (3+1+1)/2 = 2.
-            var dv = (ms.Width - bWidth + 1) / 2;
+            var dv = (ms.Width - vWidth + 1) / 2;
             var dh = (ms.Width - hWidth + 1) / 2;
-            var bDv = (ms.Width + bWidth + 1) / 2;
+            var bDv = (ms.Width + vWidth + 1) / 2;
             var bDh = (ms.Width + hWidth + 1) / 2;
             var rtl = base.IsRightToLeftLayout;
 
@@ -273,17 +273,17 @@ namespace C1.Win.FlexGrid
                 // The grid line on the trailing side (right, or left in right-to-left layout) and
                 // on the bottom is excluded, so the border sits inside the visible cell area.
                 rc = GetBorderRect(rect,
-                   (rtl ? bWidth : 0), 0, (rtl ? 0 : bWidth), hWidth, selBorder, false);
+                   (rtl ? vWidth : 0), 0, (rtl ? 0 : vWidth), hWidth, selBorder, false);
                 rc2 = rc;
                 bkgRc = GetBorderRect(rect,
-                    (rtl ? bWidth : 0), 0, (rtl ? 0 : bWidth), hWidth, selBorder, true);
+                    (rtl ? vWidth : 0), 0, (rtl ? 0 : vWidth), hWidth, selBorder, true);
             }
             else
             {
                 if (ms.BorderAlign != BorderAlign.Center)
                 {
                     rc = GetBorderRect(rect,
-                       (rtl ? bWidth : 0), 0, (rtl ? 0 : bWidth), hWidth, selBorder, false);
+                       (rtl ? vWidth : 0), 0, (rtl ? 0 : vWidth), hWidth, selBorder, false);
                     if (ms.BorderAlign == BorderAlign.Inside)
                     {
                         // Inside alignment shrinks the rectangle by the marquee width on each
@@ -295,7 +295,7 @@ namespace C1.Win.FlexGrid
                     {
                         rc2 = rc;
                         bkgRc = GetBorderRect(rect,
-                            (rtl ? bWidth : 0), 0, (rtl ? 0 : bWidth), hWidth, selBorder, true);
+                            (rtl ? vWidth : 0), 0, (rtl ? 0 : vWidth), hWidth, selBorder, true);
                     }
                 }
                 else
@@ -456,9 +456,9 @@ namespace C1.Win.FlexGrid
                 // In the first row and the first column no grid-line width is removed on that
                 // side, because no line lies there.
                 rc = GetBorderRect(rect,
-                   (rtl && col != 0 ? bWidth : 0), 0, (rtl || col == 0 ? 0 : bWidth), (row == 0 ? 0 : hWidth), border, false);
+                   (rtl && col != 0 ? vWidth : 0), 0, (rtl || col == 0 ? 0 : vWidth), (row == 0 ? 0 : hWidth), border, false);
                 bkgRc = GetBorderRect(rect,
-                   (rtl && col != 0 ? bWidth : 0), 0, (rtl || col == 0 ? 0 : bWidth), (row == 0 ? 0 : hWidth), border, true);
+                   (rtl && col != 0 ? vWidth : 0), 0, (rtl || col == 0 ? 0 : vWidth), (row == 0 ? 0 : hWidth), border, true);
                 float previewPenWidth = ms.Width;
 
                 // Outside alignment extends the corner pieces by the full marquee width in every

@@ -131,7 +131,7 @@ namespace C1.Win.FlexGrid
                 }
                 while (index >= 0)
                 {
-                    bool good = false;
+                    bool overlaps = false;
                     foreach (CharacterRange charRange in ranges)
                     {
                         // A candidate counts as overlapping when its first or last character falls
@@ -142,11 +142,11 @@ namespace C1.Win.FlexGrid
                         if (index >= charRange.First && index < charRange.First + charRange.Length ||
                             end >= charRange.First && end < charRange.First + charRange.Length)
                         {
-                            good = true;
+                            overlaps = true;
                             break;
                         }
                     }
-                    if (!good)
+                    if (!overlaps)
                     {
                         ranges.Add(new CharacterRange(index, str.Length));
                     }
@@ -350,14 +350,14 @@ namespace C1.Win.FlexGrid
                     rc.Width -= imageText1.Width;
                 }
             }
-            int top = GetRowIndentTop(row, col, rc);
-            if (top != 0)
+            int outlineButtonsWidth = GetRowIndentTop(row, col, rc);
+            if (outlineButtonsWidth != 0)
             {
                 if (!IsRightToLeftLayout)
                 {
-                    rc.X += top;
+                    rc.X += outlineButtonsWidth;
                 }
-                rc.Width -= top;
+                rc.Width -= outlineButtonsWidth;
             }
             // Border and padding are taken off after the glyph adjustments, so glyph widths are
             // measured from the outer cell edge.
@@ -542,8 +542,8 @@ namespace C1.Win.FlexGrid
             bool skipMerged = (flags & AutoSizeFlags.IgnoreMerged) != 0;
             bool sameSize = (flags & AutoSizeFlags.SameSize) != 0;
             int width = -1;
+            int bestHeight = 0;
             int bestSymbolRight = 0;
-            int bestSymbolRight2 = 0;
             // Measures each column in range. In Transposed layout columns show as rows, so cell
             // height decides a column's size and measured width decides a row's.
             for (int c = col1; c <= col2; c++)
@@ -562,8 +562,8 @@ namespace C1.Win.FlexGrid
                     int symbolRight = 0;
                     if (!sameSize)
                     {
+                        bestHeight = 0;
                         bestSymbolRight = 0;
-                        bestSymbolRight2 = 0;
                     }
                     
                     for (int r = row1; r <= row2; r++)
@@ -595,10 +595,10 @@ namespace C1.Win.FlexGrid
                         {
                             // In transposed mode, ties on height are broken by the larger symbol
                             // extent.
-                            if(w >  bestSymbolRight || (w ==  bestSymbolRight && symRight > bestSymbolRight2))
+                            if(w >  bestHeight || (w ==  bestHeight && symRight > bestSymbolRight))
                             {
-                                bestSymbolRight = w;
-                                bestSymbolRight2 = symRight;
+                                bestHeight = w;
+                                bestSymbolRight = symRight;
                                 r1 = r;
                                 c1 = c;
                                 continue;
@@ -607,7 +607,7 @@ namespace C1.Win.FlexGrid
                         // An exact tie moves the chosen cell to the later row, so the last of the
                         // equal cells is measured.
                         if(Transposed && w > 0)
-                            if (w == bestSymbolRight && symRight == bestSymbolRight2)
+                            if (w == bestHeight && symRight == bestSymbolRight)
                             {
                                 r1 = r;
                                 c1 = c;
@@ -848,15 +848,15 @@ namespace C1.Win.FlexGrid
         /// </summary>
         internal int GetCachedTextHeight(string s, Image img, Style cs, Graphics g)
         {
-            bool cacheRight = !string.IsNullOrEmpty(s) &&
+            bool canUseCache = !string.IsNullOrEmpty(s) &&
                 !s.Contains('\r') && !s.Contains('\n') &&
                 (!(bool)cs.GetAttribute("Wrap")) &&
                 img == null;
-            if (cacheRight && !textHeightCache.ContainsKey(cs.GetName()))
+            if (canUseCache && !textHeightCache.ContainsKey(cs.GetName()))
             {
                 textHeightCache.Add(cs.GetName(), cs.MeasureRowText(g, 0, "A"));
             }
-            if (cacheRight)
+            if (canUseCache)
             {
                 return textHeightCache[cs.GetName()];
             }
@@ -925,10 +925,10 @@ namespace C1.Win.FlexGrid
             }
 
             // A cached style height returns early, so symbolRight stays 0 for those cells.
-            int symbolWidth = GetCachedTextHeight(s, img, style, g);
-            if (symbolWidth >= 0)
+            int cachedHeight = GetCachedTextHeight(s, img, style, g);
+            if (cachedHeight >= 0)
             {
-                return symbolWidth;
+                return cachedHeight;
             }
             // Wrapped text is measured in the width left after the tree indent; in transposed mode
             // the row's layout width is used instead.
