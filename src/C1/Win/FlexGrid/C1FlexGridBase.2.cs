@@ -236,8 +236,8 @@ namespace C1.Win.FlexGrid
 
             // scroll
             Rectangle rGrid = ClientRectangle;
-            var Fixed = Rows.Fixed + Rows.Frozen;
-            var Cols_Fixed = Cols.Fixed + Cols.Frozen;
+            var firstScrollableRow = Rows.Fixed + Rows.Frozen;
+            var firstScrollableCol = Cols.Fixed + Cols.Frozen;
 
             // r keeps the original bounds; the scroll offset is the difference between it and the
             // adjusted rr.
@@ -245,7 +245,7 @@ namespace C1.Win.FlexGrid
             Rectangle rr = rCell;
             // Fixed and frozen columns never scroll, so only scrollable columns change the
             // horizontal position.
-            if (col >= Cols_Fixed)
+            if (col >= firstScrollableCol)
             {
                 if(RightToLeft == System.Windows.Forms.RightToLeft.Yes)
                 {
@@ -254,7 +254,7 @@ namespace C1.Win.FlexGrid
                     if (rr.X < min) rr.X = min;
                     // In right-to-left layout the scrollable area ends where the fixed and frozen
                     // columns begin, so their width is taken off the right edge.
-                    int max = rGrid.Right - Cols[Cols_Fixed].Left;
+                    int max = rGrid.Right - Cols[firstScrollableCol].Left;
                     if (rr.Right > max)
                         rr.X = max - rr.Width;
                 }
@@ -266,21 +266,21 @@ namespace C1.Win.FlexGrid
                         rr.X = max - rr.Width;
                     // When transposed, rows lie across the screen, so the left limit of the
                     // scrollable area comes from the first scrollable row.
-                    int min = Transposed ? Rows[Fixed].Top : Cols[Cols_Fixed].Left;
+                    int min = Transposed ? Rows[firstScrollableRow].Top : Cols[firstScrollableCol].Left;
                     if (rr.X < min)
                         rr.X = min;
                 }
             }
             // Fixed and frozen rows never scroll, so only scrollable rows change the vertical
             // position.
-            if (row >= Fixed)
+            if (row >= firstScrollableRow)
             {
                 // make sure the row is entirely inside the visible area
                 if (rr.Bottom > rView.Bottom)
                     rr.Y -= rr.Bottom - rView.Bottom;
                 
                 // if the rectangle is still outside the visible area, align with top
-                int min = Transposed ? Cols[Cols_Fixed].Left : Rows[Fixed].Top;
+                int min = Transposed ? Cols[firstScrollableCol].Left : Rows[firstScrollableRow].Top;
                 if (rr.Y < min)
                     rr.Y = min;
             }
@@ -766,9 +766,9 @@ namespace C1.Win.FlexGrid
             }
         }
 
-        internal Size PasteText(CellRange range, string value, bool throwIfTooBig, bool inverted, bool trimStart, bool updateEditor = true)
+        internal Size PasteText(CellRange range, string value, bool throwIfTooBig, bool fillRange, bool trimStart, bool updateEditor = true)
         {
-            return engine.SetClipString(this, range, value, throwIfTooBig, inverted, trimStart, updateEditor);
+            return engine.SetClipString(this, range, value, throwIfTooBig, fillRange, trimStart, updateEditor);
         }
         #endregion
 
@@ -798,10 +798,10 @@ namespace C1.Win.FlexGrid
                         var col = cols[ci];
                         if (col != null)
                         {
-                            var iCol = col.Filter;
-                            if (iCol != null && iCol.IsActive)
+                            var filter = col.Filter;
+                            if (filter != null && filter.IsActive)
                             {
-                                iCol.Reset();
+                                filter.Reset();
                                 hasFilter = true;
                             }
                         }
@@ -1471,14 +1471,14 @@ namespace C1.Win.FlexGrid
                 // data; the event handler moves from the old engine to the new one.
                 if (value is C1FlexGridBase || value is GridContext)
                 {
-                    var grid = (value is C1FlexGridBase ? ((C1FlexGridBase)value).engine : (GridContext)value);
+                    var newEngine = (value is C1FlexGridBase ? ((C1FlexGridBase)value).engine : (GridContext)value);
                     // A grid with no engine gets a new GridContext, so the engine is never left
                     // null.
-                    if (grid == null)
-                        grid = new GridContext(this, 50, 10, 1, 1);
+                    if (newEngine == null)
+                        newEngine = new GridContext(this, 50, 10, 1, 1);
                     if (engine != null)
                         engine.GridChanged -= OnGridChanged;
-                    engine = grid;
+                    engine = newEngine;
                     if (engine != null)
                     {
                         engine.Grid = this;

@@ -312,10 +312,10 @@ namespace C1.Win.FlexGrid
         /// <param name="range">Where the text goes.</param>
         /// <param name="value">The text.</param>
         /// <param name="throwIfTooBig">Throw when the text does not fit in the grid (otherwise it is cut).</param>
-        /// <param name="inverted">Fill the range: text smaller than the range is repeated over it.</param>
+        /// <param name="fillRange">Fill the range: text smaller than the range is repeated over it.</param>
         /// <param name="trimStart">Remove leading blanks of the values.</param>
         /// <param name="updateEditor">Let the grid's editor show the new value of its cell.</param>
-        internal Size SetClipString(C1FlexGridBase grid, CellRange range, string value, bool throwIfTooBig, bool inverted, bool trimStart, bool updateEditor)
+        internal Size SetClipString(C1FlexGridBase grid, CellRange range, string value, bool throwIfTooBig, bool fillRange, bool trimStart, bool updateEditor)
         {
             if (value == null)
                 value = string.Empty;
@@ -333,7 +333,7 @@ namespace C1.Win.FlexGrid
                 throw new ArgumentException(RuntimeStrings.Errors.InvalidCellRange);
 
             int rowsToFill = height, colsToFill = width;
-            if (inverted && range.IsValid && !range.IsSingleCell)
+            if (fillRange && range.IsValid && !range.IsSingleCell)
             {
                 // a single value or a smaller block fills the whole range
                 rowsToFill = Math.Max(height, range.BottomRow - range.TopRow + 1);
