@@ -456,7 +456,7 @@ internal static class ImagePainter
 
     public static bool HasZeroWidthChars(string text, LineBreakMode mode, bool value)
     {
-        // Returns true when value is set in mode a, or when the text contains any listed
+        // Returns true when value is set in the default mode, or when the text contains any listed
         // character. Otherwise it returns false.
         if (value && mode == LineBreakMode.Default)
             return true;

@@ -89,10 +89,10 @@ internal class GridCellRenderer
 		Style styleForImpl = de.StyleDisplay;
 		// Highlighted cells keep the grid's own background so selection colour is not painted
 		// over.
-		bool fillCell = styleForImpl.GetName() == "Highlight";
+		bool isHighlight = styleForImpl.GetName() == "Highlight";
 		Rectangle rect = de.Bounds;
 		// look if style has backcolor, overpaint cell otherwise.
-		FillBackground(de, rect, colStyle.BackColor, fillCell);
+		FillBackground(de, rect, colStyle.BackColor, isHighlight);
 		// compute inner rectangle, taking into account margin
 		Margins m = (Margins)styleForImpl.GetAttribute("Margins");
 		rect = StyleContext.InnerRect(rect, m, IsRtl);
@@ -116,7 +116,7 @@ internal class GridCellRenderer
 		// The icon takes its width out of rect by reference, so the content after it is drawn
 		// beside the icon, not under it.
 		DrawConditionalIcon(de, colStyle, ref rect);
-		DrawCellContent(de, styleForImpl, colStyle, rect, fillCell);
+		DrawCellContent(de, styleForImpl, colStyle, rect, isHighlight);
 		// Marking the event handled stops the grid from painting the cell again over this output.
 		de.Handled = true;
 	}
@@ -342,9 +342,8 @@ internal class GridCellRenderer
 			return null;
 		if (text == null)
 			text = string.Empty;
-		// RTL layout is what this method calls compatible rendering; it drives alignment, trailing
-		// spaces and direction below.
-		bool useCompatibleTextRendering = IsRtl;
+		// RTL layout drives alignment, trailing spaces and direction below.
+		bool rtl = IsRtl;
 		StringFormat format = new StringFormat(style.GetStringFormat());
 		format.Trimming = (StringTrimming)style.GetAttribute("Trimming");
 		bool wrapText = (bool)style.GetAttribute("Wrap");
@@ -402,7 +401,7 @@ internal class GridCellRenderer
 				case CellHorzAlignment.Auto:
 					// Auto aligns numbers far and other text near, except in RTL where it is
 					// always near before the flip further down.
-					format.Alignment = useCompatibleTextRendering ? StringAlignment.Near : (Types.IsNumeric(text) ? StringAlignment.Far : StringAlignment.Near);
+					format.Alignment = rtl ? StringAlignment.Near : (Types.IsNumeric(text) ? StringAlignment.Far : StringAlignment.Near);
 					break;
 				case CellHorzAlignment.Center:
 					format.Alignment = StringAlignment.Center;
@@ -435,15 +434,15 @@ internal class GridCellRenderer
 		// Trailing spaces are measured only when they sit at the aligned edge, so they shift the
 		// text instead of being dropped.
 		if (text.EndsWith(" ") &&
-			(((format.Alignment == StringAlignment.Far) && !useCompatibleTextRendering) ||
-			((format.Alignment == StringAlignment.Near) && useCompatibleTextRendering)))
+			(((format.Alignment == StringAlignment.Far) && !rtl) ||
+			((format.Alignment == StringAlignment.Near) && rtl)))
 		{
 			SetStringFormatFlags(format, StringFormatFlags.MeasureTrailingSpaces, true);
 		}
 		else if ((format.FormatFlags & StringFormatFlags.MeasureTrailingSpaces) != 0)
 			 SetStringFormatFlags(format, StringFormatFlags.MeasureTrailingSpaces, false);
 		// numbers keep left-to-right order in RTL layout
-		if ((useCompatibleTextRendering) && (Types.IsNumeric(text)))
+		if ((rtl) && (Types.IsNumeric(text)))
 		{
 			SetStringFormatFlags(format, StringFormatFlags.DirectionRightToLeft, false);
 			switch (format.Alignment)
@@ -455,7 +454,7 @@ internal class GridCellRenderer
 			}
 		}
 		else
-			SetStringFormatFlags(format, StringFormatFlags.DirectionRightToLeft, useCompatibleTextRendering);
+			SetStringFormatFlags(format, StringFormatFlags.DirectionRightToLeft, rtl);
 		// Vertical direction is always reset here; TransformMatrix turns it back on only for
 		// vertical text.
 		SetStringFormatFlags(format, StringFormatFlags.DirectionVertical, false);

@@ -184,22 +184,22 @@ namespace C1.Win.FlexGrid
 
         /// <summary>
         /// Reports ex through GridError when a handler is attached and the grid is not already
-        /// reporting, then rethrows ex unless it ends up handled. The parameter e is the initial
-        /// "handled" value, and the handler's Handled replaces it.
+        /// reporting, then rethrows ex unless it ends up handled. The parameter handled is the
+        /// initial value, and the handler's Handled replaces it.
         /// </summary>
-        internal void HandleGridError(int r, int c, Exception ex, bool e)
+        internal void HandleGridError(int r, int c, Exception ex, bool handled)
         {
             // reportingGridError blocks re-entry. An error raised while a GridError handler runs is not reported
             // again and goes straight to the handled check.
             if ((this.GridError != null) && !reportingGridError)
             {
                 reportingGridError = true;
-                GridErrorEventArgs ge = new GridErrorEventArgs(r, c, ex, e);
+                GridErrorEventArgs ge = new GridErrorEventArgs(r, c, ex, handled);
                 this.OnGridError(ge);
-                e = ge.Handled;
+                handled = ge.Handled;
                 reportingGridError = false;
             }
-            if (!e)
+            if (!handled)
                 throw ex;
         }
 
