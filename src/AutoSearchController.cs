@@ -430,8 +430,8 @@ internal class AutoSearchController : IDisposable
             // reported as handled either way.
             if (!ctrl && !shift && key == Keys.Delete)
             {
-                var rg2 = grid.Selection;
-                if (grid.AllowEditing && rg2.IsValid && grid.GetCellCheck(rg2.TopRow, rg2.LeftCol) == CheckEnum.None)
+                var selection = grid.Selection;
+                if (grid.AllowEditing && selection.IsValid && grid.GetCellCheck(selection.TopRow, selection.LeftCol) == CheckEnum.None)
                     grid.Selection.ClearAll();
                 return true;
             }

@@ -172,12 +172,12 @@ internal class CellEditor : IDisposable
             CellRange r = grid.Selection;
             if (!r.Contains(row, col))
             {
-                var gg = grid as C1FlexGrid;
-                if (gg != null)
+                var flexGrid = grid as C1FlexGrid;
+                if (flexGrid != null)
                 {
                     // A click inside a merged range that overlaps the selection keeps the current
                     // selection.
-                    if (!(gg.GetMergedRange(row, col, false).Intersects(grid.Selection)))
+                    if (!(flexGrid.GetMergedRange(row, col, false).Intersects(grid.Selection)))
                         grid.Select(row, col, false);
                 }
                 else

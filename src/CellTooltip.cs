@@ -139,18 +139,18 @@ internal class CellTooltip : ScrollTipWindow
 		}
 
 		rc = cs.GetContentRectangle(rc);
-		int tlw = grid.Tree.GetIndentWidth(r, c);
+		int treeIndentWidth = grid.Tree.GetIndentWidth(r, c);
 		// With tree indentation the text starts after the indent, so narrow the rectangle by the
 		// indent width. In right-to-left layout X stays and only the width shrinks.
-		if (tlw > 0 && rc.Width > 12)
+		if (treeIndentWidth > 0 && rc.Width > 12)
 		{
 			Rectangle r2 = grid.GetCellRectDisplay(r, c, false, false);
 			if (rc.X - r2.X < 12)
 			{
 				rc = cs._style.GetTextBounds(rc, null, null);
 				if (!grid.IsRightToLeftLayout)
-					rc.X += tlw;
-				rc.Width -= tlw;
+					rc.X += treeIndentWidth;
+				rc.Width -= treeIndentWidth;
 			}
 		}
 

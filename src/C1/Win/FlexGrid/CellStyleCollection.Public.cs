@@ -364,9 +364,9 @@ namespace C1.Win.FlexGrid
 			}
 
 			// Holds the highest column _index, or Int32.MinValue when there are no columns.
-			int cols = Int32.MinValue;
+			int maxDataIndex = Int32.MinValue;
 			for (int j = 0; j < Grid.Cols.Count; j ++)
-				cols = Math.Max(cols, Grid.Cols[j].dataIndexValue);
+				maxDataIndex = Math.Max(maxDataIndex, Grid.Cols[j].dataIndexValue);
 
 			for (int i = 0; i < Grid.Rows.Count; i++)
 			{
@@ -374,7 +374,7 @@ namespace C1.Win.FlexGrid
 				if (arrayList == null)
 					continue;
 				
-				if (cols >= arrayList.Count)
+				if (maxDataIndex >= arrayList.Count)
 					continue; 
 
 				// traverse items only of columns that are available

@@ -86,12 +86,12 @@ namespace C1.Win.FlexGrid
                         // The row is collapsed first so child rows are not left hidden or shown
                         // inconsistently while parents are rewired.
                         Row.ClearCollapsed();
-                        bool incdec = _row.level < value;
+                        bool isDeeper = _row.level < value;
                         _row.level = (short)value;
 
                         // On a deeper level the first child gets a new parent; the remaining
                         // children follow it to its new parent, or are detached when it has none.
-                        if (incdec && Row.Children.Count > 0)
+                        if (isDeeper && Row.Children.Count > 0)
                         {
                             // getting first child
                             Row first = Row.Children.First();
@@ -1564,9 +1564,9 @@ namespace C1.Win.FlexGrid
             g.FinishPendingEdit();
 
             // Build index array from start-end range
-            var z = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Range(start, end-start+1));
+            var rowIndexes = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Range(start, end-start+1));
 
-            IComparer comparer = new RowComparer(g, order, z);
+            IComparer comparer = new RowComparer(g, order, rowIndexes);
             // Call 2x overloaded sort
             SortSiblingRows(root, comparer);
         }
