@@ -499,7 +499,7 @@ internal class AutoSearchController : IDisposable
     {
         var act = MoveCursorEnum.None;
         // In a right-to-left layout the Left and Right arrows swap directions.
-        var rightToLeft = ((C1.Win.FlexGrid.Util.BaseControls.ScrollableControl)grid).IsRightToLeftLayout;
+        var rightToLeft = grid.IsRightToLeftLayout;
         switch (key)
         {
             case Keys.Tab:

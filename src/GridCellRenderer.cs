@@ -26,7 +26,7 @@ internal class GridCellRenderer
 
 	private bool IsRtl
 	{
-		get { return ((ScrollableControl)_context.Grid).IsRightToLeftLayout; }
+		get { return _context.Grid.IsRightToLeftLayout; }
 	}
 
 	public IEnumerable<string> GetColumnNames()

@@ -477,7 +477,7 @@ namespace C1.Win.FlexGrid
         {
             if (grid == null || string.IsNullOrEmpty(name))
                 return null;
-            Control root = grid.FindForm() ?? (Control)grid.TopLevelControl ?? grid.Parent;
+            Control root = grid.FindForm() ?? grid.TopLevelControl ?? grid.Parent;
             if (root == null)
                 return null;
             Control[] found = root.Controls.Find(name, true);

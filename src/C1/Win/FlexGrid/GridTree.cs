@@ -352,8 +352,8 @@ namespace C1.Win.FlexGrid
 
             try
             {
-                // Every increment is undone in the finally block, so an exception never leaves bk_
-                // raised.
+                // Every increment is undone in the finally block, so an exception never leaves
+                // _eventsBlocked raised.
                 grid._eventsBlocked++;
 
                 RowCollection rows = grid.Rows;
@@ -552,8 +552,8 @@ namespace C1.Win.FlexGrid
                 row.SetFlag(RowFlags.Node, false);
             }
 
-            // Show and Sort raise bk_ around their loops, so refreshing the row collection and
-            // repainting are skipped per row while they run.
+            // Show and Sort raise _eventsBlocked around their loops, so refreshing the row
+            // collection and repainting are skipped per row while they run.
             if (grid._eventsBlocked <= 0)
             {
                 row.parentCollection.Invalidate();
@@ -596,30 +596,30 @@ namespace C1.Win.FlexGrid
             if (!row.IsNode)
                 return null; // only nodes display an icon
 
-            Row prevRow = null;
+            Row adjacentRow = null;
             bool above = grid._subtotalPosition == SubtotalPositionEnum.AboveData;
 
             // With nodes above their data the children follow the node, otherwise they precede it.
             // A node at the edge of the rows has no children and gets no icon.
             if (above && index < grid.Rows.Count - 1)
-                prevRow = grid.Rows[index + 1];
+                adjacentRow = grid.Rows[index + 1];
 
             // Index must be past the fixed rows, so a fixed row is never taken as a child.
             if (!above && index > grid.Rows.Fixed)
-                prevRow = grid.Rows[index - 1];
+                adjacentRow = grid.Rows[index - 1];
 
-            if (prevRow == null)
+            if (adjacentRow == null)
                 return null; // no next/prev row
 
             // check if node is a parent/ancestor
-            if (prevRow.IsNode && prevRow.level <= row.level)
+            if (adjacentRow.IsNode && adjacentRow.level <= row.level)
                 return null;
 
             // A merged child row gives no icon.
-            if (prevRow.IsMerged)
+            if (adjacentRow.IsMerged)
                 return null;
 
-            // RowFlags.j selects the collapsed glyph; any other row gets the expanded one.
+            // RowFlags.Collapsed selects the collapsed glyph; any other row gets the expanded one.
             GlyphEnum gly = (grid.Rows[index].flags & RowFlags.Collapsed) != 0 ? GlyphEnum.Collapsed : GlyphEnum.Expanded;
 
             CellStyle s = grid.Grid.GetCellStyleDisplay(index, treeColumn);
@@ -652,15 +652,14 @@ namespace C1.Win.FlexGrid
             if (!HasStyle(TreeStyleFlags.Symbols))
                 return Rectangle.Empty;
 
-            Row row2 = g.Rows[r];
-            if (!row2.IsNode)
+            if (!row.IsNode)
                 return Rectangle.Empty;
 
-            Node node = row2.Node;
+            Node node = row.Node;
 
             Rectangle cr = g.GetCellRectDisplay(r, c);
 
-            cr = GetSymbolRect(cr, node.Level, ((ScrollableControl)g).IsRightToLeftLayout);
+            cr = GetSymbolRect(cr, node.Level, g.IsRightToLeftLayout);
 
             return cr;
         }
@@ -755,7 +754,7 @@ namespace C1.Win.FlexGrid
             // Rows without a node use level -1, which gives an empty symbol rectangle.
             int level = node != null ? node.Level : -1;
 
-            Rectangle rcs = GetSymbolRect(rc, level, ((ScrollableControl)g).IsRightToLeftLayout);
+            Rectangle rcs = GetSymbolRect(rc, level, g.IsRightToLeftLayout);
 
             // with HandleInvisibleChildren set, nodes without visible children get no branch and no symbol
             bool drawBranch = !_handleInvisibleChildren || node == null || node.HasVisibleChildren;
@@ -780,7 +779,7 @@ namespace C1.Win.FlexGrid
                 // Signed by layout direction, so the same arithmetic steps right in left-to-right
                 // layout and left in right-to-left layout. Note that C# integer division truncates
                 // toward zero, so -13 / 2 is -6.
-                int offset = ((ScrollableControl)g).IsRightToLeftLayout ? -_indent : _indent;
+                int offset = g.IsRightToLeftLayout ? -_indent : _indent;
                 Point tmid = midl;
                 Point bmid = new Point(midl.X + offset / 2, midl.Y);
 
@@ -850,7 +849,7 @@ namespace C1.Win.FlexGrid
                                     // 119, the same x as the center of a 9-pixel symbol at level 1
                                     // (115 + 4).
                                     int roundOff = (_indent % 2) != 0 ? 1 : 0;
-                                    int startX = ((ScrollableControl)g).IsRightToLeftLayout ? rc.Right + roundOff : rc.X - roundOff;
+                                    int startX = g.IsRightToLeftLayout ? rc.Right + roundOff : rc.X - roundOff;
                                     int xx = startX + nlvl * offset - offset / 2;
                                     // The scan stops once a line would fall outside the cell.
                                     if (xx < rc.X || xx > rc.Right)
@@ -880,7 +879,7 @@ namespace C1.Win.FlexGrid
                                 {
                                     // include tree symbol width compensation for sub-total levels when spacing tree lines
                                     int roundOff = (_indent % 2) != 0 ? 1 : 0;
-                                    int startX = ((ScrollableControl)g).IsRightToLeftLayout ? rc.Right + roundOff : rc.X - roundOff;
+                                    int startX = g.IsRightToLeftLayout ? rc.Right + roundOff : rc.X - roundOff;
                                     int xx = startX + nlvl * offset - offset / 2;
                                     if (xx < rc.X || xx > rc.Right)
                                         break;
