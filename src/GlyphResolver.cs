@@ -107,7 +107,7 @@ internal class GlyphResolver
             // Only one editor is open at a time; a new one is shown only when none is open.
             if (_filterForm == null || _filterForm.IsClosed)
 			{
-				form.Show(Grid, hti.Column, rc, filter as IC1ColumnFilter);
+				form.Show(Grid, hti.Column, rc, filter);
 				_filterForm = form;
 			}
 		}

@@ -1112,7 +1112,7 @@ namespace C1.Win.FlexGrid
 					// Dragging the thumb is turned into one line step per track message, so the
 					// grid moves by at most one row or column at a time; the direction flips for a
 					// horizontal bar in right-to-left layout.
-					direction = verticalBar ? (uint)((trackPos > this.lastTrackPosition) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP) : (uint)(((trackPos > this.lastTrackPosition) ^ this.RightToLeft == RightToLeft.Yes) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP);
+					direction = verticalBar ? ((trackPos > this.lastTrackPosition) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP) : (((trackPos > this.lastTrackPosition) ^ this.RightToLeft == RightToLeft.Yes) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP);
 					this.lastTrackPosition = trackPos;
 					curPos = trackPos;
 					break;
@@ -1127,7 +1127,7 @@ namespace C1.Win.FlexGrid
 					{
 						return curPos;
 					}
-					direction = verticalBar ? (uint)((trackPos > curPos) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP) : (uint)(((trackPos > curPos) ^ this.RightToLeft == RightToLeft.Yes) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP);
+					direction = verticalBar ? ((trackPos > curPos) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP) : (((trackPos > curPos) ^ this.RightToLeft == RightToLeft.Yes) ? (uint)ScrollBarCommand.SB_LINEDOWN : (uint)ScrollBarCommand.SB_LINEUP);
 					curPos = trackPos;
 					break;
 				case (uint)ScrollBarCommand.SB_ENDSCROLL:

@@ -286,7 +286,7 @@ namespace C1.Win.FlexGrid.Util
 			{
 				// special case: if the string is empty, it is null for 
 				// numeric data types
-				if (((string)value).Length == 0)
+				if (sval.Length == 0)
 				{
 					// Empty text maps to null only for numeric targets; for other targets it goes
 					// on to the converters below.

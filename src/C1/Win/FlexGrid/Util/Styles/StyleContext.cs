@@ -203,7 +203,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 
 		internal Style CreateStyleNamed(string name)
 		{
-			return CreateStyle(name, (Style)null);
+			return CreateStyle(name, null);
 		}
 
 		/// <summary>
@@ -212,7 +212,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 		/// <returns>Reference to a new <see cref="C1.Win.FlexGrid.Util.Styles.Style"/> object.</returns>
 		public Style AddStyle()
 		{
-			return CreateStyle(null, (Style)null);
+			return CreateStyle(null, null);
 		}
 	
 		/// <summary>
@@ -243,7 +243,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 				}
 			}
 			styles.Remove(s.GetName());
-			NotifyStyleChanged((Style)null);
+			NotifyStyleChanged(null);
 		}
 
 		internal bool RenameStyle(Style s, string newName)
@@ -279,7 +279,7 @@ namespace C1.Win.FlexGrid.Util.Styles
 
 		internal Style FindStyle(string name)
 		{
-			if ((Style) styles[name] == null)
+			if (styles[name] == null)
 			{
 				throw new ArgumentException(RuntimeStrings.Errors.StyleNotDefined, name);		
 			}
