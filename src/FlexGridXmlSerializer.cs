@@ -806,15 +806,15 @@ internal class FlexGridXmlSerializer {
     }
     private void AddMergeExclusions(bool saveRanges, bool saveControl, System.Collections.IList exclusions, System.Collections.IList inclusions) {
         if (!saveRanges) {
-            exclusions.Add("MergedRanges");
-            exclusions.Add("AllowMerging");
-            exclusions.Add("AllowMergingFixed");
+            exclusions.Add(MergedRangesProperty);
+            exclusions.Add(AllowMergingProperty);
+            exclusions.Add(AllowMergingFixedProperty);
             return;
         }
         if (!saveControl) {
-            inclusions.Add("MergedRanges");
-            inclusions.Add("AllowMerging");
-            inclusions.Add("AllowMergingFixed");
+            inclusions.Add(MergedRangesProperty);
+            inclusions.Add(AllowMergingProperty);
+            inclusions.Add(AllowMergingFixedProperty);
         }
     }
     private class UniqueList : System.Collections.ArrayList {

@@ -205,7 +205,7 @@ namespace C1.Win.FlexGrid
 					{
 						if (e.Col > 0 && !flex.IsCellSelected(flex.Row, e.Col - 1))
 						{
-							// TFS 138409:AeroLiquid/AfroLiquidWhite/Nature Glow theme: the left border on the selected column header appears double.
+							// AeroLiquid/AfroLiquidWhite/Nature Glow theme: the left border on the selected column header appears double.
 							// Some icons used in the FG Theme Project contain 2 pix trans color in left column,
 							// which causes double drawn line - draw the col border only if the current col is not mouse hot tracked.
 							if (flex.HoverCell.X != e.Col - 1)

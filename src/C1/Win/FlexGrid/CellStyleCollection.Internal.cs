@@ -186,7 +186,7 @@ namespace C1.Win.FlexGrid
 			style = this[CellStyleEnum.GrandTotal];
 			style.BackColor = Color.Black;
 			style.ForeColor = Color.White;
-			for (int i = 15; i <= 20; i ++)
+			for (int i = (int)CellStyleEnum.Subtotal0; i <= (int)CellStyleEnum.Subtotal5; i ++)
 			{
 				style = this[i];
 				style.BackColor = SystemColors.ControlDarkDark;

@@ -50,8 +50,8 @@ namespace C1.Win.FlexGrid
     {
       if (op < 0)
       {
-        _cmbOp1.SelectedIndex = 5;
-        _cmbOp2.SelectedIndex = 6;
+        _cmbOp1.SelectedIndex = (int)ConditionOperator.GreaterThanOrEqualTo;
+        _cmbOp2.SelectedIndex = (int)ConditionOperator.LessThanOrEqualTo;
         _btnAnd.Checked = true;
       }
       else

@@ -266,7 +266,7 @@ namespace C1.Win.FlexGrid
                     RectangleF r = ps.PrintableArea;
                     // r represents the portrait area; if the user has selected
                     // landscape, we need to flip the printable area to check
-                    // the final page count. (071221)
+                    // the final page count.
                     if (ps.Landscape)
                     {
                         // just flip width and height

@@ -48,7 +48,7 @@ namespace C1.Win.FlexGrid
         {
             grid = g;
 
-            _indent = 13;
+            _indent = c_defaultIndent;
             treeColumn = NoColumn;
             lineDashStyle = DashStyle.Dot;
             outlineColor = Color.DarkGray;

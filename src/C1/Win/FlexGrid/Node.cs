@@ -237,7 +237,7 @@ namespace C1.Win.FlexGrid
                 var rows = _row.Owner.Rows;
                 // With summaries above the details, children follow the node downward; otherwise
                 // they come before it, so the walk runs backward.
-                if (grid._subtotalPosition == 0)
+                if (grid._subtotalPosition == SubtotalPositionEnum.AboveData)
                 {
                     for (int r = range.X; r <= range.Y; r++)
                     {
@@ -735,9 +735,9 @@ namespace C1.Win.FlexGrid
         /// </returns>
         public Node AddNode(NodeTypeEnum position, object data, object key, Image img)
 		{
-            // The value 0 and Parent are refused, since a new node cannot be made this node's
+            // Root and Parent are refused, since a new node cannot be made this node's
             // parent.
-            if (position == 0 || position == NodeTypeEnum.Parent)
+            if (position == NodeTypeEnum.Root || position == NodeTypeEnum.Parent)
                 throw new ArgumentException(RuntimeStrings.Errors.CannotAddParentNode);
 
 			// get insert row
@@ -1204,7 +1204,7 @@ namespace C1.Win.FlexGrid
             {
                 return pt;
             }
-            else if (grd._subtotalPosition == 0)
+            else if (grd._subtotalPosition == SubtotalPositionEnum.AboveData)
             {
                 // The subtree ends before the footer rows.
                 int count = rows.GetDataRowCount();
@@ -1272,7 +1272,7 @@ namespace C1.Win.FlexGrid
 
             var rows = grd.Rows;
             lvl = _row.level;
-            if (grd._subtotalPosition == 0)
+            if (grd._subtotalPosition == SubtotalPositionEnum.AboveData)
             {
                 for (i = _row.SafeIndex - 1; i >= 0; i--)
                 {

@@ -135,9 +135,9 @@ internal class ColumnRenderer : SparklineRenderer {
             // edge. A zero in a mixed-sign series keeps height zero and fills nothing.
             if (bar.Height==0) {
                 if (min<0d && max<0d) {
-                    bar = new Rectangle(x, Math.Min(baseline, y), System.Convert.ToInt32(barWidth), 1);
+                    bar = new Rectangle(x, Math.Min(baseline, y), System.Convert.ToInt32(barWidth), MinimumBarHeight);
                 } else if (0d<min && 0d<max) {
-                    bar = new Rectangle(x, Math.Min(baseline, y)-1, System.Convert.ToInt32(barWidth), 1);
+                    bar = new Rectangle(x, Math.Min(baseline, y)-1, System.Convert.ToInt32(barWidth), MinimumBarHeight);
                 }
             }
             // Bars are tested against the outer bounds and dropped whole, not clipped. With a gap
@@ -196,7 +196,7 @@ internal class ColumnRenderer : SparklineRenderer {
     /// </summary>
     internal static Rectangle InsetBounds(System.Drawing.Rectangle bounds) {
         Rectangle inner= new Rectangle(bounds.Location, bounds.Size);
-        inner.Inflate(-3, -3);
+        inner.Inflate(-InsetSize, -InsetSize);
         return inner;
     }
 }
@@ -256,10 +256,10 @@ internal class LineRenderer : SparklineRenderer {
     /// Diamond with a 3 px half-diagonal, 7 px across, centred on the point.
     /// </summary>
     internal static void DrawMarker(System.Drawing.Graphics graphics, SolidBrush brush, System.Drawing.Point center) {
-        Point left= new Point(center.X-3, center.Y);
-        Point top= new Point(center.X, center.Y-3);
-        Point right= new Point(center.X+3, center.Y);
-        Point bottom= new Point(center.X, center.Y+3);
+        Point left= new Point(center.X-MarkerSize, center.Y);
+        Point top= new Point(center.X, center.Y-MarkerSize);
+        Point right= new Point(center.X+MarkerSize, center.Y);
+        Point bottom= new Point(center.X, center.Y+MarkerSize);
         graphics.FillPolygon(brush, new Point[]{left, top, right, bottom});
     }
     internal static List<Point> ComputePoints(System.Drawing.Rectangle bounds, System.Collections.Generic.List<double> values, double min, double max, System.Boolean rightToLeft) {
@@ -335,7 +335,7 @@ internal class LineRenderer : SparklineRenderer {
     }
     internal static System.Drawing.Rectangle InsetBounds(System.Drawing.Rectangle bounds) {
         Rectangle inner= new Rectangle(bounds.Location, bounds.Size);
-        inner.Inflate(-3, -3);
+        inner.Inflate(-InsetSize, -InsetSize);
         return inner;
     }
     internal static System.Collections.Generic.List<Point> ComputeBaseline(System.Drawing.Rectangle bounds, double min, double max) {
