@@ -12,17 +12,17 @@ using System.Windows.Forms;
 internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawElementProviderSimple, IToggleProvider, IScrollItemProvider
 {
     private AccessibilityProvider _colListProvider;
-    private ColumnPickerItem _customCb;
+    private ColumnPickerItem _item;
     private int _idNumber;
     private bool _currentIsOffscreen;
 
-    internal bool HasFocus => _customCb.Focused;
+    internal bool HasFocus => _item.Focused;
 
     public ProviderOptions ProviderOptions => ProviderOptions.ServerSideProvider | ProviderOptions.UseComThreading;
 
     public IRawElementProviderSimple HostRawElementProvider => null;
 
-    public ToggleState ToggleState => _customCb.Checked ? ToggleState.On : ToggleState.Off;
+    public ToggleState ToggleState => _item.Checked ? ToggleState.On : ToggleState.Off;
 
     public Rect BoundingRectangle
     {
@@ -30,35 +30,35 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
         {
             // An item not yet placed on a host has no screen position and reports an empty
             // rectangle.
-            if (_customCb.HostControl == null)
+            if (_item.HostControl == null)
             {
                 return Rect.Empty;
             }
-            System.Drawing.Rectangle rect = _customCb.HostControl.RectangleToScreen(_customCb.Bounds);
+            System.Drawing.Rectangle rect = _item.HostControl.RectangleToScreen(_item.Bounds);
             return new Rect(rect.X, rect.Y, rect.Width, rect.Height);
         }
     }
 
     public IRawElementProviderFragmentRoot FragmentRoot => _colListProvider;
 
-    public ColumnPickerItemProvider(ColumnPickerItem customCB, AccessibilityProvider provider, int id)
+    public ColumnPickerItemProvider(ColumnPickerItem item, AccessibilityProvider provider, int id)
     {
-        _customCb = customCB;
-        _customCb.FocusStateChanged += _customCheckBox_GotFocus;
-        _customCb.EnabledChanged += _customCheckBox_EnabledChanged;
+        _item = item;
+        _item.FocusStateChanged += _item_FocusStateChanged;
+        _item.EnabledChanged += _item_EnabledChanged;
         _idNumber = id;
         _colListProvider = provider;
     }
 
-    private void _customCheckBox_EnabledChanged(object sender, EventArgs e)
+    private void _item_EnabledChanged(object sender, EventArgs e)
     {
         UiAutomationExt.RaiseUiaEvent(this,
              new AutomationPropertyChangedEventArgs(AutomationElementIdentifiers.IsEnabledProperty,
-             !_customCb.Enabled,
-             _customCb.Enabled));
+             !_item.Enabled,
+             _item.Enabled));
     }
 
-    private void _customCheckBox_GotFocus(object sender, EventArgs e)
+    private void _item_FocusStateChanged(object sender, EventArgs e)
     {
         if (!HasFocus)
         {
@@ -75,13 +75,13 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
     /// </summary>
     internal void Detach()
     {
-        _customCb.FocusStateChanged -= _customCheckBox_GotFocus;
-        _customCb.EnabledChanged -= _customCheckBox_EnabledChanged;
+        _item.FocusStateChanged -= _item_FocusStateChanged;
+        _item.EnabledChanged -= _item_EnabledChanged;
     }
 
     internal void UpdateOffscreenState()
     {
-        bool isOffscreen = !_colListProvider.IsItemVisible(_customCb);
+        bool isOffscreen = !_colListProvider.IsItemVisible(_item);
         // Only an actual change is reported, so calling this after every scroll does not flood
         // clients.
         if (isOffscreen != _currentIsOffscreen)
@@ -105,13 +105,13 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
     public object GetPropertyValue(int propertyId)
     {
         if (propertyId == AutomationElementIdentifiers.NameProperty.Id)
-            return _customCb.Text;
+            return _item.Text;
         if (propertyId == AutomationElementIdentifiers.ControlTypeProperty.Id)
             return ControlType.ListItem.Id;
         if (propertyId == AutomationElementIdentifiers.ItemTypeProperty.Id)
             return ControlType.CheckBox.Id;
         if (propertyId == AutomationElementIdentifiers.IsEnabledProperty.Id)
-            return _customCb.Enabled;
+            return _item.Enabled;
         if(propertyId == AutomationElementIdentifiers.IsContentElementProperty.Id)
            return true;
         if(propertyId == AutomationElementIdentifiers.IsControlElementProperty.Id)
@@ -127,7 +127,7 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
 
     public void Toggle()
     {
-        _customCb.Checked = !_customCb.Checked;
+        _item.Checked = !_item.Checked;
     }
 
     public IRawElementProviderFragment Navigate(NavigateDirection direction)
@@ -160,11 +160,11 @@ internal class ColumnPickerItemProvider : IRawElementProviderFragment, IRawEleme
 
     public void SetFocus()
     {
-        _customCb.Focus();
+        _item.Focus();
     }
 
     public void ScrollIntoView()
     {
-        _colListProvider.ScrollItemIntoView(_customCb);
+        _colListProvider.ScrollItemIntoView(_item);
     }
 }

@@ -63,19 +63,19 @@ class MultiRowManager : MultiRowHostBase, IFlexGridMultiRow
 
         // Captures the value before the rebuild. A change in multi-row mode forces DoUpdate to
         // regenerate the grid rows even when the grid is unbound.
-        bool oldRowCount = IsMultiRow;
+        bool wasMultiRow = IsMultiRow;
         UpdateHeaderRows();
         UpdateMultiRow();
         UpdateGridRows();
 
         // When DoUpdate skips the rebuild, the layout is still applied to the existing columns.
-        if (!DoUpdate(!(oldRowCount == IsMultiRow)))
+        if (!DoUpdate(!(wasMultiRow == IsMultiRow)))
             ApplyLayout();
     }
 
-    private bool DoUpdate(bool updated)
+    private bool DoUpdate(bool multiRowChanged)
     {
-        if (!updated)
+        if (!multiRowChanged)
         {
             if (!_ext.IsBound() || !IsMultiRow)
                 return false;

@@ -230,9 +230,9 @@ internal class NewRowController {
         }
         else {
             grid.SelectionManager.ClearRowAnchors();
-            Row tad = Owner.Rows.Add();
-            if( tad != null ) {
-                grid.SelectionManager.MoveListBoxHighlight( tad.Index, grid.Row );
+            Row addedRow = Owner.Rows.Add();
+            if( addedRow != null ) {
+                grid.SelectionManager.MoveListBoxHighlight( addedRow.Index, grid.Row );
             }
         }
         if( Owner.IsBound() && rc.Count == totalCount ) {

@@ -22,16 +22,16 @@ internal class BoundControlAdapter : IBoundControl
         if (dataSource == null)
             return null;
 
-        BoundControlAdapter ips = new BoundControlAdapter(dataSource);
+        BoundControlAdapter adapter = new BoundControlAdapter(dataSource);
 
         // A proxy missing any one method is rejected as a whole, so callers never get an adapter
         // that only partly works.
-        if (ips.m_boundControlScrolledMethod == null || ips.m_getVirtualSegmentSize == null ||
-                ips.m_setBoundControlMethod == null || ips.m_setVisibleRowCount == null)
+        if (adapter.m_boundControlScrolledMethod == null || adapter.m_getVirtualSegmentSize == null ||
+                adapter.m_setBoundControlMethod == null || adapter.m_setVisibleRowCount == null)
             {
                 return null;
             }
-        return ips;
+        return adapter;
     }
 
 
@@ -107,10 +107,10 @@ internal class VisibleRowAdapter : IVisibleRowScroller
     public static VisibleRowAdapter Create(
         object obj)
     {
-        VisibleRowAdapter psvw = new VisibleRowAdapter(obj);
-        if (psvw.m_getFirstVisibleRow == null || psvw.m_getVisibleRowCount == null || psvw.m_scrollToRow == null)
+        VisibleRowAdapter adapter = new VisibleRowAdapter(obj);
+        if (adapter.m_getFirstVisibleRow == null || adapter.m_getVisibleRowCount == null || adapter.m_scrollToRow == null)
             return null;
-        return psvw;
+        return adapter;
     }
 
     private VisibleRowAdapter(object proxy)

@@ -656,11 +656,11 @@ namespace C1.Win.FlexGrid
 		public override void Move(int indexNew)
         {
 			// Holds the old index, which the ColMoved notification reports along with the new one.
-			int size = Index;
-			if (size != indexNew)
+			int oldIndex = Index;
+			if (oldIndex != indexNew)
 			{
                 base.Move(indexNew);
-                NotifyGridChanged(GridChangedTypeEnum.ColMoved, -1, size, -1, indexNew);
+                NotifyGridChanged(GridChangedTypeEnum.ColMoved, -1, oldIndex, -1, indexNew);
 			}
         }
 

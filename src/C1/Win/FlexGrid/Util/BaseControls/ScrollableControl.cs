@@ -924,10 +924,10 @@ namespace C1.Win.FlexGrid.Util.BaseControls
 
 		private IntPtr GetWindowDC(ref Message m)
 		{
-			var lparam = m.WParam;
+			var region = m.WParam;
 			uint flags = DCX_WINDOW | DCX_CLIPSIBLINGS | DCX_PARENTCLIP | DCX_INTERSECTRGN;
 
-			IntPtr dc = Win32.GetDCEx(m.HWnd, lparam, flags);
+			IntPtr dc = Win32.GetDCEx(m.HWnd, region, flags);
 			// A wParam of 1 means the whole frame is invalid, with no region, so the full window
 			// DC is used instead.
 			if (m.WParam == (IntPtr)1)
