@@ -7,7 +7,7 @@ using C1.Framework;
 /// </summary>
 internal class ColumnPickerPanel : ColumnPanel
 {
-  internal ScrollBarPanel ScrollBar;
+  internal ScrollBarPanel ScrollPanel;
   internal ColumnPickerSearchPanel FilterPanel;
   internal Size ViewSize;
   internal int BorderWidth;
@@ -24,7 +24,7 @@ internal class ColumnPickerPanel : ColumnPanel
 
       // The scroll panel gets whatever height is left. For example, 214 - 2*1 - 30 = 182 with a
       // 30-pixel search panel.
-      ScrollBar.Height = ViewSize.Height
+      ScrollPanel.Height = ViewSize.Height
         - BorderWidth * 2
         - (FilterPanel != null ? FilterPanel.Height : 0);
     }

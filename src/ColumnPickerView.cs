@@ -178,7 +178,7 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
     _ele.Children.Add(ScrollPanel);
     // The panel reads this reference during Layout to size the scroll area. It must be set before
     // the first layout.
-    _ele.ScrollBar = ScrollPanel;
+    _ele.ScrollPanel = ScrollPanel;
 
     // Refresh builds the filter panel, the item grid and the items, so the theme is applied
     // afterwards and reaches all of them.

@@ -397,7 +397,7 @@ namespace C1.Win.FlexGrid
 			// columns and scroll size are refreshed before the base handler runs.
 			if (Cols.FilterChanged)
 			{
-                Cols.SetAllowHiding = true;
+                Cols.AllowHiding = true;
 				Cols.Update();
 				UpdateScrollSize();
 			}

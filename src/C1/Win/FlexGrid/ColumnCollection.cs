@@ -297,7 +297,7 @@ namespace C1.Win.FlexGrid
         /// <summary>
         /// Set when columns may be hidden while their layout is refreshed.
         /// </summary>
-        internal bool SetAllowHiding
+        internal bool AllowHiding
         {
             get { return _allowHiding; }
             set { _allowHiding = value; }
@@ -330,7 +330,7 @@ namespace C1.Win.FlexGrid
         /// </summary>
         protected internal override void Update()
         {
-            // an update asked for after a filter change (SetAllowHiding) completes that change
+            // an update asked for after a filter change (AllowHiding) completes that change
             if (_allowHiding)
             {
                 _filterChanged = false;
