@@ -109,10 +109,9 @@ internal class AutoScrollDropHandler
 		}
 
 		string szText = GetDropText(e.Data);
-		int nTextLen = szText.Length;
 
 		// empty clipboard
-		if (nTextLen == 0)
+		if (szText.Length == 0)
 		{
 			return;
 		}

@@ -25,11 +25,10 @@ internal class ColumnPropertyConverter : TypeConverter
 		int count = 0;
 		foreach (Column col in cols)
 		{
-			C1FlexGridBase gridBase = _gridBase;
 			// The counter advances only for unnamed columns, so the first two unnamed columns
 			// become "col0" and "col1" wherever they sit.
 			string propName = string.IsNullOrEmpty(col.Name) ? "col" + count++ : col.Name;
-			PropertyDescriptor prop = new ColumnPropertyDescriptor(gridBase, propName, col.DataType, null, col); 
+			PropertyDescriptor prop = new ColumnPropertyDescriptor(_gridBase, propName, col.DataType, null, col); 
 			_props.Add(prop);
 		}
 	}

@@ -193,8 +193,7 @@ internal class ControlEditorAdapter : IEmbeddedEditor
             try
             {
                 var args = new object[] { e };
-                var rv = (bool)_editorKeyDownFinishEditMethod.Invoke(_editor, args);
-                return rv;
+                return (bool)_editorKeyDownFinishEditMethod.Invoke(_editor, args);
             }
             catch
             {

@@ -158,8 +158,7 @@ internal class GradientBrushCache : IDisposable
 		// color becomes a solid fill.
 		if (props.HasValue(colorPropName))
 		{
-			var res = new SolidFill { Color = props.GetColor(colorPropName) };
-			return res;
+			return new SolidFill { Color = props.GetColor(colorPropName) };
 		}
 
 		var blendPropName = prefix + InterpolationColorsName;
@@ -169,8 +168,7 @@ internal class GradientBrushCache : IDisposable
 			var blend = props.GetColorBlend(blendPropName);
 			if (blend != null && blend.Colors.Length != 0)
 			{
-				var res = new SolidFill { Color = blend.Colors[0] };
-				return res;
+				return new SolidFill { Color = blend.Colors[0] };
 			}
 		}
 

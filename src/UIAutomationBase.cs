@@ -433,8 +433,7 @@ internal class CellProviderSource : IRawElementProviderFragmentRoot, ITableProvi
         if (!_fg.Enabled)
             throw new ElementNotEnabledException();
 
-        var ret = GetCurrentGridCellSelection().ToArray();
-        return ret;
+        return GetCurrentGridCellSelection().ToArray();
     }
 
     /// <summary>

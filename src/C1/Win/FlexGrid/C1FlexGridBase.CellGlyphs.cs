@@ -435,8 +435,7 @@ namespace C1.Win.FlexGrid
 			{
 				// DrawCellFlags values are cast directly to BorderDefaults, so the two enums must
 				// keep matching bit values.
-				BorderDefaults sfFlags = (BorderDefaults)flags;
-				cs.DrawWithStyle(g, cellRect, text, img, sfFlags, drawColorMode, null);
+				cs.DrawWithStyle(g, cellRect, text, img, (BorderDefaults)flags, drawColorMode, null);
 			}
 
 			return cellRect;
@@ -997,10 +996,9 @@ namespace C1.Win.FlexGrid
 						var validationRule = rule as StringLengthRule;
 						if (validationRule != null)
 						{
-							StringLengthRule stringLengthRule = validationRule;
-							string msgFormat = stringLengthRule.ErrorMessage;
-							int min = stringLengthRule.MinimumLength;
-							int max = stringLengthRule.MaximumLength;
+							string msgFormat = validationRule.ErrorMessage;
+							int min = validationRule.MinimumLength;
+							int max = validationRule.MaximumLength;
 
 							if (string.IsNullOrEmpty(msgFormat))
 							{

@@ -459,11 +459,9 @@ namespace C1.Win.FlexGrid
                    (rtl && col != 0 ? vWidth : 0), 0, (rtl || col == 0 ? 0 : vWidth), (row == 0 ? 0 : hWidth), border, false);
                 bkgRc = GetBorderRect(rect,
                    (rtl && col != 0 ? vWidth : 0), 0, (rtl || col == 0 ? 0 : vWidth), (row == 0 ? 0 : hWidth), border, true);
-                float previewPenWidth = ms.Width;
-
                 // Outside alignment extends the corner pieces by the full marquee width in every
                 // direction.
-                bottomVer = topVer = rightVer = leftVer = previewPenWidth;
+                bottomVer = topVer = rightVer = leftVer = ms.Width;
             }
 
             if (ms.BorderAlign == BorderAlign.Center)

@@ -910,8 +910,7 @@ namespace C1.Win.FlexGrid
             IColumnPickerView view = pickerView;
             if (view == null)
             {
-                var own = new ColumnPickerView(this);
-                view = own;
+                view = new ColumnPickerView(this);
             }
             // the view builds its items when the drop-down initializes it
             var dropDown = new ColumnPickerDropDownOwner();

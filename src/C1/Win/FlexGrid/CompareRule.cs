@@ -36,10 +36,7 @@ namespace C1.Win.FlexGrid
 #pragma warning restore 618
 			if (flex == null) return EditorValidationFailedReason.Compare;
 
-			var cp = flex;
-			if (cp == null) return EditorValidationFailedReason.Compare;
-
-			int row = cp.Row;
+			int row = flex.Row;
 			if (row == -1) return EditorValidationFailedReason.Compare;
 
 			// The value entered is compared with the other column in the cursor row, after
