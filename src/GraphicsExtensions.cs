@@ -92,9 +92,9 @@ internal class BorderPainter : IDisposable
         _disposed = true;
     }
 
-    internal Rectangle GetInnerRect(Rectangle r, bool rtl)
+    internal virtual Rectangle GetInnerRect(Rectangle r, bool rtl)
     {
-        return StyleContext.InnerRect(r, GetMargins(), rtl);
+        return StyleContext.InnerRect(r, Padding, rtl);
     }
 
     public virtual Margins GetMargins()
@@ -288,6 +288,14 @@ internal class CompositeBorder : BorderPainter
         Margins first = FirstBorder.GetMargins();
         Margins second = SecondBorder.GetMargins();
         return new Margins(first.Left + second.Left, first.Right + second.Right, first.Top + second.Top, first.Bottom + second.Bottom);
+    }
+    /// <summary>
+    /// A composite's own padding stays zero: its inner rectangle is the second child's inside the
+    /// first child's.
+    /// </summary>
+    internal override Rectangle GetInnerRect(Rectangle r, bool rtl)
+    {
+        return SecondBorder.GetInnerRect(FirstBorder.GetInnerRect(r, rtl), rtl);
     }
     /// <summary>
     /// Each child sees onlyShowSides as false, whatever the caller passes.
