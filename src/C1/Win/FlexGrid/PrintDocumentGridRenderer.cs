@@ -105,8 +105,7 @@ namespace C1.Win.FlexGrid
             {
                 // The image is drawn at its size divided by the zoom, shrinking the grid to fit
                 // the page.
-                _currentPage = pageIndex;
-                Rectangle r = GetZoomedRect(e, img);
+                Rectangle r = GetZoomedRect(e, img, pageIndex);
                 e.Graphics.DrawImage(img, r);
                 img.Dispose();
             }
@@ -306,7 +305,7 @@ namespace C1.Win.FlexGrid
             }
 		}
 
-        private Rectangle GetZoomedRect(PrintPageEventArgs e, Image img)
+        private Rectangle GetZoomedRect(PrintPageEventArgs e, Image img, int pageIndex)
         {
             Rectangle rPage = e.MarginBounds;
             rPage.Width = (int)(img.Width / _zoom);
@@ -327,8 +326,8 @@ namespace C1.Win.FlexGrid
 
             // add first page if needed
             bool firstRowStrip = PageOrder == PageOrder.DownThenOver
-                ? _currentPage % _rowBreaks.Count == 0
-                : _currentPage < _colBreaks.Count;
+                ? pageIndex % _rowBreaks.Count == 0
+                : pageIndex < _colBreaks.Count;
             if (firstRowStrip && _firstPageY > 0)
             {
                 rPage.Y = _firstPageY;
