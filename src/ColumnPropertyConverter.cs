@@ -43,13 +43,9 @@ internal class ColumnPropertyConverter : TypeConverter
 		private C1FlexGridBase _gridBase;
 		private Column _column;
 
-		public ColumnPropertyDescriptor(C1FlexGridBase gridBase, string propName, Type propType, Attribute[] attributes) : base(typeof(Row), propName, propType, attributes)
+		public ColumnPropertyDescriptor(C1FlexGridBase gridBase, string propName, Type propType, Attribute[] attributes, Column column) : base(typeof(Row), propName, propType, attributes)
 		{
 			_gridBase = gridBase;
-		}
-
-		public ColumnPropertyDescriptor(C1FlexGridBase gridBase, string propName, Type propType, Attribute[] attributes, Column column) : this(gridBase, propName, propType, attributes)
-		{
 			_column = column;
 		}
 
