@@ -51,6 +51,9 @@ namespace C1.Win.FlexGrid.Tests
                     Assert.Equal(grid.Styles.Normal.BackColor.ToArgb(), Painted(bmp, grid, 2, 1).ToArgb());
                 }
                 Assert.Equal(red, grid.GetCellStyle(3, 2));
+                // cells of different styles give a range no one style, and reading it changes none
+                Assert.Null(grid.GetCellRange(3, 2, 4, 2).Style);
+                Assert.Null(grid.GetCellStyle(4, 2));
 
                 // a style's Format applies to the text shown
                 grid.Styles["Red"].Format = "0.00";

@@ -287,7 +287,7 @@ namespace C1.Win.FlexGrid
         /// controls the appearances of cells in the range.
         /// </summary>
         /// <returns>
-        /// The style of the first cell in the range, or <b>null</b>.
+        /// The style shared by every cell in the range, or <b>null</b> when the cells differ.
         /// </returns>
         public CellStyle Style {
             get {
@@ -295,8 +295,8 @@ namespace C1.Win.FlexGrid
                 Style style = Grid.GetStyle( StartRow, StartCol );
                 for( int r = TopRow; r <= BottomRow; r++ ) {
                     for( int c = LeftCol; c <= RightCol; c++ ) {
-                        if( r != StartRow || c != StartCol )
-                            Grid.SetStyle( r, c, style );
+                        if( Grid.GetStyle( r, c ) != style )
+                            return null;
                     }
                 }
                 if( style == null )
