@@ -343,7 +343,7 @@ internal class SelectionManager
 
             // notify edited rows
             ctx.OnGridChanged(GridChangedTypeEnum.AfterSelChange, start, -1, end, -1);
-            grid.ScrollToCell(row, col, true, false);
+            grid.ScrollToCell(row, col, false, true);
         }
     }
 

@@ -301,9 +301,9 @@ namespace C1.Win.FlexGrid
                 if (showHorz && showVert)
                     ScrollPosition = ptScr;
                 else if (showHorz)
-                    ScrollPosition = new Point(ScrollPosition.X, ptScr.Y);
-                else if (showVert)
                     ScrollPosition = new Point(ptScr.X, ScrollPosition.Y);
+                else if (showVert)
+                    ScrollPosition = new Point(ScrollPosition.X, ptScr.Y);
             }
         }
 
