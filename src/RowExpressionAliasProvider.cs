@@ -89,8 +89,9 @@ internal class ColumnAliasExpression : ReflectiveGridBinding
                     string title = string.Format("Edit Expression of the {0} column", fieldName);
                     Point p = new Point(Cursor.Position.X, Cursor.Position.Y);
                     string expression = (string)mi.Invoke(Target, new object[] { fieldName, title, false, p });
-                    // A cancelled editor returns null, which is stored as an empty expression.
-                    _accessor.Cols[col].Expression = (expression != null ? expression : "");
+                    // A cancelled editor returns null and leaves the expression as it was.
+                    if (expression != null)
+                        _accessor.Cols[col].Expression = expression;
                 }
                 else 
                 {

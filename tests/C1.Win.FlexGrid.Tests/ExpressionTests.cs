@@ -1,5 +1,8 @@
 using System;
 using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace C1.Win.FlexGrid.Tests
@@ -44,6 +47,24 @@ namespace C1.Win.FlexGrid.Tests
                 Assert.Equal(12.5, Convert.ToDouble(grid[1, "Total"]));
                 table.Rows[1]["Price"] = 1.0;
                 Assert.Equal(3.0, Convert.ToDouble(grid[2, "Total"]));
+
+                // the header's expression icon opens the editor; cancelling it keeps the expression
+                grid.Cols["Total"].AllowExpressionEditing = true;
+                bool opened = false;
+                EventHandler cancel = (s, e) =>
+                {
+                    foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "ExpressionEditorForm" && f.Visible).ToList())
+                    {
+                        opened = true;
+                        f.DialogResult = DialogResult.Cancel;
+                    }
+                };
+                Application.Idle += cancel;
+                var rc = grid.GetCellRect(0, grid.Cols["Total"].Index);
+                UserInput.Click(grid, new Point(rc.Right - 4, rc.Y + rc.Height / 2));
+                Application.Idle -= cancel;
+                Assert.True(opened);
+                Assert.Equal("[Price] * [Qty]", grid.Cols["Total"].Expression);
             }
         }
 
