@@ -200,8 +200,10 @@ namespace C1.Win.FlexGrid.Tests
             Assert.Equal(EditorValidationFailedReason.Range, rule.Validate(11));
             Assert.Equal(EditorValidationFailedReason.Range, rule.Validate(0));
             Assert.Equal(EditorValidationFailedReason.Range, rule.Validate("ten"));
-            // without both bounds nothing is checked
-            Assert.Equal(EditorValidationFailedReason.None, new RangeRule { Minimum = 1 }.Validate(-5));
+            // a single bound is checked on its own
+            Assert.Equal(EditorValidationFailedReason.Range, new RangeRule { Minimum = 1 }.Validate(-5));
+            Assert.Equal(EditorValidationFailedReason.Range, new RangeRule { Maximum = 10 }.Validate(11));
+            Assert.Equal(EditorValidationFailedReason.None, new RangeRule().Validate(-5));
         }
 
         [Fact]

@@ -31,20 +31,19 @@ namespace C1.Win.FlexGrid
 		/// <returns>Returns an <see cref="C1.Win.FlexGrid.EditorValidationFailedReason"/>.</returns>
 		public override EditorValidationFailedReason Validate(object value)
 		{
-			// If either bound is missing, no range is enforced and the value passes.
+			// A missing bound is not checked; with neither bound the value passes.
 			object minimum = Minimum;
-			if (minimum == null) return EditorValidationFailedReason.None;
 			object maximum = Maximum;
-			if (maximum == null) return EditorValidationFailedReason.None;
+			if (minimum == null && maximum == null) return EditorValidationFailedReason.None;
 
-			// The value is converted to the type of Minimum. A value that cannot be converted
-			// fails the rule.
-			var coerced = Util.Types.Coerce(value, minimum.GetType(), true);
+			// The value is converted to the type of Minimum (or of Maximum when only it is set). A
+			// value that cannot be converted fails the rule.
+			var coerced = Util.Types.Coerce(value, (minimum ?? maximum).GetType(), true);
 			if (coerced == null) return EditorValidationFailedReason.Range;
 
 			// Both bounds are inclusive. For example, with Minimum 1 and Maximum 10, the values 1
 			// and 10 pass and 11 fails.
-			if(Util.Types.Compare(minimum, coerced) <= 0 && 0 <= Util.Types.Compare(maximum, coerced))
+			if((minimum == null || Util.Types.Compare(minimum, coerced) <= 0) && (maximum == null || 0 <= Util.Types.Compare(maximum, coerced)))
 				return EditorValidationFailedReason.None;
 			
 			return EditorValidationFailedReason.Range;
