@@ -383,7 +383,7 @@ internal class FlexGridXmlSerializer {
         this._flex.DataSource = null;
         this._flex.DataSource = new C1.Win.FlexGrid.C1FlexGrid();
         object[] args = new object[0];
-        foreach (System.Reflection.PropertyInfo property in typeof(C1.Win.FlexGrid.C1FlexGrid).GetProperties()) {
+        foreach (System.Reflection.PropertyInfo property in this._flex.GetType().GetProperties()) {
             if (!((System.Collections.IList)FlexGridXmlSerializer.ControlExclusions).Contains(property.Name) && property.CanWrite) {
                 object[] attrs = property.GetCustomAttributes(typeof(System.ComponentModel.DefaultValueAttribute), true);
                 if (attrs.Length != 0) {

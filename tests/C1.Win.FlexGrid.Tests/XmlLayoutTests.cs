@@ -13,6 +13,10 @@ namespace C1.Win.FlexGrid.Tests
     /// </summary>
     public class XmlLayoutTests
     {
+        class BareGrid : C1FlexGridBase
+        {
+        }
+
         static C1FlexGrid MakeGrid()
         {
             var grid = new C1FlexGrid();
@@ -119,6 +123,11 @@ namespace C1.Win.FlexGrid.Tests
             copy2.ReadXml(new StringReader(plain.ToString()), XmlOptions.Data);
             Assert.Equal("alpha", copy2[1, 1]);
             Assert.NotEqual(123, copy2.Cols[2].Width);
+
+            // a grid derived from the base class reads the same layout
+            var bare = new BareGrid();
+            bare.ReadXml(new StringReader(plain.ToString()));
+            Assert.Equal(123, bare.Cols[2].Width);
         }
 
         [Fact]
