@@ -259,11 +259,11 @@ internal class ColumnPickerView : XView, ColumnPickerHost, IColumnPickerView
   {
     if (GridPanel.IsDirty)
     {
-      // A relayout runs only when at least one item is hidden, so a grid where every item is
-      // visible keeps its original cell order.
+      // A relayout runs when at least one item is hidden, or a shown item is out of the grid since
+      // an earlier layout, so a grid where every item is visible and placed keeps its cell order.
       int hiddenItemCount = ItemsByColumn.Values.Count(x => !x.Visible);
 
-      if (hiddenItemCount > 0)
+      if (hiddenItemCount > 0 || ItemsByColumn.Values.Any(x => x.Visible && x.Parent == null))
       {
         LayoutItems();
       }
