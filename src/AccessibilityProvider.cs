@@ -209,8 +209,8 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
     }
 
     /// <summary>
-    /// Owner events are unhooked only while the owner is alive. Item providers are detached either
-    /// way.
+    /// Owner events are unhooked only while the owner is alive. Item providers are detached and
+    /// dropped either way, so a later Connect lists each child once.
     /// </summary>
     internal void Disconnect()
     {
@@ -232,6 +232,8 @@ internal class AccessibilityProvider : IRawElementProviderFragmentRoot, IRawElem
         {
             x.Detach();
         });
+        _items.Clear();
+        _fragments.Clear();
         IsConnected = false;
     }
 
